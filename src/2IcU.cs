@@ -1,0 +1,458 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Data;
+using Microsoft.Win32;
+using System.Media;
+using System.Management;
+using System.Xml.Serialization;
+using System.Drawing.Imaging;
+using System.Data.SQLite;
+using Newtonsoft.Json;
+using AutoUpdaterDotNET;
+using App.Resources;
+using Shared;
+
+
+
+namespace Nordeza
+{
+    public partial class frmMain : Form
+    {
+        private void SyncAdvancedMacroFlag(List<macroAdvanced> keyboardMacros)
+        {
+
+            if (keyboardMacros.Count > 0)
+            {
+                var fileMacros = keyboardMacros.Where(x => x.currentIndex > 1);
+                if (fileMacros.Count() > 0)
+                {
+                    var selectedMacros = fileMacros.Where(x => x.key == key.F13);
+
+                    if (selectedMacros.Count() > 0)
+                    {
+
+                        clearPending = true;
+                    }
+                    else
+                    {
+                        clearPending = false;
+                    }
+                }
+            }
+        }
+        private void SyncPressKeyFlag(List<pressKey> pressKeys)
+        {
+            if (pressKeys.Count > 0)
+            {
+                var advancedKeys = pressKeys.Where(x => x.currentIndex > 1);
+                if (advancedKeys.Count() > 0)
+                {
+                    var selectedMacros = advancedKeys.Where(x => x.RIOKey.keyCode == key.F13);
+
+                    if (selectedMacros.Count() > 0)
+                    {
+
+                        clearPending = true;
+                    }
+                    else
+                    {
+                        clearPending = false;
+                    }
+                }
+            }
+        }
+        private void AddAdvancedMacroKey(macroAdvanced macro, pressKey pressedKey)
+        {
+            pressKey newKey = new pressKey();
+            keyCodeTable table = Operations.FindTableByName(macro.keyEvent);
+            newKey.advancedMacro = macro;
+            newKey.RIOKey = table;
+            newKey.macroType = macro.macroType;
+            if (macro.selected)
+            {
+                clearPending = true;
+                if (!GlobalKeyHook.IsHooked)
+                {
+                    GlobalKeyHook.Hook();
+                }
+            }
+
+            PressedKeys.Add(newKey);
+        }
+        private void LoadMacroLists(int profileId)
+        {
+            rioMacroLists.Clear();
+            List<rioMacroList> loadedLists = LoadMacros(profileId);
+            foreach (rioMacroList macroGroup in loadedLists)
+            {
+                List<pressMacroKey> keyList = macroGroup.macroList;
+
+                macroGroup.macroList = keyList;
+                rioMacroLists.Add(macroGroup);
+            }
+            if (loadedLists.Count > 0)
+            {
+                PopulateMacroList();
+            }
+        }
+        private void RefreshMacroGrid(int listIndex)
+        {
+            lastTickCount = 0;
+            macroKeys.Clear();
+            eventGrid.RowCount = 0;
+
+            if (rioMacroLists[listIndex].macroList != null)
+            {
+                foreach (pressMacroKey macroKey in rioMacroLists[listIndex].macroList)
+                {
+
+                    if (macroKey.ellapsedDelay > 0)
+                    {
+                        lastTickCount++;
+                        eventGrid.RowCount = lastTickCount;
+                        eventGrid[lastTickCount, 2].Text = macroKey.keyString;
+                        eventGrid[lastTickCount, 3].Text = StringTable.Get(30255) + ((double)macroKey.ellapsedDelay / 1000).ToString() + StringTable.Get(30279);
+
+                    }
+                    else
+                    {
+                        lastTickCount++;
+                        eventGrid.RowCount = lastTickCount;
+                        if (macroKey.direction == StringTable.Get(30290)) { totalRecords++; }
+                        eventGrid[lastTickCount, 2].Text = macroKey.keyString;
+
+                        eventGrid[lastTickCount, 3].Text = StringTable.Get(30299) + ((macroKey.direction == StringTable.Get(30290)) ? StringTable.Get(30308) : StringTable.Get(30311));
+                    }
+
+                    pressMacroKey keyCopy = new pressMacroKey();
+                    keyCopy.direction = macroKey.direction;
+                    keyCopy.ellapsedDelay = macroKey.ellapsedDelay;
+                    keyCopy.index=macroKey.index;
+                    keyCopy.key=macroKey.key;
+                    keyCopy.keyString=macroKey.keyString;
+                    keyCopy.loop=macroKey.loop;
+                    macroKeys.Add(keyCopy);
+
+
+                }
+            }
+        }
+        private void ComboIndexChanged(object sender, EventArgs e)
+        {
+            mouseButtonState = (byte)((Syncfusion.Windows.Forms.Tools.ComboBoxBaseDataBound)speedComboBox).SelectedIndex;
+
+        }
+        private void OnComboLoaded(object sender, EventArgs e)
+        {
+        }
+        private void OnStatusPanelClick(object sender, EventArgs e)
+        {
+        }
+        private void StartRecordingClick(object sender, EventArgs e)
+        {
+            ResetInputsByMode(StringTable.Get(31684));
+            BeginRecording();
+        }
+        private void ShowStatusMessageClick(object sender, EventArgs e)
+        {
+            ResetInputsByMode(StringTable.Get(31673));
+        }
+        private void ShowPauseMessageClick(object sender, EventArgs e)
+        {
+            ResetInputsByMode(StringTable.Get(31699));
+
+        }
+        private void OnRecordingTick(object sender, EventArgs e)
+        {
+        }
+        private void OnAdvancedOptionChanged(bool enabled)
+        {
+        }
+        private void ToggleProgramOption(object sender, EventArgs e)
+        {
+            ResetInputsByMode(StringTable.Get(31710));
+
+            if (selectedMacroName == "")
+            {
+                DialogResult result = MessageBox.Show(StringTable.Get(32634), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+            else
+            {
+                if (!scrollEventsCheckBox.Checked && !keyboardEventsCheckBox.Checked && !mouseEventsCheckBox.Checked && !moveEventsCheckBox.Checked)
+                {
+                    scrollEventsCheckBox.Checked = true;
+                }
+                else
+                {
+                    scrollEventsCheckBox.Checked = false;
+                }
+
+                repeatTextBox.Enabled = scrollEventsCheckBox.Checked;
+                searchButton.Enabled = scrollEventsCheckBox.Checked;
+                OnAdvancedOptionChanged(scrollEventsCheckBox.Checked);
+                clearPending = scrollEventsCheckBox.Checked;
+
+            }
+
+        }
+        private void ToggleFileOption(object sender, EventArgs e)
+        {
+
+            ResetInputsByMode(StringTable.Get(31710));
+
+            if (selectedMacroName == "")
+            {
+                DialogResult result = MessageBox.Show(StringTable.Get(32634), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+            else
+            {
+                if (!scrollEventsCheckBox.Checked && !keyboardEventsCheckBox.Checked && !mouseEventsCheckBox.Checked && !moveEventsCheckBox.Checked)
+                {
+                    keyboardEventsCheckBox.Checked = true;
+                }
+                else
+                {
+                    keyboardEventsCheckBox.Checked = false;
+                }
+
+                delayMaxTextBox.Enabled = keyboardEventsCheckBox.Checked;
+                copyLogButton.Enabled = keyboardEventsCheckBox.Checked;
+                OnAdvancedOptionChanged(keyboardEventsCheckBox.Checked);
+                clearPending = keyboardEventsCheckBox.Checked;
+            }
+        }
+        private void ToggleFolderOption(object sender, EventArgs e)
+        {
+            ResetInputsByMode(StringTable.Get(31710));
+            if (selectedMacroName == "")
+            {
+                DialogResult result = MessageBox.Show(StringTable.Get(32634), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+            else
+            {
+                if (!scrollEventsCheckBox.Checked && !keyboardEventsCheckBox.Checked && !mouseEventsCheckBox.Checked && !moveEventsCheckBox.Checked)
+                {
+                    mouseEventsCheckBox.Checked = true;
+                }
+                else
+                {
+                    mouseEventsCheckBox.Checked = false;
+                }
+
+                delayMinTextBox.Enabled = mouseEventsCheckBox.Checked;
+                exportLogButton.Enabled = mouseEventsCheckBox.Checked;
+                OnAdvancedOptionChanged(mouseEventsCheckBox.Checked);
+                clearPending = mouseEventsCheckBox.Checked;
+            }
+        }
+        private void ToggleSoundOption(object sender, EventArgs e)
+        {
+            ResetInputsByMode(StringTable.Get(31710));
+            if (selectedMacroName == "")
+            {
+                DialogResult result = MessageBox.Show(StringTable.Get(32634), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+            else
+            {
+                if (!scrollEventsCheckBox.Checked && !keyboardEventsCheckBox.Checked && !mouseEventsCheckBox.Checked && !moveEventsCheckBox.Checked)
+                {
+                    moveEventsCheckBox.Checked = true;
+                }
+                else
+                {
+                    moveEventsCheckBox.Checked = false;
+                }
+
+                searchTextBox.Enabled = moveEventsCheckBox.Checked;
+                clearLogButton.Enabled = moveEventsCheckBox.Checked;
+                OnAdvancedOptionChanged(moveEventsCheckBox.Checked);
+                clearPending = moveEventsCheckBox.Checked;
+            }
+        }
+        private void DeleteSelectedMacro(object sender, EventArgs e)
+        {
+
+            if (macroList != null)
+            {
+                if (MessageBox.Show(StringTable.Get(32737), StringTable.Get(545), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                {
+                    isPlaying = true;
+                    macroKeys.Clear();
+
+                    DeleteMacro(macroList);
+
+                    rioMacroLists.Remove(macroList);
+
+                    eventGrid.RowCount = 0;
+                    SaveMacroToDevice(macroList);
+                    newProfileButton.Enabled = false;
+
+                }
+
+            }
+
+
+        }
+        private void OnMacroListChanged(object sender, EventArgs e)
+        {
+
+        }
+
+        private void BrowseSoundFile(object sender, EventArgs e)
+        {
+
+            openMacroDialog.Filter = StringTable.Get(32822);
+            if (openMacroDialog.ShowDialog() == DialogResult.OK)
+            {
+                string SelectedFile = openMacroDialog.FileName;
+                currentAdvancedMacro.soundFileName = SelectedFile;
+                repeatTextBox.Text = SelectedFile;
+                currentAdvancedMacro.currentIndex = 0;
+            }
+        }
+        private void OnSoundFileChanged(object sender, EventArgs e)
+        {
+
+        }
+
+        private void BrowseProgramFile(object sender, EventArgs e)
+        {
+
+            openMacroDialog.Filter = StringTable.Get(32869);
+            if (openMacroDialog.ShowDialog() == DialogResult.OK)
+            {
+                string SelectedFile = openMacroDialog.FileName;
+                currentAdvancedMacro.exeFileName = SelectedFile;
+                delayMaxTextBox.Text = SelectedFile;
+                currentAdvancedMacro.currentIndex = 1;
+            }
+
+        }
+        private void BrowseDataFile(object sender, EventArgs e)
+        {
+
+
+            openMacroDialog.Filter = StringTable.Get(32914);
+            if (openMacroDialog.ShowDialog() == DialogResult.OK)
+            {
+                string SelectedFile = openMacroDialog.FileName;
+                currentAdvancedMacro.fileFileName = SelectedFile;
+                delayMinTextBox.Text = SelectedFile;
+                currentAdvancedMacro.currentIndex = 2;
+            }
+
+
+        }
+        private void BrowseFolder(object sender, EventArgs e)
+        {
+            using (var dialog = new FolderBrowserDialog())
+            {
+                if (dialog.ShowDialog() == DialogResult.OK)
+                {
+                    string folder = dialog.SelectedPath;
+
+                    if (!string.IsNullOrWhiteSpace(folder))
+                    {
+                        currentAdvancedMacro.folderPath = dialog.SelectedPath;
+                        searchTextBox.Text = dialog.SelectedPath;
+                        currentAdvancedMacro.currentIndex = 3;
+
+                    }
+                }
+            }
+        }
+        private void OnFolderChanged(object sender, EventArgs e)
+        {
+        }
+        private void OpenFileIfExists(string path)
+        {
+            if (File.Exists(path))
+            {
+                Process process1 = Process.Start(path);
+            }
+
+        }
+        private void OpenMacroTarget(macroAdvanced macro)
+        {
+            if (macro.macroType == macroType.advancedfolder)
+            {
+                if (Directory.Exists(macro.exeFileName))
+                {
+                    Process process1 = Process.Start(macro.exeFileName);
+                }
+
+            }
+            else
+            {
+                if (File.Exists(macro.exeFileName))
+                {
+                    Process process1 = Process.Start(macro.exeFileName);
+                }
+            }
+
+        }
+        private void RunSelectedMacro(object sender, EventArgs e)
+        {
+
+            if (selectedMacroName == "")
+            {
+                MessageBox.Show(StringTable.Get(32941), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+            else
+            {
+
+                Operations.CurrentTable = Operations.FindTableById(int.Parse(recordButton.Tag.ToString()));
+                // if we have a valid macro loaded
+                if (Operations.CurrentTable != null)
+                {
+                    Operations.IsSuspended = true;
+                    ResetEditorFields();
+
+                    pressKey keyFound = FindKeyByName(Operations.CurrentTable.winKeyName);
+
+                    if (keyFound != null)
+                    {
+                        PressedKeys.Remove(keyFound);
+
+                        byte[] KeyPacket = Operations.GetTableBlock(Operations.CurrentTable);
+
+                        bool sent = SendDeviceCommand(5, true, false);
+                        ClearAllInputs();
+                        helpButton.Enabled = false;
+                        selectedMacroName = "";
+                        recordButton = null;
+
+                        if (keyFound.macroType == macroType.advancedProgram || keyFound.macroType == macroType.advancedFile || keyFound.macroType == macroType.advancedfolder || keyFound.macroType == macroType.advancedSound) // program type of macro
+                        {
+                            scrollEventsCheckBox.Checked = keyboardEventsCheckBox.Checked = mouseEventsCheckBox.Checked = moveEventsCheckBox.Checked = false;
+                            repeatTextBox.Text = StringTable.Get(33020);
+                            delayMaxTextBox.Text = StringTable.Get(33020);
+                            delayMinTextBox.Text = StringTable.Get(33020);
+                            searchTextBox.Text = StringTable.Get(33020);
+
+                        }
+                    }
+
+
+                }
+            }
+
+        }
+        private void ResetEditorFields()
+        {
+            RecordedKeys.Clear();
+            if (Operations.PressKeys != null)
+            {
+                Operations.PressKeys.Clear();
+            }
+            PrimaryTextBox.Text = "";
+            SecondaryTextBox.Text = "";
+            CurrentCode = "";
+            ClearSelectedSwatch();
+        }
+    }
+}

@@ -1,0 +1,615 @@
+using System;
+using System.ComponentModel;
+using System.Data;
+using System.Drawing;
+using System.Windows.Forms;
+using System.Data.SQLite;
+using App.Resources;
+using System.Drawing.Drawing2D;
+using System.Xml.Serialization;
+using System.Linq;
+using System.Threading;
+using System.Management;
+using System.Timers;
+using System.Configuration;
+using Nordeza.Shared;
+using Syncfusion.Windows.Forms.Tools;
+using Syncfusion.Windows.Forms;
+using AutoUpdaterDotNET;
+using System.Media;
+using Newtonsoft.Json;
+
+namespace Nordeza
+{
+    public partial class frmMain : Form
+    {
+        #region Methods
+
+        #region Misc
+
+        /// <summary>
+        /// Invokes key remap on selected key on keyboard layout and stores new value under temp list
+        /// </summary>
+        /// <param name="KeyType">Remap type; decides between a single and a combined remap</param>
+        /// <param name="macro">Macro/keystroke that is going to be assiged to key</param>
+        void performRemap(string KeyType, string macro)
+        {
+            Operations.CurrentTable = Operations.FindTableById(selectedIndex2);
+
+            Operations.PressKeys = RecordedKeys;
+
+            pressKey PK = new pressKey();
+
+            PK.RIOKey = Operations.CurrentTable;
+
+            if (KeyType == (StringTable.Get(31159)))
+            {
+                PK.macroType = macroType.singleRemap;
+            }
+            else
+            {
+                PK.macroType = macroType.combineRemap;
+            }
+
+            PK.macroTextValue = macro;
+
+            PressedKeys.Add(PK);
+
+            SendRioKeys();
+
+            PK.saved = false;
+
+            bool V = Changing(3, false, false);
+        }
+
+        #endregion
+
+        #region Macro / Remap
+
+        void saveAdvancedMacro()
+        {
+            clearPending = false;
+
+            Operations.CurrentTable = Operations.FindTableById(selectedIndex2);
+
+            macroAdvanced existing = GetMacro(currentProfile.serial, Operations.CurrentTable.winKeyName);
+
+            if (scrollEventsCheckBox.Checked || (keyboardEventsCheckBox.Checked || mouseEventsCheckBox.Checked || moveEventsCheckBox.Checked))
+            {
+                if (scrollEventsCheckBox.Checked)
+                {
+                    currentAdvancedMacro.macroType = macroType.advancedSound;
+                    currentAdvancedMacro.selected = true;
+                    currentAdvancedMacro.exeFileName = repeatTextBox.Text;
+                }
+                else if (keyboardEventsCheckBox.Checked)
+                {
+                    currentAdvancedMacro.macroType = macroType.advancedProgram;
+                    currentAdvancedMacro.selected = true;
+                    currentAdvancedMacro.exeFileName = delayMaxTextBox.Text;
+                }
+                else if (mouseEventsCheckBox.Checked)
+                {
+                    currentAdvancedMacro.macroType = macroType.advancedFile;
+                    currentAdvancedMacro.selected = true;
+                    currentAdvancedMacro.exeFileName = delayMinTextBox.Text;
+                }
+                else if (moveEventsCheckBox.Checked)
+                {
+                    currentAdvancedMacro.macroType = macroType.advancedfolder;
+                    currentAdvancedMacro.selected = true;
+                    currentAdvancedMacro.exeFileName = searchTextBox.Text;
+                }
+
+                clearPending = true;
+
+                currentAdvancedMacro.profileID = currentProfile.serial;
+
+                Operations.CurrentTable = Operations.FindTableById(selectedIndex2);
+
+                currentAdvancedMacro.keyEvent = Operations.CurrentTable.winKeyName;
+
+                Operations.CurrentEffect.byte0 = 10;
+                Operations.CurrentEffect.byte1 = 0;
+                Operations.CurrentEffect.byte2 = 90;
+                Operations.CurrentEffect.byte3 = 0;
+
+                int result = 0;
+
+                bool isNew = true;
+
+                if (existing != null && existing.keyEvent != null)
+                {
+                    isNew = false;
+
+                    result = SaveMacro(false, currentAdvancedMacro);
+                }
+                else
+                {
+                    result = SaveMacro(true, currentAdvancedMacro);
+                }
+
+                if (result > 0 || result == -1 && !isNew)
+                {
+                    pressKey PK = PressedKeys.Find(MatchesKeyEvent);
+
+                    if (PK != null)
+                    {
+                        PK.advancedMacro.selected = currentAdvancedMacro.selected;
+                        PK.advancedMacro.macroType = currentAdvancedMacro.macroType;
+                        PK.advancedMacro.exeFileName = currentAdvancedMacro.exeFileName;
+                    }
+                    else
+                    {
+                        pressKey namedKey = FindKeyByName(currentAdvancedMacro.keyEvent);
+
+                        if (namedKey == null)
+                        {
+                            AddAdvancedMacroKey(currentAdvancedMacro, namedKey);
+                        }
+                    }
+
+                    recordButton.BackColor = maroonColor;
+                }
+
+                Operations.CurrentTable = Operations.FindTableByName(selectedMacroName);
+            }
+            else if (existing != null && existing.keyEvent != null)
+            {
+                if (!scrollEventsCheckBox.Checked && repeatTextBox.Text.Trim() != "")
+                {
+                    currentAdvancedMacro.macroType = macroType.advancedSound;
+                    currentAdvancedMacro.selected = false;
+                    currentAdvancedMacro.exeFileName = repeatTextBox.Text;
+                }
+                else if (!keyboardEventsCheckBox.Checked && delayMaxTextBox.Text.Trim() != "")
+                {
+                    currentAdvancedMacro.macroType = macroType.advancedProgram;
+                    currentAdvancedMacro.selected = false;
+                    currentAdvancedMacro.exeFileName = delayMaxTextBox.Text;
+                }
+                else if (!mouseEventsCheckBox.Checked && delayMinTextBox.Text.Trim() != "")
+                {
+                    currentAdvancedMacro.macroType = macroType.advancedFile;
+                    currentAdvancedMacro.selected = false;
+                    currentAdvancedMacro.exeFileName = delayMinTextBox.Text;
+                }
+                else if (!moveEventsCheckBox.Checked && searchTextBox.Text.Trim() != "")
+                {
+                    currentAdvancedMacro.macroType = macroType.advancedfolder;
+                    currentAdvancedMacro.selected = false;
+                    currentAdvancedMacro.exeFileName = searchTextBox.Text;
+                }
+
+                int saveResult = SaveMacro(false, currentAdvancedMacro);
+            }
+
+            SyncPressKeyFlag(PressedKeys.Where(HasAdvancedMacroKey).ToList());
+        }
+
+        void performBasicRemap(string macroPage)
+        {
+            Operations.CurrentTable = Operations.FindTableById(selectedIndex2);
+
+            bool matched = false;
+
+            pressKey K = new pressKey();
+
+            if (macroPage == StringTable.Get(31673))
+            {
+                Operations.CurrentEffect.byte0 = 0x04;
+                Operations.CurrentEffect.byte1 = 0x01;
+
+                Operations.CurrentEffect.byte2 = mouseButtonState;
+
+                Operations.CurrentEffect.byte3 = 0x00;
+
+                macroList = (rioMacroList)speedComboBox.SelectedItem;
+
+                matched = true;
+
+                K.macroType = macroType.macro;
+
+                K.macroIndex = speedComboBox.SelectedIndex;
+            }
+            else
+            {
+                macroEffect child = Operations.MacroEffects.Find(predicate: delegate(macroEffect test)
+                {
+                    if (modeComboBox.Text.Equals(test.description))
+                    {
+                        return true;
+                    }
+                    else
+                    {
+                        return false;
+                    }
+
+                });
+
+                if (child != null)
+                {
+                    Operations.CurrentEffect.byte0 = child.byte0;
+                    Operations.CurrentEffect.byte1 = child.byte1;
+                    Operations.CurrentEffect.byte2 = child.byte2;
+                    Operations.CurrentEffect.byte3 = child.byte3;
+
+                    matched = true;
+
+                    K.macroType = macroType.basic;
+
+                    K.macroAction = new macroEffect(true, modeComboBox.Text, Operations.CurrentEffect.byte0, Operations.CurrentEffect.byte1, Operations.CurrentEffect.byte2, Operations.CurrentEffect.byte3, false);
+
+                }
+            }
+
+            if (matched)
+            {
+
+                K.RIOKey = Operations.CurrentTable;
+
+                K.saved = false;
+
+                pressKey PK = PressedKeys.FirstOrDefault(c => Math.Abs(c.RIOKey.value) == Math.Abs(K.RIOKey.value));
+
+                if (PK != null)
+                {
+                    PK.macroType = K.macroType;
+                    PK.macroAction = K.macroAction;
+                    PK.saved = K.saved;
+
+                    PK.macroIndex = K.macroIndex;
+                }
+                else
+                {
+                    PressedKeys.Add(K);
+                }
+
+                SendRioKeys();
+
+                isConfirmDelete = false;
+
+                isResizing = true;
+
+                isConnected = true;
+
+                isTransferring = true;
+
+
+                bool V = Changing(3, false, false);
+            }
+        }
+
+        #endregion
+
+
+        #region Form Events
+
+        #region Device Events
+
+        private void firstActivation(object sender, EventArgs e)
+        {
+            if (!isCtrlDown)
+            {
+                isCtrlDown = true;
+
+                initializeDevice();
+            }
+        }
+
+        private void reinitialize(object sender, EventArgs e)
+        {
+            initializeDevice();
+        }
+
+        private void firstActivation2(object sender, EventArgs e)
+        {
+            if (!isCtrlDown)
+            {
+                isCtrlDown = true;
+
+                initializeDevice();
+            }
+        }
+
+        private void firstActivation3(object sender, EventArgs e)
+        {
+            if (!isCtrlDown)
+            {
+                isCtrlDown = true;
+
+                initializeDevice();
+            }
+        }
+
+        #endregion
+
+        #region Configuration Button Events
+
+        private void cbStartup_CheckedChanged(object sender, EventArgs e)
+        {
+            SendFlagCommand(startMinimizedCheckBox.Checked);
+        }
+
+        private void lblClear_MouseClick(object sender, EventArgs e)
+        {
+            ButtonAdv bA = (ButtonAdv)sender;
+
+            Shared.pressKey temp = FindKeyById(int.Parse(bA.Tag.ToString()));
+
+            int value = int.Parse(bA.Tag.ToString());
+
+            if (statusLabel != null)
+            {
+                colorDialog.FullOpen = true;
+
+                if (colorDialog.ShowDialog() == DialogResult.OK)
+                {
+                    bA.BackColor = colorDialog.Color;
+
+                    pressKey key = new pressKey();
+
+                    key.RIOKey = Operations.FindTableById(value);
+
+                    key.Red = bA.BackColor.R;
+                    key.Green = bA.BackColor.G;
+                    key.Blue = bA.BackColor.B;
+
+                    pendingKeys.Add(key);
+                }
+            }
+
+        }
+
+        private void cbDisableSysKeys_CheckedChanged(object sender, EventArgs e)
+        {
+            fontNameTextBox.Enabled = true;
+
+            themeButton.Enabled = true;
+        }
+
+        private void BtnImageClicked(object sender, EventArgs e)
+        {
+            openMacroDialog.Filter = StringTable.Get(32869);
+
+            if (openMacroDialog.ShowDialog() == DialogResult.OK)
+            {
+                String file = openMacroDialog.SafeFileName;
+
+                fontNameTextBox.Text = file;
+
+            }
+        }
+
+        private void lblImageDisplay_TextChanged(object sender, EventArgs e)
+        {
+
+        }
+
+        #endregion
+
+        #region Graphics
+
+        #region Functions
+
+        /// <summary>
+        /// Shows a status message and starts a timer for it
+        /// </summary>
+        /// 
+        /// <param name="errorOrConfirmation">True shows the message panel and disables the main controls</param>
+        /// <param name="log">String -  Value to be displayed</param>
+        /// 
+        void showGraphic(bool errorOrConfirmation, string log)
+        {
+            StatusTimerContext timer = new StatusTimerContext();
+
+            timer.Owner = this;
+
+            timer.Message = log;
+
+            isLocked = errorOrConfirmation;
+
+            System.Timers.Timer Mag = new System.Timers.Timer();
+
+            timer.DelayTimer = Mag;
+
+            Mag.Interval = 5000;
+
+            Mag.SynchronizingObject = this;
+
+            Mag.Elapsed += new ElapsedEventHandler(timer.OnTimerElapsed);
+
+            Mag.Start();
+
+            aboutPanel.Visible = errorOrConfirmation;
+
+            aboutTextLabel.Text = timer.Message;
+
+
+            mainPanel.Enabled = !errorOrConfirmation;
+
+            footerPanel.Enabled = !errorOrConfirmation;
+
+            statusPanel.Enabled = !errorOrConfirmation;
+
+            infoPanel.Enabled = !errorOrConfirmation;
+
+            websiteButton.Enabled = !errorOrConfirmation;
+
+            donateButton.Enabled = !errorOrConfirmation;
+
+            checkUpdatesButton.Enabled = !errorOrConfirmation;
+
+            infoPanel.Enabled = !errorOrConfirmation;
+
+            listPanel.Enabled = !errorOrConfirmation;
+        }
+
+
+        #endregion
+
+        #endregion
+
+        #region Config Update Check
+
+        private void updateData(object sender, EventArgs e)
+        {
+
+        }
+
+        private void updateData(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+
+        }
+
+        private void updateDataChanged(object sender, EventArgs e)
+        {
+
+        }
+
+        #endregion
+
+        #region Advanced
+
+        private void rbExceptionList_CheckedChanged(object sender, EventArgs e)
+        {
+            if (trayExitItem.Checked)
+            {
+                autoSwitchEnabled = true;
+                if (debugLogging)
+                    Console.WriteLine(StringTable.Get(33696));
+            }
+            else
+            {
+                autoSwitchEnabled = false;
+                if (debugLogging)
+                    Console.WriteLine(StringTable.Get(33777));
+            }
+
+        }
+
+        #endregion
+
+        #region TrayMenu
+
+        private void shownProfile_Click(object sender, EventArgs e)
+        {
+            this.Activate();
+            WindowState = System.Windows.Forms.FormWindowState.Normal;
+        }
+
+        private void notifyIcon_MouseClick(object sender, MouseEventArgs e)
+        {
+            if (e.Button == System.Windows.Forms.MouseButtons.Right)
+            {
+                int _X = Control.MousePosition.X;
+
+                int _Y = Control.MousePosition.Y;
+
+                _X = _X - 10;
+
+                _Y = _Y - 40;
+
+                trayMenu.Show(_X, _Y);
+            }
+        }
+
+        private void notifyIcon_MouseMove(object sender, MouseEventArgs e)
+        {
+
+        }
+
+        private void lblColors_Paint(object sender, PaintEventArgs e)
+        {
+
+        }
+
+        private void MouseLeaveMenu(object sender, EventArgs e)
+        {
+            previewPanel.Visible = false;
+        }
+
+        private void MouseEnterMenu(object sender, EventArgs e)
+        {
+            previewPanel.Visible = true;
+        }
+
+        private void requestClose_Click(object sender, EventArgs e)
+        {
+            isCloseRequested = true;
+        }
+
+        #endregion
+
+        #endregion
+
+        #region Focus Buttons
+
+        void resetFocusButtonColor()
+        {
+            ButtonOne.BackColor = redColor;
+            ButtonOne.FlatAppearance.BorderColor = Color.Red;
+            ButtonOne.FlatAppearance.BorderSize = 1;
+
+            ButtonEight.BackColor = orangeColor;
+            ButtonEight.FlatAppearance.BorderColor = Color.Red;
+            ButtonEight.FlatAppearance.BorderSize = 1;
+
+            ButtonSeven.BackColor = yellowColor;
+            ButtonSeven.FlatAppearance.BorderColor = Color.Red;
+            ButtonSeven.FlatAppearance.BorderSize = 1;
+
+            ButtonSix.BackColor = limeColor;
+            ButtonSix.FlatAppearance.BorderColor = Color.Red;
+            ButtonSix.FlatAppearance.BorderSize = 1;
+
+            ButtonFive.BackColor = aquaColor;
+            ButtonFive.FlatAppearance.BorderColor = Color.Red;
+            ButtonFive.FlatAppearance.BorderSize = 1;
+
+            ButtonFour.BackColor = blueColor;
+            ButtonFour.FlatAppearance.BorderColor = Color.Red;
+            ButtonFour.FlatAppearance.BorderSize = 1;
+
+            ButtonThree.BackColor = fuchsiaColor;
+            ButtonThree.FlatAppearance.BorderColor = Color.Red;
+            ButtonThree.FlatAppearance.BorderSize = 1;
+
+            ButtonTwo.FlatAppearance.BorderSize = 1;
+
+        }
+
+        private void profileMenu_Closed(object sender, EventArgs e)
+        {
+            if (isCloseRequested)
+            {
+                OnProfileSelected(-1);
+            }
+
+            profileSelectButton.Enabled = true;
+        }
+
+        private void profileMenu_Opened(object sender, EventArgs e)
+        {
+
+        }
+
+        void ButtonEnter(object sender, EventArgs e)
+        {
+            ButtonAdv bA = (ButtonAdv)sender;
+
+            bA.BackgroundImage = ImageResources.buttonBlackGradient22;
+        }
+
+        void ButtonLeave(object sender, EventArgs e)
+        {
+            ButtonAdv bA = (ButtonAdv)sender;
+
+            bA.BackgroundImage = ImageResources.buttonRedGradient22;
+        }
+
+        #endregion
+
+        #endregion
+    }
+}

@@ -1,0 +1,492 @@
+using Newtonsoft.Json;
+using App.Resources;
+using Nordeza.Shared;
+using Syncfusion.Windows.Forms.Grid;
+using Syncfusion.Windows.Forms.Tools;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SQLite;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+
+namespace Nordeza
+{
+    public partial class frmMain : Form
+    {
+        #region Search Box Helpers
+
+        // Check decimal separator
+        private bool FindDecimalPoint(string containsDec, ref char sep)
+        {
+            if (containsDec.IndexOf('.') > -1)
+            {
+                sep = '.';
+                return true;
+            }
+            else
+                return false;
+        }
+
+        private void FilterNumericKeyPress(TextBox textbox, KeyPressEventArgs e)
+        {
+            //controll no character allow
+            if (char.IsControl(e.KeyChar) == false)
+            {
+                if (char.IsDigit(e.KeyChar) == false)
+                {
+                    if (e.KeyChar != '.')
+                        e.Handled = true;
+                }
+            }
+
+            if (char.IsControl(e.KeyChar) == false)
+            {
+                if (char.IsDigit(e.KeyChar) == false)
+                {
+                    if (e.KeyChar != '.')
+                        e.Handled = true;
+                }
+            }
+
+            // Control decimal seperator
+            char sep = 's';
+            if (e.KeyChar == '.')
+            {
+                // first num check
+                if (textbox.Text.Length == 0)
+                    e.Handled = true;
+
+                // first index check
+                if (textbox.SelectionStart == 0)
+                    e.Handled = true;
+
+                // more than one char detect
+                if (FindDecimalPoint(textbox.Text, ref sep) == true)
+                    e.Handled = true;
+
+                // before 6 digits check
+                if (textbox.SelectionStart != textbox.Text.Length && e.Handled == false)
+                    if (textbox.Text.Substring(textbox.SelectionStart).Length > 6)
+                        e.Handled = true;
+            }
+
+            // Control if more than 2 characters after char is .
+            if (char.IsDigit(e.KeyChar) == true)
+            {
+                if (FindDecimalPoint(textbox.Text, ref sep) == true)
+                {
+                    int PKtu = textbox.Text.IndexOf(sep);
+                    string ondalik = textbox.Text.Substring(PKtu + 1);
+                    if (textbox.SelectionStart > PKtu)
+                    {
+                        if (ondalik.Length > 2)
+                            e.Handled = true;
+                    }
+                }
+            }
+        }
+
+        #endregion
+
+        private void HandlePaint(object sender, PaintEventArgs e)
+        {
+        }
+
+        private void ToggleRecording(object sender, EventArgs e)
+        {
+            if (!isGradientLocked)
+            {
+                if (loopOnStartCheckBox.Checked)
+                {
+                    if (intervalTextBox.Text == "")
+                    {
+                        // No Selection warning
+                        DialogResult dialogResult = MessageBox.Show(StringTable.Get(32060),
+                                                            StringTable.Get(545), MessageBoxButtons.OK,
+                                                            MessageBoxIcon.Stop);
+                        intervalTextBox.Focus();
+                        return;
+                    }
+                }
+
+                autoRefresh = startMinimizedCheckBox.Checked;
+                if (startMinimizedCheckBox.Checked)
+                    startMinimizedCheckBox.Checked = false;
+
+                // Change button appearance state.
+
+                newProfileButton.BackgroundImage = ImageResources.buttonRedGradient19;
+                if (!GlobalKeyHook.IsHooked)
+                    GlobalKeyHook.Hook();
+
+                deleteProfileButton.Enabled = true;
+
+                lastTickCount = 0;
+                macroKeys.Clear();
+                eventGrid.RowCount = 0; // clear grid
+                macroList.macroList.Clear(); // empty macro
+
+                newProfileButton.BackColor = maroonColor;
+                isGradientLocked = true;
+                totalRecords = 0;
+                lastMessage = lastProfileText = "";
+                elapsedTimer.Stop();
+                elapsedTimer.Reset();
+
+                return;
+            }
+
+            if (GlobalKeyHook.IsHooked)
+                GlobalKeyHook.Unhook();
+
+            deleteProfileButton.Enabled = true;
+
+            newProfileButton.BackColor = DefaultButtonColor;
+            isGradientLocked = false;
+            startMinimizedCheckBox.Checked = autoRefresh;
+        }
+
+        private void OnManualModeChecked(object sender, EventArgs e)
+        {
+            autoSaveCheckBox.Enabled = !minimizeOnCloseCheckBox.Checked;
+            loopOnStartCheckBox.Enabled = !minimizeOnCloseCheckBox.Checked;
+            isHelpShown = true;
+            isSettingsLoaded = false;
+        }
+
+        private void OnAutoModeChecked(object sender, EventArgs e)
+        {
+            minimizeOnCloseCheckBox.Enabled = !autoSaveCheckBox.Checked;
+            loopOnStartCheckBox.Enabled = !autoSaveCheckBox.Checked;
+            isHelpShown = false;
+            isSettingsLoaded = false;
+        }
+
+        private void OnEmptyClick(object sender, EventArgs e)
+        {
+        }
+
+        private void OnPreviewToggled(object sender, EventArgs e)
+        {
+            intervalTextBox.Visible = loopOnStartCheckBox.Checked;
+            intervalLabel.Visible = loopOnStartCheckBox.Checked;
+            autoSaveCheckBox.Enabled = !loopOnStartCheckBox.Checked;
+            minimizeOnCloseCheckBox.Enabled = !loopOnStartCheckBox.Checked;
+            isSettingsLoaded = true;
+            isHelpShown = false;
+        }
+
+        private void OnNameKeyPress(object sender, KeyPressEventArgs e)
+        {
+        }
+
+        private void ClearPlaceholderText(object sender, EventArgs e)
+        {
+            if (xPositionTextBox.Text == StringTable.Get(32171))
+            {
+                xPositionTextBox.Text = "";
+            }
+        }
+
+        private void ResetMacroEditor(object sender, EventArgs e)
+        {
+            newProfileButton.BackgroundImage = ImageResources.buttonBlackGradient19;
+            isGradientLocked = false;
+            lastTickCount = 0;
+            eventGrid.RowCount = lastTickCount; //Clear
+
+            lastProfileText = "";
+            newProfileButton.BackColor = DefaultButtonColor;
+
+            macroKeys.Clear(); // empty macro
+
+            startMinimizedCheckBox.Checked = autoRefresh;
+        }
+
+        private void OnDecimalKeyPress(object sender, KeyPressEventArgs e)
+        {
+            isDirty = true;
+            FilterNumericKeyPress(sender as TextBox, e);
+        }
+
+        private void CloseDatabaseOnExit(object sender, FormClosingEventArgs e)
+        {
+            if (database.State == ConnectionState.Open)
+                database.Close();
+        }
+
+        private void OnSaveClick(object sender, EventArgs e)
+        {
+            if (isStartupSilent)
+            {
+                if (xPositionTextBox.Text.Length < 1)
+                {
+                    // No Selection warning
+                    DialogResult dialogResult = MessageBox.Show(StringTable.Get(32192),
+                                                        StringTable.Get(545), MessageBoxButtons.OK,
+                                                        MessageBoxIcon.Stop);
+                    return;
+                }
+            }
+
+            if (GlobalKeyHook.IsHooked)
+                GlobalKeyHook.Unhook();
+
+            SaveMacroToDevice(macroList);
+        }
+
+        private void DeleteSelectedRows(object sender, EventArgs e)
+        {
+            if (eventGrid.RowCount > 0)
+            {
+                if (eventGrid.Selections.Count > 0)
+                {
+                    eventGrid.Rows.RemoveRange(pressedIndex, macroSlotIndex);
+                    macroKeys.RemoveAt(pressedIndex - 1);
+
+                    macroList.macroList.RemoveAt(pressedIndex - 1);
+                }
+            }
+        }
+
+        private void OnGridCellClick(object sender, GridCellClickEventArgs e)
+        {
+
+            pressedIndex = e.RowIndex;
+            macroSlotIndex = e.RowIndex;
+
+        }
+
+        private void OnGridSelectionChanged(object sender, GridSelectionChangedEventArgs e)
+        {
+        }
+
+        private void CreateNewMacro(object sender, EventArgs e)
+        {
+            macroList = new rioMacroList();
+            macroList.isNew = true;
+            macroList.macroList = new List<pressMacroKey>();
+
+            xPositionTextBox.Text = StringTable.Get(32271);
+            isGradientLocked = false;
+            lastTickCount = 0;
+            eventGrid.RowCount = lastTickCount; //Clear
+
+            lastProfileText = "";
+            newProfileButton.BackColor = DefaultButtonColor;
+
+            macroKeys.Clear(); // empty macro
+
+            isMouseDown = true;
+
+            //Button Control
+            newProfileButton.Enabled = true;
+            startButton.Enabled = true;
+        }
+
+        private void SaveCurrentMacro(object sender, EventArgs e)
+        {
+            if (macroList != null && (macroList.isNew || profileComboBox.SelectedIndex >= 0))
+            {
+                isPlaying = false;
+
+                if (macroList != null && macroList.isNew)
+                {
+                    // Find Available Macro Index.
+                    int avIndex = FindFreeSlot(currentProfile.serial);
+                    if (avIndex == -1)
+                    {
+                        MessageBox.Show(StringTable.Get(32290),
+                            StringTable.Get(545), MessageBoxButtons.OK,
+                                            MessageBoxIcon.Stop);
+                    }
+                    else
+                    {
+                        macroList.macroIndex = avIndex;
+                        macroList.name = xPositionTextBox.Text;
+                        macroList.profileID = currentProfile.serial;
+                        macroList.macroData = Operations.BuildMacroBuffers(macroKeys);
+
+                        if (SaveMacro(0, macroList, 65) > 0)
+                        {
+                            rioMacroLists.Add(macroList);
+                            macroList.isNew = false;
+
+                            LoadMacroComboBox();
+
+                            DialogResult dialogResult = MessageBox.Show(StringTable.Get(32450),
+                                                            StringTable.Get(545), MessageBoxButtons.OK,
+                                                            MessageBoxIcon.Information);
+                        }
+                        else
+                        {
+                            DialogResult dialogResult = MessageBox.Show(StringTable.Get(32491),
+                                                            StringTable.Get(545), MessageBoxButtons.OK,
+                                                            MessageBoxIcon.Stop);
+                        }
+                    }
+                }
+                else if (macroList != null)
+                {
+                    if (macroList.name != xPositionTextBox.Text)
+                    {
+                        macroList.name = xPositionTextBox.Text;
+                    }
+
+                    macroList.macroData = Operations.BuildMacroBuffers(macroKeys);
+
+                    if (SaveMacro(1, macroList, 65) > 0)
+                    {
+                        DialogResult dialogResult = MessageBox.Show(StringTable.Get(32450),
+                                                        StringTable.Get(545), MessageBoxButtons.OK,
+                                                        MessageBoxIcon.Information);
+                    }
+                    else
+                    {
+                        DialogResult dialogResult = MessageBox.Show(StringTable.Get(32574),
+                                                        StringTable.Get(545), MessageBoxButtons.OK,
+                                                        MessageBoxIcon.Stop);
+                    }
+                }
+
+                if (GlobalKeyHook.IsHooked && !clearPending)
+                {
+                    newProfileButton.BackgroundImage = ImageResources.buttonBlackGradient19;
+                    GlobalKeyHook.Unhook();
+                }
+
+                hasPendingRequest = true;
+
+                Task.WaitAll(new Task[]
+                    {Task.Run(() => { return ConfirmBlockAsync(); })});
+
+                startMinimizedCheckBox.Checked = autoRefresh;
+                isGradientLocked = false;
+                lastProfileText = "";
+                newProfileButton.BackColor = DefaultButtonColor;
+
+                LoadMacroComboBox();
+            }
+        }
+
+        private void RefreshMacroData()
+        {
+            List<byte[]> macroData = Operations.BuildMacroBuffers(macroKeys);
+
+            macroList.macroData = macroData;
+
+            SaveMacro(1, macroList, 65);
+        }
+
+        private void OnPanelPaint(object sender, PaintEventArgs e)
+        {
+        }
+
+        private void OnProfileSelected(object sender, EventArgs e)
+        {
+            if (profileComboBox.SelectedIndex >= 0)
+            {
+                mouseButtonCode = (byte)profileComboBox.SelectedIndex;
+
+                RefreshMacroGrid(mouseButtonCode);
+
+                macroList = profileComboBox.SelectedItem as rioMacroList;
+                xPositionTextBox.Text = macroList.name;
+
+                newProfileButton.Enabled = true;
+                startButton.Enabled = true;
+                saveMacroButton.Enabled = true;
+
+                if (eventGrid.RowCount > 0)
+                {
+                    refreshButton.Enabled = true;
+                }
+                else
+                {
+                    refreshButton.Enabled = false;
+                }
+            }
+        }
+
+        private bool SendResetReport()
+        {
+            SendKeyboardReport(0);
+            return true;
+        }
+
+        #region Effect Box
+
+        private bool PopulateEffectList()
+        {
+            foreach (macroEffect effect in Operations.MacroEffects)
+            {
+                if (effect.visible == false)
+                    continue;
+
+                modeComboBox.Items.Add(effect.name);
+            }
+
+            return true;
+        }
+
+        #endregion
+
+        #region Profile Box
+
+        private void SendKeyboardReport(byte blockPosition)
+        {
+            Operations.HeaderBytes[1] = 0x91;
+            Operations.HeaderBytes[2] = (byte) 0x00;
+            Operations.HeaderBytes[3] = blockPosition;
+            Operations.HeaderBytes[4] = (byte) 0x00;
+            Operations.HeaderBytes[5] = (byte) 0x00;
+            Operations.HeaderBytes[6] = (byte) 0x00;
+            Operations.HeaderBytes[7] = (byte) 0x00;
+            Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained,
+                                    Operations.HidHandle, Operations.Driver, 1);
+            byte[] oPacket =
+                Operations.ReceiveData(Operations.Channel, Operations.DeviceHandleObtained, Operations.Driver,
+                                       Operations.HidHandle, Operations.DeviceStream, Operations.IsCommunicating, 9);
+            SendCommandAsync(5, blockPosition, 65); // send 65 key same time
+        }
+
+        private void RefreshMacroList()
+        {
+            rioMacroLists.Clear();
+            profileComboBox.Items.Clear();
+            speedComboBox.Items.Clear();
+
+            for (int i = 0; i < 35; i++)
+            {
+                List<pressMacroKey> data = Operations.ParseMacroKeys(Operations.ReportGroups[i]);
+            }
+
+            int macroCount = 0;
+            foreach (rioMacroList rML in rioMacroLists)
+            {
+                macroCount++;
+                string itemName = StringTable.Get(32621) + macroCount;
+
+                profileComboBox.Items.Add(itemName);
+                speedComboBox.Items.Add(itemName);
+            }
+        }
+
+        private void LoadMacroEvents(int profileID)
+        {
+            List<macroAdvanced> advancedList = GetMacrosByProfile(profileID);
+            foreach (macroAdvanced advanced in advancedList)
+            {
+                pressKey key = FindKeyByName(advanced.keyEvent);
+                if (key == null)
+                    AddAdvancedMacroKey(advanced, key);
+            }
+
+            SendRioKeys();
+            SyncAdvancedMacroFlag(advancedList);
+        }
+
+        #endregion
+    }
+}

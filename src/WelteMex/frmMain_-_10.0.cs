@@ -1,0 +1,370 @@
+namespace Nordeza
+{
+    using App.Resources;
+    using AutoUpdaterDotNET;
+    using Shared;
+    using Syncfusion.Windows.Forms;
+    using System;
+    using System.Data.SQLite;
+    using System.Drawing;
+    using System.Windows.Forms;
+
+    public partial class frmMain : Form
+    {
+        private void SelectMode13(object sender, EventArgs e)
+        {
+            ButtonAdv button = (ButtonAdv) sender;
+            if (this.activeButton != button)
+            {
+                button.BackgroundImage =
+                    ImageResources.buttonRedGradient26;
+                if (this.activeButton != null)
+                {
+                    this.activeButton.BackgroundImage =
+                        ImageResources.buttonBlackGradient26;
+                }
+                this.activeButton = button;
+            }
+            this.CurrentSelection = 13;
+            this.ButtonOne.Enabled = true;
+            this.ButtonEight.Enabled = true;
+            this.ButtonSeven.Enabled = true;
+            this.ButtonSix.Enabled = true;
+            this.ButtonFive.Enabled = true;
+            this.ButtonFour.Enabled = true;
+            this.ButtonThree.Enabled = true;
+            this.ButtonTwo.Enabled = true;
+            this.ButtonTwo.Visible = true;
+            this.ExtraButtonOne.Visible = true;
+            this.ExtraButtonFour.Visible = true;
+            this.ExtraButtonThree.Visible = true;
+            this.ExtraButtonTwo.Visible = true;
+            this.StatusLabel.Visible = true;
+            this.ResetButtonColors();
+            this.SendCommandSequence(0, (byte) this.CurrentStep,
+                (byte) this.ValueA, (byte) this.ValueB,
+                (byte) this.ValueC);
+        }
+
+        private void SelectMode10(object sender, EventArgs e)
+        {
+            ButtonAdv button = (ButtonAdv) sender;
+            if (this.activeButton != button)
+            {
+                button.BackgroundImage =
+                    ImageResources.buttonRedGradient26;
+                if (this.activeButton != null)
+                {
+                    this.activeButton.BackgroundImage =
+                        ImageResources.buttonBlackGradient26;
+                }
+                this.activeButton = button;
+            }
+            this.CurrentSelection = 10;
+            this.CurrentStep = 8;
+            this.ButtonOne.Enabled = true;
+            this.ButtonEight.Enabled = true;
+            this.ButtonSeven.Enabled = true;
+            this.ButtonSix.Enabled = true;
+            this.ButtonFive.Enabled = true;
+            this.ButtonFour.Enabled = true;
+            this.ButtonThree.Enabled = true;
+            this.ButtonTwo.Enabled = true;
+            this.ButtonTwo.Visible = true;
+            this.ExtraButtonOne.Visible = false;
+            this.ExtraButtonFour.Visible = false;
+            this.ExtraButtonThree.Visible = false;
+            this.ExtraButtonTwo.Visible = false;
+            this.StatusLabel.Visible = false;
+            this.ResetButtonColors();
+            this.SendCommandSequence(0, (byte) this.CurrentStep,
+                (byte) this.ValueA, (byte) this.ValueB,
+                (byte) this.ValueC);
+        }
+
+        private void SelectMode11(object sender, EventArgs e)
+        {
+            ButtonAdv button = (ButtonAdv) sender;
+            if (this.activeButton != button)
+            {
+                button.BackgroundImage =
+                    ImageResources.buttonRedGradient26;
+                if (this.activeButton != null)
+                {
+                    this.activeButton.BackgroundImage =
+                        ImageResources.buttonBlackGradient26;
+                }
+                this.activeButton = button;
+            }
+            this.CurrentSelection = 11;
+            this.ButtonOne.Enabled = true;
+            this.ButtonEight.Enabled = true;
+            this.ButtonSeven.Enabled = true;
+            this.ButtonSix.Enabled = true;
+            this.ButtonFive.Enabled = true;
+            this.ButtonFour.Enabled = true;
+            this.ButtonThree.Enabled = true;
+            this.ButtonTwo.Enabled = true;
+            this.ButtonTwo.Visible = true;
+            this.ExtraButtonOne.Visible = false;
+            this.ExtraButtonFour.Visible = false;
+            this.ExtraButtonThree.Visible = false;
+            this.ExtraButtonTwo.Visible = false;
+            this.StatusLabel.Visible = false;
+            this.ResetButtonColors();
+            this.SendCommandSequence(0, 7, (byte) this.ValueA,
+                (byte) this.ValueB, (byte) this.ValueC);
+        }
+
+        private void DisableAllButtons(object sender, EventArgs e)
+        {
+            ButtonAdv button = (ButtonAdv) sender;
+            if (this.activeButton != button)
+            {
+                button.BackgroundImage =
+                    ImageResources.buttonRedGradient26;
+                if (this.activeButton != null)
+                {
+                    this.activeButton.BackgroundImage =
+                        ImageResources.buttonBlackGradient26;
+                }
+                this.activeButton = button;
+            }
+            this.CurrentSelection = 1;
+            this.ButtonOne.Enabled = false;
+            this.ButtonEight.Enabled = false;
+            this.ButtonSeven.Enabled = false;
+            this.ButtonSix.Enabled = false;
+            this.ButtonFive.Enabled = false;
+            this.ButtonFour.Enabled = false;
+            this.ButtonThree.Enabled = false;
+            this.ButtonTwo.Enabled = false;
+            this.ResetButtonColors();
+            this.SendCommandSequence(0, 0, 0, 0, 0);
+        }
+
+        private void SelectMode8(object sender, EventArgs e)
+        {
+            ButtonAdv button = (ButtonAdv) sender;
+            if (this.activeButton != button)
+            {
+                button.BackgroundImage =
+                    ImageResources.buttonRedGradient26;
+                if (this.activeButton != null)
+                {
+                    this.activeButton.BackgroundImage =
+                        ImageResources.buttonBlackGradient26;
+                }
+                this.activeButton = button;
+            }
+            this.CurrentSelection = 8;
+            this.ButtonOne.Enabled = false;
+            this.ButtonEight.Enabled = false;
+            this.ButtonSeven.Enabled = false;
+            this.ButtonSix.Enabled = false;
+            this.ButtonFive.Enabled = false;
+            this.ButtonFour.Enabled = false;
+            this.ButtonThree.Enabled = false;
+            this.ButtonTwo.Enabled = true;
+            this.ButtonTwo.Visible = true;
+            this.ExtraButtonOne.Visible = false;
+            this.ExtraButtonFour.Visible = false;
+            this.ExtraButtonThree.Visible = false;
+            this.ExtraButtonTwo.Visible = false;
+            this.StatusLabel.Visible = false;
+            this.ResetButtonColors();
+            this.SendCommandSequence(0, (byte) this.CurrentStep,
+                (byte) this.ValueA, (byte) this.ValueB,
+                (byte) this.ValueC);
+        }
+
+        private void SelectMode12(object sender, EventArgs e)
+        {
+            ButtonAdv button = (ButtonAdv) sender;
+            if (this.activeButton != button)
+            {
+                button.BackgroundImage =
+                    ImageResources.buttonRedGradient26;
+                if (this.activeButton != null)
+                {
+                    this.activeButton.BackgroundImage =
+                        ImageResources.buttonBlackGradient26;
+                }
+                this.activeButton = button;
+            }
+            this.CurrentSelection = 12;
+            this.ButtonOne.Enabled = true;
+            this.ButtonEight.Enabled = true;
+            this.ButtonSeven.Enabled = true;
+            this.ButtonSix.Enabled = true;
+            this.ButtonFive.Enabled = true;
+            this.ButtonFour.Enabled = true;
+            this.ButtonThree.Enabled = true;
+            this.ButtonTwo.Enabled = true;
+            this.ButtonTwo.Visible = true;
+            this.ExtraButtonOne.Visible = false;
+            this.ExtraButtonFour.Visible = false;
+            this.ExtraButtonThree.Visible = false;
+            this.ExtraButtonTwo.Visible = false;
+            this.StatusLabel.Visible = false;
+            this.SendCommandSequence(0, (byte) this.CurrentStep,
+                (byte) this.ValueA, (byte) this.ValueB,
+                (byte) this.ValueC);
+        }
+
+        private void SelectMode7(object sender, EventArgs e)
+        {
+            ButtonAdv button = (ButtonAdv) sender;
+            if (this.activeButton != button)
+            {
+                button.BackColor = this.HighlightColor;
+                if (this.activeButton != null)
+                {
+                    this.activeButton.BackColor = Color.Red;
+                }
+                this.activeButton = button;
+            }
+            this.CurrentSelection = 7;
+            this.ButtonOne.Enabled = true;
+            this.ButtonEight.Enabled = true;
+            this.ButtonSeven.Enabled = true;
+            this.ButtonSix.Enabled = true;
+            this.ButtonFive.Enabled = true;
+            this.ButtonFour.Enabled = true;
+            this.ButtonThree.Enabled = true;
+            this.ButtonTwo.Enabled = true;
+            this.ButtonTwo.Visible = true;
+            this.SendCommandSequence(0, (byte) this.CurrentStep,
+                (byte) this.ValueA, (byte) this.ValueB,
+                (byte) this.ValueC);
+        }
+
+        private void SelectMode9(object sender, EventArgs e)
+        {
+            ButtonAdv button = (ButtonAdv) sender;
+            if (this.activeButton != button)
+            {
+                button.BackColor = this.HighlightColor;
+                if (this.activeButton != null)
+                {
+                    this.activeButton.BackColor = Color.Red;
+                }
+                this.activeButton = button;
+            }
+            this.CurrentSelection = 9;
+            this.ButtonOne.Enabled = true;
+            this.ButtonEight.Enabled = true;
+            this.ButtonSeven.Enabled = true;
+            this.ButtonSix.Enabled = true;
+            this.ButtonFive.Enabled = true;
+            this.ButtonFour.Enabled = true;
+            this.ButtonThree.Enabled = true;
+            this.ButtonTwo.Enabled = true;
+            this.ButtonTwo.Visible = true;
+            this.ResetButtonColors();
+            this.SendCommandSequence(0, (byte) this.CurrentStep,
+                (byte) this.ValueA, (byte) this.ValueB,
+                (byte) this.ValueC);
+        }
+
+        private void BringFormToFront(object sender, EventArgs e)
+        {
+            this.BringToFront();
+        }
+
+        private void IdleHandler(object sender, EventArgs e)
+        {
+        }
+
+        private void HighlightButtonOn(object sender, EventArgs e)
+        {
+            this.SendFlagCommand(true);
+            this.ApplyButtonStyle((ButtonAdv) sender, true);
+        }
+
+        private void ApplyButtonStyle(ButtonAdv button, bool highlighted)
+        {
+            if (highlighted)
+            {
+                button.BackColor = this.HighlightColor;
+                button.ForeColor = Color.White;
+            }
+            else
+            {
+                button.BackColor = this.DefaultButtonColor;
+                button.ForeColor = Color.FromArgb(
+                    0xff, 0x8b, 0x2e, 0x3b);
+            }
+        }
+
+        private void ShowHighlight(object sender, EventArgs e)
+        {
+            this.SendToggleCommand(true);
+            this.ApplyButtonStyle((ButtonAdv) sender, true);
+        }
+
+        private void ResetHighlight(object sender, EventArgs e)
+        {
+            this.SendFlagCommand(false);
+            this.SendToggleCommand(false);
+            this.ApplyButtonStyle((ButtonAdv) sender, true);
+        }
+
+        private void ClearHighlight(object sender, EventArgs e)
+        {
+            this.SendToggleCommand(false);
+            this.ApplyButtonStyle((ButtonAdv) sender, true);
+        }
+
+        private void IgnoreClick(object sender, EventArgs e)
+        {
+        }
+
+        private void ResetInputState()
+        {
+            Operations.CurrentTable = null;
+            this.RecordedKeys.Clear();
+            if (Operations.PressKeys != null)
+            {
+                Operations.PressKeys.Clear();
+            }
+            this.PrimaryTextBox.Text = "";
+            this.SecondaryTextBox.Text = "";
+            this.CurrentCode = "";
+            this.ClearSelectedSwatch();
+        }
+
+        private void IgnoreLoad(object sender, EventArgs e)
+        {
+        }
+
+        private void ResetSession()
+        {
+            Operations.CurrentTable = null;
+            this.RecordedKeys.Clear();
+            if (Operations.PressKeys != null)
+            {
+                Operations.PressKeys.Clear();
+            }
+            this.PrimaryTextBox.Text = "";
+            this.SecondaryTextBox.Text = "";
+            this.CurrentCode = "";
+            Operations.RefreshReports();
+            bool result = this.ExecuteDeviceCommand(6, true, true);
+            this.ClearSelectedSwatch();
+            this.ResetButtonColors();
+            this.ClearAllInputs();
+            this.PressedKeys.Clear();
+        }
+
+        private void OnResetClicked(object sender, EventArgs e)
+        {
+            this.ResetSession();
+        }
+
+        private void ClearPendingCount(bool value)
+        {
+            this.PendingCount = 0;
+        }
+    }
+}

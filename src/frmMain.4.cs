@@ -1,0 +1,415 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace Nordeza
+{
+
+    public partial class frmMain : Form
+    {
+        #region Lighting Controls
+        private void OnKeyColorChanged(object sender, EventArgs e)
+        {
+            switch (CurrentStep)
+            {
+                default:
+                    break;
+                case 1:
+                    {
+                        ValueA = Convert.ToInt32(delayNumeric.Text);
+                        ValueB = Convert.ToInt32(speedNumeric.Text);
+                        ValueC = Convert.ToInt32(repeatCountNumeric.Text);
+
+                        ButtonOne.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
+                        SendCommandSequence(2, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
+
+                        break;
+                    }
+                case 2:
+                    {
+                        ValueA = Convert.ToInt32(delayNumeric.Text);
+                        ValueB = Convert.ToInt32(speedNumeric.Text);
+                        ValueC = Convert.ToInt32(repeatCountNumeric.Text);
+
+                        ButtonEight.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
+                        SendCommandSequence(2, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
+
+                        break;
+                    }
+                case 3:
+                    {
+                        ValueA = Convert.ToInt32(delayNumeric.Text);
+                        ValueB = Convert.ToInt32(speedNumeric.Text);
+                        ValueC = Convert.ToInt32(repeatCountNumeric.Text);
+
+                        ButtonSeven.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
+                        SendCommandSequence(2, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
+
+                        break;
+                    }
+                case 4:
+                    {
+                        ValueA = Convert.ToInt32(delayNumeric.Text);
+                        ValueB = Convert.ToInt32(speedNumeric.Text);
+                        ValueC = Convert.ToInt32(repeatCountNumeric.Text);
+
+                        ButtonSix.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
+                        SendCommandSequence(2, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
+
+                        break;
+                    }
+                case 5:
+                    {
+                        ValueA = Convert.ToInt32(delayNumeric.Text);
+                        ValueB = Convert.ToInt32(speedNumeric.Text);
+                        ValueC = Convert.ToInt32(repeatCountNumeric.Text);
+
+                        ButtonFive.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
+                        SendCommandSequence(2, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
+
+                        break;
+                    }
+                case 6:
+                    {
+                        ValueA = Convert.ToInt32(delayNumeric.Text);
+                        ValueB = Convert.ToInt32(speedNumeric.Text);
+                        ValueC = Convert.ToInt32(repeatCountNumeric.Text);
+
+                        ButtonFour.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
+                        SendCommandSequence(2, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
+
+                        break;
+                    }
+                case 7:
+                    {
+                        ValueA = Convert.ToInt32(delayNumeric.Text);
+                        ValueB = Convert.ToInt32(speedNumeric.Text);
+                        ValueC = Convert.ToInt32(repeatCountNumeric.Text);
+
+                        ButtonThree.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
+                        SendCommandSequence(2, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
+
+                        break;
+                    }
+            }
+        }
+        #endregion
+
+        #region Profiles & Flags
+        private void SaveProfile()
+        {
+            Boolean isNew = false;
+            if (hotkeyTextBox.Text == "")
+            {
+                DialogResult rz = System.Windows.Forms.MessageBox.Show("Please enter a name for your profile!", "Nordeza", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+
+            Shared.profile thisProfile = new Shared.profile();
+            thisProfile.name = hotkeyTextBox.Text;
+            thisProfile.isLinked = showTooltipsCheckBox.Checked == true ? 1 : 0;
+            thisProfile.linkedProgram = fontNameTextBox.Text;
+            thisProfile.gameModeEnabled = startMinimizedCheckBox.Checked == true ? 1 : 0;
+            thisProfile.startMenuEnabled = startWithWindowsCheckBox.Checked == true ? 1 : 0;
+
+            if (currentProfile != null)
+            {
+                thisProfile.serial = currentProfile.serial;
+            }
+
+            long thisSerial = SaveProfile(isLoggingEnabled, thisProfile);
+
+            if (isLoggingEnabled == true && thisSerial > 0)
+            {
+                thisProfile.serial = (int)thisSerial;
+                thisProfile.status = "unread";
+                currentProfile = thisProfile;
+                profiles.Add(thisProfile);
+                statusPanel.Enabled = true;
+                infoPanel.Enabled = true;
+                isCloseRequested = false;
+                changeLocationLabel(currentProfile.name);
+                isBusy = false;
+                Operations.Blocks.Clear();
+                PressedKeys.Clear();
+                rioMacroLists.Clear();
+                ResetButtonColors();
+                ResetProfileFields();
+                isAutoSaveEnabled = false;
+                isNew = true;
+            }
+
+            // Update current profile..
+            currentProfile.isLinked = thisProfile.isLinked;
+            currentProfile.linkedProgram = thisProfile.linkedProgram;
+
+            // Update local dataset
+            Shared.profile thisLocalProfileInSet = profiles.Where(IsSameProfile).FirstOrDefault();
+            if (thisLocalProfileInSet != null)
+            {
+                thisLocalProfileInSet.isLinked = thisProfile.isLinked;
+                thisLocalProfileInSet.linkedProgram = thisProfile.linkedProgram;
+            }
+
+            DialogResult tempRes = System.Windows.Forms.MessageBox.Show("Your profile data has been saved!", "Nordeza", MessageBoxButtons.OK, MessageBoxIcon.Information);
+
+            isDragging = true;
+            bool disp = InitializeKeys();
+            if (isNew == true)
+            {
+                isTransferring = true;
+                startMinimizedCheckBox.Checked = true;
+            }
+            else
+            {
+                isTransferring = false;
+            }
+        }
+        #endregion
+
+        #region Save profile
+        private void OnSaveClicked(object sender, EventArgs e)
+        {
+            isHidden = true;
+            SaveProfile();
+            resetProfileData.Enabled = true;
+        }
+        #endregion
+
+        #region New Profile
+        private void OnNewProfileClicked(object sender, EventArgs e)
+        {
+            DialogResult res = System.Windows.Forms.MessageBox.Show("Please create a new profile using the above editor.", "Nordeza", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            hotkeyTextBox.Enabled = true;
+            hotkeyTextBox.Text = "Enter profile name here!";
+            bool isFocus = hotkeyTextBox.Focus();
+            currentProfile = null;
+            isLoggingEnabled = true;
+            checkUpdatesButton.Enabled = true;
+            showTooltipsCheckBox.Checked = false;
+            fontNameTextBox.Text = "";
+            PressedKeys.Clear();
+            rioMacroLists.Clear();
+            ResetButtonColors();
+            ResetProfileFields();
+            ClearAllInputs();
+            isAutoSaveEnabled = false;
+            Operations.Blocks.Clear();
+            Operations.KeyBlockGroups.Clear();
+            Operations.InitializeReports();
+            keyboardColors.Clear();
+            readKeyboardColors();
+            statusPanel.Enabled = false;
+            infoPanel.Enabled = false;
+            resetProfileData.Enabled = false;
+            refreshButton.Enabled = false;
+        }
+
+        private void OnFormNoOp(object sender, EventArgs e)
+        {
+        }
+        #endregion
+
+        #region Profile List
+        private void OnProfileSelected(int profileIndex)
+        {
+            WriteLineToDebugConsole(true, "In LoadFromProfileList..");
+            if (languageComboBox.SelectedItem != null)
+            {
+                showTooltipsCheckBox.Checked = false;
+                themeButton.Enabled = false;
+                fontNameTextBox.Enabled = false;
+                fontNameTextBox.Text = "";
+
+                if (profileIndex <= 0)
+                {
+                    currentProfile = GetProfileById(((Shared.profile)this.languageComboBox.SelectedItem).serial);
+                }
+                else
+                {
+                    currentProfile = GetProfileById(profileIndex);
+                }
+
+
+                if (currentProfile.serial != 0)
+                {
+                    if (debugLogging)
+                    {
+                        Console.WriteLine("Profile serial: " + currentProfile.name);
+                    }
+                    hotkeyTextBox.Enabled = true;
+                    hotkeyTextBox.Text = ((Shared.profile)this.languageComboBox.SelectedItem).name;
+                    showTooltipsCheckBox.Checked = currentProfile.isLinked == 1 ? true : false;
+                    fontNameTextBox.Text = currentProfile.linkedProgram;
+
+                    if (currentProfile.gameModeEnabled == 1)
+                    {
+                        startMinimizedCheckBox.Checked = true;
+                    }
+                    else
+                    {
+                        startMinimizedCheckBox.Checked = false;
+                    }
+
+                    if (showTooltipsCheckBox.Checked)
+                    {
+                        themeButton.Enabled = true;
+                        fontNameTextBox.Enabled = true;
+                    }
+                    statusLabel = null;
+                    ResetAllPanelColors();
+                    isMinimizedToTray = false;
+                    PressedKeys.Clear();
+                    rioMacroLists.Clear();
+                    ResetButtonColors();
+                    ResetProfileFields();
+                    ClearAllInputs();
+                    isAutoSaveEnabled = false;
+                    Operations.Blocks.Clear();
+
+
+                    if (LoadProfile(currentProfile.serial))
+                    {
+                        isDragging = true;
+                        isConnected = true;
+                        if (!isBusy)
+                        {
+                            send_Profile_Lighting_To_Driver();
+                        }
+                    }
+
+                    checkUpdatesButton.Enabled = true;
+                }
+                else
+                {
+                    ResetButtonColors();
+                }
+            }
+        }
+
+        private void OnProfileListNoOp(object sender, EventArgs e)
+        {
+        }
+        #endregion
+
+        #region Delete profile function
+        private void OnDeleteProfileClicked(object sender, EventArgs e)
+        {
+            if (languageComboBox.SelectedItem != null)
+            {
+                if (System.Windows.Forms.MessageBox.Show("Are you sure you would like to permanently delete the profile named '" + ((Shared.profile)this.languageComboBox.SelectedItem).name + "'?", "Nordeza", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                {
+                    int profileSerial = ((Shared.profile)this.languageComboBox.SelectedItem).serial;
+
+
+                    if (DeleteProfile(profileSerial))
+                    {
+                        Shared.profile rem = profiles.Find(profile => profile.serial.Equals(profileSerial));
+                        if (rem != null)
+                        {
+                            profiles.Remove(rem);
+                            changeLocationLabel("");
+                        }
+
+                        hotkeyTextBox.Text = "";
+                        ResetButtonColors();
+                        rioMacroLists.Clear();
+                        ResetProfileFields();
+                        System.Windows.Forms.MessageBox.Show("The selected profile has been deleted.", "Nordeza", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    }
+                }
+            }
+            else
+            {
+                System.Windows.Forms.MessageBox.Show("Please select a profile!", "Nordeza", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+        #endregion
+
+        #region Reset profile fields
+        private void ResetProfileFields()
+        {
+            resetColorPickerPanelColors();
+            xPositionTextBox.Text = "";
+            eventGrid.RowCount = 0;
+        }
+        #endregion
+
+        #region Key colors
+        private void CopyDefaultOperations()
+        {
+            for (int i = 0; i < 8; i++)
+            {
+                Operations.Blocks[i] = Operations.InputReports[i];
+            }
+
+            if (Operations.Blocks.Count == 8)
+            {
+                bool sent = writeOperationsToDevice(5, true, false);
+            }
+        }
+
+        private void SetKeyColor(int keyIndex)
+        {
+            if (keyIndex < 0)
+            {
+                keyIndex = 0;
+            }
+
+            if (keyboardColors.Count == 0)
+            {
+                for (int i = 0; i < 8; i++)
+                {
+                    Shared.keyboardColor color = new Shared.keyboardColor();
+                    keyboardColors.Add(color);
+                }
+            }
+
+            keyboardColors[keyIndex].red = ValueA;
+            keyboardColors[keyIndex].green = ValueB;
+            keyboardColors[keyIndex].blue = ValueC;
+        }
+
+        private bool IsSerialValid()
+        {
+            bool result = false;
+            int hasColors = 0;
+
+            if (HasKeyboardColors(currentProfile.serial))
+            {
+                hasColors = 1;
+            }
+
+            if (keyboardColors.Count == 0)
+            {
+                bool initialized = initializeKeyboardColors();
+            }
+
+            int written = writeKeyboardColors(hasColors, currentProfile.serial, keyboardColors);
+            return result;
+        }
+
+        private bool ApplyKeyColors()
+        {
+            bool applied = false;
+            readKeyboardColors();
+
+            if (keyboardColors.Count == 7)
+            {
+                ButtonOne.BackColor = Color.FromArgb(255, keyboardColors[0].red, keyboardColors[0].green, keyboardColors[0].blue);
+                ButtonEight.BackColor = Color.FromArgb(255, keyboardColors[1].red, keyboardColors[1].green, keyboardColors[1].blue);
+                ButtonSeven.BackColor = Color.FromArgb(255, keyboardColors[2].red, keyboardColors[2].green, keyboardColors[2].blue);
+                ButtonSix.BackColor = Color.FromArgb(255, keyboardColors[3].red, keyboardColors[3].green, keyboardColors[3].blue);
+                ButtonFive.BackColor = Color.FromArgb(255, keyboardColors[4].red, keyboardColors[4].green, keyboardColors[4].blue);
+                ButtonFour.BackColor = Color.FromArgb(255, keyboardColors[5].red, keyboardColors[5].green, keyboardColors[5].blue);
+                ButtonThree.BackColor = Color.FromArgb(255, keyboardColors[6].red, keyboardColors[6].green, keyboardColors[6].blue);
+                applied = true;
+            }
+
+            return applied;
+        }
+        #endregion
+    }
+}

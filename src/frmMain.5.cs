@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+
+using App.Resources;
+using AutoUpdaterDotNET;
+using Newtonsoft.Json;
+using Syncfusion;
+using Syncfusion.Windows.Forms;
+using Syncfusion.Windows.Forms.Tools;
+using Syncfusion.Windows.Forms.Grid;
+
+namespace Nordeza
+{
+	public partial class frmMain : System.Windows.Forms.Form
+	{
+		private async Task<bool> SendReports(List<byte[]> Chunks, int Phase, int Step)
+		{
+			List<byte[]> pendingChunks = new List<byte[]>();
+			pendingChunks.Clear();
+
+			byte[] trValue;
+
+			trValue = new byte[65];
+			Array.Copy(Chunks[0], trValue, 65);
+			pendingChunks.Add(trValue);
+			trValue = new byte[65];
+			Array.Copy(Chunks[1], trValue, 65);
+			pendingChunks.Add(trValue);
+			trValue = new byte[65];
+			Array.Copy(Chunks[2], trValue, 65);
+			pendingChunks.Add(trValue);
+			if (Chunks.Count > 3)
+			{
+				trValue = new byte[65];
+				Array.Copy(Chunks[3], trValue, 65);
+				pendingChunks.Add(trValue);
+				trValue = new byte[65];
+				Array.Copy(Chunks[4], trValue, 65);
+				pendingChunks.Add(trValue);
+				trValue = new byte[65];
+				Array.Copy(Chunks[5], trValue, 65);
+				pendingChunks.Add(trValue);
+				trValue = new byte[65];
+				Array.Copy(Chunks[6], trValue, 65);
+				pendingChunks.Add(trValue);
+				trValue = new byte[65];
+				Array.Copy(Chunks[7], trValue, 65);
+				pendingChunks.Add(trValue);
+			}
+
+			bool finished = false;
+
+
+			try
+			{
+				if (!Operations.DeviceHandleObtained)
+					Operations.TryOpenDevice(Operations.Channel, ref Operations.Driver, ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained, StringTable.GetString(30360), StringTable.GetString(30369), StringTable.GetString(30378));
+
+				Operations.IsCommunicating = true;
+				var cancelSource = new CancellationTokenSource();
+				cancelSource.CancelAfter(10000);
+				var timeoutToken = cancelSource.Token;
+				var timeoutRegistration = timeoutToken.Register(() =>
+				{
+					AbortOperation();
+				});
+
+				bool _isOk = false;
+				Operations.IsCommunicating = true;
+
+
+				switch (Phase)
+				{
+					case 1:
+
+						_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.GetBuffer, cancelSource);
+						if (Step == 0)
+						{
+							Operations.HeaderBytes[1] = 8;
+							Operations.HeaderBytes[2] = 2;
+							Operations.HeaderBytes[3] = 51;
+							Operations.HeaderBytes[4] = 4;
+							Operations.HeaderBytes[5] = 50;
+							Operations.HeaderBytes[6] = 0;
+							Operations.HeaderBytes[7] = 3;
+							Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
+						}
+						break;
+
+					case 3:
+
+						switch (Step)
+						{
+							case 0:
+								_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.FillKeyBlock(Operations.GetBuffer, selectedIndex - 1, false, false), cancelSource);
+								break;
+							case 1:
+								_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[selectedIndex - 1], cancelSource);
+								break;
+							case 2:
+								for (int i = 0; i < 3; i++)
+									_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, pendingChunks[i], cancelSource);
+								break;
+							case 3:
+								_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.FillEffectBlock(Operations.GetBuffer, selectedIndex - 1, false, false), cancelSource);
+								break;
+							case 4:
+								for (int i = 0; i < 8; i++)
+									_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, pendingChunks[i], cancelSource);
+								break;
+							case 5:
+								for (int i = 0; i < 8; i++)
+									_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.Blocks[i], cancelSource);
+								break;
+							case 6:
+								for (int i = 0; i < 8; i++)
+									_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.ConfigReports[i], cancelSource);
+								break;
+						}
+
+						switch (Step)
+						{
+							case 0:
+								SendStateChange(_isOk);
+								break;
+							case 1:
+								ApplyStartupSequence();
+								break;
+							case 2:
+								ShowSetupPrompt(_isOk);
+								break;
+							case 3:
+								SendStateChange(_isOk);
+								break;
+							case 4:
+								if (isTopmostEnabled)
+								{
+									int index = hotKeyCode + 1;
+									SetModeFromIndex(index);
+								}
+								else
+								{
+									ApplyStartupSequence();
+								}
+								break;
+							case 5:
+								SendStateChange(_isOk);
+								break;
+							case 6:
+								SendStateChange(_isOk);
+								break;
+						}
+						break;
+				}
+
+				Operations.IsCommunicating = false;
+				cancelSource.Dispose();
+				if (!_isOk)
+					Operations.CloseCommunications(ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained);
+				cancelSource = null;
+			}
+			catch (Exception)
+			{
+					throw;
+			}
+
+
+			return finished;
+		}
+	}
+}
