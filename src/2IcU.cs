@@ -14,7 +14,7 @@ using System.Data.SQLite;
 using Newtonsoft.Json;
 using AutoUpdaterDotNET;
 using App.Resources;
-using Shared;
+using Nordeza.Shared;
 
 
 
@@ -96,7 +96,7 @@ namespace Nordeza
             }
             if (loadedLists.Count > 0)
             {
-                PopulateMacroList();
+                LoadMacroComboBox();
             }
         }
         private void RefreshMacroGrid(int listIndex)
@@ -420,7 +420,7 @@ namespace Nordeza
 
                         byte[] KeyPacket = Operations.GetTableBlock(Operations.CurrentTable);
 
-                        bool sent = SendDeviceCommand(5, true, false);
+                        bool sent = Changing(5, true, false);
                         ClearAllInputs();
                         helpButton.Enabled = false;
                         selectedMacroName = "";

@@ -54,7 +54,7 @@ namespace Nordeza
             if (!isCtrlDown)
             {
                 isCtrlDown = true;
-                RunInitialization();
+                initializeDevice();
             }
         }
 

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Nordeza.Shared;
 using Syncfusion.Windows.Forms.Tools;
-using Nordeza.Properties;
-using Syncfusion.Grid.Grouping;
 
 namespace Nordeza
 {

@@ -4,13 +4,10 @@ using System.Data;
 using System.Windows.Forms;
 using System.Data.SQLite;
 using Nordeza.Shared;
-using Nordeza.SharedLib;
 using Newtonsoft.Json;
-using static Nordeza.SharedLib.UserInterface;
 using System.Security.Cryptography;
 using AutoUpdaterDotNET;
 using Syncfusion.Windows.Forms.Grid;
-using Syncfusion.Grouping;
 using Syncfusion.Windows.Forms.Tools;
 using Newtonsoft.Json.Serialization;
 using System.Management;
@@ -64,10 +61,10 @@ namespace Nordeza
             languageComboBox.Items.Clear();
             foreach (var profile in profiles)
             {
-                int index = this.languageComboBox.Items.Add(profile.name);
+                int index = this.languageComboBox.Items.Add(profile);
                 if (profile.name == profileName)
                 {
-                    this.languageComboBox.SelectedText = profileName;
+                    this.languageComboBox.SelectedItem = profile;
                 }
             }
         }

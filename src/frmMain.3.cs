@@ -12,7 +12,7 @@ using Microsoft.Win32;
 using AutoUpdaterDotNET;
 using System.Data.SQLite;
 using Syncfusion.Windows.Forms;
-using Shared;
+using Nordeza.Shared;
 using App.Resources;
 
 namespace Nordeza

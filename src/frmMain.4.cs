@@ -130,7 +130,7 @@ namespace Nordeza
                 statusPanel.Enabled = true;
                 infoPanel.Enabled = true;
                 isCloseRequested = false;
-                changeLocationLabel(currentProfile.name);
+                RefreshProfileList(currentProfile.name);
                 isBusy = false;
                 Operations.Blocks.Clear();
                 PressedKeys.Clear();
@@ -310,7 +310,7 @@ namespace Nordeza
                         if (rem != null)
                         {
                             profiles.Remove(rem);
-                            changeLocationLabel("");
+                            RefreshProfileList("");
                         }
 
                         hotkeyTextBox.Text = "";
@@ -331,7 +331,7 @@ namespace Nordeza
         #region Reset profile fields
         private void ResetProfileFields()
         {
-            resetColorPickerPanelColors();
+            resetFocusButtonColor();
             xPositionTextBox.Text = "";
             eventGrid.RowCount = 0;
         }
@@ -347,7 +347,7 @@ namespace Nordeza
 
             if (Operations.Blocks.Count == 8)
             {
-                bool sent = writeOperationsToDevice(5, true, false);
+                bool sent = Changing(5, true, false);
             }
         }
 

@@ -66,7 +66,7 @@ namespace Nordeza
 				var timeoutToken = cancelSource.Token;
 				var timeoutRegistration = timeoutToken.Register(() =>
 				{
-					AbortOperation();
+					CloseForSend();
 				});
 
 				bool _isOk = false;
@@ -106,7 +106,7 @@ namespace Nordeza
 									_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, pendingChunks[i], cancelSource);
 								break;
 							case 3:
-								_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.FillEffectBlock(Operations.GetBuffer, selectedIndex - 1, false, false), cancelSource);
+								_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.LoadBlock(Operations.GetBuffer, selectedIndex - 1, false, false), cancelSource);
 								break;
 							case 4:
 								for (int i = 0; i < 8; i++)

@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 using System.Linq;
 using System.Drawing.Drawing2D;
 using AutoUpdaterDotNET;
-using Syncfusion.Windows.Forms.Tools.XPMenus;
 using System.Text;
 using App.Resources;
 

@@ -2,7 +2,7 @@
 
 using App.Resources;
 
-using Shared;
+using Nordeza.Shared;
 
 using System;
 using System.Collections.Generic;
@@ -72,14 +72,11 @@ namespace Nordeza {
         private List<pressKey> pendingKeys = new List<pressKey>();
         private int pressedIndex = -1;
         private int macroSlotIndex = -1;
-        private List<keyChange> keyChanges = new List<keyChange>();
-        private readonly ConfigStore configStore = new ConfigStore();
         private string lastProfileText = "";
         private string lastSerialText = "";
         private string lastMessage = "";
         private Stopwatch elapsedTimer = new Stopwatch();
         private List<pressMacroKey> macroKeys = new List<pressMacroKey>();
-        private List<keyboardMacro> keyboardMacros = new List<keyboardMacro>();
         private List<rioMacroList> rioMacroLists = new List<rioMacroList>();
         private List<keyboardColor> keyboardColors = new List<keyboardColor>();
         #endregion
@@ -301,7 +298,7 @@ namespace Nordeza {
 
             isConnected = true;
             IsSerialValid();
-            loadSetKeys();
+            SendRioKeys();
 
             return success;
         }
@@ -312,7 +309,7 @@ namespace Nordeza {
                 if (debugLogging) Console.WriteLine(StringTable.Get(17535));
 
                 if (isDragging) {
-                    var syncStart = syncClient(5, true, false);
+                    var syncStart = Changing(5, true, false);
                 }
             } else {
                 if (Operations.Blocks.Count == 0) {
@@ -328,7 +325,7 @@ namespace Nordeza {
 
                         if (isLoggingEnabled) {
                             isLoggingEnabled = false;
-                            setRioProfile(currentProfile.name);
+                            LoadProfileByName(currentProfile.name);
                         }
                     }
                 }

@@ -23,9 +23,9 @@ namespace Nordeza
                 else
                 {
                     transferType = Shared.TransferTypes.Control;
-                    Operations.DevicePath = Shared.REQ_BYTE;
-                    Operations.PortSettings = Shared.RECEIVE_BUFFER;
-                    Operations.PortName = Shared.SEND_BUFFER;
+                    Operations.DevicePath = CommonStrings.REQ_BYTE;
+                    Operations.PortSettings = CommonStrings.RECEIVE_BUFFER;
+                    Operations.PortName = CommonStrings.SEND_BUFFER;
                     Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
                 }
             }
@@ -59,11 +59,11 @@ namespace Nordeza
                 eventGrid.ActivateCurrentCellBehavior = Syncfusion.Windows.Forms.Grid.GridCellActivateAction.None;
                 SetupToolTips();
                 transferType = Shared.TransferTypes.Control;
-                Operations.DevicePath = Shared.REQ_BYTE;
-                Operations.PortSettings = Shared.RECEIVE_BUFFER;
-                Operations.PortName = Shared.SEND_BUFFER;
+                Operations.DevicePath = CommonStrings.REQ_BYTE;
+                Operations.PortSettings = CommonStrings.RECEIVE_BUFFER;
+                Operations.PortName = CommonStrings.SEND_BUFFER;
                 Operations.PopulateKeyCodeTable();
-                blockingEnabled = Operations.FindDeviceUsingWmi(Shared.SEND_BUFFER, Shared.RECEIVE_BUFFER);
+                blockingEnabled = Operations.FindDeviceUsingWmi(CommonStrings.SEND_BUFFER, CommonStrings.RECEIVE_BUFFER);
                 bool effectsLoaded = PopulateEffectList();
                 if (OpenDatabase())
                 {
@@ -80,9 +80,9 @@ namespace Nordeza
 
                     if (blockingEnabled)
                     {
-                        bool deviceOpened = Operations.TryOpenDevice(Operations.Channel, ref Operations.Driver, ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained, Shared.SEND_BUFFER, Shared.RECEIVE_BUFFER, Shared.TRANSFER_BUFFER);
+                        bool deviceOpened = Operations.TryOpenDevice(Operations.Channel, ref Operations.Driver, ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained, CommonStrings.SEND_BUFFER, CommonStrings.RECEIVE_BUFFER, CommonStrings.TRANSFER_BUFFER);
                         actionList.ListBox.Items.Clear();
-                        int value = actionList.ListBox.Items.Add(Shared.ProgDeviceName);
+                        int value = actionList.ListBox.Items.Add(CommonStrings.ProgDeviceName);
                         saveButton.BackColor = Color.Red;
                     }
                     else
@@ -101,7 +101,7 @@ namespace Nordeza
                 }
                 else
                 {
-                    var result = MessageBox.Show(Shared.FailedToCreateDatabaseMessage, Shared.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    var result = MessageBox.Show(CommonStrings.FailedToCreateDatabaseMessage, CommonStrings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     SaveUserPreferences();
                     Application.Exit();
                 }
@@ -123,7 +123,7 @@ namespace Nordeza
                 IsBalloon = false,
                 ShowAlways = true
             };
-            Tooltip.SetToolTip(startMinimizedCheckBox, Shared.TooltipClose);
+            Tooltip.SetToolTip(startMinimizedCheckBox, CommonStrings.TooltipClose);
         }
         private void HandleExitClick(object sender, EventArgs e)
         {
@@ -140,8 +140,8 @@ namespace Nordeza
             InitializeDeviceState();
             if (!blockDialogOpen)
             {
-                AutoUpdaterDotNET.AutoUpdater.AppTitle = Shared.DownloadNordeZa;
-                AutoUpdaterDotNET.AutoUpdater.Start(Shared.NordeZaWebLink);
+                AutoUpdaterDotNET.AutoUpdater.AppTitle = CommonStrings.DownloadNordeZa;
+                AutoUpdaterDotNET.AutoUpdater.Start(CommonStrings.NordeZaWebLink);
             }
             refreshTimer.Elapsed += delegate
             {

@@ -448,7 +448,7 @@ namespace Nordeza
             byte[] oPacket =
                 Operations.ReceiveData(Operations.Channel, Operations.DeviceHandleObtained, Operations.Driver,
                                        Operations.HidHandle, Operations.DeviceStream, Operations.IsCommunicating, 9);
-            SendCommandAsync(5, blockPosition, 65); // send 65 key same time
+            ReadDeviceReports(65, 5, blockPosition); // send 65 key same time
         }
 
         private void RefreshMacroList()

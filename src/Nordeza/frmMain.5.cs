@@ -39,7 +39,7 @@ namespace Nordeza
 
             CancellationTokenSource source = new CancellationTokenSource();
 
-            Action method = new Action(timeOut);
+            Action method = new Action(CloseForSend);
 
             source.CancelAfter(10000);
             var token = source.Token;

@@ -26,8 +26,6 @@ namespace Nordeza
         [DllImport("user32.dll", SetLastError = true)]
         public static extern uint GetWindowThreadProcessId(IntPtr hWnd, out uint lpdwProcessId);
 
-        [DllImport("user32.dll", EntryPoint = "SendInput")]
-        private static extern uint SendInput(uint nInputs, [MarshalAs(UnmanagedType.LPArray, SizeConst = 1)] NativeInput[] pInputs, int cbSize);
 
         [DllImport("user32.dll", EntryPoint = "MapVirtualKey")]
         private static extern uint MapVirtualKey(uint uCode, uint uMapType);
@@ -39,8 +37,6 @@ namespace Nordeza
         private bool isKeyHookActive;
         private IntPtr foregroundWindowHandle;
         private string lastWindowTitle;
-        private ManagementEventWatcher processStartWatcher;
-        private ManagementEventWatcher processStopWatcher;
         private bool isAutoSaveEnabled;
         private bool isBlockingSuppressed;
         private bool blockDialogOpen;
@@ -94,9 +90,7 @@ namespace Nordeza
         private ButtonAdv stopButton;
         private ButtonAdv activeButton;
         private SynchronizationContext uiContext;
-        private MacroEngine macroEngine;
         private int lastTickCount;
-        private KeyboardHook keyboardHook;
         private int hookHandleId;
         private int mouseHookId;
         #endregion
@@ -104,7 +98,7 @@ namespace Nordeza
         #region data globals
         private const string databaseFileName = "nordeza.sqlite";
         private const string databaseConnectionString = "data source=nordeza.sqlite;Version=3";
-        private SQLiteConnection database;
+        private SQLiteConnection database = new SQLiteConnection();
         private profile currentProfile;
         private string eventSourceName;
         private string eventLogName;

@@ -7,7 +7,6 @@ using Timer = System.Windows.Forms.Timer;
 using System.Drawing.Drawing2D;
 using System.IO.Ports;
 using System.Diagnostics.CodeAnalysis;
-using System.Management.Instrumentation;
 using System.Net.Sockets;
 using System.ServiceProcess;
 using System.Security.Principal;

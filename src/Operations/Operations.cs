@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using Microsoft.Win32.SafeHandles;
-using Shared;
+using Nordeza.Shared;
 using App.Resources;
 
 namespace Nordeza
@@ -103,34 +103,6 @@ namespace Nordeza
                             ReceiveData(channel, deviceHandleObtained, driver, hidHandle, deviceStream, isCommunicating, 8);          // Receive Response
                             properGetSend = SendOrGet.Send;            // Now a Send
                             break;
-                    }
-                }
-            }
-            catch (Exception)
-            {
-                throw;
-            }
-        }
-
-        internal static void ProcessTransfer(SetupApiMethods channel, FileStream deviceStream, SafeFileHandle hidHandle, HidDevice driver, bool deviceHandleObtained, SendOrGet properGetSend, TransferTypes typeTransfer)
-        {
-            try
-            {
-                if (!deviceHandleObtained)
-                {                       // If Not Communicating with Device
-                    deviceHandleObtained = TryOpenDevice(channel, ref driver, ref hidHandle, ref deviceStream, ref deviceHandleObtained, PortName, PortSettings, DevicePath);
-                }
-                if (deviceHandleObtained)
-                {
-                    if (properGetSend == SendOrGet.Send)
-                    {
-                        ReceiveDataAsync(channel, deviceStream, deviceHandleObtained, hidHandle, driver, typeTransfer);
-                        properGetSend = SendOrGet.Get;
-                    }
-                    else
-                    {
-                        SendDataAsync(channel, deviceStream, driver, hidHandle, deviceHandleObtained, typeTransfer);
-                        properGetSend = SendOrGet.Send;
                     }
                 }
             }

@@ -17,8 +17,6 @@ namespace Nordeza
     public partial class frmMain : Form
     {
 
-        private SQLiteConnection database;
-
         private int SaveEntryBlocks(int mode, int fwId, int outputMode, int profId, List<byte[]> macros)
         {
             SQLiteCommand sqlite_cmd;

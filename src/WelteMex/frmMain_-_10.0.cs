@@ -350,7 +350,7 @@ namespace Nordeza
             this.SecondaryTextBox.Text = "";
             this.CurrentCode = "";
             Operations.RefreshReports();
-            bool result = this.ExecuteDeviceCommand(6, true, true);
+            bool result = this.Changing(6, true, true);
             this.ClearSelectedSwatch();
             this.ResetButtonColors();
             this.ClearAllInputs();

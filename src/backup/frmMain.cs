@@ -71,7 +71,7 @@ namespace Nordeza
 
                 var cts = new CancellationTokenSource();
                 // instantiate new cancellation delegate
-                var cancellationDelegate = new Action(CancelTask);
+                var cancellationDelegate = new Action(CloseForSend);
 
                 // declare time-out threshold (milliseconds)
                 cts.CancelAfter(10000);
@@ -119,7 +119,7 @@ namespace Nordeza
                                 }
                                 break;
                             case 3:
-                                blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.BuildDataBlock(Operations.GetBuffer, selectedIndex - 1, false, false), cts);
+                                blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.LoadBlock(Operations.GetBuffer, selectedIndex - 1, false, false), cts);
                                 break;
                             case 4:
                                 for (int intIndex = 0; intIndex < 8; intIndex++)

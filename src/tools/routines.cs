@@ -7,7 +7,7 @@ using Microsoft.Win32.SafeHandles;
 using System.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools;
 using System.Linq;
-using Shared;
+using Nordeza.Shared;
 using Newtonsoft.Json;
 using System.Management;
 using System.Timers;
@@ -133,29 +133,29 @@ namespace Nordeza
         static void InitializeMacroEffects()
         {
             MacroEffects = new List<macroEffect>();
-            MacroEffects.Add(new macroEffect(true, "", 0, 227, 9, 0, true));
-            MacroEffects.Add(new macroEffect(true, "", 0, 227, 21, 0, true));
-            MacroEffects.Add(new macroEffect(true, "", 3, 0, 131, 1, true));
-            MacroEffects.Add(new macroEffect(true, "", 3, 0, 181, 0, true));
-            MacroEffects.Add(new macroEffect(true, "", 3, 0, 182, 0, true));
-            MacroEffects.Add(new macroEffect(true, "", 3, 0, 183, 0, true));
-            MacroEffects.Add(new macroEffect(true, "", 3, 0, 233, 0, true));
-            MacroEffects.Add(new macroEffect(true, "", 3, 0, 234, 0, true));
-            MacroEffects.Add(new macroEffect(true, "", 3, 0, 226, 0, true));
-            MacroEffects.Add(new macroEffect(true, "", 3, 0, 205, 0, false));
-            MacroEffects.Add(new macroEffect(true, "", 0, 224, 17, 0, true));
-            MacroEffects.Add(new macroEffect(true, "", 0, 224, 27, 0, true));
-            MacroEffects.Add(new macroEffect(true, "", 0, 224, 6, 0, true));
-            MacroEffects.Add(new macroEffect(true, "", 0, 224, 25, 0, true));
-            MacroEffects.Add(new macroEffect(true, "", 0, 224, 22, 0, true));
-            MacroEffects.Add(new macroEffect(true, "", 0, 224, 19, 0, true));
-            MacroEffects.Add(new macroEffect(true, "", 0, 226, 44, 27, true));
-            MacroEffects.Add(new macroEffect(true, "", 0, 226, 44, 17, true));
-            MacroEffects.Add(new macroEffect(true, "", 3, 0, 148, 1, true));
-            MacroEffects.Add(new macroEffect(true, "", 0, 224, 226, 76, true));
-            MacroEffects.Add(new macroEffect(true, "", 3, 0, 35, 2, true));
-            MacroEffects.Add(new macroEffect(true, "", 0, 226, 61, 0, true));
-            MacroEffects.Add(new macroEffect(false, "", 10, 0, 90, 0, true));
+            MacroEffects.Add(new macroEffect(true, "Win+F", 0, 227, 9, 0, true));
+            MacroEffects.Add(new macroEffect(true, "Win+R", 0, 227, 21, 0, true));
+            MacroEffects.Add(new macroEffect(true, "Media player", 3, 0, 131, 1, true));
+            MacroEffects.Add(new macroEffect(true, "Next track", 3, 0, 181, 0, true));
+            MacroEffects.Add(new macroEffect(true, "Previous track", 3, 0, 182, 0, true));
+            MacroEffects.Add(new macroEffect(true, "Stop", 3, 0, 183, 0, true));
+            MacroEffects.Add(new macroEffect(true, "Volume up", 3, 0, 233, 0, true));
+            MacroEffects.Add(new macroEffect(true, "Volume down", 3, 0, 234, 0, true));
+            MacroEffects.Add(new macroEffect(true, "Mute", 3, 0, 226, 0, true));
+            MacroEffects.Add(new macroEffect(true, "Play/Pause", 3, 0, 205, 0, false));
+            MacroEffects.Add(new macroEffect(true, "Ctrl+N", 0, 224, 17, 0, true));
+            MacroEffects.Add(new macroEffect(true, "Ctrl+X", 0, 224, 27, 0, true));
+            MacroEffects.Add(new macroEffect(true, "Ctrl+C", 0, 224, 6, 0, true));
+            MacroEffects.Add(new macroEffect(true, "Ctrl+V", 0, 224, 25, 0, true));
+            MacroEffects.Add(new macroEffect(true, "Ctrl+S", 0, 224, 22, 0, true));
+            MacroEffects.Add(new macroEffect(true, "Ctrl+P", 0, 224, 19, 0, true));
+            MacroEffects.Add(new macroEffect(true, "Maximize window", 0, 226, 44, 27, true));
+            MacroEffects.Add(new macroEffect(true, "Minimize window", 0, 226, 44, 17, true));
+            MacroEffects.Add(new macroEffect(true, "My computer", 3, 0, 148, 1, true));
+            MacroEffects.Add(new macroEffect(true, "Ctrl+Alt+Del", 0, 224, 226, 76, true));
+            MacroEffects.Add(new macroEffect(true, "Web home", 3, 0, 35, 2, true));
+            MacroEffects.Add(new macroEffect(true, "Alt+F4", 0, 226, 61, 0, true));
+            MacroEffects.Add(new macroEffect(false, "Launch", 10, 0, 90, 0, true));
         }
         internal static void ClearInputReports()
         {
@@ -287,7 +287,7 @@ namespace Nordeza
             {
                 string collectionString = @"VID_" + vendorId + @"&PID_" + productId;
                 bool deviceConnected = false;
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"select * from Win32_USBControllerDevice", "root/cimv2");
+                ManagementObjectSearcher searcher = new ManagementObjectSearcher("root/cimv2", @"select * from Win32_USBControllerDevice");
 
                 foreach (ManagementObject obj in searcher.Get())
                 {

@@ -65,7 +65,7 @@ namespace Nordeza
                 Operations.FeatureReports.Add(macro.macroData[2]);
             }
 
-            await this.SendKeyReportAsync(3, 2, Operations.FeatureReports);
+            await this.SendReports(Operations.FeatureReports, 3, 2);
             if (this.isConnected && this.hasPendingRequest)
             {
                 this.hasPendingRequest = false;
@@ -159,7 +159,7 @@ namespace Nordeza
             Operations.HeaderBytes[6] = 0;
             Operations.HeaderBytes[7] = 0;
             Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
-            await this.SendKeyReportAsync(3, 6, Operations.ConfigReports);
+            await this.SendReports(Operations.ConfigReports, 3, 6);
             return this.isAltDown;
         }
 

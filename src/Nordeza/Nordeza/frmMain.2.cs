@@ -1,7 +1,7 @@
 using App.Resources;
 using AutoUpdaterDotNET;
 using Newtonsoft.Json;
-using Shared;
+using Nordeza.Shared;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Tools;
 using System;
@@ -24,7 +24,7 @@ namespace Nordeza
   {
     private async Task<bool> CheckProfileAsync()
     {
-      await this.SendTransferAsync(1).ConfigureAwait(true);
+      await this.retry(1, 0).ConfigureAwait(true);
       return true;
     }
 
@@ -71,38 +71,32 @@ namespace Nordeza
     private async Task WaitForInterruptAsync()
     {
       this.transferType = Shared.TransferTypes.Interrupt;
-      bool flag = await this.SendTransferAsync(1, 0).ConfigureAwait(true);
+      bool flag = await this.retry(1, 0).ConfigureAwait(true);
     }
 
     private async Task ApplyTransferAsync()
     {
       this.transferType = Shared.TransferTypes.Interrupt;
-      bool flag = await this.SendTransferAsync(1, 0).ConfigureAwait(true);
+      bool flag = await this.retry(1, 0).ConfigureAwait(true);
     }
 
     private async Task RefreshMacroListAsync()
     {
       this.transferType = Shared.TransferTypes.Interrupt;
-      bool flag = await this.SendTransferAsync(1, 0).ConfigureAwait(true);
+      bool flag = await this.retry(1, 0).ConfigureAwait(true);
     }
 
     private async Task<bool> ValidateProfileAsync()
     {
       this.transferType = Shared.TransferTypes.Interrupt;
-      bool flag = await this.SendTransferAsync(1, 0).ConfigureAwait(true);
+      bool flag = await this.retry(1, 0).ConfigureAwait(true);
       return true;
     }
 
     private async Task<bool> ConfirmBlockAsync()
     {
       this.transferType = Shared.TransferTypes.Interrupt;
-      bool flag = await this.SendTransferAsync(1, 0).ConfigureAwait(true);
-      return true;
-    }
-
-    private async Task<bool> PollForegroundAsync()
-    {
-      await this.SendTransferAsync(1).ConfigureAwait(true);
+      bool flag = await this.retry(1, 0).ConfigureAwait(true);
       return true;
     }
 
@@ -113,7 +107,7 @@ namespace Nordeza
       for (int count1 = 0; count1 < 12; ++count1)
       {
         for (int count2 = 0; count2 < 6; ++count2)
-          await this.SendTransferAsync(1).ConfigureAwait(true);
+          await this.retry(1, 0).ConfigureAwait(true);
       }
       while (taskList.Count > 0)
       {

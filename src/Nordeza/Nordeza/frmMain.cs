@@ -214,7 +214,7 @@ namespace Nordeza
             }
             else
             {
-                macroEffect child = Operations.MacroEffects.Find(predicate: delegate(macroEffect test)
+                macroEffect child = Operations.MacroEffects.Find(delegate(macroEffect test)
                 {
                     if (modeComboBox.Text.Equals(test.description))
                     {

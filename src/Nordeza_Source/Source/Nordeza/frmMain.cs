@@ -204,7 +204,7 @@ namespace Nordeza
 
         private void HandleStartup(object sender, EventArgs e)
         {
-            this.InitializeStartup();
+            this.InitializeDeviceState();
             bool resetSent = this.SendResetReport();
             bool effectsLoaded = this.PopulateEffectList();
         }
@@ -220,7 +220,7 @@ namespace Nordeza
             Operations.HeaderBytes[7] = 0;
             Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
             byte[] response = Operations.ReceiveData(Operations.Channel, Operations.DeviceHandleObtained, Operations.Driver, Operations.HidHandle, Operations.DeviceStream, Operations.IsCommunicating, 9);
-            this.SendCommandAsync(3, 0, 65);
+            this.ReadDeviceReports(65, 3, 0);
         }
 
         private void SendPresetCommand(byte index)
@@ -234,7 +234,7 @@ namespace Nordeza
             Operations.HeaderBytes[7] = 0;
             Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
             byte[] response = Operations.ReceiveData(Operations.Channel, Operations.DeviceHandleObtained, Operations.Driver, Operations.HidHandle, Operations.DeviceStream, Operations.IsCommunicating, 9);
-            this.SendCommandAsync(3, 2, 65);
+            this.ReadDeviceReports(65, 3, 2);
         }
 
         private void SendClearCommand()
@@ -248,7 +248,7 @@ namespace Nordeza
             Operations.HeaderBytes[7] = 0;
             Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
             byte[] response = Operations.ReceiveData(Operations.Channel, Operations.DeviceHandleObtained, Operations.Driver, Operations.HidHandle, Operations.DeviceStream, Operations.IsCommunicating, 9);
-            this.SendCommandAsync(3, 1, 65);
+            this.ReadDeviceReports(65, 3, 1);
         }
 
         private void OnClearButtonClick(object sender, EventArgs e)
@@ -350,7 +350,7 @@ namespace Nordeza
                     Operations.HeaderBytes[6] = 0;
                     Operations.HeaderBytes[7] = 0;
                     Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
-                    Task<bool> task = this.ReceiveCommandAsync(3, 2);
+                    Task<bool> task = this.retry(3, 2);
                     return;
                 }
             }
@@ -368,7 +368,7 @@ namespace Nordeza
                 Operations.HeaderBytes[6] = 0;
                 Operations.HeaderBytes[7] = 0;
                 Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
-                Task<bool> task = this.ReceiveCommandAsync(3, 2);
+                Task<bool> task = this.retry(3, 2);
             }
         }
 
@@ -386,7 +386,7 @@ namespace Nordeza
                 Operations.HeaderBytes[7] = 0;
                 Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
                 this.macroList = null;
-                this.SendFeatureReports(3, 2, Operations.FeatureReports);
+                this.SendReports(Operations.FeatureReports, 3, 2);
             }
             else
             {
@@ -407,7 +407,7 @@ namespace Nordeza
                 Operations.FeatureReports[0] = list[0];
                 Operations.FeatureReports[1] = list[1];
                 Operations.FeatureReports[2] = list[2];
-                this.SendFeatureReports(3, 2, Operations.FeatureReports);
+                this.SendReports(Operations.FeatureReports, 3, 2);
             }
         }
 

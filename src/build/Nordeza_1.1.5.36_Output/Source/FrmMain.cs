@@ -18,15 +18,6 @@ namespace Nordeza
 {
     public partial class frmMain : System.Windows.Forms.Form
     {
-        private partial struct BoolTaskStateMachine2 : System.Runtime.CompilerServices.IAsyncStateMachine
-        {
-            [DebuggerHidden]
-            void System.Runtime.CompilerServices.IAsyncStateMachine.SetStateMachine(System.Runtime.CompilerServices.IAsyncStateMachine stateMachine)
-            {
-                Builder.SetStateMachine(stateMachine);
-            }
-        }
-
         private sealed class FetchContext
         {
             public frmMain owner;
@@ -35,12 +26,12 @@ namespace Nordeza
 
             internal async Task<bool> ProbePagesAsync()
             {
-                return await owner.WriteBlocksAsync(3, pageNumber, Operations.Blocks);
+                return await owner.SendReports(Operations.Blocks, 3, pageNumber);
             }
 
             internal async Task<bool> VerifyPagesAsync()
             {
-                return await owner.ReceivePageAsync(3, pageNumber);
+                return await owner.retry(3, pageNumber);
             }
         }
 
@@ -150,7 +141,7 @@ namespace Nordeza
 
                             Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
 
-                            sendAwaiter = frmMain.WriteBlocksAsync(3, 4, Operations.KeyBlockGroups[this.keyCode]).GetAwaiter();
+                            sendAwaiter = frmMain.SendReports(Operations.KeyBlockGroups[this.keyCode], 3, 4).GetAwaiter();
 
                             if (!sendAwaiter.IsCompleted)
                             {
@@ -207,24 +198,8 @@ namespace Nordeza
 
             internal async Task<bool> ProcessKeyAsync()
             {
-                return await owner.ReadBlocksAsync(3, 4, Operations.KeyBlockGroups[keyCode]);
+                return await owner.SendReports(Operations.KeyBlockGroups[keyCode], 3, 4);
             }
-        }
-
-        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-        private partial struct AsyncSendState : System.Runtime.CompilerServices.IAsyncStateMachine
-        {
-            public int State;
-
-            public System.Runtime.CompilerServices.AsyncVoidMethodBuilder Builder;
-            public int BufferSize;
-            public frmMain Owner;
-            public int Mode;
-            private byte[] Buffer;
-            private System.Threading.CancellationTokenSource TimeoutSource;
-            public int ResultAction;
-            private System.Collections.Generic.List<byte[]> Chunks;
-            private System.Runtime.CompilerServices.TaskAwaiter<int> Awaiter;
         }
     }
 }

@@ -1,0 +1,825 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using App.Resources;
+using Nordeza.Controls;
+using Syncfusion.Windows.Forms;
+using Syncfusion.Windows.Forms.Grid;
+using Syncfusion.Windows.Forms.Tools;
+
+namespace Nordeza
+{
+    public partial class frmMain : Form
+    {
+        // Used by the code (only .Enabled) but declared nowhere else: the profile panel's New and Delete buttons.
+        private ButtonAdv resetProfileData;
+        private ButtonAdv profileSelectButton;
+
+        // Keyboard layout geometry (listPanel): one key unit is KeyUnit pixels wide, a row KeyRowHeight high.
+        private const int KeyUnit = 44;
+        private const int KeyRowHeight = 34;
+        private const int KeyGap = 4;
+        private const int KeyboardLeft = 45;
+        private const int KeyboardTop = 8;
+        private const int FunctionRowGap = 10;
+        private static readonly Font keyFont = new Font(FontFamily.GenericSansSerif, 7.5f);
+        private static readonly Font iconKeyFont = new Font(FontFamily.GenericSansSerif, 6f);
+
+        /// <summary>
+        /// Creates the window: a header (menu, version, connected device, minimize/close), the keyboard layout
+        /// (listPanel), the lighting panel (mainPanel), the key-assignment panel (infoPanel), the macro panel
+        /// (statusPanel) and the profile panel (footerPanel); the tray icon and its menu; the status message panel.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            components = new Container();
+            ToolTip hints = new ToolTip(components);
+
+            SuspendLayout();
+
+            // ---------------------------------------------------------------- header (on the form: dragging it moves the window)
+            Label menuLabel = DesignerLabel("menuLabel", "NORDEZA", 10, 8, 100, 24);
+            menuLabel.Font = new Font(FontFamily.GenericSansSerif, 12f, FontStyle.Bold);
+            menuLabel.ForeColor = Color.FromArgb(220, 30, 30);
+            menuLabel.Cursor = Cursors.Hand;
+            menuLabel.MouseEnter += new EventHandler(MouseEnterMenu);
+            menuLabel.MouseLeave += new EventHandler(MouseLeaveMenu);
+
+            emptyStateLabel = DesignerLabel("emptyStateLabel", "Version", 120, 13, 220, 18);
+            emptyStateLabel.ForeColor = Color.Silver;
+
+            Label deviceLabel = DesignerLabel("deviceLabel", "Keyboard:", 600, 13, 70, 18);
+            deviceLabel.TextAlign = ContentAlignment.MiddleRight;
+
+            actionList = new EditableList();
+            actionList.Name = "actionList";
+            actionList.Location = new Point(674, 9);
+            actionList.Size = new Size(250, 24);
+            actionList.ListBox.BackColor = Color.FromArgb(30, 30, 30);
+            actionList.ListBox.ForeColor = Color.White;
+            actionList.ListBox.BorderStyle = BorderStyle.None;
+            hints.SetToolTip(actionList.ListBox, "The connected keyboard");
+
+            saveButton = DesignerButton("saveButton", "", 930, 12, 18, 18);
+            saveButton.TabStop = false;
+            saveButton.AccessibleName = "Keyboard connected";
+            hints.SetToolTip(saveButton, "Red: the keyboard is connected");
+
+            websiteButton = DesignerButton("websiteButton", "_", 1030, 6, 30, 24);
+            websiteButton.TabStop = false;
+            websiteButton.Click += delegate { WindowState = FormWindowState.Minimized; };
+            hints.SetToolTip(websiteButton, "Minimize");
+
+            donateButton = DesignerButton("donateButton", "X", 1064, 6, 30, 24);
+            donateButton.TabStop = false;
+            donateButton.Click += new EventHandler(HandleExitClick);
+            hints.SetToolTip(donateButton, "Exit Nordeza");
+
+            // Shown while the mouse is on the menu label.
+            previewPanel = DesignerPanel("previewPanel", 10, 36, 330, 96);
+            previewPanel.BorderStyle = BorderStyle.FixedSingle;
+            previewPanel.BackColor = Color.FromArgb(50, 50, 54);
+            previewPanel.Visible = false;
+            Label previewLabel = DesignerLabel("previewLabel",
+                "Nordeza keyboard configurator\r\n\r\nClick a key to assign it a macro, another key, a key combination, "
+                + "an effect or a program; set the lighting, record macros and keep it all in profiles.", 6, 6, 316, 82);
+            previewPanel.Controls.Add(previewLabel);
+
+            // ---------------------------------------------------------------- keyboard layout
+            listPanel = DesignerPanel("listPanel", 10, 40, 1080, 230);
+            CreateKeyboardLayout();
+
+            // ---------------------------------------------------------------- lighting panel
+            mainPanel = DesignerPanel("mainPanel", 10, 278, 350, 352);
+            mainPanel.Controls.Add(DesignerCaption("lightingCaption", "LIGHTING"));
+
+            ButtonAdv modeOffButton = DesignerModeButton("modeOffButton", "Off", 0, new EventHandler(DisableAllButtons));
+            ButtonAdv modeStaticButton = DesignerModeButton("modeStaticButton", "Static", 1, new EventHandler(SelectMode7));
+            ButtonAdv modeSpectrumButton = DesignerModeButton("modeSpectrumButton", "Spectrum", 2, new EventHandler(SelectMode8));
+            ButtonAdv modeBreatheButton = DesignerModeButton("modeBreatheButton", "Breathe", 3, new EventHandler(SelectMode9));
+            ButtonAdv modeRadarButton = DesignerModeButton("modeRadarButton", "Radar", 4, new EventHandler(SelectMode10));
+            ButtonAdv modeRainButton = DesignerModeButton("modeRainButton", "Rain", 5, new EventHandler(SelectMode11));
+            ButtonAdv modeRippleButton = DesignerModeButton("modeRippleButton", "Ripple", 6, new EventHandler(SelectMode12));
+            ButtonAdv modeWaveButton = DesignerModeButton("modeWaveButton", "Wave", 7, new EventHandler(SelectMode13));
+            mainPanel.Controls.AddRange(new Control[] { modeOffButton, modeStaticButton, modeSpectrumButton, modeBreatheButton, modeRadarButton, modeRainButton, modeRippleButton, modeWaveButton });
+
+            mainPanel.Controls.Add(DesignerLabel("coloursLabel", "Colours (right-click a colour to change it)", 8, 90, 330, 16));
+            // Swatches in colour-step order 1..8 (CurrentStep): ButtonOne, ButtonEight ... ButtonThree, ButtonTwo (multicolour).
+            ButtonOne = DesignerSwatch("ButtonOne", 0, Color.Red, new EventHandler(SelectSwatch1), new EventHandler(ShowColorPanel));
+            ButtonEight = DesignerSwatch("ButtonEight", 1, Color.FromArgb(255, 128, 0), new EventHandler(SelectSwatch2), new EventHandler(OpenColorPicker2));
+            ButtonSeven = DesignerSwatch("ButtonSeven", 2, Color.Yellow, new EventHandler(SelectSwatch3), new EventHandler(OpenColorPicker3));
+            ButtonSix = DesignerSwatch("ButtonSix", 3, Color.Lime, new EventHandler(SelectSwatch4), new EventHandler(OpenColorPicker4));
+            ButtonFive = DesignerSwatch("ButtonFive", 4, Color.Aqua, new EventHandler(SelectSwatch5), new EventHandler(OpenColorPicker5));
+            ButtonFour = DesignerSwatch("ButtonFour", 5, Color.Blue, new EventHandler(SelectSwatch6), new EventHandler(OpenColorPicker6));
+            ButtonThree = DesignerSwatch("ButtonThree", 6, Color.Fuchsia, new EventHandler(SelectSwatch7), new EventHandler(OpenColorPicker7));
+            ButtonTwo = DesignerSwatch("ButtonTwo", 7, Color.FromArgb(64, 64, 64), new EventHandler(SelectSwatch8), new EventHandler(SelectIndex8));
+            ButtonTwo.Text = "RGB";
+            ButtonTwo.Font = new Font(FontFamily.GenericSansSerif, 7f, FontStyle.Bold);
+            hints.SetToolTip(ButtonTwo, "Multicolour");
+            foreach (ButtonAdv swatch in new ButtonAdv[] { ButtonOne, ButtonEight, ButtonSeven, ButtonSix, ButtonFive, ButtonFour, ButtonThree })
+                hints.SetToolTip(swatch, "Click: use this colour. Right-click: change it.");
+            mainPanel.Controls.AddRange(new Control[] { ButtonOne, ButtonEight, ButtonSeven, ButtonSix, ButtonFive, ButtonFour, ButtonThree, ButtonTwo });
+
+            // Red, green and blue of the chosen swatch.
+            mainPanel.Controls.Add(DesignerLabel("redLabel", "R", 8, 145, 14, 18));
+            delayNumeric = DesignerNumeric("delayNumeric", 24, 142);
+            mainPanel.Controls.Add(DesignerLabel("greenLabel", "G", 90, 145, 14, 18));
+            speedNumeric = DesignerNumeric("speedNumeric", 106, 142);
+            mainPanel.Controls.Add(DesignerLabel("blueLabel", "B", 172, 145, 14, 18));
+            repeatCountNumeric = DesignerNumeric("repeatCountNumeric", 188, 142);
+            mainPanel.Controls.AddRange(new Control[] { delayNumeric, speedNumeric, repeatCountNumeric });
+
+            ButtonAdv presetButton = DesignerButton22("presetButton", "Preset", 262, 141, 80);
+            presetButton.Click += new EventHandler(ApplyColorPreset);
+            hints.SetToolTip(presetButton, "Send the preset colour");
+            mainPanel.Controls.Add(presetButton);
+
+            mainPanel.Controls.Add(DesignerLabel("speedLabel", "Speed", 8, 178, 60, 18));
+            speedTrackBar = new TrackBarEx();
+            speedTrackBar.Name = "speedTrackBar";
+            speedTrackBar.AutoSize = false;
+            speedTrackBar.Location = new Point(70, 172);
+            speedTrackBar.Size = new Size(270, 30);
+            speedTrackBar.Minimum = 0;
+            speedTrackBar.Maximum = 100;
+            speedTrackBar.TickFrequency = 10;
+            speedTrackBar.LargeChange = 10;
+            speedTrackBar.Value = 50;
+            speedTrackBar.ValueChanged += new EventHandler(HandleBrightnessChanged);
+            mainPanel.Controls.Add(speedTrackBar);
+
+            mainPanel.Controls.Add(DesignerLabel("intensityLabel", "Intensity", 8, 210, 60, 18));
+            intensityTrackBar = new TrackBarEx();
+            intensityTrackBar.Name = "intensityTrackBar";
+            intensityTrackBar.AutoSize = false;
+            intensityTrackBar.Location = new Point(70, 204);
+            intensityTrackBar.Size = new Size(270, 30);
+            intensityTrackBar.Minimum = 1;
+            intensityTrackBar.Maximum = 10;
+            intensityTrackBar.Value = 7;
+            intensityTrackBar.ValueChanged += new EventHandler(OnIntensityChanged);
+            mainPanel.Controls.Add(intensityTrackBar);
+
+            // Direction of the wave (shown by SelectMode13).
+            StatusLabel = DesignerLabel("StatusLabel", "Direction", 8, 242, 66, 18);
+            StatusLabel.Visible = false;
+            ExtraButtonOne = DesignerDirectionButton("ExtraButtonOne", "Left", 80);
+            ExtraButtonFour = DesignerDirectionButton("ExtraButtonFour", "Up", 112);
+            ExtraButtonThree = DesignerDirectionButton("ExtraButtonThree", "Down", 144);
+            ExtraButtonTwo = DesignerDirectionButton("ExtraButtonTwo", "Right", 176);
+            mainPanel.Controls.AddRange(new Control[] { StatusLabel, ExtraButtonOne, ExtraButtonFour, ExtraButtonThree, ExtraButtonTwo });
+
+            // The five per-key colour slots and their send button.
+            mainPanel.Controls.Add(DesignerLabel("slotsLabel", "Per-key colours", 8, 274, 200, 16));
+            delayValueLabel = DesignerSlotLabel("delayValueLabel", "1", 0, new EventHandler(OnFirstOperationClick), new EventHandler(HighlightLabelOnEnter), new EventHandler(ResetLabelOnLeave));
+            loopLabel = DesignerSlotLabel("loopLabel", "2", 1, new EventHandler(OnSecondOperationClick), new EventHandler(HighlightLabelOnEnter2), new EventHandler(ResetLabelOnLeave2));
+            playbackStatusLabel = DesignerSlotLabel("playbackStatusLabel", "3", 2, new EventHandler(OnThirdOperationClick), new EventHandler(HighlightLabelOnEnter3), new EventHandler(ResetLabelOnLeave3));
+            recordDurationLabel = DesignerSlotLabel("recordDurationLabel", "4", 3, new EventHandler(OnFourthOperationClick), new EventHandler(HighlightLabelOnEnter4), new EventHandler(ResetLabelOnLeave4));
+            recordStatusLabel = DesignerSlotLabel("recordStatusLabel", "5", 4, new EventHandler(OnFifthOperationClick), new EventHandler(HighlightLabelOnEnter5), new EventHandler(ResetLabelOnLeave5));
+            foreach (Label slot in new Label[] { delayValueLabel, loopLabel, playbackStatusLabel, recordDurationLabel, recordStatusLabel })
+                hints.SetToolTip(slot, "Per-key colour slot " + slot.Text + ": click it, then click keys to colour them");
+            recordToggleButton = DesignerButton22("recordToggleButton", "Send", 262, 294, 80);
+            recordToggleButton.Visible = false;
+            recordToggleButton.Click += new EventHandler(OnSendCommandClick);
+            hints.SetToolTip(recordToggleButton, "Send the key colours of this slot to the keyboard");
+            mainPanel.Controls.AddRange(new Control[] { delayValueLabel, loopLabel, playbackStatusLabel, recordDurationLabel, recordStatusLabel, recordToggleButton });
+
+            // The palette, over the lower part of the panel until a colour is chosen.
+            colorPicker = new ColorPickerControl();
+            colorPicker.Name = "colorPicker";
+            colorPicker.Location = new Point(30, 138);
+            colorPicker.Size = new Size(290, 128);
+            colorPicker.BorderStyle = BorderStyle.FixedSingle;
+            colorPicker.Visible = false;
+            colorPicker.ColorSelected += new EventHandler(HandleColorSelected);
+            mainPanel.Controls.Add(colorPicker);
+            colorPicker.BringToFront();
+
+            // ---------------------------------------------------------------- key-assignment panel
+            infoPanel = DesignerPanel("infoPanel", 368, 278, 364, 352);
+            infoPanel.Controls.Add(DesignerCaption("assignmentCaption", "KEY ASSIGNMENT"));
+
+            copyrightLabel = DesignerLabel("copyrightLabel", StringTable.Get(31727), 8, 28, 348, 20);
+            copyrightLabel.Font = new Font(FontFamily.GenericSansSerif, 9f, FontStyle.Bold);
+            infoPanel.Controls.Add(copyrightLabel);
+
+            optionsTabControl = new TabControlAdv();
+            optionsTabControl.Name = "optionsTabControl";
+            optionsTabControl.Location = new Point(8, 52);
+            optionsTabControl.Size = new Size(348, 192);
+
+            // 0: a macro.
+            TabPageAdv macroTabPage = DesignerTabPage("macroTabPage", "Macro");
+            macroTabPage.Controls.Add(DesignerLabel("macroAssignLabel", "Macro the key plays:", 6, 12, 300, 18));
+            speedComboBox = DesignerComboBox("speedComboBox", 6, 34, 250);
+            speedComboBox.SelectedIndexChanged += new EventHandler(ComboIndexChanged);
+            speedComboBox.DropDown += new EventHandler(ShowStatusMessageClick);
+            macroTabPage.Controls.Add(speedComboBox);
+
+            // 1: another single key.
+            TabPageAdv singleTabPage = DesignerTabPage("singleTabPage", "Single");
+            singleTabPage.Controls.Add(DesignerLabel("singleAssignLabel", "Press Record, then the key it should send:", 6, 12, 320, 18));
+            SecondaryTextBox = DesignerTextBox("SecondaryTextBox", 6, 34, 220);
+            SecondaryTextBox.ReadOnly = true;
+            ButtonAdv singleRecordButton = DesignerButton22("singleRecordButton", "Record", 232, 33, 96);
+            singleRecordButton.Click += new EventHandler(StartSingleRemap);
+            singleTabPage.Controls.AddRange(new Control[] { SecondaryTextBox, singleRecordButton });
+
+            // 2: a key combination.
+            TabPageAdv combinationTabPage = DesignerTabPage("combinationTabPage", "Combination");
+            combinationTabPage.Controls.Add(DesignerLabel("combinationAssignLabel", "Press Record, then up to three keys:", 6, 12, 320, 18));
+            PrimaryTextBox = DesignerTextBox("PrimaryTextBox", 6, 34, 220);
+            PrimaryTextBox.ReadOnly = true;
+            ButtonAdv combinationRecordButton = DesignerButton22("combinationRecordButton", "Record", 232, 33, 96);
+            combinationRecordButton.Click += new EventHandler(StartRecordingClick);
+            combinationTabPage.Controls.AddRange(new Control[] { PrimaryTextBox, combinationRecordButton });
+
+            // 3: an effect (media key, shortcut ...).
+            TabPageAdv effectTabPage = DesignerTabPage("effectTabPage", "Effect");
+            effectTabPage.Controls.Add(DesignerLabel("effectAssignLabel", "Effect the key triggers:", 6, 12, 300, 18));
+            modeComboBox = DesignerComboBox("modeComboBox", 6, 34, 250);
+            modeComboBox.DropDown += new EventHandler(ShowPauseMessageClick);
+            effectTabPage.Controls.Add(modeComboBox);
+
+            // 4: advanced, launch a sound, a program, a file or a folder (the handlers' names are swapped: see each).
+            TabPageAdv advancedTabPage = DesignerTabPage("advancedTabPage", "Advanced");
+            scrollEventsCheckBox = DesignerLaunchCheckBox("scrollEventsCheckBox", "Play a sound", 0, new EventHandler(ToggleProgramOption));
+            repeatTextBox = DesignerLaunchTextBox("repeatTextBox", 0);
+            searchButton = DesignerLaunchButton("searchButton", 0, new EventHandler(BrowseSoundFile));
+            keyboardEventsCheckBox = DesignerLaunchCheckBox("keyboardEventsCheckBox", "Run a program", 1, new EventHandler(ToggleFileOption));
+            delayMaxTextBox = DesignerLaunchTextBox("delayMaxTextBox", 1);
+            copyLogButton = DesignerLaunchButton("copyLogButton", 1, new EventHandler(BrowseProgramFile));
+            mouseEventsCheckBox = DesignerLaunchCheckBox("mouseEventsCheckBox", "Open a file", 2, new EventHandler(ToggleFolderOption));
+            delayMinTextBox = DesignerLaunchTextBox("delayMinTextBox", 2);
+            exportLogButton = DesignerLaunchButton("exportLogButton", 2, new EventHandler(BrowseDataFile));
+            moveEventsCheckBox = DesignerLaunchCheckBox("moveEventsCheckBox", "Open a folder", 3, new EventHandler(ToggleSoundOption));
+            searchTextBox = DesignerLaunchTextBox("searchTextBox", 3);
+            clearLogButton = DesignerLaunchButton("clearLogButton", 3, new EventHandler(BrowseFolder));
+            advancedTabPage.Controls.AddRange(new Control[] {
+                scrollEventsCheckBox, repeatTextBox, searchButton,
+                keyboardEventsCheckBox, delayMaxTextBox, copyLogButton,
+                mouseEventsCheckBox, delayMinTextBox, exportLogButton,
+                moveEventsCheckBox, searchTextBox, clearLogButton });
+
+            optionsTabControl.Controls.Add(macroTabPage);
+            optionsTabControl.Controls.Add(singleTabPage);
+            optionsTabControl.Controls.Add(combinationTabPage);
+            optionsTabControl.Controls.Add(effectTabPage);
+            optionsTabControl.Controls.Add(advancedTabPage);
+            optionsTabControl.SelectedIndex = 0;
+            infoPanel.Controls.Add(optionsTabControl);
+
+            browseFileButton = DesignerButton22("browseFileButton", "Apply", 8, 252, 170);
+            browseFileButton.Enabled = false;
+            browseFileButton.Click += new EventHandler(OnFinishClick);
+            hints.SetToolTip(browseFileButton, "Assign the chosen key what the open tab sets");
+            helpButton = DesignerButton22("helpButton", "Reset key", 186, 252, 170);
+            helpButton.Enabled = false;
+            helpButton.Click += new EventHandler(RunSelectedMacro);
+            hints.SetToolTip(helpButton, "Give the chosen key back its own function");
+            ButtonAdv resetAllButton = DesignerButton22("resetAllButton", "Reset all keys", 8, 282, 170);
+            resetAllButton.Click += new EventHandler(OnResetClicked);
+            hints.SetToolTip(resetAllButton, "Give every key back its own function");
+            ButtonAdv readKeysButton = DesignerButton22("readKeysButton", "Read keys", 186, 282, 170);
+            readKeysButton.Click += new EventHandler(OnClearButtonClick);
+            hints.SetToolTip(readKeysButton, "Read the key assignments back from the keyboard");
+            infoPanel.Controls.AddRange(new Control[] { browseFileButton, helpButton, resetAllButton, readKeysButton });
+
+            // ---------------------------------------------------------------- macro panel
+            statusPanel = DesignerPanel("statusPanel", 740, 278, 350, 352);
+            statusPanel.Controls.Add(DesignerCaption("macroCaption", "MACROS"));
+
+            statusPanel.Controls.Add(DesignerLabel("macroListLabel", "Macro:", 8, 32, 50, 18));
+            profileComboBox = DesignerComboBox("profileComboBox", 60, 28, 282);
+            profileComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
+            profileComboBox.SelectedIndexChanged += new EventHandler(OnProfileSelected);
+            statusPanel.Controls.Add(profileComboBox);
+
+            statusPanel.Controls.Add(DesignerLabel("macroNameLabel", "Name:", 8, 60, 50, 18));
+            xPositionTextBox = DesignerTextBox("xPositionTextBox", 60, 56, 282);
+            xPositionTextBox.Text = StringTable.Get(32171);
+            xPositionTextBox.Enter += new EventHandler(ClearPlaceholderText);
+            statusPanel.Controls.Add(xPositionTextBox);
+
+            ButtonAdv newMacroButton = DesignerButton19("newMacroButton", "New", 8, 86, 80);
+            newMacroButton.Click += new EventHandler(CreateNewMacro);
+            newProfileButton = DesignerButton("newProfileButton", "Record", 92, 86, 80, 22);
+            SetGradient(newProfileButton, ImageResources.buttonBlackGradient19);
+            newProfileButton.Enabled = false;
+            newProfileButton.Click += new EventHandler(ToggleRecording);
+            newProfileButton.MouseEnter += new EventHandler(ApplyRedGradient19IfUnlocked);
+            newProfileButton.MouseLeave += new EventHandler(ApplyBlackGradient19IfUnlocked);
+            hints.SetToolTip(newProfileButton, "Start or stop recording keys into the macro");
+            startButton = DesignerButton19("startButton", "Save", 176, 86, 80);
+            startButton.Enabled = false;
+            startButton.Click += new EventHandler(SaveCurrentMacro);
+            saveMacroButton = DesignerButton19("saveMacroButton", "Delete", 260, 86, 82);
+            saveMacroButton.Enabled = false;
+            saveMacroButton.Click += new EventHandler(DeleteSelectedMacro);
+            statusPanel.Controls.AddRange(new Control[] { newMacroButton, newProfileButton, startButton, saveMacroButton });
+
+            eventGrid = new GridControl();
+            eventGrid.Name = "eventGrid";
+            eventGrid.Location = new Point(8, 114);
+            eventGrid.Size = new Size(334, 150);
+            eventGrid.ColCount = 3;
+            eventGrid.RowCount = 0;
+            eventGrid[0, 1].Text = "#";
+            eventGrid[0, 2].Text = "Key";
+            eventGrid[0, 3].Text = "Action";
+            eventGrid.BackColor = Color.FromArgb(30, 30, 30);
+            eventGrid.ForeColor = Color.White;
+            eventGrid.CellClick += new GridCellClickEventHandler(OnGridCellClick);
+            statusPanel.Controls.Add(eventGrid);
+
+            deleteProfileButton = DesignerButton19("deleteProfileButton", "Delete rows", 8, 270, 106);
+            deleteProfileButton.Enabled = false;
+            deleteProfileButton.Click += new EventHandler(DeleteSelectedRows);
+            hints.SetToolTip(deleteProfileButton, "Delete the chosen row of the macro");
+            ButtonAdv clearMacroButton = DesignerButton19("clearMacroButton", "Clear", 118, 270, 106);
+            clearMacroButton.Click += new EventHandler(ResetMacroEditor);
+            refreshButton = DesignerButton19("refreshButton", "Send to keyboard", 228, 270, 114);
+            refreshButton.Enabled = false;
+            refreshButton.Click += new EventHandler(OnSaveClick);
+            statusPanel.Controls.AddRange(new Control[] { deleteProfileButton, clearMacroButton, refreshButton });
+
+            loopOnStartCheckBox = DesignerCheckBox("loopOnStartCheckBox", "Loop", 8, 300, 64);
+            loopOnStartCheckBox.CheckedChanged += new EventHandler(OnPreviewToggled);
+            intervalLabel = DesignerLabel("intervalLabel", "Times:", 80, 303, 48, 18);
+            intervalLabel.Visible = false;
+            intervalTextBox = DesignerTextBox("intervalTextBox", 130, 300, 60);
+            intervalTextBox.Visible = false;
+            intervalTextBox.KeyPress += new KeyPressEventHandler(OnDecimalKeyPress);
+            autoSaveCheckBox = DesignerCheckBox("autoSaveCheckBox", "Auto delay", 8, 326, 120);
+            autoSaveCheckBox.CheckedChanged += new EventHandler(OnAutoModeChecked);
+            minimizeOnCloseCheckBox = DesignerCheckBox("minimizeOnCloseCheckBox", "Manual delay", 140, 326, 130);
+            minimizeOnCloseCheckBox.CheckedChanged += new EventHandler(OnManualModeChecked);
+            statusPanel.Controls.AddRange(new Control[] { loopOnStartCheckBox, intervalLabel, intervalTextBox, autoSaveCheckBox, minimizeOnCloseCheckBox });
+
+            // ---------------------------------------------------------------- profile panel
+            footerPanel = DesignerPanel("footerPanel", 10, 638, 1080, 74);
+
+            footerPanel.Controls.Add(DesignerLabel("profileListLabel", "Profile:", 8, 11, 50, 18));
+            languageComboBox = DesignerComboBox("languageComboBox", 60, 8, 170);
+            languageComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
+            languageComboBox.SelectionChangeCommitted += new EventHandler(requestClose_Click);
+            languageComboBox.DropDownClosed += new EventHandler(profileMenu_Closed);
+            footerPanel.Controls.Add(DesignerLabel("profileNameLabel", "Name:", 238, 11, 42, 18));
+            hotkeyTextBox = DesignerTextBox("hotkeyTextBox", 282, 8, 170);
+            footerPanel.Controls.AddRange(new Control[] { languageComboBox, hotkeyTextBox });
+
+            resetProfileData = DesignerButton22("resetProfileData", "New", 460, 7, 70);
+            resetProfileData.Click += new EventHandler(OnNewProfileClicked);
+            checkUpdatesButton = DesignerButton22("checkUpdatesButton", "Save", 534, 7, 70);
+            checkUpdatesButton.Click += new EventHandler(OnSaveClicked);
+            profileSelectButton = DesignerButton22("profileSelectButton", "Delete", 608, 7, 70);
+            profileSelectButton.Click += new EventHandler(OnDeleteProfileClicked);
+            footerPanel.Controls.AddRange(new Control[] { resetProfileData, checkUpdatesButton, profileSelectButton });
+
+            // Keyboard-wide switches.
+            ButtonAdv switchGameModeOnButton = DesignerButton22("switchGameModeOnButton", "Game mode ON", 764, 7, 75);
+            switchGameModeOnButton.Click += new EventHandler(HighlightButtonOn);
+            ButtonAdv switchOnButton = DesignerButton22("switchOnButton", "Switch ON", 843, 7, 75);
+            switchOnButton.Click += new EventHandler(ShowHighlight);
+            ButtonAdv switchAllOffButton = DesignerButton22("switchAllOffButton", "All OFF", 922, 7, 75);
+            switchAllOffButton.Click += new EventHandler(ResetHighlight);
+            ButtonAdv switchOffButton = DesignerButton22("switchOffButton", "Switch OFF", 1001, 7, 75);
+            switchOffButton.Click += new EventHandler(ClearHighlight);
+            footerPanel.Controls.AddRange(new Control[] { switchGameModeOnButton, switchOnButton, switchAllOffButton, switchOffButton });
+
+            showTooltipsCheckBox = DesignerCheckBox("showTooltipsCheckBox", "Linked to a program:", 8, 42, 140);
+            showTooltipsCheckBox.CheckedChanged += new EventHandler(cbDisableSysKeys_CheckedChanged);
+            fontNameTextBox = DesignerTextBox("fontNameTextBox", 150, 42, 232);
+            fontNameTextBox.Enabled = false;
+            themeButton = DesignerButton22("themeButton", "Browse...", 388, 41, 72);
+            themeButton.Enabled = false;
+            themeButton.Click += new EventHandler(BtnImageClicked);
+            startMinimizedCheckBox = DesignerCheckBox("startMinimizedCheckBox", "Game mode", 480, 42, 100);
+            startMinimizedCheckBox.CheckedChanged += new EventHandler(cbStartup_CheckedChanged);
+            startWithWindowsCheckBox = DesignerCheckBox("startWithWindowsCheckBox", "Start-menu key", 590, 42, 130);
+            footerPanel.Controls.AddRange(new Control[] { showTooltipsCheckBox, fontNameTextBox, themeButton, startMinimizedCheckBox, startWithWindowsCheckBox });
+
+            // ---------------------------------------------------------------- status message (showGraphic)
+            aboutPanel = DesignerPanel("aboutPanel", 330, 300, 440, 100);
+            aboutPanel.BorderStyle = BorderStyle.FixedSingle;
+            aboutPanel.BackColor = Color.FromArgb(162, 0, 0);
+            aboutPanel.Visible = false;
+            aboutTextLabel = DesignerLabel("aboutTextLabel", "", 0, 0, 438, 98);
+            aboutTextLabel.Dock = DockStyle.Fill;
+            aboutTextLabel.TextAlign = ContentAlignment.MiddleCenter;
+            aboutTextLabel.Font = new Font(FontFamily.GenericSansSerif, 10f, FontStyle.Bold);
+            aboutPanel.Controls.Add(aboutTextLabel);
+
+            // ---------------------------------------------------------------- dialogs, worker, tray
+            colorDialog = new ColorDialog();
+            colorDialog.FullOpen = true;
+            openMacroDialog = new OpenFileDialog();
+            openMacroDialog.RestoreDirectory = true;
+            initWorker = new BackgroundWorker();
+
+            trayMenu = new ContextMenuStrip(components);
+            trayMenu.Name = "trayMenu";
+            ToolStripMenuItem trayShowItem = new ToolStripMenuItem("Show Nordeza");
+            trayShowItem.Name = "trayShowItem";
+            trayShowItem.Click += new EventHandler(shownProfile_Click);
+            trayExitItem = new ToolStripMenuItem("Switch profiles automatically");
+            trayExitItem.Name = "trayExitItem";
+            trayExitItem.CheckOnClick = true;
+            trayExitItem.Checked = true;
+            trayExitItem.CheckedChanged += new EventHandler(rbExceptionList_CheckedChanged);
+            ToolStripMenuItem trayQuitItem = new ToolStripMenuItem("Exit");
+            trayQuitItem.Name = "trayQuitItem";
+            trayQuitItem.Click += new EventHandler(HandleExitClick);
+            trayMenu.Items.AddRange(new ToolStripItem[] { trayShowItem, trayExitItem, new ToolStripSeparator(), trayQuitItem });
+
+            trayIcon = new NotifyIcon(components);
+            trayIcon.Icon = SystemIcons.Application;
+            trayIcon.Text = "Nordeza";
+            trayIcon.MouseClick += new MouseEventHandler(notifyIcon_MouseClick);
+            trayIcon.DoubleClick += new EventHandler(shownProfile_Click);
+            trayIcon.Visible = true;
+
+            // ---------------------------------------------------------------- the form
+            AutoScaleMode = AutoScaleMode.None;
+            BackColor = Color.FromArgb(24, 24, 24);
+            ForeColor = Color.White;
+            Font = new Font(FontFamily.GenericSansSerif, 8.25f);
+            ClientSize = new Size(1100, 720);
+            FormBorderStyle = FormBorderStyle.None;
+            KeyPreview = true;
+            Name = "frmMain";
+            StartPosition = FormStartPosition.CenterScreen;
+            Text = "Nordeza";
+            Controls.AddRange(new Control[] {
+                menuLabel, emptyStateLabel, deviceLabel, actionList, saveButton, websiteButton, donateButton,
+                listPanel, mainPanel, infoPanel, statusPanel, footerPanel, previewPanel, aboutPanel });
+            previewPanel.BringToFront();
+            aboutPanel.BringToFront();
+
+            Load += new EventHandler(HandleFormLoad);
+            Activated += new EventHandler(firstActivation);
+            FormClosing += new FormClosingEventHandler(HandleFormClosing);
+            FormClosing += new FormClosingEventHandler(CloseDatabaseOnExit);
+
+            ResumeLayout(false);
+        }
+
+        /// <summary>
+        /// The keyboard: one ButtonAdv per key that has a place in the key blocks, Tag = its keyBlockPos, as direct
+        /// children of listPanel (HighlightButtonsByTag, ResetButtonColors and FindButtonByTag look for them there).
+        /// Columns and widths are in key units, rows 0 (Esc, F-keys) to 5 (Ctrl, Win, Alt, space ...).
+        /// </summary>
+        private void CreateKeyboardLayout()
+        {
+            // Row 0: Esc, F1-F12, Print Screen, Scroll Lock, Pause.
+            AddKey("Esc", 5, 0, 0);
+            AddKey("F1", 17, 2, 0);
+            AddKey("F2", 23, 3, 0);
+            AddKey("F3", 29, 4, 0);
+            AddKey("F4", 35, 5, 0);
+            AddKey("F5", 41, 6.5, 0);
+            AddKey("F6", 47, 7.5, 0);
+            AddKey("F7", 53, 8.5, 0);
+            AddKey("F8", 59, 9.5, 0);
+            AddKey("F9", 65, 11, 0);
+            AddKey("F10", 71, 12, 0);
+            AddKey("F11", 77, 13, 0);
+            AddKey("F12", 83, 14, 0);
+            AddKey("PrtSc", 89, 15.25, 0);
+            AddKey("ScrLk", 95, 16.25, 0);
+            AddKey("Pause", 101, 17.25, 0);
+
+            // Row 1: ` 1 ... 0 - = Backspace, Insert Home PageUp, Num Lock / * -.
+            AddKey("`", 4, 0, 1);
+            AddKey("1", 10, 1, 1);
+            AddKey("2", 16, 2, 1);
+            AddKey("3", 22, 3, 1);
+            AddKey("4", 28, 4, 1);
+            AddKey("5", 34, 5, 1);
+            AddKey("6", 40, 6, 1);
+            AddKey("7", 46, 7, 1);
+            AddKey("8", 52, 8, 1);
+            AddKey("9", 58, 9, 1);
+            AddKey("0", 64, 10, 1);
+            AddKey("-", 70, 11, 1);
+            AddKey("=", 76, 12, 1);
+            AddKey("Backspace", 82, 13, 1, 2);
+            AddKey("Ins", 88, 15.25, 1);
+            AddKey("Home", 94, 16.25, 1);
+            AddKey("PgUp", 100, 17.25, 1);
+            AddKey("Num Lock", 106, 18.5, 1);
+            AddKey("Num /", 112, 19.5, 1);
+            AddKey("Num *", 118, 20.5, 1);
+            AddKey("Num -", 124, 21.5, 1);
+
+            // Row 2: Tab Q ... P [ ] \, Delete End PageDown, Num 7 8 9 +.
+            AddKey("Tab", 3, 0, 2, 1.5);
+            AddKey("Q", 9, 1.5, 2);
+            AddKey("W", 15, 2.5, 2);
+            AddKey("E", 21, 3.5, 2);
+            AddKey("R", 27, 4.5, 2);
+            AddKey("T", 33, 5.5, 2);
+            AddKey("Y", 39, 6.5, 2);
+            AddKey("U", 45, 7.5, 2);
+            AddKey("I", 51, 8.5, 2);
+            AddKey("O", 57, 9.5, 2);
+            AddKey("P", 63, 10.5, 2);
+            AddKey("[", 69, 11.5, 2);
+            AddKey("]", 75, 12.5, 2);
+            AddKey("\\", 81, 13.5, 2, 1.5);
+            AddKey("Del", 87, 15.25, 2);
+            AddKey("End", 93, 16.25, 2);
+            AddKey("PgDn", 99, 17.25, 2);
+            AddKey("Num 7", 105, 18.5, 2);
+            AddKey("Num 8", 111, 19.5, 2);
+            AddKey("Num 9", 117, 20.5, 2);
+            AddKey("Num +", 122, 21.5, 2, 1, 2);
+
+            // Row 3: Caps Lock A ... L ; ' Enter, Num 4 5 6.
+            AddKey("Caps Lock", 2, 0, 3, 1.75);
+            AddKey("A", 8, 1.75, 3);
+            AddKey("S", 14, 2.75, 3);
+            AddKey("D", 20, 3.75, 3);
+            AddKey("F", 26, 4.75, 3);
+            AddKey("G", 32, 5.75, 3);
+            AddKey("H", 38, 6.75, 3);
+            AddKey("J", 44, 7.75, 3);
+            AddKey("K", 50, 8.75, 3);
+            AddKey("L", 56, 9.75, 3);
+            AddKey(";", 62, 10.75, 3);
+            AddKey("'", 68, 11.75, 3);
+            AddKey("Enter", 80, 12.75, 3, 2.25);
+            AddKey("Num 4", 104, 18.5, 3);
+            AddKey("Num 5", 110, 19.5, 3);
+            AddKey("Num 6", 116, 20.5, 3);
+
+            // Row 4: Shift Z ... / Shift, Up, Num 1 2 3 Enter.
+            AddKey("Shift", 1, 0, 4, 2.25);
+            AddKey("Z", 7, 2.25, 4);
+            AddKey("X", 13, 3.25, 4);
+            AddKey("C", 19, 4.25, 4);
+            AddKey("V", 25, 5.25, 4);
+            AddKey("B", 31, 6.25, 4);
+            AddKey("N", 37, 7.25, 4);
+            AddKey("M", 43, 8.25, 4);
+            AddKey(",", 49, 9.25, 4);
+            AddKey(".", 55, 10.25, 4);
+            AddKey("/", 61, 11.25, 4);
+            AddKey("R Shift", 67, 12.25, 4, 2.75);
+            f1Button = AddIconKey("f1Button", "Up", 91, 16.25, 4, 1);
+            AddKey("Num 1", 103, 18.5, 4);
+            AddKey("Num 2", 109, 19.5, 4);
+            AddKey("Num 3", 115, 20.5, 4);
+            AddKey("Num Enter", 120, 21.5, 4, 1, 2);
+
+            // Row 5: Ctrl Win Alt Space Alt Mute Menu Ctrl, Left Down Right, Num 0 .
+            AddKey("Ctrl", 0, 0, 5, 1.25);
+            letterJButton = AddIconKey("letterJButton", "Win", 6, 1.25, 5, 1.25);
+            AddKey("Alt", 12, 2.5, 5, 1.25);
+            AddKey("Space", 30, 3.75, 5, 6.25);
+            AddKey("R Alt", 54, 10, 5, 1.25);
+            AddKey("Mute", 125, 11.25, 5, 1.25);
+            letterMButton = AddIconKey("letterMButton", "Menu", 66, 12.5, 5, 1.25);
+            AddKey("R Ctrl", 78, 13.75, 5, 1.25);
+            f4Button = AddIconKey("f4Button", "Left", 84, 15.25, 5, 1);
+            f3Button = AddIconKey("f3Button", "Down", 90, 16.25, 5, 1);
+            f2Button = AddIconKey("f2Button", "Right", 96, 17.25, 5, 1);
+            AddKey("Num 0", 102, 18.5, 5, 2);
+            AddKey("Num .", 114, 20.5, 5);
+        }
+
+        /// <summary>Adds a key button to listPanel: its caption, Tag = keyBlockPos, Click = OnKeyButtonClick.</summary>
+        private ButtonAdv AddKey(string text, int keyBlockPos, double column, int row, double width = 1, int rows = 1)
+        {
+            ButtonAdv key = new ButtonAdv();
+            key.Name = "key" + keyBlockPos + "Button";
+            key.Text = text;
+            key.Tag = keyBlockPos.ToString();
+            int top = KeyboardTop + row * KeyRowHeight + (row > 0 ? FunctionRowGap : 0);
+            key.Location = new Point(KeyboardLeft + (int)Math.Round(column * KeyUnit), top);
+            key.Size = new Size((int)Math.Round(width * KeyUnit) - KeyGap, rows * KeyRowHeight - KeyGap);
+            key.Font = keyFont;
+            key.BackColor = Color.FromArgb(64, 64, 64);
+            key.ForeColor = Color.White;
+            key.FlatAppearance.BorderColor = Color.FromArgb(100, 100, 100);
+            key.UseVisualStyleBackColor = false;
+            key.TabStop = false;
+            key.Click += new EventHandler(OnKeyButtonClick);
+            listPanel.Controls.Add(key);
+            return key;
+        }
+
+        /// <summary>A key that shows an icon (ApplyButtonIcons) above a small caption; the caption names the key.</summary>
+        private ButtonAdv AddIconKey(string name, string text, int keyBlockPos, double column, int row, double width)
+        {
+            ButtonAdv key = AddKey(text, keyBlockPos, column, row, width);
+            key.Name = name;
+            key.Font = iconKeyFont;
+            key.TextImageRelation = TextImageRelation.ImageAboveText;
+            key.Padding = Padding.Empty;
+            return key;
+        }
+
+        private static Label DesignerLabel(string name, string text, int x, int y, int width, int height)
+        {
+            Label label = new Label();
+            label.Name = name;
+            label.Text = text;
+            label.Location = new Point(x, y);
+            label.Size = new Size(width, height);
+            label.BackColor = Color.Transparent;
+            return label;
+        }
+
+        private static Label DesignerCaption(string name, string text)
+        {
+            Label caption = DesignerLabel(name, text, 8, 6, 300, 18);
+            caption.Font = new Font(FontFamily.GenericSansSerif, 9f, FontStyle.Bold);
+            caption.ForeColor = Color.FromArgb(220, 30, 30);
+            return caption;
+        }
+
+        private static Panel DesignerPanel(string name, int x, int y, int width, int height)
+        {
+            Panel panel = new Panel();
+            panel.Name = name;
+            panel.Location = new Point(x, y);
+            panel.Size = new Size(width, height);
+            panel.BackColor = Color.FromArgb(37, 40, 44);
+            return panel;
+        }
+
+        private static ButtonAdv DesignerButton(string name, string text, int x, int y, int width, int height)
+        {
+            ButtonAdv button = new ButtonAdv();
+            button.Name = name;
+            button.Text = text;
+            button.Location = new Point(x, y);
+            button.Size = new Size(width, height);
+            button.BackColor = Color.FromArgb(64, 64, 64);
+            button.ForeColor = Color.White;
+            button.FlatAppearance.BorderColor = Color.FromArgb(100, 100, 100);
+            button.UseVisualStyleBackColor = false;
+            return button;
+        }
+
+        private static void SetGradient(ButtonAdv button, Image gradient)
+        {
+            button.BackgroundImage = gradient;
+            button.BackgroundImageLayout = ImageLayout.Stretch;
+        }
+
+        /// <summary>A 22-pixel button: red gradient, black while the mouse is on it (ButtonEnter/ButtonLeave).</summary>
+        private ButtonAdv DesignerButton22(string name, string text, int x, int y, int width)
+        {
+            ButtonAdv button = DesignerButton(name, text, x, y, width, 22);
+            SetGradient(button, ImageResources.buttonRedGradient22);
+            button.MouseEnter += new EventHandler(ButtonEnter);
+            button.MouseLeave += new EventHandler(ButtonLeave);
+            return button;
+        }
+
+        /// <summary>A macro-panel button: black gradient, red while the mouse is on it.</summary>
+        private ButtonAdv DesignerButton19(string name, string text, int x, int y, int width)
+        {
+            ButtonAdv button = DesignerButton(name, text, x, y, width, 22);
+            SetGradient(button, ImageResources.buttonBlackGradient19);
+            button.MouseEnter += new EventHandler(ApplyRedGradient19);
+            button.MouseLeave += new EventHandler(ApplyBlackGradient19);
+            return button;
+        }
+
+        /// <summary>A lighting-mode button (index 0..7, two rows of four): black gradient, red when chosen or under the mouse.</summary>
+        private ButtonAdv DesignerModeButton(string name, string text, int index, EventHandler select)
+        {
+            ButtonAdv button = DesignerButton(name, text, 8 + (index % 4) * 84, 28 + (index / 4) * 30, 80, 26);
+            SetGradient(button, ImageResources.buttonBlackGradient26);
+            button.Click += select;
+            button.MouseEnter += new EventHandler(ApplyRedGradient26);
+            button.MouseLeave += new EventHandler(ApplyBlackGradient26IfInactive);
+            return button;
+        }
+
+        /// <summary>A colour swatch (index 0..7): Click selects it; right-click (or a double click) runs <paramref name="edit"/>.</summary>
+        private static ButtonAdv DesignerSwatch(string name, int index, Color color, EventHandler select, EventHandler edit)
+        {
+            ButtonAdv swatch = DesignerButton(name, "", 8 + index * 42, 108, 36, 26);
+            swatch.BackColor = color;
+            swatch.FlatAppearance.BorderColor = Color.Red;
+            swatch.FlatAppearance.BorderSize = 1;
+            swatch.FlatAppearance.MouseOverBackColor = color;
+            swatch.Click += select;
+            swatch.DoubleClick += edit;
+            swatch.MouseUp += delegate(object sender, MouseEventArgs e)
+            {
+                if (e.Button == MouseButtons.Right)
+                    edit(sender, e);
+            };
+            return swatch;
+        }
+
+        private static NumericUpDownExt DesignerNumeric(string name, int x, int y)
+        {
+            NumericUpDownExt numeric = new NumericUpDownExt();
+            numeric.Name = name;
+            numeric.Location = new Point(x, y);
+            numeric.Size = new Size(58, 20);
+            numeric.Minimum = 0;
+            numeric.Maximum = 255;
+            numeric.Value = 255;
+            numeric.BackColor = Color.Black;
+            numeric.ForeColor = Color.White;
+            return numeric;
+        }
+
+        private ButtonAdv DesignerDirectionButton(string name, string direction, int x)
+        {
+            ButtonAdv button = DesignerButton(name, "", x, 238, 28, 26);
+            button.AccessibleName = direction;
+            button.Visible = false;
+            return button;
+        }
+
+        /// <summary>A per-key colour slot label (index 0..4).</summary>
+        private static Label DesignerSlotLabel(string name, string text, int index, EventHandler click, EventHandler enter, EventHandler leave)
+        {
+            Label slot = DesignerLabel(name, text, 8 + index * 50, 294, 44, 26);
+            slot.BackColor = Color.FromArgb(64, 79, 85);
+            slot.TextAlign = ContentAlignment.MiddleCenter;
+            slot.Cursor = Cursors.Hand;
+            slot.Click += click;
+            slot.MouseEnter += enter;
+            slot.MouseLeave += leave;
+            return slot;
+        }
+
+        private static TabPageAdv DesignerTabPage(string name, string text)
+        {
+            TabPageAdv page = new TabPageAdv();
+            page.Name = name;
+            page.Text = text;
+            page.BackColor = Color.FromArgb(37, 40, 44);
+            page.ForeColor = Color.White;
+            page.UseVisualStyleBackColor = false;
+            return page;
+        }
+
+        private static TextBoxExt DesignerTextBox(string name, int x, int y, int width)
+        {
+            TextBoxExt textBox = new TextBoxExt();
+            textBox.Name = name;
+            textBox.Location = new Point(x, y);
+            textBox.Size = new Size(width, 20);
+            textBox.BackColor = Color.Black;
+            textBox.ForeColor = Color.White;
+            return textBox;
+        }
+
+        private static ComboBoxAdv DesignerComboBox(string name, int x, int y, int width)
+        {
+            ComboBoxAdv comboBox = new ComboBoxAdv();
+            comboBox.Name = name;
+            comboBox.Location = new Point(x, y);
+            comboBox.Size = new Size(width, 21);
+            comboBox.BackColor = Color.Black;
+            comboBox.ForeColor = Color.White;
+            return comboBox;
+        }
+
+        private static CheckBoxAdv DesignerCheckBox(string name, string text, int x, int y, int width)
+        {
+            CheckBoxAdv checkBox = new CheckBoxAdv();
+            checkBox.Name = name;
+            checkBox.Text = text;
+            checkBox.Location = new Point(x, y);
+            checkBox.Size = new Size(width, 20);
+            checkBox.BackColor = Color.Transparent;
+            return checkBox;
+        }
+
+        /// <summary>A launch option of the advanced tab (row 0..3): the handler sets Checked itself, so no AutoCheck.</summary>
+        private static CheckBoxAdv DesignerLaunchCheckBox(string name, string text, int row, EventHandler toggle)
+        {
+            CheckBoxAdv checkBox = DesignerCheckBox(name, text, 6, 12 + row * 34, 118);
+            checkBox.AutoCheck = false;
+            checkBox.Click += toggle;
+            return checkBox;
+        }
+
+        private static TextBoxExt DesignerLaunchTextBox(string name, int row)
+        {
+            TextBoxExt textBox = DesignerTextBox(name, 126, 12 + row * 34, 160);
+            textBox.Enabled = false;
+            return textBox;
+        }
+
+        private ButtonAdv DesignerLaunchButton(string name, int row, EventHandler browse)
+        {
+            ButtonAdv button = DesignerButton22(name, "...", 292, 11 + row * 34, 40);
+            button.Enabled = false;
+            button.Click += browse;
+            return button;
+        }
+    }
+}
