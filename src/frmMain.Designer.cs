@@ -135,7 +135,7 @@ namespace Nordeza
             hints.SetToolTip(presetButton, "Send the preset colour");
             mainPanel.Controls.Add(presetButton);
 
-            mainPanel.Controls.Add(DesignerLabel("speedLabel", "Speed", 8, 178, 60, 18));
+            mainPanel.Controls.Add(DesignerLabel("speedTitleLabel", "Speed", 8, 178, 60, 18));
             speedTrackBar = new TrackBarEx();
             speedTrackBar.Name = "speedTrackBar";
             speedTrackBar.AutoSize = false;
@@ -149,7 +149,7 @@ namespace Nordeza
             speedTrackBar.ValueChanged += new EventHandler(HandleBrightnessChanged);
             mainPanel.Controls.Add(speedTrackBar);
 
-            mainPanel.Controls.Add(DesignerLabel("intensityLabel", "Intensity", 8, 210, 60, 18));
+            mainPanel.Controls.Add(DesignerLabel("intensityTitleLabel", "Intensity", 8, 210, 60, 18));
             intensityTrackBar = new TrackBarEx();
             intensityTrackBar.Name = "intensityTrackBar";
             intensityTrackBar.AutoSize = false;
@@ -210,40 +210,40 @@ namespace Nordeza
             optionsTabControl.Size = new Size(348, 192);
 
             // 0: a macro.
-            TabPageAdv macroTabPage = DesignerTabPage("macroTabPage", "Macro");
-            macroTabPage.Controls.Add(DesignerLabel("macroAssignLabel", "Macro the key plays:", 6, 12, 300, 18));
+            TabPageAdv macroPage = DesignerTabPage("macroPage", "Macro");
+            macroPage.Controls.Add(DesignerLabel("macroAssignLabel", "Macro the key plays:", 6, 12, 300, 18));
             speedComboBox = DesignerComboBox("speedComboBox", 6, 34, 250);
             speedComboBox.SelectedIndexChanged += new EventHandler(ComboIndexChanged);
             speedComboBox.DropDown += new EventHandler(ShowStatusMessageClick);
-            macroTabPage.Controls.Add(speedComboBox);
+            macroPage.Controls.Add(speedComboBox);
 
             // 1: another single key.
-            TabPageAdv singleTabPage = DesignerTabPage("singleTabPage", "Single");
-            singleTabPage.Controls.Add(DesignerLabel("singleAssignLabel", "Press Record, then the key it should send:", 6, 12, 320, 18));
+            TabPageAdv singlePage = DesignerTabPage("singlePage", "Single");
+            singlePage.Controls.Add(DesignerLabel("singleAssignLabel", "Press Record, then the key it should send:", 6, 12, 320, 18));
             SecondaryTextBox = DesignerTextBox("SecondaryTextBox", 6, 34, 220);
             SecondaryTextBox.ReadOnly = true;
             ButtonAdv singleRecordButton = DesignerButton22("singleRecordButton", "Record", 232, 33, 96);
             singleRecordButton.Click += new EventHandler(StartSingleRemap);
-            singleTabPage.Controls.AddRange(new Control[] { SecondaryTextBox, singleRecordButton });
+            singlePage.Controls.AddRange(new Control[] { SecondaryTextBox, singleRecordButton });
 
             // 2: a key combination.
-            TabPageAdv combinationTabPage = DesignerTabPage("combinationTabPage", "Combination");
-            combinationTabPage.Controls.Add(DesignerLabel("combinationAssignLabel", "Press Record, then up to three keys:", 6, 12, 320, 18));
+            TabPageAdv combinationPage = DesignerTabPage("combinationPage", "Combination");
+            combinationPage.Controls.Add(DesignerLabel("combinationAssignLabel", "Press Record, then up to three keys:", 6, 12, 320, 18));
             PrimaryTextBox = DesignerTextBox("PrimaryTextBox", 6, 34, 220);
             PrimaryTextBox.ReadOnly = true;
             ButtonAdv combinationRecordButton = DesignerButton22("combinationRecordButton", "Record", 232, 33, 96);
             combinationRecordButton.Click += new EventHandler(StartRecordingClick);
-            combinationTabPage.Controls.AddRange(new Control[] { PrimaryTextBox, combinationRecordButton });
+            combinationPage.Controls.AddRange(new Control[] { PrimaryTextBox, combinationRecordButton });
 
             // 3: an effect (media key, shortcut ...).
-            TabPageAdv effectTabPage = DesignerTabPage("effectTabPage", "Effect");
-            effectTabPage.Controls.Add(DesignerLabel("effectAssignLabel", "Effect the key triggers:", 6, 12, 300, 18));
+            TabPageAdv effectPage = DesignerTabPage("effectPage", "Effect");
+            effectPage.Controls.Add(DesignerLabel("effectAssignLabel", "Effect the key triggers:", 6, 12, 300, 18));
             modeComboBox = DesignerComboBox("modeComboBox", 6, 34, 250);
             modeComboBox.DropDown += new EventHandler(ShowPauseMessageClick);
-            effectTabPage.Controls.Add(modeComboBox);
+            effectPage.Controls.Add(modeComboBox);
 
             // 4: advanced, launch a sound, a program, a file or a folder (the handlers' names are swapped: see each).
-            TabPageAdv advancedTabPage = DesignerTabPage("advancedTabPage", "Advanced");
+            TabPageAdv advancedPage = DesignerTabPage("advancedPage", "Advanced");
             scrollEventsCheckBox = DesignerLaunchCheckBox("scrollEventsCheckBox", "Play a sound", 0, new EventHandler(ToggleProgramOption));
             repeatTextBox = DesignerLaunchTextBox("repeatTextBox", 0);
             searchButton = DesignerLaunchButton("searchButton", 0, new EventHandler(BrowseSoundFile));
@@ -256,17 +256,17 @@ namespace Nordeza
             moveEventsCheckBox = DesignerLaunchCheckBox("moveEventsCheckBox", "Open a folder", 3, new EventHandler(ToggleSoundOption));
             searchTextBox = DesignerLaunchTextBox("searchTextBox", 3);
             clearLogButton = DesignerLaunchButton("clearLogButton", 3, new EventHandler(BrowseFolder));
-            advancedTabPage.Controls.AddRange(new Control[] {
+            advancedPage.Controls.AddRange(new Control[] {
                 scrollEventsCheckBox, repeatTextBox, searchButton,
                 keyboardEventsCheckBox, delayMaxTextBox, copyLogButton,
                 mouseEventsCheckBox, delayMinTextBox, exportLogButton,
                 moveEventsCheckBox, searchTextBox, clearLogButton });
 
-            optionsTabControl.Controls.Add(macroTabPage);
-            optionsTabControl.Controls.Add(singleTabPage);
-            optionsTabControl.Controls.Add(combinationTabPage);
-            optionsTabControl.Controls.Add(effectTabPage);
-            optionsTabControl.Controls.Add(advancedTabPage);
+            optionsTabControl.Controls.Add(macroPage);
+            optionsTabControl.Controls.Add(singlePage);
+            optionsTabControl.Controls.Add(combinationPage);
+            optionsTabControl.Controls.Add(effectPage);
+            optionsTabControl.Controls.Add(advancedPage);
             optionsTabControl.SelectedIndex = 0;
             infoPanel.Controls.Add(optionsTabControl);
 
@@ -296,7 +296,7 @@ namespace Nordeza
             profileComboBox.SelectedIndexChanged += new EventHandler(OnProfileSelected);
             statusPanel.Controls.Add(profileComboBox);
 
-            statusPanel.Controls.Add(DesignerLabel("macroNameLabel", "Name:", 8, 60, 50, 18));
+            statusPanel.Controls.Add(DesignerLabel("macroNameTitleLabel", "Name:", 8, 60, 50, 18));
             xPositionTextBox = DesignerTextBox("xPositionTextBox", 60, 56, 282);
             xPositionTextBox.Text = StringTable.Get(32171);
             xPositionTextBox.Enter += new EventHandler(ClearPlaceholderText);
@@ -378,7 +378,7 @@ namespace Nordeza
             footerPanel.Controls.AddRange(new Control[] { resetProfileData, checkUpdatesButton, profileSelectButton });
 
             // Keyboard-wide switches.
-            ButtonAdv switchGameModeOnButton = DesignerButton22("switchGameModeOnButton", "Game mode ON", 764, 7, 75);
+            ButtonAdv switchGameModeOnButton = DesignerButton22("switchGameModeOnButton", "Game ON", 764, 7, 75);
             switchGameModeOnButton.Click += new EventHandler(HighlightButtonOn);
             ButtonAdv switchOnButton = DesignerButton22("switchOnButton", "Switch ON", 843, 7, 75);
             switchOnButton.Click += new EventHandler(ShowHighlight);
@@ -508,7 +508,7 @@ namespace Nordeza
             AddKey("Ins", 88, 15.25, 1);
             AddKey("Home", 94, 16.25, 1);
             AddKey("PgUp", 100, 17.25, 1);
-            AddKey("Num Lock", 106, 18.5, 1);
+            AddKey("Num Lock", 106, 18.5, 1).Font = iconKeyFont;
             AddKey("Num /", 112, 19.5, 1);
             AddKey("Num *", 118, 20.5, 1);
             AddKey("Num -", 124, 21.5, 1);

@@ -103,7 +103,7 @@ namespace Nordeza
             int lastMacroID = -1;
             if (isNew)
             {
-                sqlCommand.CommandText = @"INSERT INTO MACRO_ADVANCED (PROFILE_ID, MACRO_TYPE, KEY_EVENT, SELECTED, EXE_FILE_NAME) VALUES (@profileID, @macroType, @keyEvent, @selected, 'N/A')";
+                sqlCommand.CommandText = @"INSERT INTO MACRO_ADVANCED (PROFILE_ID, MACRO_TYPE, KEY_EVENT, SELECTED, EXE_FILE_NAME) VALUES (@profileID, @macroType, @keyEvent, @selected, @exeFileName)";
             }
             else
             {
@@ -197,7 +197,7 @@ namespace Nordeza
 
                 SQLiteCommand sqlCommand = new SQLiteCommand();
                 sqlCommand.Connection = database;
-                sqlCommand.CommandText = @"SELECT SERIAL FROM PROFILE WHERE KEYBOARD_ID = @profileID ORDER BY SERIAL ASC";
+                sqlCommand.CommandText = sqliteSchemaAgent.sqlGetMacroIndexesByProfileID;
 
                 sqlCommand.Parameters.Add(new SQLiteParameter("@profileID", activeKeyboardID));
                 SQLiteDataReader resultReader = sqlCommand.ExecuteReader();

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Data;
+using System.Data.SQLite;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -136,6 +138,21 @@ namespace Nordeza
                 keyboardColors.Add(new keyboardColor { index = keyboardColors.Count, red = color.R, green = color.G, blue = color.B });
             }
             return true;
+        }
+
+        private int writeKeyboardColors(int mode, int fwId, List<keyboardColor> colors)
+        {
+            if (database.State == ConnectionState.Closed) database.Open();
+            SQLiteCommand sqlite_cmd = new SQLiteCommand { Connection = database };
+            sqlite_cmd.CommandText = mode == 0 ? sqliteSchemaAgent.sqlInsertKeyboardColors : sqliteSchemaAgent.sqlUpdateKeyboardColors;
+            sqlite_cmd.Parameters.Add(new SQLiteParameter("@fwId", fwId));
+            for (int i = 0; i < 7; i++)
+            {
+                sqlite_cmd.Parameters.Add(new SQLiteParameter("@r" + i, colors[i].red));
+                sqlite_cmd.Parameters.Add(new SQLiteParameter("@g" + i, colors[i].green));
+                sqlite_cmd.Parameters.Add(new SQLiteParameter("@b" + i, colors[i].blue));
+            }
+            return sqlite_cmd.ExecuteNonQuery();
         }
 
         #endregion

@@ -27,8 +27,8 @@ namespace Nordeza
                 if (database.State == ConnectionState.Closed) database.Open();
 
                 sqlite_cmd.Connection = database;
-                if (mode == 0) sqlite_cmd.CommandText = "REPLACE INTO profiles VALUES(@fwId, @profId, @outputMode, @macro0, @macro1, @macro2, @macro3, @macro4, @macro5, @macro6, @macro7);";
-                else sqlite_cmd.CommandText = "UPDATE profiles SET outputMode = @outputMode, macro0 = @macro0, macro1 = @macro1, macro2 = @macro2, macro3 = @macro3, macro4 = @macro4, macro5 = @macro5, macro6 = @macro6, macro7 = @macro7 WHERE fwId = @fwId AND profId = @profId;";
+                if (mode == 0) sqlite_cmd.CommandText = sqliteSchemaAgent.sqlInsertKeyFrames;
+                else sqlite_cmd.CommandText = sqliteSchemaAgent.sqlUpdateKeyFrames;
 
                 var pr1 = new SQLiteParameter("@fwId", DbType.Int16);
                 pr1.Value = fwId;
@@ -178,8 +178,8 @@ namespace Nordeza
                 if (database.State == ConnectionState.Closed) database.Open();
 
                 sqlite_cmd.Connection = database;
-                if (mode == 0) sqlite_cmd.CommandText = "REPLACE INTO keyboard VALUES(@fwId, @profId, @r0, @g0, @b0, @r1, @g1, @b1, @r2, @g2, @b2, @r3, @g3, @b3, @r4, @g4, @b4, @r5, @g5, @b5, @r6, @g6, @b6);";
-                else sqlite_cmd.CommandText = "UPDATE keyboard SET outputMode = @profId, r0 = @r0, g0 = @g0, b0 = @b0, r1 = @r1, g1 = @g1, b1 = @b1, r2 = @r2, g2 = @g2, b2 = @b2, r3 = @r3, g3 = @g3, b3 = @b3, r4 = @r4, g4 = @g4, b4 = @b4, r5 = @r5, g5 = @g5, b5 = @b5, r6 = @r6, g6 = @g6, b7 = @b7  WHERE fwId = @fwId AND profId = @profId;";
+                if (mode == 0) sqlite_cmd.CommandText = sqliteSchemaAgent.sqlInsertKeyBlocks;
+                else sqlite_cmd.CommandText = sqliteSchemaAgent.sqlUpdateKeyBlocks;
 
                 var pr1 = new SQLiteParameter("@fwId", DbType.Int16);
                 pr1.Value = fwId;
