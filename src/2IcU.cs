@@ -424,6 +424,7 @@ namespace Nordeza
                         ClearAllInputs();
                         helpButton.Enabled = false;
                         selectedMacroName = "";
+                        recordButton.BackColor = DefaultButtonColor;
                         recordButton = null;
 
                         if (keyFound.macroType == macroType.advancedProgram || keyFound.macroType == macroType.advancedFile || keyFound.macroType == macroType.advancedfolder || keyFound.macroType == macroType.advancedSound) // program type of macro

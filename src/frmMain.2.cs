@@ -319,6 +319,8 @@ namespace Nordeza
                     data.Add(d);
                 }
                 reader.Close();
+                if (data.Count == 0)
+                    for (int i = 0; i < 8; i++) data.Add(new byte[65]);
             }
             catch (System.Exception)
             {

@@ -94,6 +94,8 @@ namespace Nordeza
                         break;
                     }
             }
+            if (CurrentStep >= 1 && CurrentStep <= 7)
+                SetKeyColor(CurrentStep - 1);
         }
         #endregion
 
@@ -370,6 +372,8 @@ namespace Nordeza
             keyboardColors[keyIndex].red = ValueA;
             keyboardColors[keyIndex].green = ValueB;
             keyboardColors[keyIndex].blue = ValueC;
+            if (currentProfile != null)
+                IsSerialValid();
         }
 
         private bool IsSerialValid()

@@ -313,7 +313,7 @@ namespace Nordeza {
                 }
             } else {
                 if (Operations.Blocks.Count == 0) {
-                    Task.WaitAll(Task.Run(() => CheckProfileAsync()));
+                    Task.WaitAll(Task.Run(() => PollForegroundAsync()));
                     isBusy = false;
                 } else {
                     if (isConnected) {

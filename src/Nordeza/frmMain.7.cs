@@ -107,10 +107,9 @@ namespace Nordeza
         {
             for (int i = 0; i < keyboardColors.Count; i++)
             {
-                SendCommandSequence(3, (byte)(i + 1), (byte)keyboardColors[i].red, (byte)keyboardColors[i].green, (byte)keyboardColors[i].blue);
+                SendCommandSequence(0, (byte)(i + 1), (byte)keyboardColors[i].red, (byte)keyboardColors[i].green, (byte)keyboardColors[i].blue);
             }
-            hasPendingRequest = true;
-            SendCommandSequence(0, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
+            RunCycle();
         }
 
         private void updateForGames()
@@ -189,7 +188,7 @@ namespace Nordeza
             {
                 Task.WaitAll(Task.Run(() => retry(3, step)));
             }
-            return true;
+            return SaveKeys();
         }
 
         private Task<bool> SendCommandAsync(byte modifier, byte keyCode, List<byte[]> pendingFrames)
