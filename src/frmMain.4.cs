@@ -23,7 +23,7 @@ namespace Nordeza
                         ValueC = Convert.ToInt32(repeatCountNumeric.Text);
 
                         ButtonOne.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
-                        SendCommandSequence(2, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
+                        SendCommandSequence(0, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
 
                         break;
                     }
@@ -34,7 +34,7 @@ namespace Nordeza
                         ValueC = Convert.ToInt32(repeatCountNumeric.Text);
 
                         ButtonEight.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
-                        SendCommandSequence(2, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
+                        SendCommandSequence(0, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
 
                         break;
                     }
@@ -45,7 +45,7 @@ namespace Nordeza
                         ValueC = Convert.ToInt32(repeatCountNumeric.Text);
 
                         ButtonSeven.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
-                        SendCommandSequence(2, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
+                        SendCommandSequence(0, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
 
                         break;
                     }
@@ -56,7 +56,7 @@ namespace Nordeza
                         ValueC = Convert.ToInt32(repeatCountNumeric.Text);
 
                         ButtonSix.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
-                        SendCommandSequence(2, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
+                        SendCommandSequence(0, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
 
                         break;
                     }
@@ -67,7 +67,7 @@ namespace Nordeza
                         ValueC = Convert.ToInt32(repeatCountNumeric.Text);
 
                         ButtonFive.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
-                        SendCommandSequence(2, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
+                        SendCommandSequence(0, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
 
                         break;
                     }
@@ -78,7 +78,7 @@ namespace Nordeza
                         ValueC = Convert.ToInt32(repeatCountNumeric.Text);
 
                         ButtonFour.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
-                        SendCommandSequence(2, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
+                        SendCommandSequence(0, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
 
                         break;
                     }
@@ -89,7 +89,7 @@ namespace Nordeza
                         ValueC = Convert.ToInt32(repeatCountNumeric.Text);
 
                         ButtonThree.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
-                        SendCommandSequence(2, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
+                        SendCommandSequence(0, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
 
                         break;
                     }

@@ -129,6 +129,9 @@ namespace Nordeza
             mainPanel.Controls.Add(DesignerLabel("blueLabel", "B", 172, 145, 14, 18));
             repeatCountNumeric = DesignerNumeric("repeatCountNumeric", 188, 142);
             mainPanel.Controls.AddRange(new Control[] { delayNumeric, speedNumeric, repeatCountNumeric });
+            delayNumeric.ValueChanged += new EventHandler(OnKeyColorChanged);
+            speedNumeric.ValueChanged += new EventHandler(OnKeyColorChanged);
+            repeatCountNumeric.ValueChanged += new EventHandler(OnKeyColorChanged);
 
             ButtonAdv presetButton = DesignerButton22("presetButton", "Preset", 262, 141, 80);
             presetButton.Click += new EventHandler(ApplyColorPreset);

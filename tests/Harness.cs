@@ -47,6 +47,13 @@ namespace Nordeza.Tests
 
         public void Click(string method) { Call(method, Form, EventArgs.Empty); }
 
+        public T Find<T>(string name) where T : Control { return (T)Form.Controls.Find(name, true)[0]; }
+
+        public Syncfusion.Windows.Forms.ButtonAdv Key(int keyBlockPos)
+        {
+            return Get<Panel>("listPanel").Controls.Cast<Control>().OfType<Syncfusion.Windows.Forms.ButtonAdv>().First(b => (string)b.Tag == keyBlockPos.ToString());
+        }
+
         public T Get<T>(string field) { return (T)typeof(frmMain).GetField(field, Members).GetValue(Form); }
 
         public void Set(string field, object value) { typeof(frmMain).GetField(field, Members).SetValue(Form, value); }
