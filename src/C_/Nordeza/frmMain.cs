@@ -135,14 +135,8 @@ namespace Nordeza
             this.slotCount = 8;
             this.selectedIndex = 1;
             Operations.InitializeReports();
-            Operations.Blocks[0] = Operations.ConfigReports[0];
-            Operations.Blocks[1] = Operations.ConfigReports[1];
-            Operations.Blocks[2] = Operations.ConfigReports[2];
-            Operations.Blocks[3] = Operations.ConfigReports[3];
-            Operations.Blocks[4] = Operations.ConfigReports[4];
-            Operations.Blocks[5] = Operations.ConfigReports[5];
-            Operations.Blocks[6] = Operations.ConfigReports[6];
-            Operations.Blocks[7] = Operations.ConfigReports[7];
+            for (int i = 0; i < 8; i++)
+                Operations.FillKeyBlock(Operations.Blocks[i], i, true);
             Operations.HeaderBytes[1] = 0x08;
             Operations.HeaderBytes[2] = 0x01;
             Operations.HeaderBytes[3] = 0x03;
