@@ -278,7 +278,6 @@ namespace Nordeza
             browseFileButton.Click += new EventHandler(OnFinishClick);
             hints.SetToolTip(browseFileButton, "Assign the chosen key what the open tab sets");
             helpButton = DesignerButton22("helpButton", "Reset key", 186, 252, 170);
-            helpButton.Enabled = false;
             helpButton.Click += new EventHandler(RunSelectedMacro);
             hints.SetToolTip(helpButton, "Give the chosen key back its own function");
             ButtonAdv resetAllButton = DesignerButton22("resetAllButton", "Reset all keys", 8, 282, 170);

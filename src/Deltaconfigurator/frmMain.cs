@@ -338,7 +338,7 @@ namespace Nordeza
 
                         if (macroAdvanced.keyEvent != null)
                         {
-                            currentAdvancedMacro = macroAdvanced;
+                            currentAdvancedMacro = key.advancedMacro = macroAdvanced;
                             ApplyMacroState((ButtonAdv)sender);
                         }
 

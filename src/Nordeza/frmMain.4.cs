@@ -479,8 +479,8 @@ namespace Nordeza
             foreach (macroAdvanced advanced in advancedList)
             {
                 pressKey key = FindKeyByName(advanced.keyEvent);
-                if (key == null)
-                    AddAdvancedMacroKey(advanced, key);
+                PressedKeys.Remove(key);
+                AddAdvancedMacroKey(advanced, key);
             }
 
             SendRioKeys();

@@ -276,6 +276,7 @@ namespace Nordeza
                 case 4:
                     saveAdvancedMacro();
                     Changing(3, false, false);
+                    currentAdvancedMacro = new macroAdvanced();
                     break;
             }
         }
