@@ -100,10 +100,10 @@ namespace Nordeza
                     buffers[packet][position] = (byte)macroKeys[0].loop;
                     position++;
                 }
-                else if (position > 64)
+                else if (position > 61)
                 {
                     packet++;
-                    position = 0;
+                    position = 1;
                 }
                 if (macroKey.ellapsedDelay == 0)
                 {
@@ -253,16 +253,17 @@ namespace Nordeza
             {
                 return result;
             }
-            while (((position + 1) < 196) && !isEnd)
+            while ((packetIndex < 3) && !isEnd)
             {
-                if (position > 65)
+                if (position > 61)
                 {
-                    packetIndex = 1;
+                    packetIndex++;
+                    position = 1;
+                    continue;
                 }
-                else if (position > 130)
-                {
-                    packetIndex = 2;
-                }
+                hasLongDelay = false;
+                extraBytes = 0;
+                actionValue = 0;
                 if ((buffers[packetIndex][position] == 0))
                 {
                     if (buffers[packetIndex][position + 1] == 0)
@@ -276,7 +277,7 @@ namespace Nordeza
                 if (keyCodeByte != 0)
                 {
                     pressMacroKey macroKey = new pressMacroKey();
-                    if (position == 3)
+                    if (packetIndex == 0 && position == 3)
                     {
                         macroKey.loop = loopCount;
                     }
@@ -290,15 +291,15 @@ namespace Nordeza
                     }
                     else
                     {
-                        if ((action == 127))
+                        if ((action < 128))
                         {
                             macroKey.direction = CommonStrings.arrDown;
                         }
-                        else if ((action == 255))
+                        else
                         {
                             macroKey.direction = CommonStrings.arrUp;
                         }
-                        actionValue = action;
+                        actionValue = action & 127;
                         if (actionValue > 126)
                         {
                             hasLongDelay = true;
@@ -314,17 +315,25 @@ namespace Nordeza
                     keyCodeTable keyEntry = AllTables.Where(a => a.keyCode == keyCodeByte).FirstOrDefault();
                     if (keyEntry != null)
                     {
+                        if (actionValue > 0)
+                        {
+                            keyCount++;
+                            pressMacroKey delayKey = new pressMacroKey();
+                            delayKey.keyString = keyEntry.winKeyName;
+                            delayKey.index = keyCount;
+                            if (hasLongDelay)
+                            {
+                                delayKey.ellapsedDelay = longDelay;
+                            }
+                            else
+                            {
+                                delayKey.ellapsedDelay = actionValue;
+                            }
+                            result.Add(delayKey);
+                        }
                         keyCount++;
                         macroKey.keyString = keyEntry.winKeyName;
                         macroKey.index = keyCount;
-                        if (hasLongDelay)
-                        {
-                            macroKey.ellapsedDelay = longDelay;
-                        }
-                        else
-                        {
-                            macroKey.ellapsedDelay = actionValue;
-                        }
                         result.Add(macroKey);
                     }
                 }

@@ -355,7 +355,10 @@ namespace Nordeza
             autoSaveCheckBox.CheckedChanged += new EventHandler(OnAutoModeChecked);
             minimizeOnCloseCheckBox = DesignerCheckBox("minimizeOnCloseCheckBox", "Manual delay", 140, 326, 130);
             minimizeOnCloseCheckBox.CheckedChanged += new EventHandler(OnManualModeChecked);
-            statusPanel.Controls.AddRange(new Control[] { loopOnStartCheckBox, intervalLabel, intervalTextBox, autoSaveCheckBox, minimizeOnCloseCheckBox });
+            ButtonAdv readMacrosButton = DesignerButton19("readMacrosButton", "Read from keyboard", 200, 298, 142);
+            readMacrosButton.Click += delegate { SendResetReport(); };
+            hints.SetToolTip(readMacrosButton, "Read the macros back from the keyboard's 35 slots");
+            statusPanel.Controls.AddRange(new Control[] { loopOnStartCheckBox, intervalLabel, intervalTextBox, autoSaveCheckBox, minimizeOnCloseCheckBox, readMacrosButton });
 
             // ---------------------------------------------------------------- profile panel
             footerPanel = DesignerPanel("footerPanel", 10, 638, 1080, 74);

@@ -314,6 +314,7 @@ namespace Nordeza
                             macroList.isNew = false;
 
                             LoadMacroComboBox();
+                            ProcessMacro(macroList);
 
                             DialogResult dialogResult = MessageBox.Show(StringTable.Get(32450),
                                                             StringTable.Get(545), MessageBoxButtons.OK,
@@ -338,6 +339,7 @@ namespace Nordeza
 
                     if (SaveMacro(1, macroList, 65) > 0)
                     {
+                        ProcessMacro(macroList);
                         DialogResult dialogResult = MessageBox.Show(StringTable.Get(32450),
                                                         StringTable.Get(545), MessageBoxButtons.OK,
                                                         MessageBoxIcon.Information);
@@ -411,6 +413,8 @@ namespace Nordeza
 
         private bool SendResetReport()
         {
+            hookHandleId = 0;
+            Operations.ReportGroups.Clear();
             SendKeyboardReport(0);
             return true;
         }
@@ -460,16 +464,18 @@ namespace Nordeza
             for (int i = 0; i < 35; i++)
             {
                 List<pressMacroKey> data = Operations.ParseMacroKeys(Operations.ReportGroups[i]);
+                if (data.Count > 0)
+                    rioMacroLists.Add(new rioMacroList { macroIndex = i, profileID = currentProfile.serial, macroData = Operations.ReportGroups[i], macroList = data });
             }
 
             int macroCount = 0;
             foreach (rioMacroList rML in rioMacroLists)
             {
                 macroCount++;
-                string itemName = StringTable.Get(32621) + macroCount;
+                rML.name = StringTable.Get(32621) + macroCount;
 
-                profileComboBox.Items.Add(itemName);
-                speedComboBox.Items.Add(itemName);
+                profileComboBox.Items.Add(rML);
+                speedComboBox.Items.Add(rML);
             }
         }
 

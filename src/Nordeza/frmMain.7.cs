@@ -368,7 +368,7 @@ namespace Nordeza
             pressMacroKey macroKey = new pressMacroKey { keyString = keyString, direction = direction };
             if (macroKeys.Count == 0)
             {
-                macroKey.loop = loopOnStartCheckBox.Checked ? int.Parse(intervalTextBox.Text) : 1;
+                macroKey.loop = loopOnStartCheckBox.Checked ? (int)double.Parse(intervalTextBox.Text, System.Globalization.CultureInfo.InvariantCulture) : 1;
             }
             if (direction == CommonStrings.arrDown)
                 totalRecords++;

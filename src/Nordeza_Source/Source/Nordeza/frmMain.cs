@@ -404,6 +404,7 @@ namespace Nordeza
                 Operations.HeaderBytes[6] = 0;
                 Operations.HeaderBytes[7] = 0;
                 Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
+                Operations.ResetFeatureReports();
                 Operations.FeatureReports[0] = list[0];
                 Operations.FeatureReports[1] = list[1];
                 Operations.FeatureReports[2] = list[2];
