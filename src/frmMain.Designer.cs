@@ -377,14 +377,14 @@ namespace Nordeza
             profileSelectButton.Click += new EventHandler(OnDeleteProfileClicked);
             footerPanel.Controls.AddRange(new Control[] { resetProfileData, checkUpdatesButton, profileSelectButton });
 
-            // Keyboard-wide switches.
-            ButtonAdv switchGameModeOnButton = DesignerButton22("switchGameModeOnButton", "Game ON", 764, 7, 75);
+            // Keyboard-wide switches: plain buttons, so that the on/off colours of ApplyButtonStyle show.
+            ButtonAdv switchGameModeOnButton = DesignerButton("switchGameModeOnButton", "Game ON", 764, 7, 75, 22);
             switchGameModeOnButton.Click += new EventHandler(HighlightButtonOn);
-            ButtonAdv switchOnButton = DesignerButton22("switchOnButton", "Switch ON", 843, 7, 75);
+            ButtonAdv switchOnButton = DesignerButton("switchOnButton", "Switch ON", 843, 7, 75, 22);
             switchOnButton.Click += new EventHandler(ShowHighlight);
-            ButtonAdv switchAllOffButton = DesignerButton22("switchAllOffButton", "All OFF", 922, 7, 75);
+            ButtonAdv switchAllOffButton = DesignerButton("switchAllOffButton", "All OFF", 922, 7, 75, 22);
             switchAllOffButton.Click += new EventHandler(ResetHighlight);
-            ButtonAdv switchOffButton = DesignerButton22("switchOffButton", "Switch OFF", 1001, 7, 75);
+            ButtonAdv switchOffButton = DesignerButton("switchOffButton", "Switch OFF", 1001, 7, 75, 22);
             switchOffButton.Click += new EventHandler(ClearHighlight);
             footerPanel.Controls.AddRange(new Control[] { switchGameModeOnButton, switchOnButton, switchAllOffButton, switchOffButton });
 

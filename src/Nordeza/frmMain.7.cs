@@ -226,34 +226,6 @@ namespace Nordeza
             return SendOperationsAsync();
         }
 
-        private void SendToggleCommand(bool enabled)
-        {
-            Operations.HeaderBytes[1] = 8;
-            Operations.HeaderBytes[2] = 1;
-            Operations.HeaderBytes[3] = 51;
-            Operations.HeaderBytes[4] = 4;
-            Operations.HeaderBytes[5] = 0;
-            Operations.HeaderBytes[6] = 0;
-            Operations.HeaderBytes[7] = 3;
-            Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
-            Operations.HeaderBytes[1] = 10;
-            Operations.HeaderBytes[2] = (byte)(enabled ? 1 : 0);
-            Operations.HeaderBytes[3] = 0;
-            Operations.HeaderBytes[4] = 0;
-            Operations.HeaderBytes[5] = 0;
-            Operations.HeaderBytes[6] = 0;
-            Operations.HeaderBytes[7] = 0;
-            Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
-            Operations.HeaderBytes[1] = 8;
-            Operations.HeaderBytes[2] = 2;
-            Operations.HeaderBytes[3] = 51;
-            Operations.HeaderBytes[4] = 4;
-            Operations.HeaderBytes[5] = 50;
-            Operations.HeaderBytes[6] = 0;
-            Operations.HeaderBytes[7] = 3;
-            Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
-        }
-
         #endregion
 
         #region Key assignment and macros

@@ -299,21 +299,21 @@ namespace Nordeza
 
         private void ShowHighlight(object sender, EventArgs e)
         {
-            this.SendToggleCommand(true);
+            this.SendModeCommand(1);
             this.ApplyButtonStyle((ButtonAdv) sender, true);
         }
 
         private void ResetHighlight(object sender, EventArgs e)
         {
             this.SendFlagCommand(false);
-            this.SendToggleCommand(false);
-            this.ApplyButtonStyle((ButtonAdv) sender, true);
+            this.SendModeCommand(0);
+            this.ApplyButtonStyle((ButtonAdv) sender, false);
         }
 
         private void ClearHighlight(object sender, EventArgs e)
         {
-            this.SendToggleCommand(false);
-            this.ApplyButtonStyle((ButtonAdv) sender, true);
+            this.SendModeCommand(0);
+            this.ApplyButtonStyle((ButtonAdv) sender, false);
         }
 
         private void IgnoreClick(object sender, EventArgs e)
