@@ -97,6 +97,8 @@ namespace Nordeza {
             pollTimer.SynchronizingObject = this;
 
             var otherInstance = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location)).Count();
+            // Mono names another mono-run program's process after the runtime (and gives its modules the runtime's path): count those that have this program's file mapped.
+            otherInstance += Process.GetProcessesByName("mono-sgen").Count(p => File.ReadAllText("/proc/" + p.Id + "/maps").Contains(Assembly.GetExecutingAssembly().Location));
 
             if (otherInstance > 1) {
                 var result = MessageBox.Show(StringTable.Get(44955), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Error);
