@@ -434,6 +434,7 @@ namespace Nordeza
             trayMenu.Items.AddRange(new ToolStripItem[] { trayShowItem, trayExitItem, new ToolStripSeparator(), trayQuitItem });
 
             trayIcon = new NotifyIcon(components);
+            components.Add(trayIcon); // Mono's NotifyIcon(IContainer) leaves it out: disposed with the window, not at exit by its finalizer
             trayIcon.Icon = SystemIcons.Application;
             trayIcon.Text = "Nordeza";
             trayIcon.MouseClick += new MouseEventHandler(notifyIcon_MouseClick);
