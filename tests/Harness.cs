@@ -126,7 +126,6 @@ namespace Nordeza.Tests
             finally
             {
                 timer.Stop();
-                timer.Dispose();
             }
             return seen;
         }
