@@ -51,18 +51,6 @@ namespace Nordeza
             ResumeLayout(false);
         }
 
-        /// <summary>The message shown.</summary>
-        public Label MessageLabel
-        {
-            get { return messageLabel; }
-        }
-
-        /// <summary>The button that closes the dialog.</summary>
-        public Button OkButton
-        {
-            get { return okButton; }
-        }
-
         private void OnOkClick(object sender, EventArgs e)
         {
             DialogResult = DialogResult.OK;

@@ -56,8 +56,6 @@ namespace Nordeza.Tests
 
         public T Get<T>(string field) { return (T)typeof(frmMain).GetField(field, Members).GetValue(Form); }
 
-        public void Set(string field, object value) { typeof(frmMain).GetField(field, Members).SetValue(Form, value); }
-
         public string Log { get { return File.Exists("keyboard.log") ? File.ReadAllText("keyboard.log") : ""; } }
 
         public void ClearLog() { File.Delete("keyboard.log"); }

@@ -7,8 +7,8 @@ namespace Nordeza.Controls
 {
     /// <summary>
     /// The lighting panel's palette: twelve hues in five shades (row 2 holds the pure hues, pure red first) and a row
-    /// of greys. Clicking a cell makes its colour <see cref="SelectedColor"/>, raises <see cref="ColorSelected"/> and,
-    /// with <see cref="HideOnSelect"/>, hides the palette again; the cross in the title strip hides it unchanged.
+    /// of greys. Clicking a cell makes its colour <see cref="SelectedColor"/>, raises <see cref="ColorSelected"/> and
+    /// hides the palette again; the cross in the title strip hides it unchanged.
     /// </summary>
     public class ColorPickerControl : UserControl
     {
@@ -32,7 +32,6 @@ namespace Nordeza.Controls
             BackColor = Color.FromArgb(40, 40, 40);
             ForeColor = Color.White;
             Size = new Size(290, 128);
-            HideOnSelect = true;
             for (int row = 0; row < Rows; row++)
                 for (int col = 0; col < Columns; col++)
                     palette.Add(MakeColor(col, row));
@@ -45,17 +44,7 @@ namespace Nordeza.Controls
             set { selectedColor = value; Invalidate(); }
         }
 
-        /// <summary>Whether choosing a colour hides the palette (true by default).</summary>
-        public bool HideOnSelect { get; set; }
-
-        /// <summary>The colours offered, row by row (index = row * 12 + column).</summary>
-        public IList<Color> Palette
-        {
-            get { return palette.AsReadOnly(); }
-        }
-
-        /// <summary>Where the cell of palette index <paramref name="index"/> shows, in this control's coordinates.</summary>
-        public Rectangle GetCellRectangle(int index)
+        private Rectangle GetCellRectangle(int index)
         {
             int w = Math.Max(1, ClientSize.Width / Columns);
             int h = Math.Max(1, (ClientSize.Height - TitleHeight) / Rows);
@@ -69,8 +58,7 @@ namespace Nordeza.Controls
             EventHandler handler = ColorSelected;
             if (handler != null)
                 handler(this, EventArgs.Empty);
-            if (HideOnSelect)
-                Visible = false;
+            Visible = false;
         }
 
         private Rectangle CloseBox
