@@ -290,6 +290,7 @@ namespace Nordeza
                     eventGrid.RowCount = 0;
                     SaveMacroToDevice(macroList);
                     newProfileButton.Enabled = false;
+                    refreshButton.Enabled = false;
 
                 }
 

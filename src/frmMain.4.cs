@@ -245,6 +245,7 @@ namespace Nordeza
                     hotkeyTextBox.Text = ((Shared.profile)this.languageComboBox.SelectedItem).name;
                     showTooltipsCheckBox.Checked = currentProfile.isLinked == 1 ? true : false;
                     fontNameTextBox.Text = currentProfile.linkedProgram;
+                    startWithWindowsCheckBox.Checked = currentProfile.startMenuEnabled == 1 ? true : false;
 
                     if (currentProfile.gameModeEnabled == 1)
                     {

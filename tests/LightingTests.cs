@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using App.Resources;
 using Nordeza.Controls;
 using Nordeza.Shared;
 using Syncfusion.Windows.Forms;
@@ -31,6 +32,11 @@ namespace Nordeza.Tests
                 app.Find<ButtonAdv>("modeOffButton").PerformClick();
                 Assert.False(app.Get<ButtonAdv>("ButtonOne").Enabled);
                 Assert.Contains("cmd 8 close write, apply mode/slot 1 ", app.Log);
+                foreach (string mode in new[] { "modeStaticButton", "modeWaveButton", "modeBreatheButton", "modeRainButton" })
+                    app.Find<ButtonAdv>(mode).PerformClick();
+                Color red = ((Bitmap)ImageResources.buttonRedGradient26).GetPixel(0, 0);
+                Assert.Equal(new[] { "modeRainButton" }, app.Get<Panel>("mainPanel").Controls.OfType<ButtonAdv>()
+                    .Where(b => b.Name.StartsWith("mode") && ((Bitmap)b.BackgroundImage).GetPixel(0, 0) == red).Select(b => b.Name));
             }
         }
 

@@ -161,6 +161,8 @@ namespace Nordeza.Tests
                 Assert.Empty(app.Get<ComboBoxAdv>("speedComboBox").Items);
                 Assert.Contains("cmd 17 announce macro 0", app.Log);
                 Assert.Matches(@"OUT 00( 00){64} \| macro 0 report 1/3", app.Log);
+                app.Get<ButtonAdv>("refreshButton").PerformClick();
+                Assert.False(app.Get<ButtonAdv>("refreshButton").Enabled);
             }
         }
 

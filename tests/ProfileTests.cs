@@ -11,13 +11,14 @@ namespace Nordeza.Tests
 {
     public class ProfileTests
     {
-        internal static void NewProfile(App app, string name, bool linked = false, string program = "", bool gameMode = false)
+        internal static void NewProfile(App app, string name, bool linked = false, string program = "", bool gameMode = false, bool startMenu = false)
         {
             Dialogs.Answer(DialogResult.OK, () => app.Click("OnNewProfileClicked"));
             app.Get<TextBoxExt>("hotkeyTextBox").Text = name;
             app.Get<CheckBoxAdv>("showTooltipsCheckBox").Checked = linked;
             app.Get<TextBoxExt>("fontNameTextBox").Text = program;
             app.Get<CheckBoxAdv>("startMinimizedCheckBox").Checked = gameMode;
+            app.Get<CheckBoxAdv>("startWithWindowsCheckBox").Checked = startMenu;
             Dialogs.Answer(DialogResult.OK, () => app.Click("OnSaveClicked"));
         }
 
@@ -63,18 +64,20 @@ namespace Nordeza.Tests
             using (var app = new App())
             {
                 NewProfile(app, "Work", true, "xterm");
-                NewProfile(app, "Play", gameMode: true);
+                NewProfile(app, "Play", gameMode: true, startMenu: true);
                 app.ClearLog();
                 Choose(app, "Work");
                 Assert.Equal("Work", app.Get<TextBoxExt>("hotkeyTextBox").Text);
                 Assert.True(app.Get<CheckBoxAdv>("showTooltipsCheckBox").Checked);
                 Assert.Equal("xterm", app.Get<TextBoxExt>("fontNameTextBox").Text);
                 Assert.False(app.Get<CheckBoxAdv>("startMinimizedCheckBox").Checked);
+                Assert.False(app.Get<CheckBoxAdv>("startWithWindowsCheckBox").Checked);
                 Assert.Contains("cmd 20 set colour slot 6 r=255 g=0 b=255", app.Log);
                 Assert.Contains("cmd 13 announce key blocks", app.Log);
                 Choose(app, "Play");
                 Assert.Equal(3, app.Get<profile>("currentProfile").serial);
                 Assert.True(app.Get<CheckBoxAdv>("startMinimizedCheckBox").Checked);
+                Assert.True(app.Get<CheckBoxAdv>("startWithWindowsCheckBox").Checked);
             }
         }
 

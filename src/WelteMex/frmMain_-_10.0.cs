@@ -217,10 +217,12 @@ namespace Nordeza
             ButtonAdv button = (ButtonAdv) sender;
             if (this.activeButton != button)
             {
-                button.BackColor = this.HighlightColor;
+                button.BackgroundImage =
+                    ImageResources.buttonRedGradient26;
                 if (this.activeButton != null)
                 {
-                    this.activeButton.BackColor = Color.Red;
+                    this.activeButton.BackgroundImage =
+                        ImageResources.buttonBlackGradient26;
                 }
                 this.activeButton = button;
             }
@@ -244,10 +246,12 @@ namespace Nordeza
             ButtonAdv button = (ButtonAdv) sender;
             if (this.activeButton != button)
             {
-                button.BackColor = this.HighlightColor;
+                button.BackgroundImage =
+                    ImageResources.buttonRedGradient26;
                 if (this.activeButton != null)
                 {
-                    this.activeButton.BackColor = Color.Red;
+                    this.activeButton.BackgroundImage =
+                        ImageResources.buttonBlackGradient26;
                 }
                 this.activeButton = button;
             }
