@@ -410,13 +410,13 @@ namespace Nordeza
                 // if we have a valid macro loaded
                 if (Operations.CurrentTable != null)
                 {
-                    Operations.IsSuspended = true;
                     ResetEditorFields();
 
                     pressKey keyFound = FindKeyByName(Operations.CurrentTable.winKeyName);
 
                     if (keyFound != null)
                     {
+                        Operations.IsSuspended = true;
                         PressedKeys.Remove(keyFound);
 
                         byte[] KeyPacket = Operations.GetTableBlock(Operations.CurrentTable);
@@ -430,6 +430,7 @@ namespace Nordeza
 
                         if (keyFound.macroType == macroType.advancedProgram || keyFound.macroType == macroType.advancedFile || keyFound.macroType == macroType.advancedfolder || keyFound.macroType == macroType.advancedSound) // program type of macro
                         {
+                            DeleteMacro(keyFound.advancedMacro);
                             scrollEventsCheckBox.Checked = keyboardEventsCheckBox.Checked = mouseEventsCheckBox.Checked = moveEventsCheckBox.Checked = false;
                             repeatTextBox.Text = StringTable.Get(33020);
                             delayMaxTextBox.Text = StringTable.Get(33020);

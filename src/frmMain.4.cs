@@ -135,6 +135,7 @@ namespace Nordeza
                 RefreshProfileList(currentProfile.name);
                 isBusy = false;
                 Operations.Blocks.Clear();
+                RunCycle();
                 PressedKeys.Clear();
                 rioMacroLists.Clear();
                 ResetButtonColors();

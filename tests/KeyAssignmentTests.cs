@@ -10,10 +10,10 @@ namespace Nordeza.Tests
 {
     public class KeyAssignmentTests
     {
-        const int A = 8, CapsLock = 2, F1 = 17, G = 26;
+        const int A = 8, CapsLock = 2, F1 = 17, G = 26, S = 14, Z = 7;
 
         // The slot of the key at keyBlockPos in the last key blocks the keyboard was sent (after "cmd 13").
-        static string SentSlot(App app, int keyBlockPos)
+        internal static string SentSlot(App app, int keyBlockPos)
         {
             string[] lines = app.Log.Split('\n');
             int announce = System.Array.FindLastIndex(lines, l => l.Contains("cmd 13 announce key blocks"));
@@ -82,13 +82,59 @@ namespace Nordeza.Tests
         }
 
         [Fact]
+        public void ApplyRightAfterSavingANewProfileSendsAndStoresTheRemapUnderIt()
+        {
+            using (var app = new App())
+            {
+                ProfileTests.NewProfile(app, "Fresh");
+                Assign(app, A, 1, () => { app.Call("StartSingleRemap", null, null); Press(app, Keys.B); });
+                Assert.Equal("00 00 05 00", SentSlot(app, A));
+                Assert.Equal(new byte[] { 0, 0, 5, 0 }, ((byte[])app.Query("SELECT macro0 FROM profiles WHERE fwId = 2").Single()[0]).Skip(33).Take(4));
+            }
+        }
+
+        [Fact]
+        public void ApplyOrChoosingAnotherKeyEndsTheKeyRecording()
+        {
+            using (var app = new App())
+            {
+                var typed = new KeyEventArgs(Keys.O);
+                Assign(app, CapsLock, 2, () => { app.Call("StartRecordingClick", null, null); Press(app, Keys.ControlKey, Keys.B); });
+                app.Call("frmMain_KeyDown", null, typed);
+                Assert.False(typed.Handled);
+                app.Call("StartRecordingClick", null, null);
+                app.Key(A).PerformClick();
+                app.Call("frmMain_KeyDown", null, typed);
+                Assert.False(typed.Handled);
+                Assert.Equal("", app.Get<TextBox>("PrimaryTextBox").Text);
+            }
+        }
+
+        [Fact]
+        public void ASecondRemapOfAKeyReplacesTheFirst()
+        {
+            using (var app = new App())
+            {
+                Assign(app, Z, 2, () => { app.Call("StartRecordingClick", null, null); Press(app, Keys.ControlKey, Keys.B); });
+                Assign(app, Z, 1, () => { app.Call("StartSingleRemap", null, null); Press(app, Keys.N); });
+                Assert.Single(app.Get<List<pressKey>>("PressedKeys"), k => k.RIOKey.keyBlockPos == Z);
+                app.Key(Z).PerformClick();
+                Assert.Equal(1, app.Get<TabControlAdv>("optionsTabControl").SelectedIndex);
+                Assert.Equal("N", app.Get<TextBox>("SecondaryTextBox").Text);
+            }
+        }
+
+        [Fact]
         public void ResettingAKeyNeedsAChoiceThenSendsItsDefaultBytes()
         {
             using (var app = new App())
             {
                 Assert.Contains(Dialogs.Answer(DialogResult.OK, () => app.Get<ButtonAdv>("helpButton").PerformClick()).Concat(
                     Dialogs.Answer(DialogResult.OK, () => app.Call("RunSelectedMacro", null, null))), s => s.Contains("Please select the key you want to reset"));
+                app.Key(S).PerformClick();
+                app.Get<ButtonAdv>("helpButton").PerformClick();
                 Assign(app, A, 1, () => { app.Call("StartSingleRemap", null, null); Press(app, Keys.B); });
+                Assert.Equal("00 00 05 00", SentSlot(app, A));
                 app.Key(A).PerformClick();
                 app.ClearLog();
                 app.Get<ButtonAdv>("helpButton").PerformClick();

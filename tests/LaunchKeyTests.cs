@@ -67,17 +67,40 @@ namespace Nordeza.Tests
         }
 
         [Fact]
-        public void UntickingAndApplyingKeepsThePathButTurnsTheLaunchOff()
+        public void UntickingAndApplyingAfterARestartKeepsThePathButGivesTheKeyItsOwnCode()
         {
+            string dir, script;
             using (var app = new App())
             {
-                string script = Path.Combine(app.Dir, "hello.sh");
+                dir = app.Dir;
+                script = Path.Combine(app.Dir, "hello.sh");
                 Launch(app, F9, "ToggleFileOption", "delayMaxTextBox", script);
+            }
+            using (var app = new App(dir: dir))
+            {
                 app.Key(F9).PerformClick();
                 app.Call("ToggleFileOption", null, null);
                 app.Get<ButtonAdv>("browseFileButton").PerformClick();
                 Assert.Equal(new object[] { false, script }, app.Query("SELECT SELECTED, EXE_FILE_NAME FROM MACRO_ADVANCED").Single());
                 Assert.False(app.Get<List<pressKey>>("PressedKeys").Single(k => k.RIOKey.winKeyName == "F9").advancedMacro.selected);
+                Assert.Equal("00 00 42 00", KeyAssignmentTests.SentSlot(app, F9));
+            }
+        }
+
+        [Fact]
+        public void ResettingAKeyOrAllKeysForgetsTheirLaunches()
+        {
+            using (var app = new App())
+            {
+                Launch(app, F9, "ToggleFileOption", "delayMaxTextBox", "/bin/true");
+                Launch(app, F10, "ToggleSoundOption", "searchTextBox", app.Dir);
+                app.Key(F10).PerformClick();
+                app.Get<ButtonAdv>("helpButton").PerformClick();
+                Assert.Equal("F9", app.Query("SELECT KEY_EVENT FROM MACRO_ADVANCED").Single()[0]);
+                app.Call("OnResetClicked", null, null);
+                Assert.Empty(app.Query("SELECT * FROM MACRO_ADVANCED"));
+                ProfileTests.Choose(app, "Default");
+                Assert.DoesNotContain(app.Get<List<pressKey>>("PressedKeys"), k => k.advancedMacro != null);
             }
         }
 

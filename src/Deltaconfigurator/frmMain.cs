@@ -248,6 +248,7 @@ namespace Nordeza
             speedComboBox.Text = "";
             speedComboBox.SelectedText = "";
             speedComboBox.SelectedIndex = -1;
+            isWaitingForInput = false;
         }
 
         private void OnKeyButtonClick(object sender, EventArgs e)

@@ -231,6 +231,7 @@ namespace Nordeza
 
         private void cfee4d29445b02ff1796f338197b1d66d()
         {
+            isWaitingForInput = false;
             switch (optionsTabControl.SelectedIndex)
             {
                 case 0:

@@ -358,6 +358,10 @@ namespace Nordeza
             this.ClearSelectedSwatch();
             this.ResetButtonColors();
             this.ClearAllInputs();
+            foreach (macroAdvanced advanced in this.GetMacrosByProfile(this.currentProfile.serial))
+            {
+                this.DeleteMacro(advanced);
+            }
             this.PressedKeys.Clear();
         }
 

@@ -53,6 +53,7 @@ namespace Nordeza
 
             PK.macroTextValue = macro;
 
+            PressedKeys.Remove(FindKeyById(selectedIndex2));
             PressedKeys.Add(PK);
 
             SendRioKeys();
@@ -156,6 +157,7 @@ namespace Nordeza
             }
             else if (existing != null && existing.keyEvent != null)
             {
+                Operations.IsSuspended = true;
                 if (!scrollEventsCheckBox.Checked && repeatTextBox.Text.Trim() != "")
                 {
                     currentAdvancedMacro.macroType = macroType.advancedSound;
