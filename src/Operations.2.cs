@@ -402,7 +402,7 @@ namespace Nordeza
                         bool isChanged = true;
                         if (keyEntry.multiCode)
                         {
-                            if (block[offset] != keyEntry.byte1 && block[offset + 1] != keyEntry.byte2 && block[offset + 2] != keyEntry.byte3 || block[offset + 3] != keyEntry.byte4)
+                            if (block[offset] != keyEntry.byte1 || block[offset + 1] != keyEntry.byte2 || block[offset + 2] != keyEntry.byte3 || block[offset + 3] != keyEntry.byte4)
                             {
                                 isChanged = true;
                             }

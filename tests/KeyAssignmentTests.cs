@@ -10,7 +10,7 @@ namespace Nordeza.Tests
 {
     public class KeyAssignmentTests
     {
-        const int A = 8, CapsLock = 2, F1 = 17, G = 26, S = 14, Z = 7;
+        const int A = 8, CapsLock = 2, F1 = 17, G = 26, S = 14, Z = 7, RShift = 67;
 
         // The slot of the key at keyBlockPos in the last key blocks the keyboard was sent (after "cmd 13").
         internal static string SentSlot(App app, int keyBlockPos)
@@ -60,6 +60,9 @@ namespace Nordeza.Tests
                 Assign(app, CapsLock, 2, () => { app.Call("StartRecordingClick", null, null); Press(app, Keys.ControlKey, Keys.ShiftKey, Keys.T); });
                 Assert.Equal("ControlKey + ShiftKey + T", app.Get<TextBox>("PrimaryTextBox").Text);
                 Assert.Equal("00 E0 E1 17", SentSlot(app, CapsLock));
+                // R Shift's own bytes are 00 00 E1 1E: a combination that keeps two of them is still a remap.
+                Assign(app, RShift, 2, () => { app.Call("StartRecordingClick", null, null); Press(app, Keys.ControlKey, Keys.ShiftKey, Keys.D1); });
+                Assert.Equal("00 E0 E1 1E", SentSlot(app, RShift));
                 Assign(app, F1, 3, () => { app.Call("ShowPauseMessageClick", null, null); app.Get<ComboBoxAdv>("modeComboBox").Text = "Volume up"; });
                 Assert.Equal("03 00 E9 00", SentSlot(app, F1));
                 var macros = app.Get<List<rioMacroList>>("rioMacroLists");
@@ -70,12 +73,14 @@ namespace Nordeza.Tests
                 Assert.Equal(app.Get<System.Drawing.Color>("maroonColor"), app.Key(CapsLock).BackColor);
 
                 ProfileTests.Choose(app, "Default");
-                foreach (int key in new[] { A, CapsLock, F1, G })
+                foreach (int key in new[] { A, CapsLock, F1, G, RShift })
                     Assert.Equal(app.Get<System.Drawing.Color>("maroonColor"), app.Key(key).BackColor);
                 app.Key(A).PerformClick();
                 Assert.Equal("B", app.Get<TextBox>("SecondaryTextBox").Text);
                 app.Key(CapsLock).PerformClick();
                 Assert.Equal("ControlKey + ShiftKey + T", app.Get<TextBox>("PrimaryTextBox").Text);
+                app.Key(RShift).PerformClick();
+                Assert.Equal("ControlKey + ShiftKey + D1", app.Get<TextBox>("PrimaryTextBox").Text);
                 app.Key(F1).PerformClick();
                 Assert.Equal(3, app.Get<TabControlAdv>("optionsTabControl").SelectedIndex);
             }
