@@ -102,22 +102,22 @@ namespace Nordeza
 								_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[selectedIndex - 1], cancelSource);
 								break;
 							case 2:
-								for (int i = 0; i < 3; i++)
+								for (int i = 0; i < 3 && (i == 0 || _isOk); i++)
 									_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, pendingChunks[i], cancelSource);
 								break;
 							case 3:
 								_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.LoadBlock(Operations.GetBuffer, selectedIndex - 1, false, false), cancelSource);
 								break;
 							case 4:
-								for (int i = 0; i < 8; i++)
+								for (int i = 0; i < 8 && (i == 0 || _isOk); i++)
 									_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, pendingChunks[i], cancelSource);
 								break;
 							case 5:
-								for (int i = 0; i < 8; i++)
+								for (int i = 0; i < 8 && (i == 0 || _isOk); i++)
 									_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.Blocks[i], cancelSource);
 								break;
 							case 6:
-								for (int i = 0; i < 8; i++)
+								for (int i = 0; i < 8 && (i == 0 || _isOk); i++)
 									_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.ConfigReports[i], cancelSource);
 								break;
 						}
@@ -165,6 +165,7 @@ namespace Nordeza
 			}
 			catch (Exception)
 			{
+					Operations.IsCommunicating = false;
 					throw;
 			}
 

@@ -103,7 +103,7 @@ namespace Nordeza
 
                     if (success && selectedIndex > 0 && selectedIndex <= slotCount)
                     {
-                        Task<bool> asyncReturnValue = retry(DelayMs, RetryCount);
+                        success = await retry(DelayMs, RetryCount);
                     }
                     else
                     {

@@ -10,6 +10,7 @@ namespace Nordeza
     {
         private async void ReadDeviceReports(int bufferSize, int mode, int resultAction)
         {
+            CancellationTokenSource timeoutSource = new CancellationTokenSource();
             try
             {
                 if (!Operations.DeviceHandleObtained)
@@ -20,7 +21,6 @@ namespace Nordeza
                 byte[] buffer = new byte[bufferSize];
                 Operations.IsCommunicating = true;
                 Action onTimeout = new Action(CloseForSend);
-                CancellationTokenSource timeoutSource = new CancellationTokenSource();
                 timeoutSource.CancelAfter(36000);
                 timeoutSource.Token.Register(onTimeout);
                 bool succeeded = false;
@@ -115,8 +115,12 @@ namespace Nordeza
                     Operations.CloseCommunications(ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Operations.LogError(Name, ex);
+                timeoutSource.Dispose();
+                Operations.IsCommunicating = false;
+                Operations.CloseCommunications(ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained);
             }
         }
     }

@@ -79,12 +79,14 @@ namespace Nordeza
             }
             catch (Exception)
             {
+                throw;
             }
         }
         #endregion
 
-        internal static void ExecuteExchange(SetupApiMethods channel, HidDevice driver, SafeFileHandle hidHandle, FileStream deviceStream, bool deviceHandleObtained, SendOrGet properGetSend, bool isCommunicating)
+        internal static byte[] ExecuteExchange(SetupApiMethods channel, HidDevice driver, SafeFileHandle hidHandle, FileStream deviceStream, bool deviceHandleObtained, SendOrGet properGetSend, bool isCommunicating)
         {
+            byte[] response = null;
             try
             {
                 if (!deviceHandleObtained)
@@ -100,7 +102,7 @@ namespace Nordeza
                             properGetSend = SendOrGet.Get;          // Now a Get
                             break;
                         case SendOrGet.Get:
-                            ReceiveData(channel, deviceHandleObtained, driver, hidHandle, deviceStream, isCommunicating, 8);          // Receive Response
+                            response = ReceiveData(channel, deviceHandleObtained, driver, hidHandle, deviceStream, isCommunicating, 8);          // Receive Response
                             properGetSend = SendOrGet.Send;            // Now a Send
                             break;
                     }
@@ -110,6 +112,7 @@ namespace Nordeza
             {
                 throw;
             }
+            return response;
         }
 
         internal static void FinishOperation(bool isCommunicating, SafeFileHandle hidHandle, HidDevice driver, int bufferCount)

@@ -113,7 +113,7 @@ namespace Nordeza
                                 blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[selectedIndex - 1], cts);
                                 break;
                             case 2:
-                                for (int intIndex = 0; intIndex < 3; intIndex++)
+                                for (int intIndex = 0; intIndex < 3 && (intIndex == 0 || blnResponse); intIndex++)
                                 {
                                     blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, lstBuffer[intIndex], cts);
                                 }
@@ -122,13 +122,13 @@ namespace Nordeza
                                 blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.LoadBlock(Operations.GetBuffer, selectedIndex - 1, false, false), cts);
                                 break;
                             case 4:
-                                for (int intIndex = 0; intIndex < 8; intIndex++)
+                                for (int intIndex = 0; intIndex < 8 && (intIndex == 0 || blnResponse); intIndex++)
                                 {
                                     blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, lstBuffer[intIndex], cts);
                                 }
                                 break;
                             case 5:
-                                for (int intIndex = 0; intIndex < 8; intIndex++)
+                                for (int intIndex = 0; intIndex < 8 && (intIndex == 0 || blnResponse); intIndex++)
                                 {
                                     blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.Blocks[intIndex], cts);
                                 }
@@ -189,6 +189,8 @@ namespace Nordeza
             }
             catch (Exception ex)
             {
+                // operation no longer in progress
+                Operations.IsCommunicating = false;
                 throw;
             }
 
