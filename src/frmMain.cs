@@ -1,452 +1,449 @@
-namespace Nordeza
-{
-    using Nordeza.Shared;
-    using System;
-    using System.Collections.Generic;
-    using System.Data;
-    using System.Data.SQLite;
-    using System.Windows.Forms;
+#region
 
-    public partial class frmMain : Form
-    {
-        #region DAL
+using App.Resources;
 
-        private macroAdvanced GetMacro(int profileID, string keyEvent)
-        {
-            macroAdvanced macro = new macroAdvanced();
+using Nordeza.Shared;
 
-            try
-            {
-                if (database.State == ConnectionState.Closed)
-                {
-                    database.Open();
-                }
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Data.SQLite;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Management;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
 
-                SQLiteCommand sqlCommand = new SQLiteCommand();
-                sqlCommand.Connection = database;
-                sqlCommand.CommandText = @"SELECT * FROM MACRO_ADVANCED WHERE PROFILE_ID = @profileID AND KEY_EVENT = @keyEvent";
-                sqlCommand.Parameters.Add(new SQLiteParameter("@profileID", profileID));
-                sqlCommand.Parameters.Add(new SQLiteParameter("@keyEvent", keyEvent));
+#endregion
 
-                SQLiteDataReader resultReader = sqlCommand.ExecuteReader();
-                if (resultReader.HasRows)
-                {
-                    resultReader.Read();
-                    macro = new macroAdvanced();
-                    macro.profileID = int.Parse(resultReader["PROFILE_ID"].ToString());
-                    macro.macroType = (macroType)int.Parse(resultReader["MACRO_TYPE"].ToString());
-                    macro.keyEvent = resultReader["KEY_EVENT"].ToString();
-                    macro.selected = (bool)resultReader["SELECTED"];
-                    macro.exeFileName = resultReader["EXE_FILE_NAME"].ToString();
-                }
+namespace Nordeza {
+    public partial class frmMain : Form {
+        #region Variables
 
-                resultReader.Close();
+        private frmBlock blockForm = new frmBlock();
+        private bool autoSwitchEnabled = true;
+        private byte channelIndex = 4;
+        private byte channelMode = 50;
+        private Color accentColor = Color.FromArgb(34, 144, 202);
+        private Color DefaultButtonColor = Color.FromArgb(255, 64, 64, 64);
+        private Color maroonColor = Color.FromArgb(255, 162, 0, 0);
+        private Color brightRedColor = Color.FromArgb(255, 255, 0, 0);
+        private Color silverGrayColor = Color.FromArgb(255, 123, 123, 123);
+        private Color HighlightColor = Color.FromArgb(255, 179, 126, 0);
+        private Color redColor = Color.Red;
+        private Color orangeColor = Color.FromArgb(255, 255, 128, 0);
+        private Color yellowColor = Color.Yellow;
+        private Color limeColor = Color.Lime;
+        private Color aquaColor = Color.Aqua;
+        private Color blueColor = Color.Blue;
+        private Color fuchsiaColor = Color.Fuchsia;
+        private bool autoRefresh = true;
+        private System.Timers.Timer refreshTimer = new System.Timers.Timer();
+        private System.Timers.Timer pollTimer = new System.Timers.Timer();
+        private byte[] serialBuffer = new byte[65];
+        private byte[] macroBuffer = new byte[513];
+        private byte[] headerBuffer = new byte[9];
+        private int ValueA = 255;
+        private int ValueB = 255;
+        private int ValueC = 255;
+        private int slotCount = 8;
+        private int selectedIndex2 = -1;
+        private bool isAcknowledged = true;
+        private string CurrentCode = "";
+
+        private ImageList keyImages = new ImageList();
+        private List<macroAdvanced> advancedMacros = new List<macroAdvanced>();
+
+        private macroAdvanced currentAdvancedMacro = new macroAdvanced();
+        private string selectedMacroName = "";
+        private BindingSource keyBindings = new BindingSource();
+        private BindingSource macroBindings = new BindingSource();
+        private BindingSource colorBindings = new BindingSource();
+        private List<pressKey> PressedKeys = new List<pressKey>();
+        private List<pressKey> extraKeys = new List<pressKey>();
+        private int keyIndex = -1;
+        private int macroIndex = -1;
+        private List<pressKey> RecordedKeys = new List<pressKey>();
+        private List<pressKey> pendingKeys = new List<pressKey>();
+        private int pressedIndex = -1;
+        private int macroSlotIndex = -1;
+        private string lastProfileText = "";
+        private string lastSerialText = "";
+        private string lastMessage = "";
+        private Stopwatch elapsedTimer = new Stopwatch();
+        private List<pressMacroKey> macroKeys = new List<pressMacroKey>();
+        private List<rioMacroList> rioMacroLists = new List<rioMacroList>();
+        private List<keyboardColor> keyboardColors = new List<keyboardColor>();
+        #endregion
+
+        #region Constructor
+
+        // Main form constructor
+        public frmMain() {
+            InitializeComponent();
+            initWorker.DoWork += BackgroundWorker1_DoWork;
+            initWorker.RunWorkerAsync();
+            uiContext = SynchronizationContext.Current;
+
+            refreshTimer.Interval = 120000;
+            refreshTimer.SynchronizingObject = this;
+
+            pollTimer.Interval = 3000;
+            pollTimer.SynchronizingObject = this;
+
+            var otherInstance = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location)).Count();
+            // Mono names another mono-run program's process after the runtime (and gives its modules the runtime's path): count those that have this program's file mapped.
+            otherInstance += Process.GetProcessesByName("mono-sgen").Count(p => File.ReadAllText("/proc/" + p.Id + "/maps").Contains(Assembly.GetExecutingAssembly().Location));
+
+            if (otherInstance > 1) {
+                var result = MessageBox.Show(StringTable.Get(44955), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                Process.GetCurrentProcess().Kill();
             }
-            catch (Exception ex)
-            {
 
-            }
-
-            return macro;
+            emptyStateLabel.Text = StringTable.Get(45080) + Assembly.GetExecutingAssembly().GetName().Version;
+            CheckAppSettings();
+            setForm(true);
         }
 
-        private List<macroAdvanced> GetMacrosByProfile(int profileID)
-        {
-            List<macroAdvanced> _macros = new List<macroAdvanced>();
+        #endregion
 
-            try
-            {
-                if (database.State == ConnectionState.Closed)
-                {
-                    database.Open();
-                }
+        #region System
 
-                SQLiteCommand sqlCommand = new SQLiteCommand();
-                sqlCommand.Connection = database;
-                sqlCommand.CommandText = @"SELECT * FROM MACRO_ADVANCED WHERE PROFILE_ID = @profileID";
-                sqlCommand.Parameters.Add(new SQLiteParameter("@profileID", profileID));
-
-                SQLiteDataReader resultReader = sqlCommand.ExecuteReader();
-                if (resultReader.HasRows)
-                {
-                    while (resultReader.Read())
-                    {
-                        macroAdvanced macro = new macroAdvanced();
-                        macro.profileID = int.Parse(resultReader["PROFILE_ID"].ToString());
-                        macro.macroType = (macroType)int.Parse(resultReader["MACRO_TYPE"].ToString());
-                        macro.keyEvent = resultReader["KEY_EVENT"].ToString();
-                        macro.selected = (bool)resultReader["SELECTED"];
-                        macro.exeFileName = resultReader["EXE_FILE_NAME"].ToString();
-
-                        _macros.Add(macro);
+        private string GetWmiProperty(int id) {
+            using (var searcher = new ManagementObjectSearcher(StringTable.Get(337) + id)) {
+                using (var results = searcher.Get()) {
+                    var item = results.Cast<ManagementObject>().FirstOrDefault();
+                    if (item != null) {
+                        return (string)item[StringTable.Get(491)];
                     }
                 }
-
-                resultReader.Close();
             }
-            catch (Exception ex)
-            {
 
-            }
-            return _macros;
+            return null;
         }
 
-        private int SaveMacro(bool isNew, macroAdvanced macroAdvanced)
-        {
-            if (database.State == ConnectionState.Closed)
-            {
-                database.Open();
-            }
-
-            SQLiteCommand sqlCommand = new SQLiteCommand();
-            sqlCommand.Connection = database;
-            int lastMacroID = -1;
-            if (isNew)
-            {
-                sqlCommand.CommandText = @"INSERT INTO MACRO_ADVANCED (PROFILE_ID, MACRO_TYPE, KEY_EVENT, SELECTED, EXE_FILE_NAME) VALUES (@profileID, @macroType, @keyEvent, @selected, @exeFileName)";
-            }
-            else
-            {
-                sqlCommand.CommandText = @"UPDATE MACRO_ADVANCED SET MACRO_TYPE = @macroType, SELECTED = @selected, EXE_FILE_NAME = @exeFileName WHERE PROFILE_ID = @profileID AND KEY_EVENT = @keyEvent;";
-            }
-            sqlCommand.Parameters.Add(new SQLiteParameter("@profileID", macroAdvanced.profileID));
-            sqlCommand.Parameters.Add(new SQLiteParameter("@macroType", macroAdvanced.macroType));
-            sqlCommand.Parameters.Add(new SQLiteParameter("@keyEvent", macroAdvanced.keyEvent));
-            sqlCommand.Parameters.Add(new SQLiteParameter("@selected", macroAdvanced.selected));
-            sqlCommand.Parameters.Add(new SQLiteParameter("@exeFileName", macroAdvanced.exeFileName));
-
-            int rowsAffected = sqlCommand.ExecuteNonQuery();
-
-            if (isNew)
-            {
-                sqlCommand.CommandText = @"select last_insert_rowid();";
-                lastMacroID = Convert.ToInt32(sqlCommand.ExecuteScalar());
-            }
-            return lastMacroID;
+        private bool IsProcessRunning(string processName) {
+            var filter = new ProcessNameFilter { ProcessName = processName };
+            return Process.GetProcesses().Any(filter.MatchesProcessName);
         }
 
-        private bool DeleteMacro(macroAdvanced macroAdvanced)
-        {
-            int rowsAffected = 0;
-            try
-            {
-                if (database.State == ConnectionState.Closed)
-                {
-                    database.Open();
-                }
+        private void CloseAfterDelay() {
+            Text = StringTable.Get(500);
 
-                SQLiteCommand sqlCommand = new SQLiteCommand();
-                sqlCommand.Connection = database;
-                sqlCommand.CommandText = @"DELETE FROM MACRO_ADVANCED WHERE PROFILE_ID = @profileID AND KEY_EVENT = @keyEvent";
-                sqlCommand.Parameters.Add(new SQLiteParameter("@profileID", macroAdvanced.profileID));
-                sqlCommand.Parameters.Add(new SQLiteParameter("@keyEvent", macroAdvanced.keyEvent));
-
-                rowsAffected = sqlCommand.ExecuteNonQuery();
-            }
-            catch (Exception ex)
-            {
-
-            }
-            if (rowsAffected > 0)
-            {
-                return true;
-            }
-
-            return false;
+            Thread.Sleep(5000);
+            Application.Exit();
         }
 
-        private bool ProfileNameExists(string profileName)
-        {
-            bool result = false;
-            try
-            {
-                if (database.State == ConnectionState.Closed)
-                {
-                    database.Open();
-                }
+        #endregion
 
-                SQLiteCommand sqlCommand = new SQLiteCommand();
-                sqlCommand.Connection = database;
-                sqlCommand.CommandText = @"SELECT * FROM PROFILE WHERE UPPER(PROFILE_NAME) = @profileName";
-                sqlCommand.Parameters.Add(new SQLiteParameter("@profileName", profileName.ToUpper()));
+        #region SysLog
 
-                SQLiteDataReader resultReader = (SQLiteDataReader)sqlCommand.ExecuteReader();
-                result = resultReader.HasRows;
+        private void SetupEventLog() {
+            eventSourceName = StringTable.Get(545);
+            eventLogName = StringTable.Get(560);
+            eventLogTarget = StringTable.Get(583);
 
-                resultReader.Close();
+            if (!EventLog.SourceExists(eventSourceName)) {
+                EventLog.CreateEventSource(eventSourceName, eventLogName);
             }
-            catch (Exception ex)
-            {
-                return false;
+        }
+
+        #endregion
+
+        #region Database
+
+        private bool CreateDatabaseSchema(SQLiteConnection con) {
+            var result = false;
+            try {
+                var strCommand = StringTable.Get(598);
+
+                DbCommand dbCommand = new SQLiteCommand(strCommand, con);
+                var intResult = dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(659);
+                dbCommand.CommandText = strCommand;
+                intResult = dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(1237);
+                dbCommand.CommandText = strCommand;
+                intResult = dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(1395);
+                dbCommand.CommandText = strCommand;
+                intResult = dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(1482);
+                dbCommand.CommandText = strCommand;
+                intResult = dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(1914);
+                dbCommand.CommandText = strCommand;
+                dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(1985);
+                dbCommand.CommandText = strCommand;
+                intResult = dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(3119);
+                dbCommand.CommandText = strCommand;
+                dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(3192);
+                dbCommand.CommandText = strCommand;
+                dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(3554);
+                dbCommand.CommandText = strCommand;
+                intResult = dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(3627);
+                dbCommand.CommandText = strCommand;
+                intResult = dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(4175);
+                dbCommand.CommandText = strCommand;
+                dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(4252);
+                dbCommand.CommandText = strCommand;
+                intResult = dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(4850);
+                dbCommand.CommandText = strCommand;
+                intResult = dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(7114);
+                dbCommand.CommandText = strCommand;
+                dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(9380);
+                dbCommand.CommandText = strCommand;
+                intResult = dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(11646);
+                dbCommand.CommandText = strCommand;
+                dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(13912);
+                dbCommand.CommandText = strCommand;
+                intResult = dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(16178);
+                dbCommand.CommandText = strCommand;
+                intResult = dbCommand.ExecuteNonQuery();
+
+                strCommand = StringTable.Get(16249);
+                dbCommand.CommandText = strCommand;
+                dbCommand.ExecuteNonQuery();
+                result = true;
+            } catch (SQLiteException) {
+                result = false;
             }
 
             return result;
         }
 
-        private int FindFreeSlot(int activeKeyboardID)
-        {
-            int result = -1;
-            int currentSerial = -1;
-            int lastSerial = -1;
-            try
-            {
-                if (database.State == ConnectionState.Closed)
-                {
+        private bool OpenDatabase() {
+            var result = false;
+            try {
+                database.ConnectionString = StringTable.Get(16877);
+                if (database.State == ConnectionState.Closed) {
                     database.Open();
                 }
 
-                SQLiteCommand sqlCommand = new SQLiteCommand();
-                sqlCommand.Connection = database;
-                sqlCommand.CommandText = sqliteSchemaAgent.sqlGetMacroIndexesByProfileID;
-
-                sqlCommand.Parameters.Add(new SQLiteParameter("@profileID", activeKeyboardID));
-                SQLiteDataReader resultReader = sqlCommand.ExecuteReader();
-                if (resultReader.HasRows)
-                {
-                    while (resultReader.Read())
-                    {
-                        currentSerial = int.Parse(resultReader["SERIAL"].ToString());
-
-                        if (lastSerial != -1 && (currentSerial - lastSerial > 1))
-                        {
-                            return (lastSerial + 1);
-                        }
-                        else
-                        {
-                            if (currentSerial != lastSerial)
-                            {
-                                lastSerial = currentSerial;
-                            }
-                        }
-                    }
-
-                    if (currentSerial < 34)
-                    {
-                        result = currentSerial + 1; //No available serial found in the middle, doing normal increment
-                    }
+                result = TableExists(StringTable.Get(17033), database);
+                if (!result) {
+                    result = CreateDatabaseSchema(database);
+                } else {
+                    if (result) result = TableExists(StringTable.Get(17048), database);
+                    if (result) result = TableExists(StringTable.Get(17089), database);
+                    if (result) result = TableExists(StringTable.Get(17114), database);
+                    if (result) result = TableExists(StringTable.Get(17141), database);
+                    if (result) result = TableExists(StringTable.Get(17172), database);
                 }
-                else
-                {
-                    result = 0;
-                }
-
-                resultReader.Close();
-            }
-            catch (Exception ex)
-            {
-
+            } catch (Exception) {
+                var result2 = MessageBox.Show(StringTable.Get(17197), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
             return result;
         }
 
-        private bool LoadProfiles()
-        {
-            bool result = false;
-            try
-            {
-                if (profiles == null)
-                {
-                    profiles = new List<profile>();
+        private bool TableExists(string sTableName, SQLiteConnection sqlCon) {
+            using (var sqlCmd = new SQLiteCommand()) {
+                sqlCmd.CommandType = CommandType.Text;
+                sqlCmd.Connection = sqlCon;
+                sqlCmd.CommandText = StringTable.Get(17345);
+
+                var param0101 = sqlCmd.Parameters.AddWithValue(StringTable.Get(17477), sTableName);
+
+                using (var sqlReader = sqlCmd.ExecuteReader()) {
+                    if (sqlReader.Read()) return true;
+                    return false;
                 }
+            }
+        }
 
-                if (database.State == ConnectionState.Closed)
-                {
-                    database.Open();
+        #endregion
+
+        #region Syndicate Events
+
+        private bool InitializeKeys() {
+            var success = false;
+            if (Operations.Blocks.Count == 8) {
+                SaveKeys();
+            }
+
+            isConnected = true;
+            IsSerialValid();
+            SendRioKeys();
+
+            return success;
+        }
+
+        private void RunCycle() {
+            if (debugLogging) Console.WriteLine(StringTable.Get(17488));
+            if (Operations.Blocks.Count == 8) {
+                if (debugLogging) Console.WriteLine(StringTable.Get(17535));
+
+                if (isDragging) {
+                    var syncStart = Changing(5, true, false);
                 }
+            } else {
+                if (Operations.Blocks.Count == 0) {
+                    Task.WaitAll(Task.Run(() => PollForegroundAsync()));
+                    isBusy = false;
+                } else {
+                    if (isConnected) {
+                        if (debugLogging) Console.WriteLine(StringTable.Get(17586));
+                        updateForGames();
+                    } else {
+                        if (debugLogging) Console.WriteLine(StringTable.Get(17637));
+                        isHidden = false;
 
-                SQLiteCommand sqlCommand = new SQLiteCommand();
-                sqlCommand.Connection = database;
-                sqlCommand.CommandText = @"SELECT * FROM PROFILE ORDER BY SERIAL ASC";
-
-                SQLiteDataReader resultReader = sqlCommand.ExecuteReader();
-                if (resultReader.HasRows)
-                {
-                    while (resultReader.Read())
-                    {
-                        profile _profile = new profile();
-                        if (resultReader["DESCRIPTION"] != null)
-                        {
-                            _profile.description = resultReader["DESCRIPTION"].ToString();
+                        if (isLoggingEnabled) {
+                            isLoggingEnabled = false;
+                            LoadProfileByName(currentProfile.name);
                         }
-                        _profile.isNew = false;
-                        _profile.status = "Inactive";
-                        _profile.serial = int.Parse(resultReader["SERIAL"].ToString());
-                        _profile.name = resultReader["PROFILE_NAME"].ToString();
-                        _profile.isLinked = resultReader["IS_LINKED"].ToString() == "" ? 0 : int.Parse(resultReader["IS_LINKED"].ToString());
-                        _profile.linkedProgram = resultReader["LINKED_PROGRAM"].ToString();
-                        _profile.gameModeEnabled = resultReader["GAME_MODE_ENABLED"].ToString() == "" ? 1 : int.Parse(resultReader["GAME_MODE_ENABLED"].ToString());
-                        _profile.startMenuEnabled = resultReader["START_MENU_ENABLED"].ToString() == "" ? 1 : int.Parse(resultReader["START_MENU_ENABLED"].ToString());
-                        profiles.Add(_profile);
                     }
-                    result = true;
                 }
-
-                resultReader.Close();
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("Unable to initialize software based on stored configuration. Try rebooting your computer", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-            }
-            return result;
-        }
-
-        private profile GetProfileByName(string profileName)
-        {
-            profile _profile = new profile();
-            try
-            {
-                if (database.State == ConnectionState.Closed)
-                {
-                    database.Open();
-                }
-
-                SQLiteCommand sqlCommand = new SQLiteCommand();
-                sqlCommand.Connection = database;
-                sqlCommand.CommandText = @"SELECT * FROM PROFILE WHERE UPPER(PROFILE_NAME) = @profileName";
-                sqlCommand.Parameters.Add(new SQLiteParameter("@profileName", profileName.ToUpper()));
-                SQLiteDataReader resultReader = sqlCommand.ExecuteReader();
-
-                if (resultReader.HasRows)
-                {
-                    resultReader.Read();
-                    _profile.isNew = false;
-                    _profile.status = "Inactive";
-                    _profile.serial = int.Parse(resultReader["SERIAL"].ToString());
-                    _profile.name = resultReader["PROFILE_NAME"].ToString();
-                    _profile.description = resultReader["DESCRIPTION"].ToString();
-                    _profile.isLinked = int.Parse(resultReader["IS_LINKED"].ToString());
-                    _profile.linkedProgram = resultReader["LINKED_PROGRAM"].ToString();
-                    _profile.gameModeEnabled = int.Parse(resultReader["GAME_MODE_ENABLED"].ToString());
-                    _profile.startMenuEnabled = int.Parse(resultReader["START_MENU_ENABLED"].ToString());
-                }
-
-                resultReader.Close();
-            }
-            catch (Exception ex)
-            {
-
-            }
-
-            return _profile;
-        }
-
-        private profile GetProfileById(int profileID)
-        {
-            profile _profile = new profile();
-            try
-            {
-
-                if (database.State == ConnectionState.Closed)
-                {
-                    database.Open();
-                }
-
-                SQLiteCommand sqlCommand = new SQLiteCommand();
-                sqlCommand.Connection = database;
-                sqlCommand.CommandText = @"SELECT * FROM PROFILE WHERE SERIAL = @profileID";
-                sqlCommand.Parameters.Add(new SQLiteParameter("@profileID", profileID));
-                SQLiteDataReader resultReader = sqlCommand.ExecuteReader();
-
-                if (resultReader.HasRows)
-                {
-                    bool read = resultReader.Read();
-                    _profile.isNew = false;
-                    _profile.status = "Inactive";
-                    _profile.serial = int.Parse(resultReader["SERIAL"].ToString());
-                    _profile.name = resultReader["PROFILE_NAME"].ToString();
-                    _profile.description = resultReader["DESCRIPTION"].ToString();
-                    _profile.isLinked = int.Parse(resultReader["IS_LINKED"].ToString());
-                    _profile.linkedProgram = resultReader["LINKED_PROGRAM"].ToString();
-                    _profile.gameModeEnabled = int.Parse(resultReader["GAME_MODE_ENABLED"].ToString());
-                    _profile.startMenuEnabled = int.Parse(resultReader["START_MENU_ENABLED"].ToString());
-                }
-
-                resultReader.Close();
-            }
-            catch (Exception ex)
-            {
-
-            }
-
-            return _profile;
-        }
-
-        private long SaveProfile(bool isNew, profile targetProfile)
-        {
-            if (database.State == ConnectionState.Closed)
-            {
-                database.Open();
-            }
-
-            SQLiteCommand sqlCommand = new SQLiteCommand();
-            sqlCommand.Connection = database;
-            if (isNew)
-            {
-                sqlCommand.CommandText = @"INSERT INTO PROFILE (PROFILE_NAME, ACTIVE, STATUS, DESCRIPTION, SERIAL, IS_LINKED, LINKED_PROGRAM, GAME_MODE_ENABLED, START_MENU_ENABLED) 
-                                                VALUES (@profileName, @active, @status, @description, @serial, @isLinked, @linkedProgram, @gameModeEnabled, @startMenuEnabled)";
-            }
-            else
-            {
-                sqlCommand.CommandText = @"UPDATE PROFILE
-                                            SET PROFILE_NAME = @profileName, ACTIVE = @active, STATUS = @status, DESCRIPTION = @description, SERIAL = @serial, IS_LINKED = @isLinked, 
-                                                LINKED_PROGRAM = @linkedProgram, GAME_MODE_ENABLED = @gameModeEnabled, START_MENU_ENABLED = @startMenuEnabled
-                                            WHERE PROFILE_NAME = @profileName";
-            }
-            sqlCommand.Parameters.Add(new SQLiteParameter("@profileName", targetProfile.name));
-            sqlCommand.Parameters.Add(new SQLiteParameter("@active", true));
-            sqlCommand.Parameters.Add(new SQLiteParameter("@status", true));
-            sqlCommand.Parameters.Add(new SQLiteParameter("@description", targetProfile.description));
-            sqlCommand.Parameters.Add(new SQLiteParameter("@serial", targetProfile.serial));
-            sqlCommand.Parameters.Add(new SQLiteParameter("@isLinked", targetProfile.isLinked));
-            sqlCommand.Parameters.Add(new SQLiteParameter("@linkedProgram", targetProfile.linkedProgram));
-            sqlCommand.Parameters.Add(new SQLiteParameter("@gameModeEnabled", targetProfile.gameModeEnabled));
-            sqlCommand.Parameters.Add(new SQLiteParameter("@startMenuEnabled", targetProfile.startMenuEnabled));
-
-            int rowsAffected = sqlCommand.ExecuteNonQuery();
-            if (isNew)
-            {
-                sqlCommand.CommandText = @"select last_insert_rowid();";
-                return Convert.ToInt32(sqlCommand.ExecuteScalar());
-            }
-            else
-            {
-                return rowsAffected;
             }
         }
 
-        private bool DeleteProfile(int serial)
-        {
-            int rowsAffected = 0;
-            try
-            {
-                if (database.State == ConnectionState.Closed)
-                {
-                    database.Open();
+        #endregion
+
+        #region Profile Stuff
+
+        private bool SaveKeys() {
+            var mode = 0;
+            if (HasEntry(currentProfile.serial)) {
+                mode = 1;
+            }
+
+            var result = UpdateEntryBlocks(mode, currentProfile.serial, 65, Operations.Blocks);
+            if (result > 1) {
+                foreach (var key in PressedKeys.Where(key => !key.saved).ToList()) {
+                    key.saved = true;
+                }
+            }
+
+            return result > 0;
+        }
+
+        private bool LoadProfile(int profileID) {
+            var success = false;
+            if (!isMinimizedToTray) {
+                keyboardColors.Clear();
+                keyboardColors = LoadKeyboardColors(profileID);
+                ApplyKeyColors();
+                LoadKeyBlocks(profileID);
+                LoadKeyMacros(profileID);
+                LoadMacroLists(profileID);
+                clearPending = false;
+                LoadMacroEvents(profileID);
+                isMinimizedToTray = true;
+                success = true;
+            }
+
+            return success;
+        }
+
+        #endregion
+
+        #region Keys Table Data
+
+        private void LoadKeyBlocks(int profileID) {
+            Operations.KeyBlockGroups.Clear();
+
+            var blocks = LoadMacroDataBlocks(profileID, 0);
+            if (blocks.Count > 0) {
+                Operations.KeyBlockGroups.Add(blocks);
+            }
+
+            blocks = LoadMacroDataBlocks(profileID, 1);
+            if (blocks.Count > 0) {
+                Operations.KeyBlockGroups.Add(blocks);
+            }
+
+            blocks = LoadMacroDataBlocks(profileID, 2);
+            if (blocks.Count > 0) {
+                Operations.KeyBlockGroups.Add(blocks);
+            }
+
+            blocks = LoadMacroDataBlocks(profileID, 3);
+            if (blocks.Count > 0) {
+                Operations.KeyBlockGroups.Add(blocks);
+            }
+
+            blocks = LoadMacroDataBlocks(profileID, 4);
+            if (blocks.Count > 0) {
+                Operations.KeyBlockGroups.Add(blocks);
+            }
+        }
+
+        private void LoadKeyMacros(int profileID) {
+            Operations.Blocks.Clear();
+
+            var blocks = LoadEntryBlocks(profileID);
+            if (blocks.Count == 8) {
+                Operations.Blocks = blocks;
+                extraKeys = PressedKeys.Where(key => !key.saved).ToList();
+                PressedKeys = Operations.GetAllKeys();
+
+                foreach (var key in PressedKeys) {
+                    key.saved = true;
                 }
 
-                SQLiteCommand sqlCommand = new SQLiteCommand();
-                sqlCommand.Connection = database;
-                sqlCommand.CommandText = @"DELETE FROM PROFILE WHERE SERIAL = @profileID";
-                sqlCommand.Parameters.Add(new SQLiteParameter("@profileID", serial));
-                rowsAffected = sqlCommand.ExecuteNonQuery();
+                if (extraKeys.Count > 0) {
+                    PressedKeys.AddRange(extraKeys);
+                }
 
-                sqlCommand.CommandText = @"DELETE FROM MACRO_ADVANCED WHERE PROFILE_ID = @profileID";
-                sqlCommand.ExecuteNonQuery();
-
-                sqlCommand.CommandText = @"DELETE FROM KEY WHERE PROFILE_ID = @profileID";
-                int rowsAffectedkeys = sqlCommand.ExecuteNonQuery();
+                SendRioKeys();
             }
-            catch (Exception ex)
-            {
+        }
 
+        private void SendRioKeys() {
+            if (PressedKeys.Count > 0) {
+                foreach (var key in PressedKeys) {
+                    if (key.RIOKey != null) {
+                        HighlightButtonsByTag(key.RIOKey.keyBlockPos.ToString());
+                    }
+                }
             }
-            if (rowsAffected > 0)
-            {
-                return true;
-            }
+        }
 
-            return false;
+        private pressKey FindKeyById(int blockPosition) {
+            var filter = new KeyBlockFilter { BlockPosition = blockPosition };
+            return PressedKeys.Find(filter.MatchesKeyBlockPosition);
+        }
+
+        private pressKey FindKeyByName(string winKeyName) {
+            var filter = new KeyNameFilter { WinKeyName = winKeyName };
+            return PressedKeys.Find(filter.MatchesWinKeyName);
         }
 
         #endregion

@@ -1,14 +1,14 @@
 namespace Nordeza
 {
     /// <summary>
-    /// SQL of the data code in frmMain.2.cs, on the one schema that StringTable creates (CreateDatabaseSchema):
+    /// SQL of the data code in frmMain.MacroDatabase.cs, on the one schema that StringTable creates (CreateDatabaseSchema):
     ///   PROFILE        the profiles (SERIAL is the profile's id, kept equal to its rowid by a trigger)
     ///   rioMacroList   the recorded macros: profileID, macroIndex, macroName, data ... data3, macroList (JSON)
     ///   KEY            the per-key colour frames: PROFILE_ID, SLOT (0 ... 4), FRAME0 ... FRAME7
     ///   profiles       the eight key blocks of a profile: fwId (= SERIAL), profId, macro0 ... macro7
     ///   keyboard       the seven swatch colours of a profile: fwId (= SERIAL), profId, r0, g0, b0 ... b6
     ///   MACRO_ADVANCED the launch keys (sound, program, file, folder)
-    /// Columns that frmMain.2.cs reads under other names are selected with aliases (agentConstants).
+    /// Columns that frmMain.MacroDatabase.cs reads under other names are selected with aliases (agentConstants).
     /// </summary>
     internal static class sqliteSchemaAgent
     {
@@ -70,7 +70,7 @@ namespace Nordeza
         internal const string sqlDeleteMacroByProfileID =
             "DELETE FROM [rioMacroList] WHERE [profileID] = @profileID";
 
-        // For FindFreeSlot (src/frmMain.cs), which reads "SERIAL": the macro slots a profile already uses.
+        // For FindFreeSlot (frmMain.ProfileDatabase.cs), which reads "SERIAL": the macro slots a profile already uses.
         internal const string sqlGetMacroIndexesByProfileID =
             "SELECT [macroIndex] AS SERIAL FROM [rioMacroList] WHERE [profileID] = @profileID ORDER BY [macroIndex] ASC";
 
@@ -92,7 +92,7 @@ namespace Nordeza
             ", [FRAME7] AS " + agentConstants.storageData8 +
             " FROM [KEY] WHERE [PROFILE_ID] = @profileID AND [SLOT] = @macroIndex";
 
-        // For SaveEntryBlocks (src/Source/frmMain.cs), mode 0 and mode 1: @fwId = profile serial, @outputMode = slot.
+        // For SaveEntryBlocks (frmMain.KeyBlockDatabase.cs), mode 0 and mode 1: @fwId = profile serial, @outputMode = slot.
         internal const string sqlInsertKeyFrames =
             "REPLACE INTO [KEY] ([PROFILE_ID], [SLOT], [FRAME0], [FRAME1], [FRAME2], [FRAME3], [FRAME4], [FRAME5], [FRAME6], [FRAME7]) " +
             "VALUES (@fwId, @outputMode, @macro0, @macro1, @macro2, @macro3, @macro4, @macro5, @macro6, @macro7)";
@@ -106,7 +106,7 @@ namespace Nordeza
 
         #region Key blocks and swatch colours
 
-        // For UpdateEntryBlocks (src/Source/frmMain.cs), mode 0 and mode 1; read back by LoadEntryBlocks/HasEntry.
+        // For UpdateEntryBlocks (frmMain.KeyBlockDatabase.cs), mode 0 and mode 1; read back by LoadEntryBlocks/HasEntry.
         internal const string sqlInsertKeyBlocks =
             "REPLACE INTO [profiles] ([fwId], [profId], [macro0], [macro1], [macro2], [macro3], [macro4], [macro5], [macro6], [macro7]) " +
             "VALUES (@fwId, @profId, @macro0, @macro1, @macro2, @macro3, @macro4, @macro5, @macro6, @macro7)";
