@@ -613,5 +613,141 @@ namespace Nordeza
         #endregion
 
         #endregion
+
+        #region Key assignment and macros
+
+        private void cfee4d29445b02ff1796f338197b1d66d()
+        {
+            isWaitingForInput = false;
+            switch (optionsTabControl.SelectedIndex)
+            {
+                case 0:
+                    performBasicRemap(StringTable.Get(31673));
+                    break;
+                case 1:
+                    performRemap(StringTable.Get(31159), SecondaryTextBox.Text);
+                    break;
+                case 2:
+                    performRemap(StringTable.Get(31684), PrimaryTextBox.Text);
+                    break;
+                case 3:
+                    performBasicRemap(StringTable.Get(31699));
+                    break;
+                case 4:
+                    saveAdvancedMacro();
+                    Changing(3, false, false);
+                    currentAdvancedMacro = new macroAdvanced();
+                    break;
+            }
+        }
+
+        private void StartSingleRemap(object sender, EventArgs e)
+        {
+            ResetInputsByMode(StringTable.Get(31159));
+            BeginRecording();
+        }
+
+        // Takes the keys for a single or combined remap from the keyboard (frmMain_KeyDown).
+        private void BeginRecording()
+        {
+            isWaitingForInput = true;
+            if (!GlobalKeyHook.IsHooked)
+                GlobalKeyHook.Hook();
+        }
+
+        private bool HasAdvancedMacroKey(pressKey key)
+        {
+            return key.advancedMacro != null;
+        }
+
+        private void LoadMacroComboBox()
+        {
+            profileComboBox.Items.Clear();
+            speedComboBox.Items.Clear();
+            foreach (rioMacroList macro in rioMacroLists)
+            {
+                profileComboBox.Items.Add(macro);
+                speedComboBox.Items.Add(macro);
+            }
+        }
+
+        private void EndPlayback()
+        {
+            isPlaying = false;
+            LoadMacroComboBox();
+        }
+
+        private void frmMain_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (isGradientLocked)
+            {
+                RecordMacroKey(e, CommonStrings.arrDown);
+                return;
+            }
+            keyCodeTable table = Operations.AllTables.FirstOrDefault(t => t.winKeyName == e.KeyCode.ToString());
+            if (isWaitingForInput)
+            {
+                int maxKeys = optionsTabControl.SelectedIndex == 1 ? 1 : 3;
+                if (table != null && !RecordedKeys.Any(k => k.RIOKey == table))
+                {
+                    RecordedKeys.Add(new pressKey { RIOKey = table });
+                }
+                string keys = string.Join(" + ", RecordedKeys.Select(k => k.RIOKey.winKeyName));
+                if (maxKeys == 1)
+                    SecondaryTextBox.Text = keys;
+                else
+                    PrimaryTextBox.Text = keys;
+                isWaitingForInput = RecordedKeys.Count < maxKeys;
+                e.Handled = true;
+                return;
+            }
+            pressKey launchKey = PressedKeys.FirstOrDefault(k => k.advancedMacro != null && k.advancedMacro.selected && table != null && k.RIOKey == table);
+            if (launchKey != null)
+            {
+                OpenMacroTarget(launchKey.advancedMacro);
+            }
+        }
+
+        private void frmMain_KeyUp(object sender, KeyEventArgs e)
+        {
+            if (isGradientLocked)
+            {
+                RecordMacroKey(e, CommonStrings.arrUp);
+            }
+        }
+
+        // Adds a "Delay" row for the time since the last event, then the key's row (see RefreshMacroGrid).
+        private void RecordMacroKey(KeyEventArgs e, string direction)
+        {
+            string keyString = e.KeyCode.ToString();
+            if (macroKeys.Count > 0)
+            {
+                pressMacroKey delay = new pressMacroKey { keyString = keyString, ellapsedDelay = Math.Max(1, (int)elapsedTimer.ElapsedMilliseconds) };
+                AddMacroRow(delay, StringTable.Get(30255) + ((double)delay.ellapsedDelay / 1000).ToString() + StringTable.Get(30279));
+            }
+            pressMacroKey macroKey = new pressMacroKey { keyString = keyString, direction = direction };
+            if (macroKeys.Count == 0)
+            {
+                macroKey.loop = loopOnStartCheckBox.Checked ? (int)double.Parse(intervalTextBox.Text, System.Globalization.CultureInfo.InvariantCulture) : 1;
+            }
+            if (direction == CommonStrings.arrDown)
+                totalRecords++;
+            AddMacroRow(macroKey, StringTable.Get(30299) + (direction == CommonStrings.arrDown ? StringTable.Get(30308) : StringTable.Get(30311)));
+            elapsedTimer.Restart();
+            e.Handled = true;
+        }
+
+        private void AddMacroRow(pressMacroKey macroKey, string action)
+        {
+            macroKey.index = macroKeys.Count + 1;
+            macroKeys.Add(macroKey);
+            macroList.macroList.Add(macroKey);
+            lastTickCount++;
+            eventGrid.RowCount = lastTickCount;
+            eventGrid[lastTickCount, 2].Text = macroKey.keyString;
+            eventGrid[lastTickCount, 3].Text = action;
+        }
+
+        #endregion
     }
 }

@@ -10,7 +10,9 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Timers;
 using System.Windows.Forms;
+using Nordeza.Shared;
 using App.Resources;
 using AutoUpdaterDotNET;
 
@@ -201,5 +203,53 @@ namespace Nordeza
                 return await owner.SendReports(Operations.KeyBlockGroups[keyCode], 3, 4);
             }
         }
+
+        #region Filters
+
+        private sealed class ProcessNameFilter
+        {
+            public string ProcessName;
+
+            internal bool MatchesProcessName(Process process)
+            {
+                return process.ProcessName == ProcessName;
+            }
+        }
+
+        private sealed class KeyBlockFilter
+        {
+            public int BlockPosition;
+
+            internal bool MatchesKeyBlockPosition(pressKey key)
+            {
+                return key.RIOKey != null && key.RIOKey.keyBlockPos == BlockPosition;
+            }
+        }
+
+        private sealed class KeyNameFilter
+        {
+            public string WinKeyName;
+
+            internal bool MatchesWinKeyName(pressKey key)
+            {
+                return key.RIOKey != null && key.RIOKey.winKeyName == WinKeyName;
+            }
+        }
+
+        private sealed class StatusTimerContext
+        {
+            public frmMain Owner;
+            public string Message;
+            public System.Timers.Timer DelayTimer;
+
+            internal void OnTimerElapsed(object sender, ElapsedEventArgs e)
+            {
+                DelayTimer.Stop();
+                if (Owner.isLocked)
+                    Owner.showGraphic(false, Message);
+            }
+        }
+
+        #endregion
     }
 }

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.SQLite;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using Nordeza.Shared;
 
 namespace Nordeza
 {
@@ -416,6 +419,85 @@ namespace Nordeza
 
             return applied;
         }
+        #endregion
+
+        #region Profiles
+
+        private void CreateDatabaseData()
+        {
+            profile defaultProfile = new profile();
+            defaultProfile.name = StringTable.Get(33048);
+            defaultProfile.serial = (int)SaveProfile(true, defaultProfile);
+            initializeKeyboardColors();
+            writeKeyboardColors(0, defaultProfile.serial, keyboardColors);
+            profiles.Add(defaultProfile);
+            ProfileDataLoaded(defaultProfile.name);
+        }
+
+        private void ProfileDataLoaded(string profileName)
+        {
+            RefreshProfileList(profileName);
+            OnProfileSelected(-1);
+        }
+
+        private void LoadProfileByName(string profileName)
+        {
+            isMinimizedToTray = false;
+            LoadProfile(GetProfileByName(profileName).serial);
+        }
+
+        // Sends the profile's swatch colours, then (RunCycle) its key blocks.
+        private void send_Profile_Lighting_To_Driver()
+        {
+            for (int i = 0; i < keyboardColors.Count; i++)
+            {
+                SendCommandSequence(0, (byte)(i + 1), (byte)keyboardColors[i].red, (byte)keyboardColors[i].green, (byte)keyboardColors[i].blue);
+            }
+            RunCycle();
+        }
+
+        private void updateForGames()
+        {
+            SendFlagCommand(currentProfile.gameModeEnabled == 1);
+        }
+
+        #endregion
+
+        #region Keyboard colours
+
+        private void readKeyboardColors()
+        {
+            if (keyboardColors.Count == 0)
+            {
+                initializeKeyboardColors();
+            }
+        }
+
+        private bool initializeKeyboardColors()
+        {
+            keyboardColors.Clear();
+            foreach (Color color in new Color[] { redColor, orangeColor, yellowColor, limeColor, aquaColor, blueColor, fuchsiaColor })
+            {
+                keyboardColors.Add(new keyboardColor { index = keyboardColors.Count, red = color.R, green = color.G, blue = color.B });
+            }
+            return true;
+        }
+
+        private int writeKeyboardColors(int mode, int fwId, List<keyboardColor> colors)
+        {
+            if (database.State == ConnectionState.Closed) database.Open();
+            SQLiteCommand sqlite_cmd = new SQLiteCommand { Connection = database };
+            sqlite_cmd.CommandText = mode == 0 ? sqliteSchemaAgent.sqlInsertKeyboardColors : sqliteSchemaAgent.sqlUpdateKeyboardColors;
+            sqlite_cmd.Parameters.Add(new SQLiteParameter("@fwId", fwId));
+            for (int i = 0; i < 7; i++)
+            {
+                sqlite_cmd.Parameters.Add(new SQLiteParameter("@r" + i, colors[i].red));
+                sqlite_cmd.Parameters.Add(new SQLiteParameter("@g" + i, colors[i].green));
+                sqlite_cmd.Parameters.Add(new SQLiteParameter("@b" + i, colors[i].blue));
+            }
+            return sqlite_cmd.ExecuteNonQuery();
+        }
+
         #endregion
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -172,5 +173,76 @@ namespace Nordeza
 
 			return finished;
 		}
+
+		#region Device transfers
+
+		// Sends the eight key blocks after the command header that announces them.
+		private bool Changing(int step, bool wait, bool reset)
+		{
+			isAltDown = false;
+			slotCount = 8;
+			selectedIndex = 1;
+			Operations.HeaderBytes[1] = 0x08;
+			Operations.HeaderBytes[2] = 0x01;
+			Operations.HeaderBytes[3] = 0x03;
+			Operations.HeaderBytes[4] = 0x05;
+			Operations.HeaderBytes[5] = 0x00;
+			Operations.HeaderBytes[6] = 0x08;
+			Operations.HeaderBytes[7] = 0x01;
+			Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
+			Operations.HeaderBytes[1] = 13;
+			Operations.HeaderBytes[2] = 0;
+			Operations.HeaderBytes[3] = 0;
+			Operations.HeaderBytes[4] = 8;
+			Operations.HeaderBytes[5] = 0;
+			Operations.HeaderBytes[6] = 0;
+			Operations.HeaderBytes[7] = 0;
+			Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
+			if (step == 6)
+			{
+				Task.WaitAll(Task.Run(() => SendReports(Operations.ConfigReports, 3, step)));
+			}
+			else
+			{
+				Task.WaitAll(Task.Run(() => retry(3, step)));
+			}
+			return SaveKeys();
+		}
+
+		private Task<bool> SendCommandAsync(byte modifier, byte keyCode, List<byte[]> pendingFrames)
+		{
+			SendLoopStateMachine stateMachine = new SendLoopStateMachine();
+			stateMachine.owner = this;
+			stateMachine.modifier = modifier;
+			stateMachine.keyCode = keyCode;
+			stateMachine.pendingFrames = pendingFrames;
+			stateMachine.builder = AsyncTaskMethodBuilder<bool>.Create();
+			stateMachine.state = -1;
+			stateMachine.builder.Start(ref stateMachine);
+			return stateMachine.builder.Task;
+		}
+
+		private Task<bool> ProcessKeyAsync(byte keyCode)
+		{
+			return new KeyContext { owner = this, keyCode = keyCode }.ProcessKeyAsync();
+		}
+
+		private void CloseForSend()
+		{
+			Operations.CloseForSend(Operations.HidHandle, Operations.DeviceStream, Operations.IsCommunicating, transferDirection, Operations.DeviceHandleObtained);
+		}
+
+		private void RefreshConnection()
+		{
+			isConnected = false;
+			SendStateChange(true);
+		}
+
+		private Task<bool> RefreshDeviceStateAsync()
+		{
+			return SendOperationsAsync();
+		}
+
+		#endregion
 	}
 }

@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using App.Resources;
+using Newtonsoft.Json;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Tools;
 
@@ -333,5 +336,64 @@ namespace Nordeza
             colorPicker.Visible = true;
             CurrentStep = 1;
         }
+
+        private const string settingsFileName = "nordeza.settings.json";
+
+        #region Start and preferences
+
+        private void BackgroundWorker1_DoWork(object sender, DoWorkEventArgs e)
+        {
+        }
+
+        private void CheckAppSettings()
+        {
+            if (File.Exists(settingsFileName))
+            {
+                autoSwitchEnabled = JsonConvert.DeserializeObject<bool>(File.ReadAllText(settingsFileName));
+            }
+        }
+
+        private void setForm(bool applySettings)
+        {
+            if (applySettings)
+            {
+                trayExitItem.Checked = autoSwitchEnabled;
+            }
+        }
+
+        private void SaveUserPreferences()
+        {
+            File.WriteAllText(settingsFileName, JsonConvert.SerializeObject(autoSwitchEnabled));
+        }
+
+        private void ConfigureAutoUpdater()
+        {
+            AutoUpdaterDotNET.AutoUpdater.AppTitle = CommonStrings.DownloadNordeZa;
+            AutoUpdaterDotNET.AutoUpdater.Start(CommonStrings.NordeZaWebLink);
+        }
+
+        private void WriteLineToDebugConsole(bool newLine, string message)
+        {
+            if (debugLogging)
+            {
+                Console.WriteLine(message);
+            }
+        }
+
+        // First activation: read the five per-key colour slots back from the keyboard.
+        private void initializeDevice()
+        {
+            mouseHookId = 0;
+            Operations.KeyBlockGroups.Clear();
+            SendPresetCommand(0);
+        }
+
+        private void FinishKeyBlockRead()
+        {
+            WriteLineToDebugConsole(true, "Key colour slots read: " + Operations.KeyBlockGroups.Count);
+            isBusy = false;
+        }
+
+        #endregion
     }
 }
