@@ -4,9 +4,8 @@ using System.Windows.Forms;
 namespace Nordeza
 {
     /// <summary>
-    /// The program's string table. The ids are the offsets the strings had in the original string blob: Get,
-    /// GetString and c129753fa95c4afd1fcdf2d89fb3fdd7f are three names the versions of the program used for the same
-    /// lookup.
+    /// The program's string table. The ids are the offsets the strings had in the original string blob: Get
+    /// and GetString are two names the versions of the program used for the same lookup.
     /// Names of Windows keys (keyCodeTable.winKeyName) are compared with KeyEventArgs.KeyCode.ToString(); where the
     /// Keys enum has two names for one value the runtimes differ in the one ToString gives (.NET: "Return", Mono:
     /// "Enter"), so those entries are taken from the enum itself.
@@ -384,11 +383,6 @@ namespace Nordeza
         }
 
         internal static string GetString(int id)
-        {
-            return Get(id);
-        }
-
-        internal static string c129753fa95c4afd1fcdf2d89fb3fdd7f(int id)
         {
             return Get(id);
         }

@@ -277,7 +277,7 @@ namespace Nordeza
         private void SelectOperationLabel(Label lblPanel)
         {
             browseFileButton.Enabled = false;
-            copyrightLabel.Text = StringTable.c129753fa95c4afd1fcdf2d89fb3fdd7f(31727);
+            copyrightLabel.Text = StringTable.Get(31727);
             ResetButtonColors();
             recordToggleButton.Visible = true;
             pendingKeys.Clear();
@@ -413,9 +413,9 @@ namespace Nordeza
             bool breterbool = SendCommand(hotKeyModifier, hotKeyCode, new List<byte[]>());
         }
 
-        private void OnFinishClick(object sender, EventArgs e)
+        private void OnApplyClick(object sender, EventArgs e)
         {
-            cfee4d29445b02ff1796f338197b1d66d();
+            ApplyKeyAssignment();
         }
     }
 }

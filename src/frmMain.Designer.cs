@@ -275,7 +275,7 @@ namespace Nordeza
 
             browseFileButton = DesignerButton22("browseFileButton", "Apply", 8, 252, 170);
             browseFileButton.Enabled = false;
-            browseFileButton.Click += new EventHandler(OnFinishClick);
+            browseFileButton.Click += new EventHandler(OnApplyClick);
             hints.SetToolTip(browseFileButton, "Assign the chosen key what the open tab sets");
             helpButton = DesignerButton22("helpButton", "Reset key", 186, 252, 170);
             helpButton.Click += new EventHandler(RunSelectedMacro);

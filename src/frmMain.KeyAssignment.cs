@@ -616,7 +616,7 @@ namespace Nordeza
 
         #region Key assignment and macros
 
-        private void cfee4d29445b02ff1796f338197b1d66d()
+        private void ApplyKeyAssignment()
         {
             isWaitingForInput = false;
             switch (optionsTabControl.SelectedIndex)

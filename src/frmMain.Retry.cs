@@ -32,7 +32,7 @@ namespace Nordeza
         {
             if (!Operations.DeviceHandleObtained)
             {
-                Operations.TryOpenDevice(Operations.Channel, ref Operations.Driver, ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained, StringTable.c129753fa95c4afd1fcdf2d89fb3fdd7f(30360), StringTable.c129753fa95c4afd1fcdf2d89fb3fdd7f(30369), StringTable.c129753fa95c4afd1fcdf2d89fb3fdd7f(30378));
+                Operations.TryOpenDevice(Operations.Channel, ref Operations.Driver, ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained, StringTable.Get(30360), StringTable.Get(30369), StringTable.Get(30378));
             }
 
             Operations.IsCommunicating = true;
@@ -52,7 +52,7 @@ namespace Nordeza
             switch (DelayMs)
             {
                 case 1:
-                    success = await Operations.Driver.caf66e01ea7386b72a8dbac553d1516b7(Operations.DeviceStream, Operations.HidHandle, Operations.GetBuffer, source);
+                    success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.GetBuffer, source);
 
                     if (RetryCount == 0)
                     {
@@ -72,27 +72,27 @@ namespace Nordeza
                     switch (RetryCount)
                     {
                         case 0:
-                            success = await Operations.Driver.caf66e01ea7386b72a8dbac553d1516b7(Operations.DeviceStream, Operations.HidHandle, Operations.FillKeyBlock(Operations.GetBuffer, selectedIndex - 1, false, true), source);
+                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.FillKeyBlock(Operations.GetBuffer, selectedIndex - 1, false, true), source);
                             break;
 
                         case 1:
-                            success = await Operations.Driver.caf66e01ea7386b72a8dbac553d1516b7(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[selectedIndex - 1], source);
+                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[selectedIndex - 1], source);
                             break;
 
                         case 2:
-                            success = await Operations.Driver.caf66e01ea7386b72a8dbac553d1516b7(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[selectedIndex - 1], source);
+                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[selectedIndex - 1], source);
                             break;
 
                         case 3:
-                            success = await Operations.Driver.caf66e01ea7386b72a8dbac553d1516b7(Operations.DeviceStream, Operations.HidHandle, Operations.LoadBlock(Operations.GetBuffer, selectedIndex - 1, false, false), source);
+                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.LoadBlock(Operations.GetBuffer, selectedIndex - 1, false, false), source);
                             break;
 
                         case 4:
-                            success = await Operations.Driver.caf66e01ea7386b72a8dbac553d1516b7(Operations.DeviceStream, Operations.HidHandle, Operations.KeyBlockGroups[(int)hotKeyCode][selectedIndex - 1], source);
+                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.KeyBlockGroups[(int)hotKeyCode][selectedIndex - 1], source);
                             break;
 
                         case 5:
-                            success = await Operations.Driver.caf66e01ea7386b72a8dbac553d1516b7(Operations.DeviceStream, Operations.HidHandle, Operations.Blocks[selectedIndex - 1], source);
+                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.Blocks[selectedIndex - 1], source);
                             break;
                     }
                     #endregion

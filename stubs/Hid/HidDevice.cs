@@ -185,11 +185,6 @@ namespace Nordeza
             return Task.FromResult(ok);
         }
 
-        public Task<bool> caf66e01ea7386b72a8dbac553d1516b7(FileStream deviceStream, SafeFileHandle hidHandle, byte[] report, CancellationTokenSource cancel)
-        {
-            return SendReportAsync(deviceStream, hidHandle, report, cancel);
-        }
-
         public Task<bool> SendData(FileStream deviceStream, SafeFileHandle hidHandle, byte[] report, CancellationTokenSource cancel)
         {
             return SendReportAsync(deviceStream, hidHandle, report, cancel);
