@@ -34,7 +34,7 @@ namespace Nordeza
         return;
       if (this.blockForm == null)
         this.blockForm = new frmBlock();
-      this.actionList.ListBox.Items.Clear();
+      this.deviceList.ListBox.Items.Clear();
       this.blockForm.Visible = false;
       if (this.isBlockingSuppressed)
         return;
@@ -64,7 +64,7 @@ namespace Nordeza
       if (this.isLocked)
         return;
       this.isCloseRequested = true;
-      this.hotkeyTextBox.Text = this.languageComboBox.Text = this.currentProfile.name;
+      this.profileNameTextBox.Text = this.profileListComboBox.Text = this.currentProfile.name;
       this.OnProfileSelected(-1);
     }
 

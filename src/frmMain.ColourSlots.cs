@@ -25,10 +25,10 @@ namespace Nordeza
             {
                 if (currentAdvancedMacro.selected)
                 {
-                    scrollEventsCheckBox.Checked = true;
+                    soundCheckBox.Checked = true;
                 }
-                repeatTextBox.Text = currentAdvancedMacro.exeFileName;
-                searchButton.Enabled = true;
+                soundTextBox.Text = currentAdvancedMacro.exeFileName;
+                browseSoundButton.Enabled = true;
                 clearPending = true;
                 return;
             }
@@ -36,10 +36,10 @@ namespace Nordeza
             {
                 if (currentAdvancedMacro.selected)
                 {
-                    keyboardEventsCheckBox.Checked = true;
+                    programCheckBox.Checked = true;
                 }
-                delayMaxTextBox.Text = currentAdvancedMacro.exeFileName;
-                copyLogButton.Enabled = true;
+                programTextBox.Text = currentAdvancedMacro.exeFileName;
+                browseProgramButton.Enabled = true;
                 clearPending = true;
                 return;
             }
@@ -47,10 +47,10 @@ namespace Nordeza
             {
                 if (currentAdvancedMacro.selected)
                 {
-                    mouseEventsCheckBox.Checked = true;
+                    fileCheckBox.Checked = true;
                 }
-                delayMinTextBox.Text = currentAdvancedMacro.exeFileName;
-                exportLogButton.Enabled = true;
+                fileTextBox.Text = currentAdvancedMacro.exeFileName;
+                browseDataFileButton.Enabled = true;
                 clearPending = true;
                 return;
             }
@@ -58,20 +58,20 @@ namespace Nordeza
             {
                 if (currentAdvancedMacro.selected)
                 {
-                    moveEventsCheckBox.Checked = true;
+                    folderCheckBox.Checked = true;
                 }
-                searchTextBox.Text = currentAdvancedMacro.exeFileName;
-                clearLogButton.Enabled = true;
+                folderTextBox.Text = currentAdvancedMacro.exeFileName;
+                browseFolderButton.Enabled = true;
                 clearPending = true;
             }
         }
 
         void ClearSelectedSwatch()
         {
-            if (stopButton != null)
+            if (highlightedKeyButton != null)
             {
-                stopButton.BackColor = DefaultButtonColor;
-                stopButton = null;
+                highlightedKeyButton.BackColor = DefaultButtonColor;
+                highlightedKeyButton = null;
             }
         }
 
@@ -156,80 +156,80 @@ namespace Nordeza
         private void HighlightLabelOnEnter(object sender, EventArgs e)
         {
             Label label = (Label)sender;
-            if (statusLabel != label)
+            if (activeSlotLabel != label)
                 label.BackColor = Color.FromArgb(54, 170, 178);
         }
 
         private void ResetLabelOnLeave(object sender, EventArgs e)
         {
             Label label = (Label)sender;
-            if (statusLabel != label)
+            if (activeSlotLabel != label)
                 ((Label)sender).BackColor = Color.FromArgb(64, 79, 85);
         }
 
         private void HighlightLabelOnEnter2(object sender, EventArgs e)
         {
             Label label = (Label)sender;
-            if (statusLabel != label)
+            if (activeSlotLabel != label)
                 label.BackColor = Color.FromArgb(54, 170, 178);
         }
 
         private void ResetLabelOnLeave2(object sender, EventArgs e)
         {
             Label label = (Label)sender;
-            if (statusLabel != label)
+            if (activeSlotLabel != label)
                 ((Label)sender).BackColor = Color.FromArgb(64, 79, 85);
         }
 
         private void HighlightLabelOnEnter3(object sender, EventArgs e)
         {
             Label label = (Label)sender;
-            if (statusLabel != label)
+            if (activeSlotLabel != label)
                 label.BackColor = Color.FromArgb(54, 170, 178);
         }
 
         private void ResetLabelOnLeave3(object sender, EventArgs e)
         {
             Label label = (Label)sender;
-            if (statusLabel != label)
+            if (activeSlotLabel != label)
                 ((Label)sender).BackColor = Color.FromArgb(64, 79, 85);
         }
 
         private void HighlightLabelOnEnter4(object sender, EventArgs e)
         {
             Label label = (Label)sender;
-            if (statusLabel != label)
+            if (activeSlotLabel != label)
                 label.BackColor = Color.FromArgb(54, 170, 178);
         }
 
         private void ResetLabelOnLeave4(object sender, EventArgs e)
         {
             Label label = (Label)sender;
-            if (statusLabel != label)
+            if (activeSlotLabel != label)
                 ((Label)sender).BackColor = Color.FromArgb(64, 79, 85);
         }
 
         private void HighlightLabelOnEnter5(object sender, EventArgs e)
         {
             Label label = (Label)sender;
-            if (statusLabel != label)
+            if (activeSlotLabel != label)
                 label.BackColor = Color.FromArgb(54, 170, 178);
         }
 
         private void ResetLabelOnLeave5(object sender, EventArgs e)
         {
             Label label = (Label)sender;
-            if (statusLabel != label)
+            if (activeSlotLabel != label)
                 ((Label)sender).BackColor = Color.FromArgb(64, 79, 85);
         }
 
         private void ResetAllPanelColors()
         {
-            delayValueLabel.BackColor = Color.FromArgb(64, 79, 85);
-            loopLabel.BackColor = Color.FromArgb(64, 79, 85);
-            playbackStatusLabel.BackColor = Color.FromArgb(64, 79, 85);
-            recordDurationLabel.BackColor = Color.FromArgb(64, 79, 85);
-            recordStatusLabel.BackColor = Color.FromArgb(64, 79, 85);
+            slot1Label.BackColor = Color.FromArgb(64, 79, 85);
+            slot2Label.BackColor = Color.FromArgb(64, 79, 85);
+            slot3Label.BackColor = Color.FromArgb(64, 79, 85);
+            slot4Label.BackColor = Color.FromArgb(64, 79, 85);
+            slot5Label.BackColor = Color.FromArgb(64, 79, 85);
         }
 
         private void HighlightPanelByIndex(int _ctrlNr)
@@ -237,60 +237,60 @@ namespace Nordeza
             switch (_ctrlNr)
             {
                 case 1:
-                    delayValueLabel.BackColor = maroonColor;
-                    loopLabel.BackColor = Color.FromArgb(64, 79, 85);
-                    playbackStatusLabel.BackColor = Color.FromArgb(64, 79, 85);
-                    recordDurationLabel.BackColor = Color.FromArgb(64, 79, 85);
-                    recordStatusLabel.BackColor = Color.FromArgb(64, 79, 85);
+                    slot1Label.BackColor = maroonColor;
+                    slot2Label.BackColor = Color.FromArgb(64, 79, 85);
+                    slot3Label.BackColor = Color.FromArgb(64, 79, 85);
+                    slot4Label.BackColor = Color.FromArgb(64, 79, 85);
+                    slot5Label.BackColor = Color.FromArgb(64, 79, 85);
                     break;
                 case 2:
-                    loopLabel.BackColor = maroonColor;
-                    delayValueLabel.BackColor = Color.FromArgb(64, 79, 85);
-                    playbackStatusLabel.BackColor = Color.FromArgb(64, 79, 85);
-                    recordDurationLabel.BackColor = Color.FromArgb(64, 79, 85);
-                    recordStatusLabel.BackColor = Color.FromArgb(64, 79, 85);
+                    slot2Label.BackColor = maroonColor;
+                    slot1Label.BackColor = Color.FromArgb(64, 79, 85);
+                    slot3Label.BackColor = Color.FromArgb(64, 79, 85);
+                    slot4Label.BackColor = Color.FromArgb(64, 79, 85);
+                    slot5Label.BackColor = Color.FromArgb(64, 79, 85);
                     break;
                 case 3:
-                    playbackStatusLabel.BackColor = maroonColor;
-                    loopLabel.BackColor = Color.FromArgb(64, 79, 85);
-                    delayValueLabel.BackColor = Color.FromArgb(64, 79, 85);
-                    recordDurationLabel.BackColor = Color.FromArgb(64, 79, 85);
-                    recordStatusLabel.BackColor = Color.FromArgb(64, 79, 85);
+                    slot3Label.BackColor = maroonColor;
+                    slot2Label.BackColor = Color.FromArgb(64, 79, 85);
+                    slot1Label.BackColor = Color.FromArgb(64, 79, 85);
+                    slot4Label.BackColor = Color.FromArgb(64, 79, 85);
+                    slot5Label.BackColor = Color.FromArgb(64, 79, 85);
                     break;
                 case 4:
-                    recordDurationLabel.BackColor = maroonColor;
-                    loopLabel.BackColor = Color.FromArgb(64, 79, 85);
-                    playbackStatusLabel.BackColor = Color.FromArgb(64, 79, 85);
-                    delayValueLabel.BackColor = Color.FromArgb(64, 79, 85);
-                    recordStatusLabel.BackColor = Color.FromArgb(64, 79, 85);
+                    slot4Label.BackColor = maroonColor;
+                    slot2Label.BackColor = Color.FromArgb(64, 79, 85);
+                    slot3Label.BackColor = Color.FromArgb(64, 79, 85);
+                    slot1Label.BackColor = Color.FromArgb(64, 79, 85);
+                    slot5Label.BackColor = Color.FromArgb(64, 79, 85);
                     break;
                 case 5:
-                    recordStatusLabel.BackColor = maroonColor;
-                    loopLabel.BackColor = Color.FromArgb(64, 79, 85);
-                    playbackStatusLabel.BackColor = Color.FromArgb(64, 79, 85);
-                    recordDurationLabel.BackColor = Color.FromArgb(64, 79, 85);
-                    delayValueLabel.BackColor = Color.FromArgb(64, 79, 85);
+                    slot5Label.BackColor = maroonColor;
+                    slot2Label.BackColor = Color.FromArgb(64, 79, 85);
+                    slot3Label.BackColor = Color.FromArgb(64, 79, 85);
+                    slot4Label.BackColor = Color.FromArgb(64, 79, 85);
+                    slot1Label.BackColor = Color.FromArgb(64, 79, 85);
                     break;
             }
         }
 
         private void SelectOperationLabel(Label lblPanel)
         {
-            browseFileButton.Enabled = false;
-            copyrightLabel.Text = StringTable.Get(31727);
+            applyButton.Enabled = false;
+            chosenKeyLabel.Text = StringTable.Get(31727);
             ResetButtonColors();
-            recordToggleButton.Visible = true;
+            sendSlotButton.Visible = true;
             pendingKeys.Clear();
             //Panel Object
-            if (statusLabel == null)
-                statusLabel = lblPanel;
+            if (activeSlotLabel == null)
+                activeSlotLabel = lblPanel;
             //Panel activa anterior, atualizar el backcolor para estandar
-            if (statusLabel != lblPanel)
-                statusLabel.BackColor = Color.FromArgb(64, 79, 85);
+            if (activeSlotLabel != lblPanel)
+                activeSlotLabel.BackColor = Color.FromArgb(64, 79, 85);
             //Panel Activa Actual
             lblPanel.BackColor = maroonColor;
             //Guardar panel anterior en el variable para tener el control
-            statusLabel = lblPanel;
+            activeSlotLabel = lblPanel;
             isMacroDirty = false;
 
             if (Operations.KeyBlockGroups.Count >= hotKeyCode + 1)
@@ -302,7 +302,7 @@ namespace Nordeza
 
         private void SelectFirstOperation(object sender)
         {
-            helpButton.Enabled = false;
+            resetKeyButton.Enabled = false;
             Label lblPanel = (Label)sender;
             isAcknowledged = false;
             CurrentSelection = 51;
@@ -319,7 +319,7 @@ namespace Nordeza
 
         private void OnSecondOperationClick(object sender, EventArgs e)
         {
-            helpButton.Enabled = false;
+            resetKeyButton.Enabled = false;
             Label lblPanel = (Label)sender;
             isAcknowledged = false;
             CurrentSelection = 52;
@@ -331,7 +331,7 @@ namespace Nordeza
 
         private void OnThirdOperationClick(object sender, EventArgs e)
         {
-            helpButton.Enabled = false;
+            resetKeyButton.Enabled = false;
             Label lblPanel = (Label)sender;
             isAcknowledged = false;
             CurrentSelection = 53;
@@ -343,7 +343,7 @@ namespace Nordeza
 
         private void OnFourthOperationClick(object sender, EventArgs e)
         {
-            helpButton.Enabled = false;
+            resetKeyButton.Enabled = false;
             Label lblPanel = (Label)sender;
             isAcknowledged = false;
             CurrentSelection = 54;
@@ -355,7 +355,7 @@ namespace Nordeza
 
         private void OnFifthOperationClick(object sender, EventArgs e)
         {
-            helpButton.Enabled = false;
+            resetKeyButton.Enabled = false;
             Label lblPanel = (Label)sender;
             isAcknowledged = false;
             CurrentSelection = 55;

@@ -13,10 +13,10 @@ namespace Nordeza
     public partial class frmMain : Form
     {
         // Used by the code (only .Enabled) but declared nowhere else: the profile panel's New and Delete buttons.
-        private ButtonAdv resetProfileData;
-        private ButtonAdv profileSelectButton;
+        private ButtonAdv newProfileButton;
+        private ButtonAdv deleteProfileButton;
 
-        // Keyboard layout geometry (listPanel): one key unit is KeyUnit pixels wide, a row KeyRowHeight high.
+        // Keyboard layout geometry (keyboardPanel): one key unit is KeyUnit pixels wide, a row KeyRowHeight high.
         private const int KeyUnit = 44;
         private const int KeyRowHeight = 34;
         private const int KeyGap = 4;
@@ -28,8 +28,8 @@ namespace Nordeza
 
         /// <summary>
         /// Creates the window: a header (menu, version, connected device, minimize/close), the keyboard layout
-        /// (listPanel), the lighting panel (mainPanel), the key-assignment panel (infoPanel), the macro panel
-        /// (statusPanel) and the profile panel (footerPanel); the tray icon and its menu; the status message panel.
+        /// (keyboardPanel), the lighting panel (lightingPanel), the key-assignment panel (assignmentPanel), the macro panel
+        /// (macroPanel) and the profile panel (profilePanel); the tray icon and its menu; the status message panel.
         /// </summary>
         private void InitializeComponent()
         {
@@ -46,35 +46,35 @@ namespace Nordeza
             menuLabel.MouseEnter += new EventHandler(MouseEnterMenu);
             menuLabel.MouseLeave += new EventHandler(MouseLeaveMenu);
 
-            emptyStateLabel = DesignerLabel("emptyStateLabel", "Version", 120, 13, 220, 18);
-            emptyStateLabel.ForeColor = Color.Silver;
+            programVersionLabel = DesignerLabel("programVersionLabel", "Version", 120, 13, 220, 18);
+            programVersionLabel.ForeColor = Color.Silver;
 
             Label deviceLabel = DesignerLabel("deviceLabel", "Keyboard:", 600, 13, 70, 18);
             deviceLabel.TextAlign = ContentAlignment.MiddleRight;
 
-            actionList = new EditableList();
-            actionList.Name = "actionList";
-            actionList.Location = new Point(674, 9);
-            actionList.Size = new Size(250, 24);
-            actionList.ListBox.BackColor = Color.FromArgb(30, 30, 30);
-            actionList.ListBox.ForeColor = Color.White;
-            actionList.ListBox.BorderStyle = BorderStyle.None;
-            hints.SetToolTip(actionList.ListBox, "The connected keyboard");
+            deviceList = new EditableList();
+            deviceList.Name = "deviceList";
+            deviceList.Location = new Point(674, 9);
+            deviceList.Size = new Size(250, 24);
+            deviceList.ListBox.BackColor = Color.FromArgb(30, 30, 30);
+            deviceList.ListBox.ForeColor = Color.White;
+            deviceList.ListBox.BorderStyle = BorderStyle.None;
+            hints.SetToolTip(deviceList.ListBox, "The connected keyboard");
 
-            saveButton = DesignerButton("saveButton", "", 930, 12, 18, 18);
-            saveButton.TabStop = false;
-            saveButton.AccessibleName = "Keyboard connected";
-            hints.SetToolTip(saveButton, "Red: the keyboard is connected");
+            deviceConnectedButton = DesignerButton("deviceConnectedButton", "", 930, 12, 18, 18);
+            deviceConnectedButton.TabStop = false;
+            deviceConnectedButton.AccessibleName = "Keyboard connected";
+            hints.SetToolTip(deviceConnectedButton, "Red: the keyboard is connected");
 
-            websiteButton = DesignerButton("websiteButton", "_", 1030, 6, 30, 24);
-            websiteButton.TabStop = false;
-            websiteButton.Click += delegate { WindowState = FormWindowState.Minimized; };
-            hints.SetToolTip(websiteButton, "Minimize");
+            minimizeWindowButton = DesignerButton("minimizeWindowButton", "_", 1030, 6, 30, 24);
+            minimizeWindowButton.TabStop = false;
+            minimizeWindowButton.Click += delegate { WindowState = FormWindowState.Minimized; };
+            hints.SetToolTip(minimizeWindowButton, "Minimize");
 
-            donateButton = DesignerButton("donateButton", "X", 1064, 6, 30, 24);
-            donateButton.TabStop = false;
-            donateButton.Click += new EventHandler(HandleExitClick);
-            hints.SetToolTip(donateButton, "Exit Nordeza");
+            exitButton = DesignerButton("exitButton", "X", 1064, 6, 30, 24);
+            exitButton.TabStop = false;
+            exitButton.Click += new EventHandler(HandleExitClick);
+            hints.SetToolTip(exitButton, "Exit Nordeza");
 
             // Shown while the mouse is on the menu label.
             previewPanel = DesignerPanel("previewPanel", 10, 36, 330, 96);
@@ -87,12 +87,12 @@ namespace Nordeza
             previewPanel.Controls.Add(previewLabel);
 
             // ---------------------------------------------------------------- keyboard layout
-            listPanel = DesignerPanel("listPanel", 10, 40, 1080, 230);
+            keyboardPanel = DesignerPanel("keyboardPanel", 10, 40, 1080, 230);
             CreateKeyboardLayout();
 
             // ---------------------------------------------------------------- lighting panel
-            mainPanel = DesignerPanel("mainPanel", 10, 278, 350, 352);
-            mainPanel.Controls.Add(DesignerCaption("lightingCaption", "LIGHTING"));
+            lightingPanel = DesignerPanel("lightingPanel", 10, 278, 350, 352);
+            lightingPanel.Controls.Add(DesignerCaption("lightingCaption", "LIGHTING"));
 
             ButtonAdv modeOffButton = DesignerModeButton("modeOffButton", "Off", 0, new EventHandler(DisableAllButtons));
             ButtonAdv modeStaticButton = DesignerModeButton("modeStaticButton", "Static", 1, new EventHandler(SelectMode7));
@@ -102,9 +102,9 @@ namespace Nordeza
             ButtonAdv modeRainButton = DesignerModeButton("modeRainButton", "Rain", 5, new EventHandler(SelectMode11));
             ButtonAdv modeRippleButton = DesignerModeButton("modeRippleButton", "Ripple", 6, new EventHandler(SelectMode12));
             ButtonAdv modeWaveButton = DesignerModeButton("modeWaveButton", "Wave", 7, new EventHandler(SelectMode13));
-            mainPanel.Controls.AddRange(new Control[] { modeOffButton, modeStaticButton, modeSpectrumButton, modeBreatheButton, modeRadarButton, modeRainButton, modeRippleButton, modeWaveButton });
+            lightingPanel.Controls.AddRange(new Control[] { modeOffButton, modeStaticButton, modeSpectrumButton, modeBreatheButton, modeRadarButton, modeRainButton, modeRippleButton, modeWaveButton });
 
-            mainPanel.Controls.Add(DesignerLabel("coloursLabel", "Colours (right-click a colour to change it)", 8, 90, 330, 16));
+            lightingPanel.Controls.Add(DesignerLabel("coloursLabel", "Colours (right-click a colour to change it)", 8, 90, 330, 16));
             // Swatches in colour-step order 1..8 (CurrentStep): ButtonOne, ButtonEight ... ButtonThree, ButtonTwo (multicolour).
             ButtonOne = DesignerSwatch("ButtonOne", 0, Color.Red, new EventHandler(SelectSwatch1), new EventHandler(ShowColorPanel));
             ButtonEight = DesignerSwatch("ButtonEight", 1, Color.FromArgb(255, 128, 0), new EventHandler(SelectSwatch2), new EventHandler(OpenColorPicker2));
@@ -119,26 +119,26 @@ namespace Nordeza
             hints.SetToolTip(ButtonTwo, "Multicolour");
             foreach (ButtonAdv swatch in new ButtonAdv[] { ButtonOne, ButtonEight, ButtonSeven, ButtonSix, ButtonFive, ButtonFour, ButtonThree })
                 hints.SetToolTip(swatch, "Click: use this colour. Right-click: change it.");
-            mainPanel.Controls.AddRange(new Control[] { ButtonOne, ButtonEight, ButtonSeven, ButtonSix, ButtonFive, ButtonFour, ButtonThree, ButtonTwo });
+            lightingPanel.Controls.AddRange(new Control[] { ButtonOne, ButtonEight, ButtonSeven, ButtonSix, ButtonFive, ButtonFour, ButtonThree, ButtonTwo });
 
             // Red, green and blue of the chosen swatch.
-            mainPanel.Controls.Add(DesignerLabel("redLabel", "R", 8, 145, 14, 18));
-            delayNumeric = DesignerNumeric("delayNumeric", 24, 142);
-            mainPanel.Controls.Add(DesignerLabel("greenLabel", "G", 90, 145, 14, 18));
-            speedNumeric = DesignerNumeric("speedNumeric", 106, 142);
-            mainPanel.Controls.Add(DesignerLabel("blueLabel", "B", 172, 145, 14, 18));
-            repeatCountNumeric = DesignerNumeric("repeatCountNumeric", 188, 142);
-            mainPanel.Controls.AddRange(new Control[] { delayNumeric, speedNumeric, repeatCountNumeric });
-            delayNumeric.ValueChanged += new EventHandler(OnKeyColorChanged);
-            speedNumeric.ValueChanged += new EventHandler(OnKeyColorChanged);
-            repeatCountNumeric.ValueChanged += new EventHandler(OnKeyColorChanged);
+            lightingPanel.Controls.Add(DesignerLabel("redLabel", "R", 8, 145, 14, 18));
+            redNumeric = DesignerNumeric("redNumeric", 24, 142);
+            lightingPanel.Controls.Add(DesignerLabel("greenLabel", "G", 90, 145, 14, 18));
+            greenNumeric = DesignerNumeric("greenNumeric", 106, 142);
+            lightingPanel.Controls.Add(DesignerLabel("blueLabel", "B", 172, 145, 14, 18));
+            blueNumeric = DesignerNumeric("blueNumeric", 188, 142);
+            lightingPanel.Controls.AddRange(new Control[] { redNumeric, greenNumeric, blueNumeric });
+            redNumeric.ValueChanged += new EventHandler(OnKeyColorChanged);
+            greenNumeric.ValueChanged += new EventHandler(OnKeyColorChanged);
+            blueNumeric.ValueChanged += new EventHandler(OnKeyColorChanged);
 
             ButtonAdv presetButton = DesignerButton22("presetButton", "Preset", 262, 141, 80);
             presetButton.Click += new EventHandler(ApplyColorPreset);
             hints.SetToolTip(presetButton, "Send the preset colour");
-            mainPanel.Controls.Add(presetButton);
+            lightingPanel.Controls.Add(presetButton);
 
-            mainPanel.Controls.Add(DesignerLabel("speedTitleLabel", "Speed", 8, 178, 60, 18));
+            lightingPanel.Controls.Add(DesignerLabel("speedTitleLabel", "Speed", 8, 178, 60, 18));
             speedTrackBar = new TrackBarEx();
             speedTrackBar.Name = "speedTrackBar";
             speedTrackBar.AutoSize = false;
@@ -150,9 +150,9 @@ namespace Nordeza
             speedTrackBar.LargeChange = 10;
             speedTrackBar.Value = 50;
             speedTrackBar.ValueChanged += new EventHandler(HandleBrightnessChanged);
-            mainPanel.Controls.Add(speedTrackBar);
+            lightingPanel.Controls.Add(speedTrackBar);
 
-            mainPanel.Controls.Add(DesignerLabel("intensityTitleLabel", "Intensity", 8, 210, 60, 18));
+            lightingPanel.Controls.Add(DesignerLabel("intensityTitleLabel", "Intensity", 8, 210, 60, 18));
             intensityTrackBar = new TrackBarEx();
             intensityTrackBar.Name = "intensityTrackBar";
             intensityTrackBar.AutoSize = false;
@@ -162,31 +162,31 @@ namespace Nordeza
             intensityTrackBar.Maximum = 10;
             intensityTrackBar.Value = 7;
             intensityTrackBar.ValueChanged += new EventHandler(OnIntensityChanged);
-            mainPanel.Controls.Add(intensityTrackBar);
+            lightingPanel.Controls.Add(intensityTrackBar);
 
             // Direction of the wave (shown by SelectMode13).
-            StatusLabel = DesignerLabel("StatusLabel", "Direction", 8, 242, 66, 18);
-            StatusLabel.Visible = false;
-            ExtraButtonOne = DesignerDirectionButton("ExtraButtonOne", "Left", 80);
-            ExtraButtonFour = DesignerDirectionButton("ExtraButtonFour", "Up", 112);
-            ExtraButtonThree = DesignerDirectionButton("ExtraButtonThree", "Down", 144);
-            ExtraButtonTwo = DesignerDirectionButton("ExtraButtonTwo", "Right", 176);
-            mainPanel.Controls.AddRange(new Control[] { StatusLabel, ExtraButtonOne, ExtraButtonFour, ExtraButtonThree, ExtraButtonTwo });
+            directionLabel = DesignerLabel("directionLabel", "Direction", 8, 242, 66, 18);
+            directionLabel.Visible = false;
+            directionLeftButton = DesignerDirectionButton("directionLeftButton", "Left", 80);
+            directionUpButton = DesignerDirectionButton("directionUpButton", "Up", 112);
+            directionDownButton = DesignerDirectionButton("directionDownButton", "Down", 144);
+            directionRightButton = DesignerDirectionButton("directionRightButton", "Right", 176);
+            lightingPanel.Controls.AddRange(new Control[] { directionLabel, directionLeftButton, directionUpButton, directionDownButton, directionRightButton });
 
             // The five per-key colour slots and their send button.
-            mainPanel.Controls.Add(DesignerLabel("slotsLabel", "Per-key colours", 8, 274, 200, 16));
-            delayValueLabel = DesignerSlotLabel("delayValueLabel", "1", 0, new EventHandler(OnFirstOperationClick), new EventHandler(HighlightLabelOnEnter), new EventHandler(ResetLabelOnLeave));
-            loopLabel = DesignerSlotLabel("loopLabel", "2", 1, new EventHandler(OnSecondOperationClick), new EventHandler(HighlightLabelOnEnter2), new EventHandler(ResetLabelOnLeave2));
-            playbackStatusLabel = DesignerSlotLabel("playbackStatusLabel", "3", 2, new EventHandler(OnThirdOperationClick), new EventHandler(HighlightLabelOnEnter3), new EventHandler(ResetLabelOnLeave3));
-            recordDurationLabel = DesignerSlotLabel("recordDurationLabel", "4", 3, new EventHandler(OnFourthOperationClick), new EventHandler(HighlightLabelOnEnter4), new EventHandler(ResetLabelOnLeave4));
-            recordStatusLabel = DesignerSlotLabel("recordStatusLabel", "5", 4, new EventHandler(OnFifthOperationClick), new EventHandler(HighlightLabelOnEnter5), new EventHandler(ResetLabelOnLeave5));
-            foreach (Label slot in new Label[] { delayValueLabel, loopLabel, playbackStatusLabel, recordDurationLabel, recordStatusLabel })
+            lightingPanel.Controls.Add(DesignerLabel("slotsLabel", "Per-key colours", 8, 274, 200, 16));
+            slot1Label = DesignerSlotLabel("slot1Label", "1", 0, new EventHandler(OnFirstOperationClick), new EventHandler(HighlightLabelOnEnter), new EventHandler(ResetLabelOnLeave));
+            slot2Label = DesignerSlotLabel("slot2Label", "2", 1, new EventHandler(OnSecondOperationClick), new EventHandler(HighlightLabelOnEnter2), new EventHandler(ResetLabelOnLeave2));
+            slot3Label = DesignerSlotLabel("slot3Label", "3", 2, new EventHandler(OnThirdOperationClick), new EventHandler(HighlightLabelOnEnter3), new EventHandler(ResetLabelOnLeave3));
+            slot4Label = DesignerSlotLabel("slot4Label", "4", 3, new EventHandler(OnFourthOperationClick), new EventHandler(HighlightLabelOnEnter4), new EventHandler(ResetLabelOnLeave4));
+            slot5Label = DesignerSlotLabel("slot5Label", "5", 4, new EventHandler(OnFifthOperationClick), new EventHandler(HighlightLabelOnEnter5), new EventHandler(ResetLabelOnLeave5));
+            foreach (Label slot in new Label[] { slot1Label, slot2Label, slot3Label, slot4Label, slot5Label })
                 hints.SetToolTip(slot, "Per-key colour slot " + slot.Text + ": click it, then click keys to colour them");
-            recordToggleButton = DesignerButton22("recordToggleButton", "Send", 262, 294, 80);
-            recordToggleButton.Visible = false;
-            recordToggleButton.Click += new EventHandler(OnSendCommandClick);
-            hints.SetToolTip(recordToggleButton, "Send the key colours of this slot to the keyboard");
-            mainPanel.Controls.AddRange(new Control[] { delayValueLabel, loopLabel, playbackStatusLabel, recordDurationLabel, recordStatusLabel, recordToggleButton });
+            sendSlotButton = DesignerButton22("sendSlotButton", "Send", 262, 294, 80);
+            sendSlotButton.Visible = false;
+            sendSlotButton.Click += new EventHandler(OnSendCommandClick);
+            hints.SetToolTip(sendSlotButton, "Send the key colours of this slot to the keyboard");
+            lightingPanel.Controls.AddRange(new Control[] { slot1Label, slot2Label, slot3Label, slot4Label, slot5Label, sendSlotButton });
 
             // The palette, over the lower part of the panel until a colour is chosen.
             colorPicker = new ColorPickerControl();
@@ -196,130 +196,130 @@ namespace Nordeza
             colorPicker.BorderStyle = BorderStyle.FixedSingle;
             colorPicker.Visible = false;
             colorPicker.ColorSelected += new EventHandler(HandleColorSelected);
-            mainPanel.Controls.Add(colorPicker);
+            lightingPanel.Controls.Add(colorPicker);
             colorPicker.BringToFront();
 
             // ---------------------------------------------------------------- key-assignment panel
-            infoPanel = DesignerPanel("infoPanel", 368, 278, 364, 352);
-            infoPanel.Controls.Add(DesignerCaption("assignmentCaption", "KEY ASSIGNMENT"));
+            assignmentPanel = DesignerPanel("assignmentPanel", 368, 278, 364, 352);
+            assignmentPanel.Controls.Add(DesignerCaption("assignmentCaption", "KEY ASSIGNMENT"));
 
-            copyrightLabel = DesignerLabel("copyrightLabel", StringTable.Get(31727), 8, 28, 348, 20);
-            copyrightLabel.Font = new Font(FontFamily.GenericSansSerif, 9f, FontStyle.Bold);
-            infoPanel.Controls.Add(copyrightLabel);
+            chosenKeyLabel = DesignerLabel("chosenKeyLabel", StringTable.Get(31727), 8, 28, 348, 20);
+            chosenKeyLabel.Font = new Font(FontFamily.GenericSansSerif, 9f, FontStyle.Bold);
+            assignmentPanel.Controls.Add(chosenKeyLabel);
 
-            optionsTabControl = new TabControlAdv();
-            optionsTabControl.Name = "optionsTabControl";
-            optionsTabControl.Location = new Point(8, 52);
-            optionsTabControl.Size = new Size(348, 192);
+            assignmentTabControl = new TabControlAdv();
+            assignmentTabControl.Name = "assignmentTabControl";
+            assignmentTabControl.Location = new Point(8, 52);
+            assignmentTabControl.Size = new Size(348, 192);
 
             // 0: a macro.
             TabPageAdv macroPage = DesignerTabPage("macroPage", "Macro");
             macroPage.Controls.Add(DesignerLabel("macroAssignLabel", "Macro the key plays:", 6, 12, 300, 18));
-            speedComboBox = DesignerComboBox("speedComboBox", 6, 34, 250);
-            speedComboBox.SelectedIndexChanged += new EventHandler(ComboIndexChanged);
-            speedComboBox.DropDown += new EventHandler(ShowStatusMessageClick);
-            macroPage.Controls.Add(speedComboBox);
+            assignMacroComboBox = DesignerComboBox("assignMacroComboBox", 6, 34, 250);
+            assignMacroComboBox.SelectedIndexChanged += new EventHandler(ComboIndexChanged);
+            assignMacroComboBox.DropDown += new EventHandler(ShowStatusMessageClick);
+            macroPage.Controls.Add(assignMacroComboBox);
 
             // 1: another single key.
             TabPageAdv singlePage = DesignerTabPage("singlePage", "Single");
             singlePage.Controls.Add(DesignerLabel("singleAssignLabel", "Press Record, then the key it should send:", 6, 12, 320, 18));
-            SecondaryTextBox = DesignerTextBox("SecondaryTextBox", 6, 34, 220);
-            SecondaryTextBox.ReadOnly = true;
+            singleKeyTextBox = DesignerTextBox("singleKeyTextBox", 6, 34, 220);
+            singleKeyTextBox.ReadOnly = true;
             ButtonAdv singleRecordButton = DesignerButton22("singleRecordButton", "Record", 232, 33, 96);
             singleRecordButton.Click += new EventHandler(StartSingleRemap);
-            singlePage.Controls.AddRange(new Control[] { SecondaryTextBox, singleRecordButton });
+            singlePage.Controls.AddRange(new Control[] { singleKeyTextBox, singleRecordButton });
 
             // 2: a key combination.
             TabPageAdv combinationPage = DesignerTabPage("combinationPage", "Combination");
             combinationPage.Controls.Add(DesignerLabel("combinationAssignLabel", "Press Record, then up to three keys:", 6, 12, 320, 18));
-            PrimaryTextBox = DesignerTextBox("PrimaryTextBox", 6, 34, 220);
-            PrimaryTextBox.ReadOnly = true;
+            combinationTextBox = DesignerTextBox("combinationTextBox", 6, 34, 220);
+            combinationTextBox.ReadOnly = true;
             ButtonAdv combinationRecordButton = DesignerButton22("combinationRecordButton", "Record", 232, 33, 96);
             combinationRecordButton.Click += new EventHandler(StartRecordingClick);
-            combinationPage.Controls.AddRange(new Control[] { PrimaryTextBox, combinationRecordButton });
+            combinationPage.Controls.AddRange(new Control[] { combinationTextBox, combinationRecordButton });
 
             // 3: an effect (media key, shortcut ...).
             TabPageAdv effectPage = DesignerTabPage("effectPage", "Effect");
             effectPage.Controls.Add(DesignerLabel("effectAssignLabel", "Effect the key triggers:", 6, 12, 300, 18));
-            modeComboBox = DesignerComboBox("modeComboBox", 6, 34, 250);
-            modeComboBox.DropDown += new EventHandler(ShowPauseMessageClick);
-            effectPage.Controls.Add(modeComboBox);
+            effectComboBox = DesignerComboBox("effectComboBox", 6, 34, 250);
+            effectComboBox.DropDown += new EventHandler(ShowPauseMessageClick);
+            effectPage.Controls.Add(effectComboBox);
 
             // 4: advanced, launch a sound, a program, a file or a folder (the handlers' names are swapped: see each).
             TabPageAdv advancedPage = DesignerTabPage("advancedPage", "Advanced");
-            scrollEventsCheckBox = DesignerLaunchCheckBox("scrollEventsCheckBox", "Play a sound", 0, new EventHandler(ToggleProgramOption));
-            repeatTextBox = DesignerLaunchTextBox("repeatTextBox", 0);
-            searchButton = DesignerLaunchButton("searchButton", 0, new EventHandler(BrowseSoundFile));
-            keyboardEventsCheckBox = DesignerLaunchCheckBox("keyboardEventsCheckBox", "Run a program", 1, new EventHandler(ToggleFileOption));
-            delayMaxTextBox = DesignerLaunchTextBox("delayMaxTextBox", 1);
-            copyLogButton = DesignerLaunchButton("copyLogButton", 1, new EventHandler(BrowseProgramFile));
-            mouseEventsCheckBox = DesignerLaunchCheckBox("mouseEventsCheckBox", "Open a file", 2, new EventHandler(ToggleFolderOption));
-            delayMinTextBox = DesignerLaunchTextBox("delayMinTextBox", 2);
-            exportLogButton = DesignerLaunchButton("exportLogButton", 2, new EventHandler(BrowseDataFile));
-            moveEventsCheckBox = DesignerLaunchCheckBox("moveEventsCheckBox", "Open a folder", 3, new EventHandler(ToggleSoundOption));
-            searchTextBox = DesignerLaunchTextBox("searchTextBox", 3);
-            clearLogButton = DesignerLaunchButton("clearLogButton", 3, new EventHandler(BrowseFolder));
+            soundCheckBox = DesignerLaunchCheckBox("soundCheckBox", "Play a sound", 0, new EventHandler(ToggleProgramOption));
+            soundTextBox = DesignerLaunchTextBox("soundTextBox", 0);
+            browseSoundButton = DesignerLaunchButton("browseSoundButton", 0, new EventHandler(BrowseSoundFile));
+            programCheckBox = DesignerLaunchCheckBox("programCheckBox", "Run a program", 1, new EventHandler(ToggleFileOption));
+            programTextBox = DesignerLaunchTextBox("programTextBox", 1);
+            browseProgramButton = DesignerLaunchButton("browseProgramButton", 1, new EventHandler(BrowseProgramFile));
+            fileCheckBox = DesignerLaunchCheckBox("fileCheckBox", "Open a file", 2, new EventHandler(ToggleFolderOption));
+            fileTextBox = DesignerLaunchTextBox("fileTextBox", 2);
+            browseDataFileButton = DesignerLaunchButton("browseDataFileButton", 2, new EventHandler(BrowseDataFile));
+            folderCheckBox = DesignerLaunchCheckBox("folderCheckBox", "Open a folder", 3, new EventHandler(ToggleSoundOption));
+            folderTextBox = DesignerLaunchTextBox("folderTextBox", 3);
+            browseFolderButton = DesignerLaunchButton("browseFolderButton", 3, new EventHandler(BrowseFolder));
             advancedPage.Controls.AddRange(new Control[] {
-                scrollEventsCheckBox, repeatTextBox, searchButton,
-                keyboardEventsCheckBox, delayMaxTextBox, copyLogButton,
-                mouseEventsCheckBox, delayMinTextBox, exportLogButton,
-                moveEventsCheckBox, searchTextBox, clearLogButton });
+                soundCheckBox, soundTextBox, browseSoundButton,
+                programCheckBox, programTextBox, browseProgramButton,
+                fileCheckBox, fileTextBox, browseDataFileButton,
+                folderCheckBox, folderTextBox, browseFolderButton });
 
-            optionsTabControl.Controls.Add(macroPage);
-            optionsTabControl.Controls.Add(singlePage);
-            optionsTabControl.Controls.Add(combinationPage);
-            optionsTabControl.Controls.Add(effectPage);
-            optionsTabControl.Controls.Add(advancedPage);
-            optionsTabControl.SelectedIndex = 0;
-            infoPanel.Controls.Add(optionsTabControl);
+            assignmentTabControl.Controls.Add(macroPage);
+            assignmentTabControl.Controls.Add(singlePage);
+            assignmentTabControl.Controls.Add(combinationPage);
+            assignmentTabControl.Controls.Add(effectPage);
+            assignmentTabControl.Controls.Add(advancedPage);
+            assignmentTabControl.SelectedIndex = 0;
+            assignmentPanel.Controls.Add(assignmentTabControl);
 
-            browseFileButton = DesignerButton22("browseFileButton", "Apply", 8, 252, 170);
-            browseFileButton.Enabled = false;
-            browseFileButton.Click += new EventHandler(OnApplyClick);
-            hints.SetToolTip(browseFileButton, "Assign the chosen key what the open tab sets");
-            helpButton = DesignerButton22("helpButton", "Reset key", 186, 252, 170);
-            helpButton.Click += new EventHandler(RunSelectedMacro);
-            hints.SetToolTip(helpButton, "Give the chosen key back its own function");
+            applyButton = DesignerButton22("applyButton", "Apply", 8, 252, 170);
+            applyButton.Enabled = false;
+            applyButton.Click += new EventHandler(OnApplyClick);
+            hints.SetToolTip(applyButton, "Assign the chosen key what the open tab sets");
+            resetKeyButton = DesignerButton22("resetKeyButton", "Reset key", 186, 252, 170);
+            resetKeyButton.Click += new EventHandler(RunSelectedMacro);
+            hints.SetToolTip(resetKeyButton, "Give the chosen key back its own function");
             ButtonAdv resetAllButton = DesignerButton22("resetAllButton", "Reset all keys", 8, 282, 170);
             resetAllButton.Click += new EventHandler(OnResetClicked);
             hints.SetToolTip(resetAllButton, "Give every key back its own function");
             ButtonAdv readKeysButton = DesignerButton22("readKeysButton", "Read keys", 186, 282, 170);
             readKeysButton.Click += new EventHandler(OnClearButtonClick);
             hints.SetToolTip(readKeysButton, "Read the key assignments back from the keyboard");
-            infoPanel.Controls.AddRange(new Control[] { browseFileButton, helpButton, resetAllButton, readKeysButton });
+            assignmentPanel.Controls.AddRange(new Control[] { applyButton, resetKeyButton, resetAllButton, readKeysButton });
 
             // ---------------------------------------------------------------- macro panel
-            statusPanel = DesignerPanel("statusPanel", 740, 278, 350, 352);
-            statusPanel.Controls.Add(DesignerCaption("macroCaption", "MACROS"));
+            macroPanel = DesignerPanel("macroPanel", 740, 278, 350, 352);
+            macroPanel.Controls.Add(DesignerCaption("macroCaption", "MACROS"));
 
-            statusPanel.Controls.Add(DesignerLabel("macroListLabel", "Macro:", 8, 32, 50, 18));
-            profileComboBox = DesignerComboBox("profileComboBox", 60, 28, 282);
-            profileComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
-            profileComboBox.SelectedIndexChanged += new EventHandler(OnProfileSelected);
-            statusPanel.Controls.Add(profileComboBox);
+            macroPanel.Controls.Add(DesignerLabel("macroListLabel", "Macro:", 8, 32, 50, 18));
+            macroListComboBox = DesignerComboBox("macroListComboBox", 60, 28, 282);
+            macroListComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
+            macroListComboBox.SelectedIndexChanged += new EventHandler(OnProfileSelected);
+            macroPanel.Controls.Add(macroListComboBox);
 
-            statusPanel.Controls.Add(DesignerLabel("macroNameTitleLabel", "Name:", 8, 60, 50, 18));
-            xPositionTextBox = DesignerTextBox("xPositionTextBox", 60, 56, 282);
-            xPositionTextBox.Text = StringTable.Get(32171);
-            xPositionTextBox.Enter += new EventHandler(ClearPlaceholderText);
-            statusPanel.Controls.Add(xPositionTextBox);
+            macroPanel.Controls.Add(DesignerLabel("macroNameTitleLabel", "Name:", 8, 60, 50, 18));
+            macroNameTextBox = DesignerTextBox("macroNameTextBox", 60, 56, 282);
+            macroNameTextBox.Text = StringTable.Get(32171);
+            macroNameTextBox.Enter += new EventHandler(ClearPlaceholderText);
+            macroPanel.Controls.Add(macroNameTextBox);
 
             ButtonAdv newMacroButton = DesignerButton19("newMacroButton", "New", 8, 86, 80);
             newMacroButton.Click += new EventHandler(CreateNewMacro);
-            newProfileButton = DesignerButton("newProfileButton", "Record", 92, 86, 80, 22);
-            SetGradient(newProfileButton, ImageResources.buttonBlackGradient19);
-            newProfileButton.Enabled = false;
-            newProfileButton.Click += new EventHandler(ToggleRecording);
-            newProfileButton.MouseEnter += new EventHandler(ApplyRedGradient19IfUnlocked);
-            newProfileButton.MouseLeave += new EventHandler(ApplyBlackGradient19IfUnlocked);
-            hints.SetToolTip(newProfileButton, "Start or stop recording keys into the macro");
-            startButton = DesignerButton19("startButton", "Save", 176, 86, 80);
-            startButton.Enabled = false;
-            startButton.Click += new EventHandler(SaveCurrentMacro);
-            saveMacroButton = DesignerButton19("saveMacroButton", "Delete", 260, 86, 82);
+            recordMacroButton = DesignerButton("recordMacroButton", "Record", 92, 86, 80, 22);
+            SetGradient(recordMacroButton, ImageResources.buttonBlackGradient19);
+            recordMacroButton.Enabled = false;
+            recordMacroButton.Click += new EventHandler(ToggleRecording);
+            recordMacroButton.MouseEnter += new EventHandler(ApplyRedGradient19IfUnlocked);
+            recordMacroButton.MouseLeave += new EventHandler(ApplyBlackGradient19IfUnlocked);
+            hints.SetToolTip(recordMacroButton, "Start or stop recording keys into the macro");
+            saveMacroButton = DesignerButton19("saveMacroButton", "Save", 176, 86, 80);
             saveMacroButton.Enabled = false;
-            saveMacroButton.Click += new EventHandler(DeleteSelectedMacro);
-            statusPanel.Controls.AddRange(new Control[] { newMacroButton, newProfileButton, startButton, saveMacroButton });
+            saveMacroButton.Click += new EventHandler(SaveCurrentMacro);
+            deleteMacroButton = DesignerButton19("deleteMacroButton", "Delete", 260, 86, 82);
+            deleteMacroButton.Enabled = false;
+            deleteMacroButton.Click += new EventHandler(DeleteSelectedMacro);
+            macroPanel.Controls.AddRange(new Control[] { newMacroButton, recordMacroButton, saveMacroButton, deleteMacroButton });
 
             eventGrid = new GridControl();
             eventGrid.Name = "eventGrid";
@@ -333,54 +333,54 @@ namespace Nordeza
             eventGrid.BackColor = Color.FromArgb(30, 30, 30);
             eventGrid.ForeColor = Color.White;
             eventGrid.CellClick += new GridCellClickEventHandler(OnGridCellClick);
-            statusPanel.Controls.Add(eventGrid);
+            macroPanel.Controls.Add(eventGrid);
 
-            deleteProfileButton = DesignerButton19("deleteProfileButton", "Delete rows", 8, 270, 106);
-            deleteProfileButton.Enabled = false;
-            deleteProfileButton.Click += new EventHandler(DeleteSelectedRows);
-            hints.SetToolTip(deleteProfileButton, "Delete the chosen row of the macro");
+            deleteRowsButton = DesignerButton19("deleteRowsButton", "Delete rows", 8, 270, 106);
+            deleteRowsButton.Enabled = false;
+            deleteRowsButton.Click += new EventHandler(DeleteSelectedRows);
+            hints.SetToolTip(deleteRowsButton, "Delete the chosen row of the macro");
             ButtonAdv clearMacroButton = DesignerButton19("clearMacroButton", "Clear", 118, 270, 106);
             clearMacroButton.Click += new EventHandler(ResetMacroEditor);
-            refreshButton = DesignerButton19("refreshButton", "Send to keyboard", 228, 270, 114);
-            refreshButton.Enabled = false;
-            refreshButton.Click += new EventHandler(OnSaveClick);
-            statusPanel.Controls.AddRange(new Control[] { deleteProfileButton, clearMacroButton, refreshButton });
+            sendMacroButton = DesignerButton19("sendMacroButton", "Send to keyboard", 228, 270, 114);
+            sendMacroButton.Enabled = false;
+            sendMacroButton.Click += new EventHandler(OnSaveClick);
+            macroPanel.Controls.AddRange(new Control[] { deleteRowsButton, clearMacroButton, sendMacroButton });
 
-            loopOnStartCheckBox = DesignerCheckBox("loopOnStartCheckBox", "Loop", 8, 300, 64);
-            loopOnStartCheckBox.CheckedChanged += new EventHandler(OnPreviewToggled);
-            intervalLabel = DesignerLabel("intervalLabel", "Times:", 80, 303, 48, 18);
-            intervalLabel.Visible = false;
-            intervalTextBox = DesignerTextBox("intervalTextBox", 130, 300, 60);
-            intervalTextBox.Visible = false;
-            intervalTextBox.KeyPress += new KeyPressEventHandler(OnDecimalKeyPress);
-            autoSaveCheckBox = DesignerCheckBox("autoSaveCheckBox", "Auto delay", 8, 326, 120);
-            autoSaveCheckBox.CheckedChanged += new EventHandler(OnAutoModeChecked);
-            minimizeOnCloseCheckBox = DesignerCheckBox("minimizeOnCloseCheckBox", "Manual delay", 140, 326, 130);
-            minimizeOnCloseCheckBox.CheckedChanged += new EventHandler(OnManualModeChecked);
+            macroLoopCheckBox = DesignerCheckBox("macroLoopCheckBox", "Loop", 8, 300, 64);
+            macroLoopCheckBox.CheckedChanged += new EventHandler(OnPreviewToggled);
+            loopCountLabel = DesignerLabel("loopCountLabel", "Times:", 80, 303, 48, 18);
+            loopCountLabel.Visible = false;
+            loopCountTextBox = DesignerTextBox("loopCountTextBox", 130, 300, 60);
+            loopCountTextBox.Visible = false;
+            loopCountTextBox.KeyPress += new KeyPressEventHandler(OnDecimalKeyPress);
+            autoDelayCheckBox = DesignerCheckBox("autoDelayCheckBox", "Auto delay", 8, 326, 120);
+            autoDelayCheckBox.CheckedChanged += new EventHandler(OnAutoModeChecked);
+            manualDelayCheckBox = DesignerCheckBox("manualDelayCheckBox", "Manual delay", 140, 326, 130);
+            manualDelayCheckBox.CheckedChanged += new EventHandler(OnManualModeChecked);
             ButtonAdv readMacrosButton = DesignerButton19("readMacrosButton", "Read from keyboard", 200, 298, 142);
             readMacrosButton.Click += delegate { SendResetReport(); };
             hints.SetToolTip(readMacrosButton, "Read the macros back from the keyboard's 35 slots");
-            statusPanel.Controls.AddRange(new Control[] { loopOnStartCheckBox, intervalLabel, intervalTextBox, autoSaveCheckBox, minimizeOnCloseCheckBox, readMacrosButton });
+            macroPanel.Controls.AddRange(new Control[] { macroLoopCheckBox, loopCountLabel, loopCountTextBox, autoDelayCheckBox, manualDelayCheckBox, readMacrosButton });
 
             // ---------------------------------------------------------------- profile panel
-            footerPanel = DesignerPanel("footerPanel", 10, 638, 1080, 74);
+            profilePanel = DesignerPanel("profilePanel", 10, 638, 1080, 74);
 
-            footerPanel.Controls.Add(DesignerLabel("profileListLabel", "Profile:", 8, 11, 50, 18));
-            languageComboBox = DesignerComboBox("languageComboBox", 60, 8, 170);
-            languageComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
-            languageComboBox.SelectionChangeCommitted += new EventHandler(requestClose_Click);
-            languageComboBox.DropDownClosed += new EventHandler(profileMenu_Closed);
-            footerPanel.Controls.Add(DesignerLabel("profileNameLabel", "Name:", 238, 11, 42, 18));
-            hotkeyTextBox = DesignerTextBox("hotkeyTextBox", 282, 8, 170);
-            footerPanel.Controls.AddRange(new Control[] { languageComboBox, hotkeyTextBox });
+            profilePanel.Controls.Add(DesignerLabel("profileListLabel", "Profile:", 8, 11, 50, 18));
+            profileListComboBox = DesignerComboBox("profileListComboBox", 60, 8, 170);
+            profileListComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
+            profileListComboBox.SelectionChangeCommitted += new EventHandler(requestClose_Click);
+            profileListComboBox.DropDownClosed += new EventHandler(profileMenu_Closed);
+            profilePanel.Controls.Add(DesignerLabel("profileNameLabel", "Name:", 238, 11, 42, 18));
+            profileNameTextBox = DesignerTextBox("profileNameTextBox", 282, 8, 170);
+            profilePanel.Controls.AddRange(new Control[] { profileListComboBox, profileNameTextBox });
 
-            resetProfileData = DesignerButton22("resetProfileData", "New", 460, 7, 70);
-            resetProfileData.Click += new EventHandler(OnNewProfileClicked);
-            checkUpdatesButton = DesignerButton22("checkUpdatesButton", "Save", 534, 7, 70);
-            checkUpdatesButton.Click += new EventHandler(OnSaveClicked);
-            profileSelectButton = DesignerButton22("profileSelectButton", "Delete", 608, 7, 70);
-            profileSelectButton.Click += new EventHandler(OnDeleteProfileClicked);
-            footerPanel.Controls.AddRange(new Control[] { resetProfileData, checkUpdatesButton, profileSelectButton });
+            newProfileButton = DesignerButton22("newProfileButton", "New", 460, 7, 70);
+            newProfileButton.Click += new EventHandler(OnNewProfileClicked);
+            saveProfileButton = DesignerButton22("saveProfileButton", "Save", 534, 7, 70);
+            saveProfileButton.Click += new EventHandler(OnSaveClicked);
+            deleteProfileButton = DesignerButton22("deleteProfileButton", "Delete", 608, 7, 70);
+            deleteProfileButton.Click += new EventHandler(OnDeleteProfileClicked);
+            profilePanel.Controls.AddRange(new Control[] { newProfileButton, saveProfileButton, deleteProfileButton });
 
             // Keyboard-wide switches: plain buttons, so that the on/off colours of ApplyButtonStyle show.
             ButtonAdv switchGameModeOnButton = DesignerButton("switchGameModeOnButton", "Game ON", 764, 7, 75, 22);
@@ -391,36 +391,36 @@ namespace Nordeza
             switchAllOffButton.Click += new EventHandler(ResetHighlight);
             ButtonAdv switchOffButton = DesignerButton("switchOffButton", "Switch OFF", 1001, 7, 75, 22);
             switchOffButton.Click += new EventHandler(ClearHighlight);
-            footerPanel.Controls.AddRange(new Control[] { switchGameModeOnButton, switchOnButton, switchAllOffButton, switchOffButton });
+            profilePanel.Controls.AddRange(new Control[] { switchGameModeOnButton, switchOnButton, switchAllOffButton, switchOffButton });
 
-            showTooltipsCheckBox = DesignerCheckBox("showTooltipsCheckBox", "Linked to a program:", 8, 42, 140);
-            showTooltipsCheckBox.CheckedChanged += new EventHandler(cbDisableSysKeys_CheckedChanged);
-            fontNameTextBox = DesignerTextBox("fontNameTextBox", 150, 42, 232);
-            fontNameTextBox.Enabled = false;
-            themeButton = DesignerButton22("themeButton", "Browse...", 388, 41, 72);
-            themeButton.Enabled = false;
-            themeButton.Click += new EventHandler(BtnImageClicked);
-            startMinimizedCheckBox = DesignerCheckBox("startMinimizedCheckBox", "Game mode", 480, 42, 100);
-            startMinimizedCheckBox.CheckedChanged += new EventHandler(cbStartup_CheckedChanged);
-            startWithWindowsCheckBox = DesignerCheckBox("startWithWindowsCheckBox", "Start-menu key", 590, 42, 130);
-            footerPanel.Controls.AddRange(new Control[] { showTooltipsCheckBox, fontNameTextBox, themeButton, startMinimizedCheckBox, startWithWindowsCheckBox });
+            linkedProgramCheckBox = DesignerCheckBox("linkedProgramCheckBox", "Linked to a program:", 8, 42, 140);
+            linkedProgramCheckBox.CheckedChanged += new EventHandler(cbDisableSysKeys_CheckedChanged);
+            linkedProgramTextBox = DesignerTextBox("linkedProgramTextBox", 150, 42, 232);
+            linkedProgramTextBox.Enabled = false;
+            browseLinkedProgramButton = DesignerButton22("browseLinkedProgramButton", "Browse...", 388, 41, 72);
+            browseLinkedProgramButton.Enabled = false;
+            browseLinkedProgramButton.Click += new EventHandler(BtnImageClicked);
+            gameModeCheckBox = DesignerCheckBox("gameModeCheckBox", "Game mode", 480, 42, 100);
+            gameModeCheckBox.CheckedChanged += new EventHandler(cbStartup_CheckedChanged);
+            startMenuKeyCheckBox = DesignerCheckBox("startMenuKeyCheckBox", "Start-menu key", 590, 42, 130);
+            profilePanel.Controls.AddRange(new Control[] { linkedProgramCheckBox, linkedProgramTextBox, browseLinkedProgramButton, gameModeCheckBox, startMenuKeyCheckBox });
 
             // ---------------------------------------------------------------- status message (showGraphic)
-            aboutPanel = DesignerPanel("aboutPanel", 330, 300, 440, 100);
-            aboutPanel.BorderStyle = BorderStyle.FixedSingle;
-            aboutPanel.BackColor = Color.FromArgb(162, 0, 0);
-            aboutPanel.Visible = false;
-            aboutTextLabel = DesignerLabel("aboutTextLabel", "", 0, 0, 438, 98);
-            aboutTextLabel.Dock = DockStyle.Fill;
-            aboutTextLabel.TextAlign = ContentAlignment.MiddleCenter;
-            aboutTextLabel.Font = new Font(FontFamily.GenericSansSerif, 10f, FontStyle.Bold);
-            aboutPanel.Controls.Add(aboutTextLabel);
+            statusMessagePanel = DesignerPanel("statusMessagePanel", 330, 300, 440, 100);
+            statusMessagePanel.BorderStyle = BorderStyle.FixedSingle;
+            statusMessagePanel.BackColor = Color.FromArgb(162, 0, 0);
+            statusMessagePanel.Visible = false;
+            statusMessageLabel = DesignerLabel("statusMessageLabel", "", 0, 0, 438, 98);
+            statusMessageLabel.Dock = DockStyle.Fill;
+            statusMessageLabel.TextAlign = ContentAlignment.MiddleCenter;
+            statusMessageLabel.Font = new Font(FontFamily.GenericSansSerif, 10f, FontStyle.Bold);
+            statusMessagePanel.Controls.Add(statusMessageLabel);
 
             // ---------------------------------------------------------------- dialogs, worker, tray
             colorDialog = new ColorDialog();
             colorDialog.FullOpen = true;
-            openMacroDialog = new OpenFileDialog();
-            openMacroDialog.RestoreDirectory = true;
+            openFileDialog = new OpenFileDialog();
+            openFileDialog.RestoreDirectory = true;
             initWorker = new BackgroundWorker();
 
             trayMenu = new ContextMenuStrip(components);
@@ -428,15 +428,15 @@ namespace Nordeza
             ToolStripMenuItem trayShowItem = new ToolStripMenuItem("Show Nordeza");
             trayShowItem.Name = "trayShowItem";
             trayShowItem.Click += new EventHandler(shownProfile_Click);
-            trayExitItem = new ToolStripMenuItem("Switch profiles automatically");
-            trayExitItem.Name = "trayExitItem";
-            trayExitItem.CheckOnClick = true;
-            trayExitItem.Checked = true;
-            trayExitItem.CheckedChanged += new EventHandler(rbExceptionList_CheckedChanged);
+            autoSwitchMenuItem = new ToolStripMenuItem("Switch profiles automatically");
+            autoSwitchMenuItem.Name = "autoSwitchMenuItem";
+            autoSwitchMenuItem.CheckOnClick = true;
+            autoSwitchMenuItem.Checked = true;
+            autoSwitchMenuItem.CheckedChanged += new EventHandler(rbExceptionList_CheckedChanged);
             ToolStripMenuItem trayQuitItem = new ToolStripMenuItem("Exit");
             trayQuitItem.Name = "trayQuitItem";
             trayQuitItem.Click += new EventHandler(HandleExitClick);
-            trayMenu.Items.AddRange(new ToolStripItem[] { trayShowItem, trayExitItem, new ToolStripSeparator(), trayQuitItem });
+            trayMenu.Items.AddRange(new ToolStripItem[] { trayShowItem, autoSwitchMenuItem, new ToolStripSeparator(), trayQuitItem });
 
             trayIcon = new NotifyIcon(components);
             components.Add(trayIcon); // Mono's NotifyIcon(IContainer) leaves it out: disposed with the window, not at exit by its finalizer
@@ -458,10 +458,10 @@ namespace Nordeza
             StartPosition = FormStartPosition.CenterScreen;
             Text = "Nordeza";
             Controls.AddRange(new Control[] {
-                menuLabel, emptyStateLabel, deviceLabel, actionList, saveButton, websiteButton, donateButton,
-                listPanel, mainPanel, infoPanel, statusPanel, footerPanel, previewPanel, aboutPanel });
+                menuLabel, programVersionLabel, deviceLabel, deviceList, deviceConnectedButton, minimizeWindowButton, exitButton,
+                keyboardPanel, lightingPanel, assignmentPanel, macroPanel, profilePanel, previewPanel, statusMessagePanel });
             previewPanel.BringToFront();
-            aboutPanel.BringToFront();
+            statusMessagePanel.BringToFront();
 
             Load += new EventHandler(HandleFormLoad);
             Activated += new EventHandler(firstActivation);
@@ -473,7 +473,7 @@ namespace Nordeza
 
         /// <summary>
         /// The keyboard: one ButtonAdv per key that has a place in the key blocks, Tag = its keyBlockPos, as direct
-        /// children of listPanel (HighlightButtonsByTag, ResetButtonColors and FindButtonByTag look for them there).
+        /// children of keyboardPanel (HighlightButtonsByTag, ResetButtonColors and FindButtonByTag look for them there).
         /// Columns and widths are in key units, rows 0 (Esc, F-keys) to 5 (Ctrl, Win, Alt, space ...).
         /// </summary>
         private void CreateKeyboardLayout()
@@ -573,7 +573,7 @@ namespace Nordeza
             AddKey(".", 55, 10.25, 4);
             AddKey("/", 61, 11.25, 4);
             AddKey("R Shift", 67, 12.25, 4, 2.75);
-            f1Button = AddIconKey("f1Button", "Up", 91, 16.25, 4, 1);
+            upArrowKeyButton = AddIconKey("upArrowKeyButton", "Up", 91, 16.25, 4, 1);
             AddKey("Num 1", 103, 18.5, 4);
             AddKey("Num 2", 109, 19.5, 4);
             AddKey("Num 3", 115, 20.5, 4);
@@ -581,21 +581,21 @@ namespace Nordeza
 
             // Row 5: Ctrl Win Alt Space Alt Mute Menu Ctrl, Left Down Right, Num 0 .
             AddKey("Ctrl", 0, 0, 5, 1.25);
-            letterJButton = AddIconKey("letterJButton", "Win", 6, 1.25, 5, 1.25);
+            windowsKeyButton = AddIconKey("windowsKeyButton", "Win", 6, 1.25, 5, 1.25);
             AddKey("Alt", 12, 2.5, 5, 1.25);
             AddKey("Space", 30, 3.75, 5, 6.25);
             AddKey("R Alt", 54, 10, 5, 1.25);
             AddKey("Mute", 125, 11.25, 5, 1.25);
-            letterMButton = AddIconKey("letterMButton", "Menu", 66, 12.5, 5, 1.25);
+            menuKeyButton = AddIconKey("menuKeyButton", "Menu", 66, 12.5, 5, 1.25);
             AddKey("R Ctrl", 78, 13.75, 5, 1.25);
-            f4Button = AddIconKey("f4Button", "Left", 84, 15.25, 5, 1);
-            f3Button = AddIconKey("f3Button", "Down", 90, 16.25, 5, 1);
-            f2Button = AddIconKey("f2Button", "Right", 96, 17.25, 5, 1);
+            leftArrowKeyButton = AddIconKey("leftArrowKeyButton", "Left", 84, 15.25, 5, 1);
+            downArrowKeyButton = AddIconKey("downArrowKeyButton", "Down", 90, 16.25, 5, 1);
+            rightArrowKeyButton = AddIconKey("rightArrowKeyButton", "Right", 96, 17.25, 5, 1);
             AddKey("Num 0", 102, 18.5, 5, 2);
             AddKey("Num .", 114, 20.5, 5);
         }
 
-        /// <summary>Adds a key button to listPanel: its caption, Tag = keyBlockPos, Click = OnKeyButtonClick.</summary>
+        /// <summary>Adds a key button to keyboardPanel: its caption, Tag = keyBlockPos, Click = OnKeyButtonClick.</summary>
         private ButtonAdv AddKey(string text, int keyBlockPos, double column, int row, double width = 1, int rows = 1)
         {
             ButtonAdv key = new ButtonAdv();
@@ -612,7 +612,7 @@ namespace Nordeza
             key.UseVisualStyleBackColor = false;
             key.TabStop = false;
             key.Click += new EventHandler(OnKeyButtonClick);
-            listPanel.Controls.Add(key);
+            keyboardPanel.Controls.Add(key);
             return key;
         }
 

@@ -24,7 +24,7 @@ namespace Nordeza
             bool flag = this.hotKeyModifier == 0;
             if (flag)
             {
-                this.SelectFirstOperation(this.delayValueLabel);
+                this.SelectFirstOperation(this.slot1Label);
             }
             bool flag2 = this.isFilterEnabled;
             if (flag2)
@@ -148,7 +148,7 @@ namespace Nordeza
 
         private void HighlightButtonsByTag(string keyName)
         {
-            foreach (object obj in this.listPanel.Controls)
+            foreach (object obj in this.keyboardPanel.Controls)
             {
                 bool flag = obj.GetType().FullName != StringTable.Get(31815);
                 if (!flag)
@@ -169,7 +169,7 @@ namespace Nordeza
 
         private void ResetButtonColors()
         {
-            foreach (object obj in this.listPanel.Controls)
+            foreach (object obj in this.keyboardPanel.Controls)
             {
                 bool flag = obj.GetType().FullName != StringTable.Get(31815);
                 if (!flag)
@@ -183,7 +183,7 @@ namespace Nordeza
         private Syncfusion.Windows.Forms.ButtonAdv FindButtonByTag(string buttonTag)
         {
             Syncfusion.Windows.Forms.ButtonAdv result = new Syncfusion.Windows.Forms.ButtonAdv();
-            foreach (object obj in this.listPanel.Controls)
+            foreach (object obj in this.keyboardPanel.Controls)
             {
                 bool flag = obj.GetType().FullName != StringTable.Get(31815);
                 if (!flag)

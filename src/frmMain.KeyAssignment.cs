@@ -75,31 +75,31 @@ namespace Nordeza
 
             macroAdvanced existing = GetMacro(currentProfile.serial, Operations.CurrentTable.winKeyName);
 
-            if (scrollEventsCheckBox.Checked || (keyboardEventsCheckBox.Checked || mouseEventsCheckBox.Checked || moveEventsCheckBox.Checked))
+            if (soundCheckBox.Checked || (programCheckBox.Checked || fileCheckBox.Checked || folderCheckBox.Checked))
             {
-                if (scrollEventsCheckBox.Checked)
+                if (soundCheckBox.Checked)
                 {
                     currentAdvancedMacro.macroType = macroType.advancedSound;
                     currentAdvancedMacro.selected = true;
-                    currentAdvancedMacro.exeFileName = repeatTextBox.Text;
+                    currentAdvancedMacro.exeFileName = soundTextBox.Text;
                 }
-                else if (keyboardEventsCheckBox.Checked)
+                else if (programCheckBox.Checked)
                 {
                     currentAdvancedMacro.macroType = macroType.advancedProgram;
                     currentAdvancedMacro.selected = true;
-                    currentAdvancedMacro.exeFileName = delayMaxTextBox.Text;
+                    currentAdvancedMacro.exeFileName = programTextBox.Text;
                 }
-                else if (mouseEventsCheckBox.Checked)
+                else if (fileCheckBox.Checked)
                 {
                     currentAdvancedMacro.macroType = macroType.advancedFile;
                     currentAdvancedMacro.selected = true;
-                    currentAdvancedMacro.exeFileName = delayMinTextBox.Text;
+                    currentAdvancedMacro.exeFileName = fileTextBox.Text;
                 }
-                else if (moveEventsCheckBox.Checked)
+                else if (folderCheckBox.Checked)
                 {
                     currentAdvancedMacro.macroType = macroType.advancedfolder;
                     currentAdvancedMacro.selected = true;
-                    currentAdvancedMacro.exeFileName = searchTextBox.Text;
+                    currentAdvancedMacro.exeFileName = folderTextBox.Text;
                 }
 
                 clearPending = true;
@@ -150,7 +150,7 @@ namespace Nordeza
                         }
                     }
 
-                    recordButton.BackColor = maroonColor;
+                    clickedKeyButton.BackColor = maroonColor;
                 }
 
                 Operations.CurrentTable = Operations.FindTableByName(selectedMacroName);
@@ -158,29 +158,29 @@ namespace Nordeza
             else if (existing != null && existing.keyEvent != null)
             {
                 Operations.IsSuspended = true;
-                if (!scrollEventsCheckBox.Checked && repeatTextBox.Text.Trim() != "")
+                if (!soundCheckBox.Checked && soundTextBox.Text.Trim() != "")
                 {
                     currentAdvancedMacro.macroType = macroType.advancedSound;
                     currentAdvancedMacro.selected = false;
-                    currentAdvancedMacro.exeFileName = repeatTextBox.Text;
+                    currentAdvancedMacro.exeFileName = soundTextBox.Text;
                 }
-                else if (!keyboardEventsCheckBox.Checked && delayMaxTextBox.Text.Trim() != "")
+                else if (!programCheckBox.Checked && programTextBox.Text.Trim() != "")
                 {
                     currentAdvancedMacro.macroType = macroType.advancedProgram;
                     currentAdvancedMacro.selected = false;
-                    currentAdvancedMacro.exeFileName = delayMaxTextBox.Text;
+                    currentAdvancedMacro.exeFileName = programTextBox.Text;
                 }
-                else if (!mouseEventsCheckBox.Checked && delayMinTextBox.Text.Trim() != "")
+                else if (!fileCheckBox.Checked && fileTextBox.Text.Trim() != "")
                 {
                     currentAdvancedMacro.macroType = macroType.advancedFile;
                     currentAdvancedMacro.selected = false;
-                    currentAdvancedMacro.exeFileName = delayMinTextBox.Text;
+                    currentAdvancedMacro.exeFileName = fileTextBox.Text;
                 }
-                else if (!moveEventsCheckBox.Checked && searchTextBox.Text.Trim() != "")
+                else if (!folderCheckBox.Checked && folderTextBox.Text.Trim() != "")
                 {
                     currentAdvancedMacro.macroType = macroType.advancedfolder;
                     currentAdvancedMacro.selected = false;
-                    currentAdvancedMacro.exeFileName = searchTextBox.Text;
+                    currentAdvancedMacro.exeFileName = folderTextBox.Text;
                 }
 
                 int saveResult = SaveMacro(false, currentAdvancedMacro);
@@ -206,19 +206,19 @@ namespace Nordeza
 
                 Operations.CurrentEffect.byte3 = 0x00;
 
-                macroList = (rioMacroList)speedComboBox.SelectedItem;
+                macroList = (rioMacroList)assignMacroComboBox.SelectedItem;
 
                 matched = true;
 
                 K.macroType = macroType.macro;
 
-                K.macroIndex = speedComboBox.SelectedIndex;
+                K.macroIndex = assignMacroComboBox.SelectedIndex;
             }
             else
             {
                 macroEffect child = Operations.MacroEffects.Find(delegate(macroEffect test)
                 {
-                    if (modeComboBox.Text.Equals(test.description))
+                    if (effectComboBox.Text.Equals(test.description))
                     {
                         return true;
                     }
@@ -240,7 +240,7 @@ namespace Nordeza
 
                     K.macroType = macroType.basic;
 
-                    K.macroAction = new macroEffect(true, modeComboBox.Text, Operations.CurrentEffect.byte0, Operations.CurrentEffect.byte1, Operations.CurrentEffect.byte2, Operations.CurrentEffect.byte3, false);
+                    K.macroAction = new macroEffect(true, effectComboBox.Text, Operations.CurrentEffect.byte0, Operations.CurrentEffect.byte1, Operations.CurrentEffect.byte2, Operations.CurrentEffect.byte3, false);
 
                 }
             }
@@ -330,7 +330,7 @@ namespace Nordeza
 
         private void cbStartup_CheckedChanged(object sender, EventArgs e)
         {
-            SendFlagCommand(startMinimizedCheckBox.Checked);
+            SendFlagCommand(gameModeCheckBox.Checked);
         }
 
         private void lblClear_MouseClick(object sender, EventArgs e)
@@ -341,7 +341,7 @@ namespace Nordeza
 
             int value = int.Parse(bA.Tag.ToString());
 
-            if (statusLabel != null)
+            if (activeSlotLabel != null)
             {
                 colorDialog.FullOpen = true;
 
@@ -365,20 +365,20 @@ namespace Nordeza
 
         private void cbDisableSysKeys_CheckedChanged(object sender, EventArgs e)
         {
-            fontNameTextBox.Enabled = true;
+            linkedProgramTextBox.Enabled = true;
 
-            themeButton.Enabled = true;
+            browseLinkedProgramButton.Enabled = true;
         }
 
         private void BtnImageClicked(object sender, EventArgs e)
         {
-            openMacroDialog.Filter = StringTable.Get(32869);
+            openFileDialog.Filter = StringTable.Get(32869);
 
-            if (openMacroDialog.ShowDialog() == DialogResult.OK)
+            if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                String file = openMacroDialog.SafeFileName;
+                String file = openFileDialog.SafeFileName;
 
-                fontNameTextBox.Text = file;
+                linkedProgramTextBox.Text = file;
 
             }
         }
@@ -423,28 +423,28 @@ namespace Nordeza
 
             Mag.Start();
 
-            aboutPanel.Visible = errorOrConfirmation;
+            statusMessagePanel.Visible = errorOrConfirmation;
 
-            aboutTextLabel.Text = timer.Message;
+            statusMessageLabel.Text = timer.Message;
 
 
-            mainPanel.Enabled = !errorOrConfirmation;
+            lightingPanel.Enabled = !errorOrConfirmation;
 
-            footerPanel.Enabled = !errorOrConfirmation;
+            profilePanel.Enabled = !errorOrConfirmation;
 
-            statusPanel.Enabled = !errorOrConfirmation;
+            macroPanel.Enabled = !errorOrConfirmation;
 
-            infoPanel.Enabled = !errorOrConfirmation;
+            assignmentPanel.Enabled = !errorOrConfirmation;
 
-            websiteButton.Enabled = !errorOrConfirmation;
+            minimizeWindowButton.Enabled = !errorOrConfirmation;
 
-            donateButton.Enabled = !errorOrConfirmation;
+            exitButton.Enabled = !errorOrConfirmation;
 
-            checkUpdatesButton.Enabled = !errorOrConfirmation;
+            saveProfileButton.Enabled = !errorOrConfirmation;
 
-            infoPanel.Enabled = !errorOrConfirmation;
+            assignmentPanel.Enabled = !errorOrConfirmation;
 
-            listPanel.Enabled = !errorOrConfirmation;
+            keyboardPanel.Enabled = !errorOrConfirmation;
         }
 
 
@@ -475,7 +475,7 @@ namespace Nordeza
 
         private void rbExceptionList_CheckedChanged(object sender, EventArgs e)
         {
-            if (trayExitItem.Checked)
+            if (autoSwitchMenuItem.Checked)
             {
                 autoSwitchEnabled = true;
                 if (debugLogging)
@@ -588,7 +588,7 @@ namespace Nordeza
                 OnProfileSelected(-1);
             }
 
-            profileSelectButton.Enabled = true;
+            deleteProfileButton.Enabled = true;
         }
 
         private void profileMenu_Opened(object sender, EventArgs e)
@@ -619,16 +619,16 @@ namespace Nordeza
         private void ApplyKeyAssignment()
         {
             isWaitingForInput = false;
-            switch (optionsTabControl.SelectedIndex)
+            switch (assignmentTabControl.SelectedIndex)
             {
                 case 0:
                     performBasicRemap(StringTable.Get(31673));
                     break;
                 case 1:
-                    performRemap(StringTable.Get(31159), SecondaryTextBox.Text);
+                    performRemap(StringTable.Get(31159), singleKeyTextBox.Text);
                     break;
                 case 2:
-                    performRemap(StringTable.Get(31684), PrimaryTextBox.Text);
+                    performRemap(StringTable.Get(31684), combinationTextBox.Text);
                     break;
                 case 3:
                     performBasicRemap(StringTable.Get(31699));
@@ -662,12 +662,12 @@ namespace Nordeza
 
         private void LoadMacroComboBox()
         {
-            profileComboBox.Items.Clear();
-            speedComboBox.Items.Clear();
+            macroListComboBox.Items.Clear();
+            assignMacroComboBox.Items.Clear();
             foreach (rioMacroList macro in rioMacroLists)
             {
-                profileComboBox.Items.Add(macro);
-                speedComboBox.Items.Add(macro);
+                macroListComboBox.Items.Add(macro);
+                assignMacroComboBox.Items.Add(macro);
             }
         }
 
@@ -687,16 +687,16 @@ namespace Nordeza
             keyCodeTable table = Operations.AllTables.FirstOrDefault(t => t.winKeyName == e.KeyCode.ToString());
             if (isWaitingForInput)
             {
-                int maxKeys = optionsTabControl.SelectedIndex == 1 ? 1 : 3;
+                int maxKeys = assignmentTabControl.SelectedIndex == 1 ? 1 : 3;
                 if (table != null && !RecordedKeys.Any(k => k.RIOKey == table))
                 {
                     RecordedKeys.Add(new pressKey { RIOKey = table });
                 }
                 string keys = string.Join(" + ", RecordedKeys.Select(k => k.RIOKey.winKeyName));
                 if (maxKeys == 1)
-                    SecondaryTextBox.Text = keys;
+                    singleKeyTextBox.Text = keys;
                 else
-                    PrimaryTextBox.Text = keys;
+                    combinationTextBox.Text = keys;
                 isWaitingForInput = RecordedKeys.Count < maxKeys;
                 e.Handled = true;
                 return;
@@ -728,7 +728,7 @@ namespace Nordeza
             pressMacroKey macroKey = new pressMacroKey { keyString = keyString, direction = direction };
             if (macroKeys.Count == 0)
             {
-                macroKey.loop = loopOnStartCheckBox.Checked ? (int)double.Parse(intervalTextBox.Text, System.Globalization.CultureInfo.InvariantCulture) : 1;
+                macroKey.loop = macroLoopCheckBox.Checked ? (int)double.Parse(loopCountTextBox.Text, System.Globalization.CultureInfo.InvariantCulture) : 1;
             }
             if (direction == CommonStrings.arrDown)
                 totalRecords++;

@@ -22,10 +22,10 @@ namespace Nordeza
         {
             try
             {
-                browseFileButton.Enabled = true;
+                applyButton.Enabled = true;
                 selectedIndex2 = int.Parse(button.Tag.ToString());
 
-                if (statusLabel != null)
+                if (activeSlotLabel != null)
                 {
                     colorDialog.FullOpen = true;
 
@@ -51,65 +51,65 @@ namespace Nordeza
 
                         if (tag == StringTable.GetString(31175))
                         {
-                            copyrightLabel.Text = StringTable.GetString(31195);
+                            chosenKeyLabel.Text = StringTable.GetString(31195);
                             selectedMacroName = StringTable.GetString(31260);
                         }
                         else if (tag == StringTable.GetString(31180))
                         {
-                            copyrightLabel.Text = StringTable.GetString(31281);
+                            chosenKeyLabel.Text = StringTable.GetString(31281);
                             selectedMacroName = StringTable.GetString(31342);
                         }
                         else if (tag == StringTable.GetString(31185))
                         {
-                            copyrightLabel.Text = StringTable.GetString(31359);
+                            chosenKeyLabel.Text = StringTable.GetString(31359);
                             selectedMacroName = StringTable.GetString(31424);
                         }
                         else if (tag == StringTable.GetString(31190))
                         {
-                            copyrightLabel.Text = StringTable.GetString(31445);
+                            chosenKeyLabel.Text = StringTable.GetString(31445);
                             selectedMacroName = StringTable.GetString(31512);
                         }
                         else if (tag == StringTable.GetString(31172))
                         {
-                            copyrightLabel.Text = StringTable.GetString(31535);
+                            chosenKeyLabel.Text = StringTable.GetString(31535);
                             selectedMacroName = StringTable.GetString(31604);
                         }
                     }
                     else
                     {
-                        copyrightLabel.Text = StringTable.GetString(31627) + button.Text + StringTable.GetString(31668);
+                        chosenKeyLabel.Text = StringTable.GetString(31627) + button.Text + StringTable.GetString(31668);
                         selectedMacroName = button.Text;
                     }
 
-                    if (stopButton != button)
+                    if (highlightedKeyButton != button)
                     {
                         if (key == null)
                         {
                             button.BackColor = brightRedColor;
 
-                            if (stopButton != null)
+                            if (highlightedKeyButton != null)
                             {
-                                if (FindKeyById(int.Parse(stopButton.Tag.ToString())) == null)
+                                if (FindKeyById(int.Parse(highlightedKeyButton.Tag.ToString())) == null)
                                 {
-                                    stopButton.BackColor = DefaultButtonColor;
+                                    highlightedKeyButton.BackColor = DefaultButtonColor;
                                 }
                             }
                         }
 
-                        if (stopButton != null)
+                        if (highlightedKeyButton != null)
                         {
-                            if (FindKeyById(int.Parse(stopButton.Tag.ToString())) == null)
+                            if (FindKeyById(int.Parse(highlightedKeyButton.Tag.ToString())) == null)
                             {
-                                stopButton.BackColor = DefaultButtonColor;
+                                highlightedKeyButton.BackColor = DefaultButtonColor;
                             }
                             else
                             {
-                                stopButton.BackColor = maroonColor;
+                                highlightedKeyButton.BackColor = maroonColor;
                             }
                         }
 
-                        stopButton = button;
-                        stopButton.BackColor = HighlightColor;
+                        highlightedKeyButton = button;
+                        highlightedKeyButton.BackColor = HighlightColor;
                     }
 
                     ClearPendingCount(true);
@@ -125,129 +125,129 @@ namespace Nordeza
         {
             if (mode == StringTable.GetString(31673))
             {
-                PrimaryTextBox.Text = "";
-                SecondaryTextBox.Text = "";
-                modeComboBox.Text = "";
-                modeComboBox.SelectedText = "";
-                modeComboBox.SelectedIndex = -1;
-                scrollEventsCheckBox.Checked = false;
-                repeatTextBox.Text = "";
-                searchButton.Enabled = false;
-                keyboardEventsCheckBox.Checked = false;
-                delayMaxTextBox.Text = "";
-                copyLogButton.Enabled = false;
-                mouseEventsCheckBox.Checked = false;
-                delayMinTextBox.Text = "";
-                exportLogButton.Enabled = false;
-                moveEventsCheckBox.Checked = false;
-                searchTextBox.Text = "";
-                clearLogButton.Enabled = false;
+                combinationTextBox.Text = "";
+                singleKeyTextBox.Text = "";
+                effectComboBox.Text = "";
+                effectComboBox.SelectedText = "";
+                effectComboBox.SelectedIndex = -1;
+                soundCheckBox.Checked = false;
+                soundTextBox.Text = "";
+                browseSoundButton.Enabled = false;
+                programCheckBox.Checked = false;
+                programTextBox.Text = "";
+                browseProgramButton.Enabled = false;
+                fileCheckBox.Checked = false;
+                fileTextBox.Text = "";
+                browseDataFileButton.Enabled = false;
+                folderCheckBox.Checked = false;
+                folderTextBox.Text = "";
+                browseFolderButton.Enabled = false;
                 RecordedKeys.Clear();
             }
             else if (mode == StringTable.GetString(31159))
             {
-                PrimaryTextBox.Text = "";
-                speedComboBox.Text = "";
-                speedComboBox.SelectedIndex = -1;
-                speedComboBox.SelectedText = "";
-                modeComboBox.Text = "";
-                modeComboBox.SelectedText = "";
-                modeComboBox.SelectedIndex = -1;
-                scrollEventsCheckBox.Checked = false;
-                repeatTextBox.Text = "";
-                searchButton.Enabled = false;
-                keyboardEventsCheckBox.Checked = false;
-                delayMaxTextBox.Text = "";
-                copyLogButton.Enabled = false;
-                mouseEventsCheckBox.Checked = false;
-                delayMinTextBox.Text = "";
-                exportLogButton.Enabled = false;
-                moveEventsCheckBox.Checked = false;
-                searchTextBox.Text = "";
-                clearLogButton.Enabled = false;
+                combinationTextBox.Text = "";
+                assignMacroComboBox.Text = "";
+                assignMacroComboBox.SelectedIndex = -1;
+                assignMacroComboBox.SelectedText = "";
+                effectComboBox.Text = "";
+                effectComboBox.SelectedText = "";
+                effectComboBox.SelectedIndex = -1;
+                soundCheckBox.Checked = false;
+                soundTextBox.Text = "";
+                browseSoundButton.Enabled = false;
+                programCheckBox.Checked = false;
+                programTextBox.Text = "";
+                browseProgramButton.Enabled = false;
+                fileCheckBox.Checked = false;
+                fileTextBox.Text = "";
+                browseDataFileButton.Enabled = false;
+                folderCheckBox.Checked = false;
+                folderTextBox.Text = "";
+                browseFolderButton.Enabled = false;
                 RecordedKeys.Clear();
             }
             else if (mode == StringTable.GetString(31684))
             {
-                SecondaryTextBox.Text = "";
-                speedComboBox.Text = "";
-                speedComboBox.SelectedIndex = -1;
-                speedComboBox.SelectedText = "";
-                modeComboBox.Text = "";
-                modeComboBox.SelectedText = "";
-                modeComboBox.SelectedIndex = -1;
-                scrollEventsCheckBox.Checked = false;
-                repeatTextBox.Text = "";
-                searchButton.Enabled = false;
-                keyboardEventsCheckBox.Checked = false;
-                delayMaxTextBox.Text = "";
-                copyLogButton.Enabled = false;
-                mouseEventsCheckBox.Checked = false;
-                delayMinTextBox.Text = "";
-                exportLogButton.Enabled = false;
-                moveEventsCheckBox.Checked = false;
-                searchTextBox.Text = "";
-                clearLogButton.Enabled = false;
+                singleKeyTextBox.Text = "";
+                assignMacroComboBox.Text = "";
+                assignMacroComboBox.SelectedIndex = -1;
+                assignMacroComboBox.SelectedText = "";
+                effectComboBox.Text = "";
+                effectComboBox.SelectedText = "";
+                effectComboBox.SelectedIndex = -1;
+                soundCheckBox.Checked = false;
+                soundTextBox.Text = "";
+                browseSoundButton.Enabled = false;
+                programCheckBox.Checked = false;
+                programTextBox.Text = "";
+                browseProgramButton.Enabled = false;
+                fileCheckBox.Checked = false;
+                fileTextBox.Text = "";
+                browseDataFileButton.Enabled = false;
+                folderCheckBox.Checked = false;
+                folderTextBox.Text = "";
+                browseFolderButton.Enabled = false;
                 RecordedKeys.Clear();
             }
             else if (mode == StringTable.GetString(31699))
             {
-                PrimaryTextBox.Text = "";
-                SecondaryTextBox.Text = "";
-                speedComboBox.Text = "";
-                speedComboBox.SelectedIndex = -1;
-                speedComboBox.SelectedText = "";
-                scrollEventsCheckBox.Checked = false;
-                repeatTextBox.Text = "";
-                searchButton.Enabled = false;
-                keyboardEventsCheckBox.Checked = false;
-                delayMaxTextBox.Text = "";
-                copyLogButton.Enabled = false;
-                mouseEventsCheckBox.Checked = false;
-                delayMinTextBox.Text = "";
-                exportLogButton.Enabled = false;
-                moveEventsCheckBox.Checked = false;
-                searchTextBox.Text = "";
-                clearLogButton.Enabled = false;
+                combinationTextBox.Text = "";
+                singleKeyTextBox.Text = "";
+                assignMacroComboBox.Text = "";
+                assignMacroComboBox.SelectedIndex = -1;
+                assignMacroComboBox.SelectedText = "";
+                soundCheckBox.Checked = false;
+                soundTextBox.Text = "";
+                browseSoundButton.Enabled = false;
+                programCheckBox.Checked = false;
+                programTextBox.Text = "";
+                browseProgramButton.Enabled = false;
+                fileCheckBox.Checked = false;
+                fileTextBox.Text = "";
+                browseDataFileButton.Enabled = false;
+                folderCheckBox.Checked = false;
+                folderTextBox.Text = "";
+                browseFolderButton.Enabled = false;
                 RecordedKeys.Clear();
             }
             else if (mode == StringTable.GetString(31710))
             {
-                PrimaryTextBox.Text = "";
-                SecondaryTextBox.Text = "";
-                speedComboBox.Text = "";
-                speedComboBox.SelectedIndex = -1;
-                speedComboBox.SelectedText = "";
-                modeComboBox.Text = "";
-                modeComboBox.SelectedText = "";
-                modeComboBox.SelectedIndex = -1;
+                combinationTextBox.Text = "";
+                singleKeyTextBox.Text = "";
+                assignMacroComboBox.Text = "";
+                assignMacroComboBox.SelectedIndex = -1;
+                assignMacroComboBox.SelectedText = "";
+                effectComboBox.Text = "";
+                effectComboBox.SelectedText = "";
+                effectComboBox.SelectedIndex = -1;
                 RecordedKeys.Clear();
             }
         }
 
         private void ClearAllInputs()
         {
-            scrollEventsCheckBox.Checked = false;
-            repeatTextBox.Text = "";
-            searchButton.Enabled = false;
-            keyboardEventsCheckBox.Checked = false;
-            delayMaxTextBox.Text = "";
-            copyLogButton.Enabled = false;
-            mouseEventsCheckBox.Checked = false;
-            delayMinTextBox.Text = "";
-            exportLogButton.Enabled = false;
-            moveEventsCheckBox.Checked = false;
-            searchTextBox.Text = "";
-            clearLogButton.Enabled = false;
-            copyrightLabel.Text = StringTable.GetString(31727);
-            SecondaryTextBox.Text = "";
-            PrimaryTextBox.Text = "";
-            modeComboBox.Text = "";
-            modeComboBox.SelectedText = "";
-            modeComboBox.SelectedIndex = -1;
-            speedComboBox.Text = "";
-            speedComboBox.SelectedText = "";
-            speedComboBox.SelectedIndex = -1;
+            soundCheckBox.Checked = false;
+            soundTextBox.Text = "";
+            browseSoundButton.Enabled = false;
+            programCheckBox.Checked = false;
+            programTextBox.Text = "";
+            browseProgramButton.Enabled = false;
+            fileCheckBox.Checked = false;
+            fileTextBox.Text = "";
+            browseDataFileButton.Enabled = false;
+            folderCheckBox.Checked = false;
+            folderTextBox.Text = "";
+            browseFolderButton.Enabled = false;
+            chosenKeyLabel.Text = StringTable.GetString(31727);
+            singleKeyTextBox.Text = "";
+            combinationTextBox.Text = "";
+            effectComboBox.Text = "";
+            effectComboBox.SelectedText = "";
+            effectComboBox.SelectedIndex = -1;
+            assignMacroComboBox.Text = "";
+            assignMacroComboBox.SelectedText = "";
+            assignMacroComboBox.SelectedIndex = -1;
             isWaitingForInput = false;
         }
 
@@ -257,8 +257,8 @@ namespace Nordeza
 
             Shared.pressKey key = FindKeyById(int.Parse(((ButtonAdv)sender).Tag.ToString()));
 
-            helpButton.Enabled = true;
-            recordButton = (ButtonAdv)sender;
+            resetKeyButton.Enabled = true;
+            clickedKeyButton = (ButtonAdv)sender;
 
             if (key != null)
             {
@@ -267,67 +267,67 @@ namespace Nordeza
                 switch (macroType)
                 {
                     case (Shared.macroType.singleRemap):
-                        SecondaryTextBox.BackColor = Color.FromArgb(255, 255, 0, 0);
-                        PrimaryTextBox.BackColor = Color.Black;
-                        PrimaryTextBox.Text = "";
-                        modeComboBox.BackColor = Color.Black;
-                        modeComboBox.SelectedIndex = -1;
-                        modeComboBox.TextBox.Text = "";
-                        speedComboBox.BackColor = Color.Black;
-                        speedComboBox.SelectedIndex = -1;
-                        SecondaryTextBox.Text = key.macroTextValue;
-                        speedComboBox.SelectedText = "";
-                        optionsTabControl.SelectedIndex = 1;
+                        singleKeyTextBox.BackColor = Color.FromArgb(255, 255, 0, 0);
+                        combinationTextBox.BackColor = Color.Black;
+                        combinationTextBox.Text = "";
+                        effectComboBox.BackColor = Color.Black;
+                        effectComboBox.SelectedIndex = -1;
+                        effectComboBox.TextBox.Text = "";
+                        assignMacroComboBox.BackColor = Color.Black;
+                        assignMacroComboBox.SelectedIndex = -1;
+                        singleKeyTextBox.Text = key.macroTextValue;
+                        assignMacroComboBox.SelectedText = "";
+                        assignmentTabControl.SelectedIndex = 1;
                         break;
                     case (Shared.macroType.combineRemap):
-                        PrimaryTextBox.BackColor = Color.FromArgb(255, 255, 0, 0);
-                        SecondaryTextBox.BackColor = Color.Black;
-                        SecondaryTextBox.Text = "";
-                        modeComboBox.TextBox.Text = "";
-                        modeComboBox.BackColor = Color.Black;
-                        modeComboBox.SelectedIndex = -1;
-                        speedComboBox.BackColor = Color.Black;
-                        speedComboBox.SelectedIndex = -1;
-                        PrimaryTextBox.Text = key.macroTextValue;
-                        speedComboBox.SelectedText = "";
-                        optionsTabControl.SelectedIndex = 2;
+                        combinationTextBox.BackColor = Color.FromArgb(255, 255, 0, 0);
+                        singleKeyTextBox.BackColor = Color.Black;
+                        singleKeyTextBox.Text = "";
+                        effectComboBox.TextBox.Text = "";
+                        effectComboBox.BackColor = Color.Black;
+                        effectComboBox.SelectedIndex = -1;
+                        assignMacroComboBox.BackColor = Color.Black;
+                        assignMacroComboBox.SelectedIndex = -1;
+                        combinationTextBox.Text = key.macroTextValue;
+                        assignMacroComboBox.SelectedText = "";
+                        assignmentTabControl.SelectedIndex = 2;
                         break;
                     case (Shared.macroType.basic):
-                        modeComboBox.BackColor = Color.FromArgb(255, 255, 0, 0);
-                        PrimaryTextBox.BackColor = Color.Black;
-                        PrimaryTextBox.Text = "";
-                        SecondaryTextBox.BackColor = Color.Black;
-                        SecondaryTextBox.Text = "";
-                        speedComboBox.BackColor = Color.Black;
-                        speedComboBox.SelectedIndex = -1;
-                        speedComboBox.SelectedText = "";
-                        optionsTabControl.SelectedIndex = 3;
+                        effectComboBox.BackColor = Color.FromArgb(255, 255, 0, 0);
+                        combinationTextBox.BackColor = Color.Black;
+                        combinationTextBox.Text = "";
+                        singleKeyTextBox.BackColor = Color.Black;
+                        singleKeyTextBox.Text = "";
+                        assignMacroComboBox.BackColor = Color.Black;
+                        assignMacroComboBox.SelectedIndex = -1;
+                        assignMacroComboBox.SelectedText = "";
+                        assignmentTabControl.SelectedIndex = 3;
 
                         if (Operations.MacroEffects.Find(effect => effect.trigger == key.macroAction.trigger) != null)
                         {
-                            modeComboBox.Text = "";
-                            modeComboBox.SelectedText = key.macroAction.name;
+                            effectComboBox.Text = "";
+                            effectComboBox.SelectedText = key.macroAction.name;
                         }
                         break;
                     case (Shared.macroType.macro):
-                        speedComboBox.BackColor = Color.FromArgb(255, 255, 0, 0);
-                        modeComboBox.BackColor = Color.Black;
-                        modeComboBox.SelectedIndex = -1;
-                        modeComboBox.SelectedText = "";
-                        modeComboBox.TextBox.Text = "";
-                        PrimaryTextBox.BackColor = Color.Black;
-                        PrimaryTextBox.Text = "";
-                        SecondaryTextBox.BackColor = Color.Black;
-                        SecondaryTextBox.Text = "";
-                        optionsTabControl.SelectedIndex = 0;
+                        assignMacroComboBox.BackColor = Color.FromArgb(255, 255, 0, 0);
+                        effectComboBox.BackColor = Color.Black;
+                        effectComboBox.SelectedIndex = -1;
+                        effectComboBox.SelectedText = "";
+                        effectComboBox.TextBox.Text = "";
+                        combinationTextBox.BackColor = Color.Black;
+                        combinationTextBox.Text = "";
+                        singleKeyTextBox.BackColor = Color.Black;
+                        singleKeyTextBox.Text = "";
+                        assignmentTabControl.SelectedIndex = 0;
 
                         if (key.macroIndex >= 0)
                         {
-                            speedComboBox.Text = "";
+                            assignMacroComboBox.Text = "";
 
-                            if (key.macroIndex < speedComboBox.Items.Count)
+                            if (key.macroIndex < assignMacroComboBox.Items.Count)
                             {
-                                speedComboBox.SelectedIndex = key.macroIndex;
+                                assignMacroComboBox.SelectedIndex = key.macroIndex;
                             }
                         }
                         break;
@@ -343,7 +343,7 @@ namespace Nordeza
                             ApplyMacroState((ButtonAdv)sender);
                         }
 
-                        optionsTabControl.SelectedIndex = 4;
+                        assignmentTabControl.SelectedIndex = 4;
                         break;
                     default:
                         break;
@@ -351,10 +351,10 @@ namespace Nordeza
             }
             else
             {
-                PrimaryTextBox.BackColor = Color.Black;
-                SecondaryTextBox.BackColor = Color.Black;
-                modeComboBox.BackColor = Color.Black;
-                speedComboBox.BackColor = Color.Black;
+                combinationTextBox.BackColor = Color.Black;
+                singleKeyTextBox.BackColor = Color.Black;
+                effectComboBox.BackColor = Color.Black;
+                assignMacroComboBox.BackColor = Color.Black;
             }
 
             UpdateKeyButton((ButtonAdv)sender, key);

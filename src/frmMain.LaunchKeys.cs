@@ -143,7 +143,7 @@ namespace Nordeza
         }
         private void ComboIndexChanged(object sender, EventArgs e)
         {
-            mouseButtonState = (byte)((Syncfusion.Windows.Forms.Tools.ComboBoxBaseDataBound)speedComboBox).SelectedIndex;
+            mouseButtonState = (byte)((Syncfusion.Windows.Forms.Tools.ComboBoxBaseDataBound)assignMacroComboBox).SelectedIndex;
 
         }
         private void OnComboLoaded(object sender, EventArgs e)
@@ -182,19 +182,19 @@ namespace Nordeza
             }
             else
             {
-                if (!scrollEventsCheckBox.Checked && !keyboardEventsCheckBox.Checked && !mouseEventsCheckBox.Checked && !moveEventsCheckBox.Checked)
+                if (!soundCheckBox.Checked && !programCheckBox.Checked && !fileCheckBox.Checked && !folderCheckBox.Checked)
                 {
-                    scrollEventsCheckBox.Checked = true;
+                    soundCheckBox.Checked = true;
                 }
                 else
                 {
-                    scrollEventsCheckBox.Checked = false;
+                    soundCheckBox.Checked = false;
                 }
 
-                repeatTextBox.Enabled = scrollEventsCheckBox.Checked;
-                searchButton.Enabled = scrollEventsCheckBox.Checked;
-                OnAdvancedOptionChanged(scrollEventsCheckBox.Checked);
-                clearPending = scrollEventsCheckBox.Checked;
+                soundTextBox.Enabled = soundCheckBox.Checked;
+                browseSoundButton.Enabled = soundCheckBox.Checked;
+                OnAdvancedOptionChanged(soundCheckBox.Checked);
+                clearPending = soundCheckBox.Checked;
 
             }
 
@@ -210,19 +210,19 @@ namespace Nordeza
             }
             else
             {
-                if (!scrollEventsCheckBox.Checked && !keyboardEventsCheckBox.Checked && !mouseEventsCheckBox.Checked && !moveEventsCheckBox.Checked)
+                if (!soundCheckBox.Checked && !programCheckBox.Checked && !fileCheckBox.Checked && !folderCheckBox.Checked)
                 {
-                    keyboardEventsCheckBox.Checked = true;
+                    programCheckBox.Checked = true;
                 }
                 else
                 {
-                    keyboardEventsCheckBox.Checked = false;
+                    programCheckBox.Checked = false;
                 }
 
-                delayMaxTextBox.Enabled = keyboardEventsCheckBox.Checked;
-                copyLogButton.Enabled = keyboardEventsCheckBox.Checked;
-                OnAdvancedOptionChanged(keyboardEventsCheckBox.Checked);
-                clearPending = keyboardEventsCheckBox.Checked;
+                programTextBox.Enabled = programCheckBox.Checked;
+                browseProgramButton.Enabled = programCheckBox.Checked;
+                OnAdvancedOptionChanged(programCheckBox.Checked);
+                clearPending = programCheckBox.Checked;
             }
         }
         private void ToggleFolderOption(object sender, EventArgs e)
@@ -234,19 +234,19 @@ namespace Nordeza
             }
             else
             {
-                if (!scrollEventsCheckBox.Checked && !keyboardEventsCheckBox.Checked && !mouseEventsCheckBox.Checked && !moveEventsCheckBox.Checked)
+                if (!soundCheckBox.Checked && !programCheckBox.Checked && !fileCheckBox.Checked && !folderCheckBox.Checked)
                 {
-                    mouseEventsCheckBox.Checked = true;
+                    fileCheckBox.Checked = true;
                 }
                 else
                 {
-                    mouseEventsCheckBox.Checked = false;
+                    fileCheckBox.Checked = false;
                 }
 
-                delayMinTextBox.Enabled = mouseEventsCheckBox.Checked;
-                exportLogButton.Enabled = mouseEventsCheckBox.Checked;
-                OnAdvancedOptionChanged(mouseEventsCheckBox.Checked);
-                clearPending = mouseEventsCheckBox.Checked;
+                fileTextBox.Enabled = fileCheckBox.Checked;
+                browseDataFileButton.Enabled = fileCheckBox.Checked;
+                OnAdvancedOptionChanged(fileCheckBox.Checked);
+                clearPending = fileCheckBox.Checked;
             }
         }
         private void ToggleSoundOption(object sender, EventArgs e)
@@ -258,19 +258,19 @@ namespace Nordeza
             }
             else
             {
-                if (!scrollEventsCheckBox.Checked && !keyboardEventsCheckBox.Checked && !mouseEventsCheckBox.Checked && !moveEventsCheckBox.Checked)
+                if (!soundCheckBox.Checked && !programCheckBox.Checked && !fileCheckBox.Checked && !folderCheckBox.Checked)
                 {
-                    moveEventsCheckBox.Checked = true;
+                    folderCheckBox.Checked = true;
                 }
                 else
                 {
-                    moveEventsCheckBox.Checked = false;
+                    folderCheckBox.Checked = false;
                 }
 
-                searchTextBox.Enabled = moveEventsCheckBox.Checked;
-                clearLogButton.Enabled = moveEventsCheckBox.Checked;
-                OnAdvancedOptionChanged(moveEventsCheckBox.Checked);
-                clearPending = moveEventsCheckBox.Checked;
+                folderTextBox.Enabled = folderCheckBox.Checked;
+                browseFolderButton.Enabled = folderCheckBox.Checked;
+                OnAdvancedOptionChanged(folderCheckBox.Checked);
+                clearPending = folderCheckBox.Checked;
             }
         }
         private void DeleteSelectedMacro(object sender, EventArgs e)
@@ -289,8 +289,8 @@ namespace Nordeza
 
                     eventGrid.RowCount = 0;
                     SaveMacroToDevice(macroList);
-                    newProfileButton.Enabled = false;
-                    refreshButton.Enabled = false;
+                    recordMacroButton.Enabled = false;
+                    sendMacroButton.Enabled = false;
 
                 }
 
@@ -306,12 +306,12 @@ namespace Nordeza
         private void BrowseSoundFile(object sender, EventArgs e)
         {
 
-            openMacroDialog.Filter = StringTable.Get(32822);
-            if (openMacroDialog.ShowDialog() == DialogResult.OK)
+            openFileDialog.Filter = StringTable.Get(32822);
+            if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                string SelectedFile = openMacroDialog.FileName;
+                string SelectedFile = openFileDialog.FileName;
                 currentAdvancedMacro.soundFileName = SelectedFile;
-                repeatTextBox.Text = SelectedFile;
+                soundTextBox.Text = SelectedFile;
                 currentAdvancedMacro.currentIndex = 0;
             }
         }
@@ -323,12 +323,12 @@ namespace Nordeza
         private void BrowseProgramFile(object sender, EventArgs e)
         {
 
-            openMacroDialog.Filter = StringTable.Get(32869);
-            if (openMacroDialog.ShowDialog() == DialogResult.OK)
+            openFileDialog.Filter = StringTable.Get(32869);
+            if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                string SelectedFile = openMacroDialog.FileName;
+                string SelectedFile = openFileDialog.FileName;
                 currentAdvancedMacro.exeFileName = SelectedFile;
-                delayMaxTextBox.Text = SelectedFile;
+                programTextBox.Text = SelectedFile;
                 currentAdvancedMacro.currentIndex = 1;
             }
 
@@ -337,12 +337,12 @@ namespace Nordeza
         {
 
 
-            openMacroDialog.Filter = StringTable.Get(32914);
-            if (openMacroDialog.ShowDialog() == DialogResult.OK)
+            openFileDialog.Filter = StringTable.Get(32914);
+            if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                string SelectedFile = openMacroDialog.FileName;
+                string SelectedFile = openFileDialog.FileName;
                 currentAdvancedMacro.fileFileName = SelectedFile;
-                delayMinTextBox.Text = SelectedFile;
+                fileTextBox.Text = SelectedFile;
                 currentAdvancedMacro.currentIndex = 2;
             }
 
@@ -359,7 +359,7 @@ namespace Nordeza
                     if (!string.IsNullOrWhiteSpace(folder))
                     {
                         currentAdvancedMacro.folderPath = dialog.SelectedPath;
-                        searchTextBox.Text = dialog.SelectedPath;
+                        folderTextBox.Text = dialog.SelectedPath;
                         currentAdvancedMacro.currentIndex = 3;
 
                     }
@@ -406,7 +406,7 @@ namespace Nordeza
             else
             {
 
-                Operations.CurrentTable = Operations.FindTableById(int.Parse(recordButton.Tag.ToString()));
+                Operations.CurrentTable = Operations.FindTableById(int.Parse(clickedKeyButton.Tag.ToString()));
                 // if we have a valid macro loaded
                 if (Operations.CurrentTable != null)
                 {
@@ -423,19 +423,19 @@ namespace Nordeza
 
                         bool sent = Changing(5, true, false);
                         ClearAllInputs();
-                        helpButton.Enabled = false;
+                        resetKeyButton.Enabled = false;
                         selectedMacroName = "";
-                        recordButton.BackColor = DefaultButtonColor;
-                        recordButton = null;
+                        clickedKeyButton.BackColor = DefaultButtonColor;
+                        clickedKeyButton = null;
 
                         if (keyFound.macroType == macroType.advancedProgram || keyFound.macroType == macroType.advancedFile || keyFound.macroType == macroType.advancedfolder || keyFound.macroType == macroType.advancedSound) // program type of macro
                         {
                             DeleteMacro(keyFound.advancedMacro);
-                            scrollEventsCheckBox.Checked = keyboardEventsCheckBox.Checked = mouseEventsCheckBox.Checked = moveEventsCheckBox.Checked = false;
-                            repeatTextBox.Text = StringTable.Get(33020);
-                            delayMaxTextBox.Text = StringTable.Get(33020);
-                            delayMinTextBox.Text = StringTable.Get(33020);
-                            searchTextBox.Text = StringTable.Get(33020);
+                            soundCheckBox.Checked = programCheckBox.Checked = fileCheckBox.Checked = folderCheckBox.Checked = false;
+                            soundTextBox.Text = StringTable.Get(33020);
+                            programTextBox.Text = StringTable.Get(33020);
+                            fileTextBox.Text = StringTable.Get(33020);
+                            folderTextBox.Text = StringTable.Get(33020);
 
                         }
                     }
@@ -452,8 +452,8 @@ namespace Nordeza
             {
                 Operations.PressKeys.Clear();
             }
-            PrimaryTextBox.Text = "";
-            SecondaryTextBox.Text = "";
+            combinationTextBox.Text = "";
+            singleKeyTextBox.Text = "";
             CurrentCode = "";
             ClearSelectedSwatch();
         }

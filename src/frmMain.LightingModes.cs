@@ -35,11 +35,11 @@ namespace Nordeza
             this.ButtonThree.Enabled = true;
             this.ButtonTwo.Enabled = true;
             this.ButtonTwo.Visible = true;
-            this.ExtraButtonOne.Visible = true;
-            this.ExtraButtonFour.Visible = true;
-            this.ExtraButtonThree.Visible = true;
-            this.ExtraButtonTwo.Visible = true;
-            this.StatusLabel.Visible = true;
+            this.directionLeftButton.Visible = true;
+            this.directionUpButton.Visible = true;
+            this.directionDownButton.Visible = true;
+            this.directionRightButton.Visible = true;
+            this.directionLabel.Visible = true;
             this.ResetButtonColors();
             this.SendCommandSequence(0, (byte) this.CurrentStep,
                 (byte) this.ValueA, (byte) this.ValueB,
@@ -71,11 +71,11 @@ namespace Nordeza
             this.ButtonThree.Enabled = true;
             this.ButtonTwo.Enabled = true;
             this.ButtonTwo.Visible = true;
-            this.ExtraButtonOne.Visible = false;
-            this.ExtraButtonFour.Visible = false;
-            this.ExtraButtonThree.Visible = false;
-            this.ExtraButtonTwo.Visible = false;
-            this.StatusLabel.Visible = false;
+            this.directionLeftButton.Visible = false;
+            this.directionUpButton.Visible = false;
+            this.directionDownButton.Visible = false;
+            this.directionRightButton.Visible = false;
+            this.directionLabel.Visible = false;
             this.ResetButtonColors();
             this.SendCommandSequence(0, (byte) this.CurrentStep,
                 (byte) this.ValueA, (byte) this.ValueB,
@@ -106,11 +106,11 @@ namespace Nordeza
             this.ButtonThree.Enabled = true;
             this.ButtonTwo.Enabled = true;
             this.ButtonTwo.Visible = true;
-            this.ExtraButtonOne.Visible = false;
-            this.ExtraButtonFour.Visible = false;
-            this.ExtraButtonThree.Visible = false;
-            this.ExtraButtonTwo.Visible = false;
-            this.StatusLabel.Visible = false;
+            this.directionLeftButton.Visible = false;
+            this.directionUpButton.Visible = false;
+            this.directionDownButton.Visible = false;
+            this.directionRightButton.Visible = false;
+            this.directionLabel.Visible = false;
             this.ResetButtonColors();
             this.SendCommandSequence(0, 7, (byte) this.ValueA,
                 (byte) this.ValueB, (byte) this.ValueC);
@@ -167,11 +167,11 @@ namespace Nordeza
             this.ButtonThree.Enabled = false;
             this.ButtonTwo.Enabled = true;
             this.ButtonTwo.Visible = true;
-            this.ExtraButtonOne.Visible = false;
-            this.ExtraButtonFour.Visible = false;
-            this.ExtraButtonThree.Visible = false;
-            this.ExtraButtonTwo.Visible = false;
-            this.StatusLabel.Visible = false;
+            this.directionLeftButton.Visible = false;
+            this.directionUpButton.Visible = false;
+            this.directionDownButton.Visible = false;
+            this.directionRightButton.Visible = false;
+            this.directionLabel.Visible = false;
             this.ResetButtonColors();
             this.SendCommandSequence(0, (byte) this.CurrentStep,
                 (byte) this.ValueA, (byte) this.ValueB,
@@ -202,11 +202,11 @@ namespace Nordeza
             this.ButtonThree.Enabled = true;
             this.ButtonTwo.Enabled = true;
             this.ButtonTwo.Visible = true;
-            this.ExtraButtonOne.Visible = false;
-            this.ExtraButtonFour.Visible = false;
-            this.ExtraButtonThree.Visible = false;
-            this.ExtraButtonTwo.Visible = false;
-            this.StatusLabel.Visible = false;
+            this.directionLeftButton.Visible = false;
+            this.directionUpButton.Visible = false;
+            this.directionDownButton.Visible = false;
+            this.directionRightButton.Visible = false;
+            this.directionLabel.Visible = false;
             this.SendCommandSequence(0, (byte) this.CurrentStep,
                 (byte) this.ValueA, (byte) this.ValueB,
                 (byte) this.ValueC);
@@ -332,8 +332,8 @@ namespace Nordeza
             {
                 Operations.PressKeys.Clear();
             }
-            this.PrimaryTextBox.Text = "";
-            this.SecondaryTextBox.Text = "";
+            this.combinationTextBox.Text = "";
+            this.singleKeyTextBox.Text = "";
             this.CurrentCode = "";
             this.ClearSelectedSwatch();
         }
@@ -350,8 +350,8 @@ namespace Nordeza
             {
                 Operations.PressKeys.Clear();
             }
-            this.PrimaryTextBox.Text = "";
-            this.SecondaryTextBox.Text = "";
+            this.combinationTextBox.Text = "";
+            this.singleKeyTextBox.Text = "";
             this.CurrentCode = "";
             Operations.RefreshReports();
             bool result = this.Changing(6, true, true);

@@ -58,13 +58,13 @@ namespace Nordeza
         }
         void RefreshProfileList(string profileName)
         {
-            languageComboBox.Items.Clear();
+            profileListComboBox.Items.Clear();
             foreach (var profile in profiles)
             {
-                int index = this.languageComboBox.Items.Add(profile);
+                int index = this.profileListComboBox.Items.Add(profile);
                 if (profile.name == profileName)
                 {
-                    this.languageComboBox.SelectedItem = profile;
+                    this.profileListComboBox.SelectedItem = profile;
                 }
             }
         }

@@ -97,37 +97,37 @@ namespace Nordeza
         {
             if (!isGradientLocked)
             {
-                if (loopOnStartCheckBox.Checked)
+                if (macroLoopCheckBox.Checked)
                 {
-                    if (intervalTextBox.Text == "")
+                    if (loopCountTextBox.Text == "")
                     {
                         // No Selection warning
                         DialogResult dialogResult = MessageBox.Show(StringTable.Get(32060),
                                                             StringTable.Get(545), MessageBoxButtons.OK,
                                                             MessageBoxIcon.Stop);
-                        intervalTextBox.Focus();
+                        loopCountTextBox.Focus();
                         return;
                     }
                 }
 
-                autoRefresh = startMinimizedCheckBox.Checked;
-                if (startMinimizedCheckBox.Checked)
-                    startMinimizedCheckBox.Checked = false;
+                autoRefresh = gameModeCheckBox.Checked;
+                if (gameModeCheckBox.Checked)
+                    gameModeCheckBox.Checked = false;
 
                 // Change button appearance state.
 
-                newProfileButton.BackgroundImage = ImageResources.buttonRedGradient19;
+                recordMacroButton.BackgroundImage = ImageResources.buttonRedGradient19;
                 if (!GlobalKeyHook.IsHooked)
                     GlobalKeyHook.Hook();
 
-                deleteProfileButton.Enabled = true;
+                deleteRowsButton.Enabled = true;
 
                 lastTickCount = 0;
                 macroKeys.Clear();
                 eventGrid.RowCount = 0; // clear grid
                 macroList.macroList.Clear(); // empty macro
 
-                newProfileButton.BackColor = maroonColor;
+                recordMacroButton.BackColor = maroonColor;
                 isGradientLocked = true;
                 totalRecords = 0;
                 lastMessage = lastProfileText = "";
@@ -140,25 +140,25 @@ namespace Nordeza
             if (GlobalKeyHook.IsHooked)
                 GlobalKeyHook.Unhook();
 
-            deleteProfileButton.Enabled = true;
+            deleteRowsButton.Enabled = true;
 
-            newProfileButton.BackColor = DefaultButtonColor;
+            recordMacroButton.BackColor = DefaultButtonColor;
             isGradientLocked = false;
-            startMinimizedCheckBox.Checked = autoRefresh;
+            gameModeCheckBox.Checked = autoRefresh;
         }
 
         private void OnManualModeChecked(object sender, EventArgs e)
         {
-            autoSaveCheckBox.Enabled = !minimizeOnCloseCheckBox.Checked;
-            loopOnStartCheckBox.Enabled = !minimizeOnCloseCheckBox.Checked;
+            autoDelayCheckBox.Enabled = !manualDelayCheckBox.Checked;
+            macroLoopCheckBox.Enabled = !manualDelayCheckBox.Checked;
             isHelpShown = true;
             isSettingsLoaded = false;
         }
 
         private void OnAutoModeChecked(object sender, EventArgs e)
         {
-            minimizeOnCloseCheckBox.Enabled = !autoSaveCheckBox.Checked;
-            loopOnStartCheckBox.Enabled = !autoSaveCheckBox.Checked;
+            manualDelayCheckBox.Enabled = !autoDelayCheckBox.Checked;
+            macroLoopCheckBox.Enabled = !autoDelayCheckBox.Checked;
             isHelpShown = false;
             isSettingsLoaded = false;
         }
@@ -169,10 +169,10 @@ namespace Nordeza
 
         private void OnPreviewToggled(object sender, EventArgs e)
         {
-            intervalTextBox.Visible = loopOnStartCheckBox.Checked;
-            intervalLabel.Visible = loopOnStartCheckBox.Checked;
-            autoSaveCheckBox.Enabled = !loopOnStartCheckBox.Checked;
-            minimizeOnCloseCheckBox.Enabled = !loopOnStartCheckBox.Checked;
+            loopCountTextBox.Visible = macroLoopCheckBox.Checked;
+            loopCountLabel.Visible = macroLoopCheckBox.Checked;
+            autoDelayCheckBox.Enabled = !macroLoopCheckBox.Checked;
+            manualDelayCheckBox.Enabled = !macroLoopCheckBox.Checked;
             isSettingsLoaded = true;
             isHelpShown = false;
         }
@@ -183,25 +183,25 @@ namespace Nordeza
 
         private void ClearPlaceholderText(object sender, EventArgs e)
         {
-            if (xPositionTextBox.Text == StringTable.Get(32171))
+            if (macroNameTextBox.Text == StringTable.Get(32171))
             {
-                xPositionTextBox.Text = "";
+                macroNameTextBox.Text = "";
             }
         }
 
         private void ResetMacroEditor(object sender, EventArgs e)
         {
-            newProfileButton.BackgroundImage = ImageResources.buttonBlackGradient19;
+            recordMacroButton.BackgroundImage = ImageResources.buttonBlackGradient19;
             isGradientLocked = false;
             lastTickCount = 0;
             eventGrid.RowCount = lastTickCount; //Clear
 
             lastProfileText = "";
-            newProfileButton.BackColor = DefaultButtonColor;
+            recordMacroButton.BackColor = DefaultButtonColor;
 
             macroKeys.Clear(); // empty macro
 
-            startMinimizedCheckBox.Checked = autoRefresh;
+            gameModeCheckBox.Checked = autoRefresh;
         }
 
         private void OnDecimalKeyPress(object sender, KeyPressEventArgs e)
@@ -220,7 +220,7 @@ namespace Nordeza
         {
             if (isStartupSilent)
             {
-                if (xPositionTextBox.Text.Length < 1)
+                if (macroNameTextBox.Text.Length < 1)
                 {
                     // No Selection warning
                     DialogResult dialogResult = MessageBox.Show(StringTable.Get(32192),
@@ -268,26 +268,26 @@ namespace Nordeza
             macroList.isNew = true;
             macroList.macroList = new List<pressMacroKey>();
 
-            xPositionTextBox.Text = StringTable.Get(32271);
+            macroNameTextBox.Text = StringTable.Get(32271);
             isGradientLocked = false;
             lastTickCount = 0;
             eventGrid.RowCount = lastTickCount; //Clear
 
             lastProfileText = "";
-            newProfileButton.BackColor = DefaultButtonColor;
+            recordMacroButton.BackColor = DefaultButtonColor;
 
             macroKeys.Clear(); // empty macro
 
             isMouseDown = true;
 
             //Button Control
-            newProfileButton.Enabled = true;
-            startButton.Enabled = true;
+            recordMacroButton.Enabled = true;
+            saveMacroButton.Enabled = true;
         }
 
         private void SaveCurrentMacro(object sender, EventArgs e)
         {
-            if (macroList != null && (macroList.isNew || profileComboBox.SelectedIndex >= 0))
+            if (macroList != null && (macroList.isNew || macroListComboBox.SelectedIndex >= 0))
             {
                 isPlaying = false;
 
@@ -304,7 +304,7 @@ namespace Nordeza
                     else
                     {
                         macroList.macroIndex = avIndex;
-                        macroList.name = xPositionTextBox.Text;
+                        macroList.name = macroNameTextBox.Text;
                         macroList.profileID = currentProfile.serial;
                         macroList.macroData = Operations.BuildMacroBuffers(macroKeys);
 
@@ -330,9 +330,9 @@ namespace Nordeza
                 }
                 else if (macroList != null)
                 {
-                    if (macroList.name != xPositionTextBox.Text)
+                    if (macroList.name != macroNameTextBox.Text)
                     {
-                        macroList.name = xPositionTextBox.Text;
+                        macroList.name = macroNameTextBox.Text;
                     }
 
                     macroList.macroData = Operations.BuildMacroBuffers(macroKeys);
@@ -354,7 +354,7 @@ namespace Nordeza
 
                 if (GlobalKeyHook.IsHooked && !clearPending)
                 {
-                    newProfileButton.BackgroundImage = ImageResources.buttonBlackGradient19;
+                    recordMacroButton.BackgroundImage = ImageResources.buttonBlackGradient19;
                     GlobalKeyHook.Unhook();
                 }
 
@@ -363,10 +363,10 @@ namespace Nordeza
                 Task.WaitAll(new Task[]
                     {Task.Run(() => { return ConfirmBlockAsync(); })});
 
-                startMinimizedCheckBox.Checked = autoRefresh;
+                gameModeCheckBox.Checked = autoRefresh;
                 isGradientLocked = false;
                 lastProfileText = "";
-                newProfileButton.BackColor = DefaultButtonColor;
+                recordMacroButton.BackColor = DefaultButtonColor;
 
                 LoadMacroComboBox();
             }
@@ -387,26 +387,26 @@ namespace Nordeza
 
         private void OnProfileSelected(object sender, EventArgs e)
         {
-            if (profileComboBox.SelectedIndex >= 0)
+            if (macroListComboBox.SelectedIndex >= 0)
             {
-                mouseButtonCode = (byte)profileComboBox.SelectedIndex;
+                mouseButtonCode = (byte)macroListComboBox.SelectedIndex;
 
                 RefreshMacroGrid(mouseButtonCode);
 
-                macroList = profileComboBox.SelectedItem as rioMacroList;
-                xPositionTextBox.Text = macroList.name;
+                macroList = macroListComboBox.SelectedItem as rioMacroList;
+                macroNameTextBox.Text = macroList.name;
 
-                newProfileButton.Enabled = true;
-                startButton.Enabled = true;
+                recordMacroButton.Enabled = true;
                 saveMacroButton.Enabled = true;
+                deleteMacroButton.Enabled = true;
 
                 if (eventGrid.RowCount > 0)
                 {
-                    refreshButton.Enabled = true;
+                    sendMacroButton.Enabled = true;
                 }
                 else
                 {
-                    refreshButton.Enabled = false;
+                    sendMacroButton.Enabled = false;
                 }
             }
         }
@@ -428,7 +428,7 @@ namespace Nordeza
                 if (effect.visible == false)
                     continue;
 
-                modeComboBox.Items.Add(effect.name);
+                effectComboBox.Items.Add(effect.name);
             }
 
             return true;
@@ -458,8 +458,8 @@ namespace Nordeza
         private void RefreshMacroList()
         {
             rioMacroLists.Clear();
-            profileComboBox.Items.Clear();
-            speedComboBox.Items.Clear();
+            macroListComboBox.Items.Clear();
+            assignMacroComboBox.Items.Clear();
 
             for (int i = 0; i < 35; i++)
             {
@@ -474,8 +474,8 @@ namespace Nordeza
                 macroCount++;
                 rML.name = StringTable.Get(32621) + macroCount;
 
-                profileComboBox.Items.Add(rML);
-                speedComboBox.Items.Add(rML);
+                macroListComboBox.Items.Add(rML);
+                assignMacroComboBox.Items.Add(rML);
             }
         }
 

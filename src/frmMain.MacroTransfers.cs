@@ -173,7 +173,7 @@ namespace Nordeza
             else if (Operations.KeyBlockGroups.Count > 0)
             {
                 this.HighlightPanelByIndex(1);
-                this.statusLabel = this.delayValueLabel;
+                this.activeSlotLabel = this.slot1Label;
                 List<byte[]> record = Operations.KeyBlockGroups.FirstOrDefault();
                 byte keyName = 51;
                 this.isFilterEnabled = true;

@@ -21,9 +21,9 @@ namespace Nordeza
                     break;
                 case 1:
                     {
-                        ValueA = Convert.ToInt32(delayNumeric.Text);
-                        ValueB = Convert.ToInt32(speedNumeric.Text);
-                        ValueC = Convert.ToInt32(repeatCountNumeric.Text);
+                        ValueA = Convert.ToInt32(redNumeric.Text);
+                        ValueB = Convert.ToInt32(greenNumeric.Text);
+                        ValueC = Convert.ToInt32(blueNumeric.Text);
 
                         ButtonOne.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
                         SendCommandSequence(0, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
@@ -32,9 +32,9 @@ namespace Nordeza
                     }
                 case 2:
                     {
-                        ValueA = Convert.ToInt32(delayNumeric.Text);
-                        ValueB = Convert.ToInt32(speedNumeric.Text);
-                        ValueC = Convert.ToInt32(repeatCountNumeric.Text);
+                        ValueA = Convert.ToInt32(redNumeric.Text);
+                        ValueB = Convert.ToInt32(greenNumeric.Text);
+                        ValueC = Convert.ToInt32(blueNumeric.Text);
 
                         ButtonEight.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
                         SendCommandSequence(0, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
@@ -43,9 +43,9 @@ namespace Nordeza
                     }
                 case 3:
                     {
-                        ValueA = Convert.ToInt32(delayNumeric.Text);
-                        ValueB = Convert.ToInt32(speedNumeric.Text);
-                        ValueC = Convert.ToInt32(repeatCountNumeric.Text);
+                        ValueA = Convert.ToInt32(redNumeric.Text);
+                        ValueB = Convert.ToInt32(greenNumeric.Text);
+                        ValueC = Convert.ToInt32(blueNumeric.Text);
 
                         ButtonSeven.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
                         SendCommandSequence(0, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
@@ -54,9 +54,9 @@ namespace Nordeza
                     }
                 case 4:
                     {
-                        ValueA = Convert.ToInt32(delayNumeric.Text);
-                        ValueB = Convert.ToInt32(speedNumeric.Text);
-                        ValueC = Convert.ToInt32(repeatCountNumeric.Text);
+                        ValueA = Convert.ToInt32(redNumeric.Text);
+                        ValueB = Convert.ToInt32(greenNumeric.Text);
+                        ValueC = Convert.ToInt32(blueNumeric.Text);
 
                         ButtonSix.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
                         SendCommandSequence(0, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
@@ -65,9 +65,9 @@ namespace Nordeza
                     }
                 case 5:
                     {
-                        ValueA = Convert.ToInt32(delayNumeric.Text);
-                        ValueB = Convert.ToInt32(speedNumeric.Text);
-                        ValueC = Convert.ToInt32(repeatCountNumeric.Text);
+                        ValueA = Convert.ToInt32(redNumeric.Text);
+                        ValueB = Convert.ToInt32(greenNumeric.Text);
+                        ValueC = Convert.ToInt32(blueNumeric.Text);
 
                         ButtonFive.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
                         SendCommandSequence(0, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
@@ -76,9 +76,9 @@ namespace Nordeza
                     }
                 case 6:
                     {
-                        ValueA = Convert.ToInt32(delayNumeric.Text);
-                        ValueB = Convert.ToInt32(speedNumeric.Text);
-                        ValueC = Convert.ToInt32(repeatCountNumeric.Text);
+                        ValueA = Convert.ToInt32(redNumeric.Text);
+                        ValueB = Convert.ToInt32(greenNumeric.Text);
+                        ValueC = Convert.ToInt32(blueNumeric.Text);
 
                         ButtonFour.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
                         SendCommandSequence(0, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
@@ -87,9 +87,9 @@ namespace Nordeza
                     }
                 case 7:
                     {
-                        ValueA = Convert.ToInt32(delayNumeric.Text);
-                        ValueB = Convert.ToInt32(speedNumeric.Text);
-                        ValueC = Convert.ToInt32(repeatCountNumeric.Text);
+                        ValueA = Convert.ToInt32(redNumeric.Text);
+                        ValueB = Convert.ToInt32(greenNumeric.Text);
+                        ValueC = Convert.ToInt32(blueNumeric.Text);
 
                         ButtonThree.BackColor = Color.FromArgb(255, ValueA, ValueB, ValueC);
                         SendCommandSequence(0, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
@@ -106,18 +106,18 @@ namespace Nordeza
         private void SaveProfile()
         {
             Boolean isNew = false;
-            if (hotkeyTextBox.Text == "")
+            if (profileNameTextBox.Text == "")
             {
                 DialogResult rz = System.Windows.Forms.MessageBox.Show("Please enter a name for your profile!", "Nordeza", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
             Shared.profile thisProfile = new Shared.profile();
-            thisProfile.name = hotkeyTextBox.Text;
-            thisProfile.isLinked = showTooltipsCheckBox.Checked == true ? 1 : 0;
-            thisProfile.linkedProgram = fontNameTextBox.Text;
-            thisProfile.gameModeEnabled = startMinimizedCheckBox.Checked == true ? 1 : 0;
-            thisProfile.startMenuEnabled = startWithWindowsCheckBox.Checked == true ? 1 : 0;
+            thisProfile.name = profileNameTextBox.Text;
+            thisProfile.isLinked = linkedProgramCheckBox.Checked == true ? 1 : 0;
+            thisProfile.linkedProgram = linkedProgramTextBox.Text;
+            thisProfile.gameModeEnabled = gameModeCheckBox.Checked == true ? 1 : 0;
+            thisProfile.startMenuEnabled = startMenuKeyCheckBox.Checked == true ? 1 : 0;
 
             if (currentProfile != null)
             {
@@ -132,8 +132,8 @@ namespace Nordeza
                 thisProfile.status = "unread";
                 currentProfile = thisProfile;
                 profiles.Add(thisProfile);
-                statusPanel.Enabled = true;
-                infoPanel.Enabled = true;
+                macroPanel.Enabled = true;
+                assignmentPanel.Enabled = true;
                 isCloseRequested = false;
                 RefreshProfileList(currentProfile.name);
                 isBusy = false;
@@ -166,7 +166,7 @@ namespace Nordeza
             if (isNew == true)
             {
                 isTransferring = true;
-                startMinimizedCheckBox.Checked = true;
+                gameModeCheckBox.Checked = true;
             }
             else
             {
@@ -180,7 +180,7 @@ namespace Nordeza
         {
             isHidden = true;
             SaveProfile();
-            resetProfileData.Enabled = true;
+            newProfileButton.Enabled = true;
         }
         #endregion
 
@@ -188,14 +188,14 @@ namespace Nordeza
         private void OnNewProfileClicked(object sender, EventArgs e)
         {
             DialogResult res = System.Windows.Forms.MessageBox.Show("Please create a new profile using the above editor.", "Nordeza", MessageBoxButtons.OK, MessageBoxIcon.Information);
-            hotkeyTextBox.Enabled = true;
-            hotkeyTextBox.Text = "Enter profile name here!";
-            bool isFocus = hotkeyTextBox.Focus();
+            profileNameTextBox.Enabled = true;
+            profileNameTextBox.Text = "Enter profile name here!";
+            bool isFocus = profileNameTextBox.Focus();
             currentProfile = null;
             isLoggingEnabled = true;
-            checkUpdatesButton.Enabled = true;
-            showTooltipsCheckBox.Checked = false;
-            fontNameTextBox.Text = "";
+            saveProfileButton.Enabled = true;
+            linkedProgramCheckBox.Checked = false;
+            linkedProgramTextBox.Text = "";
             PressedKeys.Clear();
             rioMacroLists.Clear();
             ResetButtonColors();
@@ -207,10 +207,10 @@ namespace Nordeza
             Operations.InitializeReports();
             keyboardColors.Clear();
             readKeyboardColors();
-            statusPanel.Enabled = false;
-            infoPanel.Enabled = false;
-            resetProfileData.Enabled = false;
-            refreshButton.Enabled = false;
+            macroPanel.Enabled = false;
+            assignmentPanel.Enabled = false;
+            newProfileButton.Enabled = false;
+            sendMacroButton.Enabled = false;
         }
 
         private void OnFormNoOp(object sender, EventArgs e)
@@ -222,16 +222,16 @@ namespace Nordeza
         private void OnProfileSelected(int profileIndex)
         {
             WriteLineToDebugConsole(true, "In LoadFromProfileList..");
-            if (languageComboBox.SelectedItem != null)
+            if (profileListComboBox.SelectedItem != null)
             {
-                showTooltipsCheckBox.Checked = false;
-                themeButton.Enabled = false;
-                fontNameTextBox.Enabled = false;
-                fontNameTextBox.Text = "";
+                linkedProgramCheckBox.Checked = false;
+                browseLinkedProgramButton.Enabled = false;
+                linkedProgramTextBox.Enabled = false;
+                linkedProgramTextBox.Text = "";
 
                 if (profileIndex <= 0)
                 {
-                    currentProfile = GetProfileById(((Shared.profile)this.languageComboBox.SelectedItem).serial);
+                    currentProfile = GetProfileById(((Shared.profile)this.profileListComboBox.SelectedItem).serial);
                 }
                 else
                 {
@@ -245,27 +245,27 @@ namespace Nordeza
                     {
                         Console.WriteLine("Profile serial: " + currentProfile.name);
                     }
-                    hotkeyTextBox.Enabled = true;
-                    hotkeyTextBox.Text = ((Shared.profile)this.languageComboBox.SelectedItem).name;
-                    showTooltipsCheckBox.Checked = currentProfile.isLinked == 1 ? true : false;
-                    fontNameTextBox.Text = currentProfile.linkedProgram;
-                    startWithWindowsCheckBox.Checked = currentProfile.startMenuEnabled == 1 ? true : false;
+                    profileNameTextBox.Enabled = true;
+                    profileNameTextBox.Text = ((Shared.profile)this.profileListComboBox.SelectedItem).name;
+                    linkedProgramCheckBox.Checked = currentProfile.isLinked == 1 ? true : false;
+                    linkedProgramTextBox.Text = currentProfile.linkedProgram;
+                    startMenuKeyCheckBox.Checked = currentProfile.startMenuEnabled == 1 ? true : false;
 
                     if (currentProfile.gameModeEnabled == 1)
                     {
-                        startMinimizedCheckBox.Checked = true;
+                        gameModeCheckBox.Checked = true;
                     }
                     else
                     {
-                        startMinimizedCheckBox.Checked = false;
+                        gameModeCheckBox.Checked = false;
                     }
 
-                    if (showTooltipsCheckBox.Checked)
+                    if (linkedProgramCheckBox.Checked)
                     {
-                        themeButton.Enabled = true;
-                        fontNameTextBox.Enabled = true;
+                        browseLinkedProgramButton.Enabled = true;
+                        linkedProgramTextBox.Enabled = true;
                     }
-                    statusLabel = null;
+                    activeSlotLabel = null;
                     ResetAllPanelColors();
                     isMinimizedToTray = false;
                     PressedKeys.Clear();
@@ -287,7 +287,7 @@ namespace Nordeza
                         }
                     }
 
-                    checkUpdatesButton.Enabled = true;
+                    saveProfileButton.Enabled = true;
                 }
                 else
                 {
@@ -304,11 +304,11 @@ namespace Nordeza
         #region Delete profile function
         private void OnDeleteProfileClicked(object sender, EventArgs e)
         {
-            if (languageComboBox.SelectedItem != null)
+            if (profileListComboBox.SelectedItem != null)
             {
-                if (System.Windows.Forms.MessageBox.Show("Are you sure you would like to permanently delete the profile named '" + ((Shared.profile)this.languageComboBox.SelectedItem).name + "'?", "Nordeza", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+                if (System.Windows.Forms.MessageBox.Show("Are you sure you would like to permanently delete the profile named '" + ((Shared.profile)this.profileListComboBox.SelectedItem).name + "'?", "Nordeza", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                 {
-                    int profileSerial = ((Shared.profile)this.languageComboBox.SelectedItem).serial;
+                    int profileSerial = ((Shared.profile)this.profileListComboBox.SelectedItem).serial;
 
 
                     if (DeleteProfile(profileSerial))
@@ -320,7 +320,7 @@ namespace Nordeza
                             RefreshProfileList("");
                         }
 
-                        hotkeyTextBox.Text = "";
+                        profileNameTextBox.Text = "";
                         ResetButtonColors();
                         rioMacroLists.Clear();
                         ResetProfileFields();
@@ -339,7 +339,7 @@ namespace Nordeza
         private void ResetProfileFields()
         {
             resetFocusButtonColor();
-            xPositionTextBox.Text = "";
+            macroNameTextBox.Text = "";
             eventGrid.RowCount = 0;
         }
         #endregion

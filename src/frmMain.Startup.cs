@@ -84,9 +84,9 @@ namespace Nordeza
                     if (blockingEnabled)
                     {
                         bool deviceOpened = Operations.TryOpenDevice(Operations.Channel, ref Operations.Driver, ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained, CommonStrings.SEND_BUFFER, CommonStrings.RECEIVE_BUFFER, CommonStrings.TRANSFER_BUFFER);
-                        actionList.ListBox.Items.Clear();
-                        int value = actionList.ListBox.Items.Add(CommonStrings.ProgDeviceName);
-                        saveButton.BackColor = Color.Red;
+                        deviceList.ListBox.Items.Clear();
+                        int value = deviceList.ListBox.Items.Add(CommonStrings.ProgDeviceName);
+                        deviceConnectedButton.BackColor = Color.Red;
                     }
                     else
                     {
@@ -126,7 +126,7 @@ namespace Nordeza
                 IsBalloon = false,
                 ShowAlways = true
             };
-            Tooltip.SetToolTip(startMinimizedCheckBox, CommonStrings.TooltipClose);
+            Tooltip.SetToolTip(gameModeCheckBox, CommonStrings.TooltipClose);
         }
         private void HandleExitClick(object sender, EventArgs e)
         {
@@ -156,16 +156,16 @@ namespace Nordeza
         }
         private void ApplyButtonIcons()
         {
-            f1Button.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.ArrowUp) { ForeColor = Color.White, Size = 16, ShowBorder = false });
-            f3Button.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.ArrowDown) { ForeColor = Color.White, Size = 16, ShowBorder = false });
-            f4Button.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.ArrowLeft) { ForeColor = Color.White, Size = 16, ShowBorder = false });
-            f2Button.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.ArrowRight) { ForeColor = Color.White, Size = 16, ShowBorder = false });
-            letterJButton.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.Windows) { ForeColor = Color.White, Size = 16, ShowBorder = false });
-            letterMButton.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.Bars) { ForeColor = Color.White, Size = 16, ShowBorder = false });
-            ExtraButtonOne.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.ArrowLeft) { ForeColor = Color.White, Size = 16, ShowBorder = false });
-            ExtraButtonFour.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.ArrowUp) { ForeColor = Color.White, Size = 16, ShowBorder = false });
-            ExtraButtonThree.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.ArrowDown) { ForeColor = Color.White, Size = 16, ShowBorder = false });
-            ExtraButtonTwo.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.ArrowRight) { ForeColor = Color.White, Size = 16, ShowBorder = false });
+            upArrowKeyButton.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.ArrowUp) { ForeColor = Color.White, Size = 16, ShowBorder = false });
+            downArrowKeyButton.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.ArrowDown) { ForeColor = Color.White, Size = 16, ShowBorder = false });
+            leftArrowKeyButton.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.ArrowLeft) { ForeColor = Color.White, Size = 16, ShowBorder = false });
+            rightArrowKeyButton.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.ArrowRight) { ForeColor = Color.White, Size = 16, ShowBorder = false });
+            windowsKeyButton.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.Windows) { ForeColor = Color.White, Size = 16, ShowBorder = false });
+            menuKeyButton.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.Bars) { ForeColor = Color.White, Size = 16, ShowBorder = false });
+            directionLeftButton.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.ArrowLeft) { ForeColor = Color.White, Size = 16, ShowBorder = false });
+            directionUpButton.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.ArrowUp) { ForeColor = Color.White, Size = 16, ShowBorder = false });
+            directionDownButton.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.ArrowDown) { ForeColor = Color.White, Size = 16, ShowBorder = false });
+            directionRightButton.Image = com.fkosoft.FontAwesome.FontAwesomeExtensions.AsImage(new com.fkosoft.FontAwesome.FontAwesome.Properties(com.fkosoft.FontAwesome.FontAwesome.Type.ArrowRight) { ForeColor = Color.White, Size = 16, ShowBorder = false });
         }
         private void InitializeLayout()
         {
@@ -357,7 +357,7 @@ namespace Nordeza
         {
             if (applySettings)
             {
-                trayExitItem.Checked = autoSwitchEnabled;
+                autoSwitchMenuItem.Checked = autoSwitchEnabled;
             }
         }
 

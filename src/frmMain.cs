@@ -105,7 +105,7 @@ namespace Nordeza {
                 Process.GetCurrentProcess().Kill();
             }
 
-            emptyStateLabel.Text = StringTable.Get(45080) + Assembly.GetExecutingAssembly().GetName().Version;
+            programVersionLabel.Text = StringTable.Get(45080) + Assembly.GetExecutingAssembly().GetName().Version;
             CheckAppSettings();
             setForm(true);
         }

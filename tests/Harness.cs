@@ -51,7 +51,7 @@ namespace Nordeza.Tests
 
         public Syncfusion.Windows.Forms.ButtonAdv Key(int keyBlockPos)
         {
-            return Get<Panel>("listPanel").Controls.Cast<Control>().OfType<Syncfusion.Windows.Forms.ButtonAdv>().First(b => (string)b.Tag == keyBlockPos.ToString());
+            return Get<Panel>("keyboardPanel").Controls.Cast<Control>().OfType<Syncfusion.Windows.Forms.ButtonAdv>().First(b => (string)b.Tag == keyBlockPos.ToString());
         }
 
         public T Get<T>(string field) { return (T)typeof(frmMain).GetField(field, Members).GetValue(Form); }

@@ -25,10 +25,10 @@ namespace Nordeza.Tests
         static void Assign(App app, int keyBlockPos, int tab, System.Action choose)
         {
             app.Key(keyBlockPos).PerformClick();
-            app.Get<TabControlAdv>("optionsTabControl").SelectedIndex = tab;
+            app.Get<TabControlAdv>("assignmentTabControl").SelectedIndex = tab;
             choose();
             app.ClearLog();
-            app.Get<ButtonAdv>("browseFileButton").PerformClick();
+            app.Get<ButtonAdv>("applyButton").PerformClick();
         }
 
         static void Press(App app, params Keys[] keys)
@@ -43,9 +43,9 @@ namespace Nordeza.Tests
             using (var app = new App())
             {
                 app.Key(A).PerformClick();
-                Assert.Equal("Key to be changed: 'A'.", app.Get<Label>("copyrightLabel").Text);
-                Assert.True(app.Get<ButtonAdv>("helpButton").Enabled);
-                Assert.Same(app.Key(A), app.Get<ButtonAdv>("stopButton"));
+                Assert.Equal("Key to be changed: 'A'.", app.Get<Label>("chosenKeyLabel").Text);
+                Assert.True(app.Get<ButtonAdv>("resetKeyButton").Enabled);
+                Assert.Same(app.Key(A), app.Get<ButtonAdv>("highlightedKeyButton"));
             }
         }
 
@@ -55,20 +55,20 @@ namespace Nordeza.Tests
             using (var app = new App())
             {
                 Assign(app, A, 1, () => { app.Call("StartSingleRemap", null, null); Press(app, Keys.B); });
-                Assert.Equal("B", app.Get<TextBox>("SecondaryTextBox").Text);
+                Assert.Equal("B", app.Get<TextBox>("singleKeyTextBox").Text);
                 Assert.Equal("00 00 05 00", SentSlot(app, A));
                 Assign(app, CapsLock, 2, () => { app.Call("StartRecordingClick", null, null); Press(app, Keys.ControlKey, Keys.ShiftKey, Keys.T); });
-                Assert.Equal("ControlKey + ShiftKey + T", app.Get<TextBox>("PrimaryTextBox").Text);
+                Assert.Equal("ControlKey + ShiftKey + T", app.Get<TextBox>("combinationTextBox").Text);
                 Assert.Equal("00 E0 E1 17", SentSlot(app, CapsLock));
                 // R Shift's own bytes are 00 00 E1 1E: a combination that keeps two of them is still a remap.
                 Assign(app, RShift, 2, () => { app.Call("StartRecordingClick", null, null); Press(app, Keys.ControlKey, Keys.ShiftKey, Keys.D1); });
                 Assert.Equal("00 E0 E1 1E", SentSlot(app, RShift));
-                Assign(app, F1, 3, () => { app.Call("ShowPauseMessageClick", null, null); app.Get<ComboBoxAdv>("modeComboBox").Text = "Volume up"; });
+                Assign(app, F1, 3, () => { app.Call("ShowPauseMessageClick", null, null); app.Get<ComboBoxAdv>("effectComboBox").Text = "Volume up"; });
                 Assert.Equal("03 00 E9 00", SentSlot(app, F1));
                 var macros = app.Get<List<rioMacroList>>("rioMacroLists");
                 macros.Add(new rioMacroList { name = "greet", macroIndex = 0 });
                 app.Call("LoadMacroComboBox");
-                Assign(app, G, 0, () => { app.Call("ShowStatusMessageClick", null, null); app.Get<ComboBoxAdv>("speedComboBox").SelectedIndex = 0; });
+                Assign(app, G, 0, () => { app.Call("ShowStatusMessageClick", null, null); app.Get<ComboBoxAdv>("assignMacroComboBox").SelectedIndex = 0; });
                 Assert.Equal("04 01 00 00", SentSlot(app, G));
                 Assert.Equal(app.Get<System.Drawing.Color>("maroonColor"), app.Key(CapsLock).BackColor);
 
@@ -76,13 +76,13 @@ namespace Nordeza.Tests
                 foreach (int key in new[] { A, CapsLock, F1, G, RShift })
                     Assert.Equal(app.Get<System.Drawing.Color>("maroonColor"), app.Key(key).BackColor);
                 app.Key(A).PerformClick();
-                Assert.Equal("B", app.Get<TextBox>("SecondaryTextBox").Text);
+                Assert.Equal("B", app.Get<TextBox>("singleKeyTextBox").Text);
                 app.Key(CapsLock).PerformClick();
-                Assert.Equal("ControlKey + ShiftKey + T", app.Get<TextBox>("PrimaryTextBox").Text);
+                Assert.Equal("ControlKey + ShiftKey + T", app.Get<TextBox>("combinationTextBox").Text);
                 app.Key(RShift).PerformClick();
-                Assert.Equal("ControlKey + ShiftKey + D1", app.Get<TextBox>("PrimaryTextBox").Text);
+                Assert.Equal("ControlKey + ShiftKey + D1", app.Get<TextBox>("combinationTextBox").Text);
                 app.Key(F1).PerformClick();
-                Assert.Equal(3, app.Get<TabControlAdv>("optionsTabControl").SelectedIndex);
+                Assert.Equal(3, app.Get<TabControlAdv>("assignmentTabControl").SelectedIndex);
             }
         }
 
@@ -111,7 +111,7 @@ namespace Nordeza.Tests
                 app.Key(A).PerformClick();
                 app.Call("frmMain_KeyDown", null, typed);
                 Assert.False(typed.Handled);
-                Assert.Equal("", app.Get<TextBox>("PrimaryTextBox").Text);
+                Assert.Equal("", app.Get<TextBox>("combinationTextBox").Text);
             }
         }
 
@@ -124,8 +124,8 @@ namespace Nordeza.Tests
                 Assign(app, Z, 1, () => { app.Call("StartSingleRemap", null, null); Press(app, Keys.N); });
                 Assert.Single(app.Get<List<pressKey>>("PressedKeys"), k => k.RIOKey.keyBlockPos == Z);
                 app.Key(Z).PerformClick();
-                Assert.Equal(1, app.Get<TabControlAdv>("optionsTabControl").SelectedIndex);
-                Assert.Equal("N", app.Get<TextBox>("SecondaryTextBox").Text);
+                Assert.Equal(1, app.Get<TabControlAdv>("assignmentTabControl").SelectedIndex);
+                Assert.Equal("N", app.Get<TextBox>("singleKeyTextBox").Text);
             }
         }
 
@@ -134,15 +134,15 @@ namespace Nordeza.Tests
         {
             using (var app = new App())
             {
-                Assert.Contains(Dialogs.Answer(DialogResult.OK, () => app.Get<ButtonAdv>("helpButton").PerformClick()).Concat(
+                Assert.Contains(Dialogs.Answer(DialogResult.OK, () => app.Get<ButtonAdv>("resetKeyButton").PerformClick()).Concat(
                     Dialogs.Answer(DialogResult.OK, () => app.Call("RunSelectedMacro", null, null))), s => s.Contains("Please select the key you want to reset"));
                 app.Key(S).PerformClick();
-                app.Get<ButtonAdv>("helpButton").PerformClick();
+                app.Get<ButtonAdv>("resetKeyButton").PerformClick();
                 Assign(app, A, 1, () => { app.Call("StartSingleRemap", null, null); Press(app, Keys.B); });
                 Assert.Equal("00 00 05 00", SentSlot(app, A));
                 app.Key(A).PerformClick();
                 app.ClearLog();
-                app.Get<ButtonAdv>("helpButton").PerformClick();
+                app.Get<ButtonAdv>("resetKeyButton").PerformClick();
                 Assert.Equal("00 00 04 00", SentSlot(app, A));
                 Assert.NotEqual(app.Get<System.Drawing.Color>("maroonColor"), app.Key(A).BackColor);
                 Assert.Empty(app.Get<List<pressKey>>("PressedKeys"));

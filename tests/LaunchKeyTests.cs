@@ -17,10 +17,10 @@ namespace Nordeza.Tests
         static void Launch(App app, int key, string toggle, string box, string path)
         {
             app.Key(key).PerformClick();
-            app.Get<TabControlAdv>("optionsTabControl").SelectedIndex = 4;
+            app.Get<TabControlAdv>("assignmentTabControl").SelectedIndex = 4;
             app.Call(toggle, null, null);
             app.Get<TextBoxExt>(box).Text = path;
-            app.Get<ButtonAdv>("browseFileButton").PerformClick();
+            app.Get<ButtonAdv>("applyButton").PerformClick();
         }
 
         [Fact]
@@ -29,11 +29,11 @@ namespace Nordeza.Tests
             using (var app = new App())
             {
                 Assert.Contains(Dialogs.Answer(DialogResult.OK, () => app.Call("ToggleFileOption", null, null)), s => s.Contains("Please choose a key"));
-                Assert.False(app.Get<CheckBoxAdv>("keyboardEventsCheckBox").Checked);
+                Assert.False(app.Get<CheckBoxAdv>("programCheckBox").Checked);
                 app.Key(F9).PerformClick();
                 app.Call("ToggleFileOption", null, null);
-                Assert.True(app.Get<CheckBoxAdv>("keyboardEventsCheckBox").Checked);
-                Assert.True(app.Get<TextBoxExt>("delayMaxTextBox").Enabled);
+                Assert.True(app.Get<CheckBoxAdv>("programCheckBox").Checked);
+                Assert.True(app.Get<TextBoxExt>("programTextBox").Enabled);
             }
         }
 
@@ -46,8 +46,8 @@ namespace Nordeza.Tests
                 File.WriteAllText(script, "#!/bin/sh\ntouch launched\n");
                 Process("chmod", "+x " + script);
                 Directory.CreateDirectory(folder);
-                Launch(app, F9, "ToggleFileOption", "delayMaxTextBox", script);
-                Launch(app, F10, "ToggleSoundOption", "searchTextBox", folder);
+                Launch(app, F9, "ToggleFileOption", "programTextBox", script);
+                Launch(app, F10, "ToggleSoundOption", "folderTextBox", folder);
                 Assert.Equal(new object[] { "F9", (long)macroType.advancedProgram, true, script, "F10", (long)macroType.advancedfolder, true, folder },
                     app.Query("SELECT KEY_EVENT, MACRO_TYPE, SELECTED, EXE_FILE_NAME FROM MACRO_ADVANCED ORDER BY ID").SelectMany(r => r));
                 Assert.Equal(app.Get<System.Drawing.Color>("maroonColor"), app.Key(F9).BackColor);
@@ -60,9 +60,9 @@ namespace Nordeza.Tests
 
                 ProfileTests.Choose(app, "Default");
                 app.Key(F10).PerformClick();
-                Assert.Equal(4, app.Get<TabControlAdv>("optionsTabControl").SelectedIndex);
-                Assert.Equal(folder, app.Get<TextBoxExt>("searchTextBox").Text);
-                Assert.True(app.Get<CheckBoxAdv>("moveEventsCheckBox").Checked);
+                Assert.Equal(4, app.Get<TabControlAdv>("assignmentTabControl").SelectedIndex);
+                Assert.Equal(folder, app.Get<TextBoxExt>("folderTextBox").Text);
+                Assert.True(app.Get<CheckBoxAdv>("folderCheckBox").Checked);
             }
         }
 
@@ -74,13 +74,13 @@ namespace Nordeza.Tests
             {
                 dir = app.Dir;
                 script = Path.Combine(app.Dir, "hello.sh");
-                Launch(app, F9, "ToggleFileOption", "delayMaxTextBox", script);
+                Launch(app, F9, "ToggleFileOption", "programTextBox", script);
             }
             using (var app = new App(dir: dir))
             {
                 app.Key(F9).PerformClick();
                 app.Call("ToggleFileOption", null, null);
-                app.Get<ButtonAdv>("browseFileButton").PerformClick();
+                app.Get<ButtonAdv>("applyButton").PerformClick();
                 Assert.Equal(new object[] { false, script }, app.Query("SELECT SELECTED, EXE_FILE_NAME FROM MACRO_ADVANCED").Single());
                 Assert.False(app.Get<List<pressKey>>("PressedKeys").Single(k => k.RIOKey.winKeyName == "F9").advancedMacro.selected);
                 Assert.Equal("00 00 42 00", KeyAssignmentTests.SentSlot(app, F9));
@@ -92,10 +92,10 @@ namespace Nordeza.Tests
         {
             using (var app = new App())
             {
-                Launch(app, F9, "ToggleFileOption", "delayMaxTextBox", "/bin/true");
-                Launch(app, F10, "ToggleSoundOption", "searchTextBox", app.Dir);
+                Launch(app, F9, "ToggleFileOption", "programTextBox", "/bin/true");
+                Launch(app, F10, "ToggleSoundOption", "folderTextBox", app.Dir);
                 app.Key(F10).PerformClick();
-                app.Get<ButtonAdv>("helpButton").PerformClick();
+                app.Get<ButtonAdv>("resetKeyButton").PerformClick();
                 Assert.Equal("F9", app.Query("SELECT KEY_EVENT FROM MACRO_ADVANCED").Single()[0]);
                 app.Call("OnResetClicked", null, null);
                 Assert.Empty(app.Query("SELECT * FROM MACRO_ADVANCED"));

@@ -27,7 +27,7 @@ namespace Nordeza.Tests
                 app.Find<ButtonAdv>("modeWaveButton").PerformClick();
                 Assert.Same(app.Find<ButtonAdv>("modeWaveButton"), app.Get<ButtonAdv>("activeButton"));
                 Assert.True(app.Get<ButtonAdv>("ButtonOne").Enabled);
-                Assert.True(app.Get<ButtonAdv>("ExtraButtonOne").Visible);
+                Assert.True(app.Get<ButtonAdv>("directionLeftButton").Visible);
                 Assert.Contains("cmd 8 open write for mode/slot 13", app.Log);
                 app.Find<ButtonAdv>("modeOffButton").PerformClick();
                 Assert.False(app.Get<ButtonAdv>("ButtonOne").Enabled);
@@ -35,7 +35,7 @@ namespace Nordeza.Tests
                 foreach (string mode in new[] { "modeStaticButton", "modeWaveButton", "modeBreatheButton", "modeRainButton" })
                     app.Find<ButtonAdv>(mode).PerformClick();
                 Color red = ((Bitmap)ImageResources.buttonRedGradient26).GetPixel(0, 0);
-                Assert.Equal(new[] { "modeRainButton" }, app.Get<Panel>("mainPanel").Controls.OfType<ButtonAdv>()
+                Assert.Equal(new[] { "modeRainButton" }, app.Get<Panel>("lightingPanel").Controls.OfType<ButtonAdv>()
                     .Where(b => b.Name.StartsWith("mode") && ((Bitmap)b.BackgroundImage).GetPixel(0, 0) == red).Select(b => b.Name));
             }
         }
@@ -51,8 +51,8 @@ namespace Nordeza.Tests
                 Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), app.Get<ButtonAdv>("ButtonEight").BackColor.ToArgb());
                 Assert.Contains("cmd 20 set colour slot 1 r=255 g=0 b=0", app.Log);
                 app.Get<ButtonAdv>("ButtonSeven").PerformClick();
-                Type(app.Get<NumericUpDownExt>("delayNumeric"), 0);
-                Type(app.Get<NumericUpDownExt>("speedNumeric"), 128);
+                Type(app.Get<NumericUpDownExt>("redNumeric"), 0);
+                Type(app.Get<NumericUpDownExt>("greenNumeric"), 128);
                 Assert.Contains("cmd 20 set colour slot 2 r=0 g=128 b=255", app.Log);
                 Assert.Equal(new object[] { 255L, 0L, 0L, 0L, 128L, 255L }, app.Query("SELECT r1, g1, b1, r2, g2, b2 FROM keyboard WHERE fwId = 2").Single());
                 ProfileTests.Choose(app, "Default");
@@ -80,17 +80,17 @@ namespace Nordeza.Tests
             using (var app = new App())
             {
                 ProfileTests.NewProfile(app, "Work");
-                app.Call("OnSecondOperationClick", app.Get<Label>("loopLabel"), null);
+                app.Call("OnSecondOperationClick", app.Get<Label>("slot2Label"), null);
                 app.Get<ColorDialog>("colorDialog").Color = Color.FromArgb(0, 0, 255);
                 Dialogs.Answer(DialogResult.OK, () => app.Key(8).PerformClick());
                 Assert.Equal(Color.FromArgb(0, 0, 255).ToArgb(), app.Key(8).BackColor.ToArgb());
                 app.ClearLog();
-                app.Get<ButtonAdv>("recordToggleButton").PerformClick();
+                app.Get<ButtonAdv>("sendSlotButton").PerformClick();
                 Assert.Contains("cmd 18 announce colour slot 1", app.Log);
                 Assert.Contains("OUT 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 FF", app.Log);
                 ProfileTests.Choose(app, "Default");
                 ProfileTests.Choose(app, "Work");
-                app.Call("OnSecondOperationClick", app.Get<Label>("loopLabel"), null);
+                app.Call("OnSecondOperationClick", app.Get<Label>("slot2Label"), null);
                 Assert.Equal(Color.FromArgb(0, 0, 255).ToArgb(), app.Key(8).BackColor.ToArgb());
             }
         }

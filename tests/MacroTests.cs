@@ -27,7 +27,7 @@ namespace Nordeza.Tests
             app.Click("ToggleRecording");
             if (name != null)
             {
-                app.Get<TextBoxExt>("xPositionTextBox").Text = name;
+                app.Get<TextBoxExt>("macroNameTextBox").Text = name;
                 Dialogs.Answer(DialogResult.OK, () => app.Click("SaveCurrentMacro"));
             }
             return app.Get<rioMacroList>("macroList");
@@ -53,8 +53,8 @@ namespace Nordeza.Tests
                 app.Click("CreateNewMacro");
                 Assert.True(app.Get<rioMacroList>("macroList").isNew);
                 Assert.Empty(app.Get<rioMacroList>("macroList").macroList);
-                Assert.Equal(StringTable.Get(32271), app.Get<TextBoxExt>("xPositionTextBox").Text);
-                Assert.True(app.Get<ButtonAdv>("newProfileButton").Enabled && app.Get<ButtonAdv>("startButton").Enabled);
+                Assert.Equal(StringTable.Get(32271), app.Get<TextBoxExt>("macroNameTextBox").Text);
+                Assert.True(app.Get<ButtonAdv>("recordMacroButton").Enabled && app.Get<ButtonAdv>("saveMacroButton").Enabled);
             }
         }
 
@@ -64,13 +64,13 @@ namespace Nordeza.Tests
             using (var app = new App())
             {
                 app.Click("CreateNewMacro");
-                app.Get<CheckBoxAdv>("loopOnStartCheckBox").Checked = true;
-                Assert.True(app.Get<TextBoxExt>("intervalTextBox").Visible);
-                Assert.False(app.Get<CheckBoxAdv>("autoSaveCheckBox").Enabled);
+                app.Get<CheckBoxAdv>("macroLoopCheckBox").Checked = true;
+                Assert.True(app.Get<TextBoxExt>("loopCountTextBox").Visible);
+                Assert.False(app.Get<CheckBoxAdv>("autoDelayCheckBox").Enabled);
                 Assert.Contains(Dialogs.Answer(DialogResult.OK, () => app.Click("ToggleRecording")), d => d.Contains(StringTable.Get(32060)));
                 Assert.False(GlobalKeyHook.IsHooked);
 
-                app.Get<CheckBoxAdv>("loopOnStartCheckBox").Checked = false;
+                app.Get<CheckBoxAdv>("macroLoopCheckBox").Checked = false;
                 Record(app, null, Keys.A, Keys.B);
                 Assert.False(GlobalKeyHook.IsHooked);
                 Assert.Equal(new[] { "A Key \u2193", "A Delay", "A Key \u2191", "B Delay", "B Key \u2193", "B Delay", "B Key \u2191" }, Rows(app));
@@ -106,8 +106,8 @@ namespace Nordeza.Tests
                 Record(app, "greet", Keys.A);
                 Record(app, "long", Keys.A, Keys.B, Keys.C, Keys.D, Keys.E, Keys.F, Keys.G, Keys.H, Keys.I, Keys.J, Keys.K, Keys.L, Keys.M, Keys.N, Keys.O, Keys.P, Keys.Q, Keys.R);
                 Assert.Equal("0 greet, 1 long", string.Join(", ", app.Query("SELECT macroIndex, macroName FROM rioMacroList ORDER BY macroIndex").Select(r => r[0] + " " + r[1])));
-                Assert.Equal(new[] { "greet", "long" }, app.Get<ComboBoxAdv>("profileComboBox").Items.Cast<rioMacroList>().Select(m => m.name));
-                Assert.Equal(new[] { "greet", "long" }, app.Get<ComboBoxAdv>("speedComboBox").Items.Cast<rioMacroList>().Select(m => m.name));
+                Assert.Equal(new[] { "greet", "long" }, app.Get<ComboBoxAdv>("macroListComboBox").Items.Cast<rioMacroList>().Select(m => m.name));
+                Assert.Equal(new[] { "greet", "long" }, app.Get<ComboBoxAdv>("assignMacroComboBox").Items.Cast<rioMacroList>().Select(m => m.name));
                 foreach (string slot in new[] { "0", "1" })
                 {
                     Assert.Contains("cmd 17 announce macro " + slot + ": 3 reports follow", app.Log);
@@ -115,8 +115,8 @@ namespace Nordeza.Tests
                 }
                 Assert.DoesNotMatch(@"OUT 00( 00){64} \| macro 1 report 2/3", app.Log);
 
-                app.Get<ComboBoxAdv>("profileComboBox").SelectedIndex = 0;
-                app.Get<TextBoxExt>("xPositionTextBox").Text = "hello";
+                app.Get<ComboBoxAdv>("macroListComboBox").SelectedIndex = 0;
+                app.Get<TextBoxExt>("macroNameTextBox").Text = "hello";
                 Dialogs.Answer(DialogResult.OK, () => app.Click("SaveCurrentMacro"));
                 Assert.Equal("hello", app.Query("SELECT macroName FROM rioMacroList WHERE macroIndex = 0").Single()[0]);
                 Assert.Equal(2, app.Query("SELECT * FROM rioMacroList").Count);
@@ -141,8 +141,8 @@ namespace Nordeza.Tests
             }
             using (var app = new App(dir: dir))
             {
-                app.Get<ComboBoxAdv>("profileComboBox").SelectedIndex = 0;
-                Assert.Equal("greet", app.Get<TextBoxExt>("xPositionTextBox").Text);
+                app.Get<ComboBoxAdv>("macroListComboBox").SelectedIndex = 0;
+                Assert.Equal("greet", app.Get<TextBoxExt>("macroNameTextBox").Text);
                 Assert.Equal(rows, Rows(app));
             }
         }
@@ -153,16 +153,16 @@ namespace Nordeza.Tests
             using (var app = new App())
             {
                 Record(app, "greet", Keys.A);
-                app.Get<ComboBoxAdv>("profileComboBox").SelectedIndex = 0;
+                app.Get<ComboBoxAdv>("macroListComboBox").SelectedIndex = 0;
                 app.ClearLog();
                 Assert.Contains(Dialogs.Answer(DialogResult.Yes, () => app.Click("DeleteSelectedMacro")), d => d.Contains(StringTable.Get(32737)));
                 Assert.Empty(app.Query("SELECT * FROM rioMacroList"));
-                Assert.Empty(app.Get<ComboBoxAdv>("profileComboBox").Items);
-                Assert.Empty(app.Get<ComboBoxAdv>("speedComboBox").Items);
+                Assert.Empty(app.Get<ComboBoxAdv>("macroListComboBox").Items);
+                Assert.Empty(app.Get<ComboBoxAdv>("assignMacroComboBox").Items);
                 Assert.Contains("cmd 17 announce macro 0", app.Log);
                 Assert.Matches(@"OUT 00( 00){64} \| macro 0 report 1/3", app.Log);
-                app.Get<ButtonAdv>("refreshButton").PerformClick();
-                Assert.False(app.Get<ButtonAdv>("refreshButton").Enabled);
+                app.Get<ButtonAdv>("sendMacroButton").PerformClick();
+                Assert.False(app.Get<ButtonAdv>("sendMacroButton").Enabled);
             }
         }
 
@@ -173,7 +173,7 @@ namespace Nordeza.Tests
             {
                 rioMacroList saved = Record(app, "greet", Keys.A, Keys.B);
                 app.Call("SendResetReport");
-                rioMacroList read = app.Get<ComboBoxAdv>("profileComboBox").Items.Cast<rioMacroList>().Single(m => m.macroIndex == saved.macroIndex);
+                rioMacroList read = app.Get<ComboBoxAdv>("macroListComboBox").Items.Cast<rioMacroList>().Single(m => m.macroIndex == saved.macroIndex);
                 Assert.Equal(Text(saved.macroList), Text(read.macroList));
                 Assert.Contains("cmd 0x91 read macro 34", app.Log);
             }
@@ -229,8 +229,8 @@ namespace Nordeza.Tests
             using (var app = new App())
             {
                 app.Click("CreateNewMacro");
-                app.Get<CheckBoxAdv>("loopOnStartCheckBox").Checked = true;
-                app.Get<TextBoxExt>("intervalTextBox").Text = "3.5";
+                app.Get<CheckBoxAdv>("macroLoopCheckBox").Checked = true;
+                app.Get<TextBoxExt>("loopCountTextBox").Text = "3.5";
                 app.Click("ToggleRecording");
                 app.Call("frmMain_KeyDown", null, new KeyEventArgs(Keys.A));
                 Thread.Sleep(150);

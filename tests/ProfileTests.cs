@@ -14,17 +14,17 @@ namespace Nordeza.Tests
         internal static void NewProfile(App app, string name, bool linked = false, string program = "", bool gameMode = false, bool startMenu = false)
         {
             Dialogs.Answer(DialogResult.OK, () => app.Click("OnNewProfileClicked"));
-            app.Get<TextBoxExt>("hotkeyTextBox").Text = name;
-            app.Get<CheckBoxAdv>("showTooltipsCheckBox").Checked = linked;
-            app.Get<TextBoxExt>("fontNameTextBox").Text = program;
-            app.Get<CheckBoxAdv>("startMinimizedCheckBox").Checked = gameMode;
-            app.Get<CheckBoxAdv>("startWithWindowsCheckBox").Checked = startMenu;
+            app.Get<TextBoxExt>("profileNameTextBox").Text = name;
+            app.Get<CheckBoxAdv>("linkedProgramCheckBox").Checked = linked;
+            app.Get<TextBoxExt>("linkedProgramTextBox").Text = program;
+            app.Get<CheckBoxAdv>("gameModeCheckBox").Checked = gameMode;
+            app.Get<CheckBoxAdv>("startMenuKeyCheckBox").Checked = startMenu;
             Dialogs.Answer(DialogResult.OK, () => app.Click("OnSaveClicked"));
         }
 
         internal static void Choose(App app, string name)
         {
-            var list = app.Get<ComboBoxAdv>("languageComboBox");
+            var list = app.Get<ComboBoxAdv>("profileListComboBox");
             list.SelectedItem = list.Items.Cast<profile>().First(p => p.name == name);
             app.Click("requestClose_Click");
             app.Click("profileMenu_Closed");
@@ -36,7 +36,7 @@ namespace Nordeza.Tests
             using (var app = new App())
             {
                 Dialogs.Answer(DialogResult.OK, () => app.Click("OnNewProfileClicked"));
-                app.Get<TextBoxExt>("hotkeyTextBox").Text = "";
+                app.Get<TextBoxExt>("profileNameTextBox").Text = "";
                 var said = Dialogs.Answer(DialogResult.OK, () => app.Click("OnSaveClicked"));
                 Assert.Contains(said, s => s.Contains("Please enter a name for your profile!"));
                 Assert.Single(app.Query("SELECT * FROM PROFILE"));
@@ -53,7 +53,7 @@ namespace Nordeza.Tests
                 var rows = app.Query("SELECT SERIAL, PROFILE_NAME, IS_LINKED, LINKED_PROGRAM, GAME_MODE_ENABLED FROM PROFILE ORDER BY SERIAL");
                 Assert.Equal(new object[] { 2L, "Work", 1L, "xterm", 0L }, rows[1]);
                 Assert.Equal(new object[] { 3L, "Play", 0L, "", 1L }, rows[2]);
-                Assert.Equal(new[] { "Default", "Work", "Play" }, app.Get<ComboBoxAdv>("languageComboBox").Items.Cast<profile>().Select(p => p.name));
+                Assert.Equal(new[] { "Default", "Work", "Play" }, app.Get<ComboBoxAdv>("profileListComboBox").Items.Cast<profile>().Select(p => p.name));
                 Assert.Equal(3, app.Get<profile>("currentProfile").serial);
             }
         }
@@ -67,17 +67,17 @@ namespace Nordeza.Tests
                 NewProfile(app, "Play", gameMode: true, startMenu: true);
                 app.ClearLog();
                 Choose(app, "Work");
-                Assert.Equal("Work", app.Get<TextBoxExt>("hotkeyTextBox").Text);
-                Assert.True(app.Get<CheckBoxAdv>("showTooltipsCheckBox").Checked);
-                Assert.Equal("xterm", app.Get<TextBoxExt>("fontNameTextBox").Text);
-                Assert.False(app.Get<CheckBoxAdv>("startMinimizedCheckBox").Checked);
-                Assert.False(app.Get<CheckBoxAdv>("startWithWindowsCheckBox").Checked);
+                Assert.Equal("Work", app.Get<TextBoxExt>("profileNameTextBox").Text);
+                Assert.True(app.Get<CheckBoxAdv>("linkedProgramCheckBox").Checked);
+                Assert.Equal("xterm", app.Get<TextBoxExt>("linkedProgramTextBox").Text);
+                Assert.False(app.Get<CheckBoxAdv>("gameModeCheckBox").Checked);
+                Assert.False(app.Get<CheckBoxAdv>("startMenuKeyCheckBox").Checked);
                 Assert.Contains("cmd 20 set colour slot 6 r=255 g=0 b=255", app.Log);
                 Assert.Contains("cmd 13 announce key blocks", app.Log);
                 Choose(app, "Play");
                 Assert.Equal(3, app.Get<profile>("currentProfile").serial);
-                Assert.True(app.Get<CheckBoxAdv>("startMinimizedCheckBox").Checked);
-                Assert.True(app.Get<CheckBoxAdv>("startWithWindowsCheckBox").Checked);
+                Assert.True(app.Get<CheckBoxAdv>("gameModeCheckBox").Checked);
+                Assert.True(app.Get<CheckBoxAdv>("startMenuKeyCheckBox").Checked);
             }
         }
 
@@ -87,7 +87,7 @@ namespace Nordeza.Tests
             using (var app = new App())
             {
                 NewProfile(app, "Play");
-                var list = app.Get<ComboBoxAdv>("languageComboBox");
+                var list = app.Get<ComboBoxAdv>("profileListComboBox");
                 list.SelectedItem = null;
                 Assert.Contains(Dialogs.Answer(DialogResult.OK, () => app.Click("OnDeleteProfileClicked")), s => s.Contains("Please select a profile!"));
                 Choose(app, "Play");
@@ -109,13 +109,13 @@ namespace Nordeza.Tests
                 {
                     Thread.Sleep(1500);
                     Process.Start("xdotool", "search --sync --class xterm windowfocus --sync").WaitForExit(5000);
-                    app.Get<ToolStripMenuItem>("trayExitItem").Checked = false;
+                    app.Get<ToolStripMenuItem>("autoSwitchMenuItem").Checked = false;
                     app.Call("OnProfileTimerElapsed", null, null);
                     Assert.Equal("Play", app.Get<profile>("currentProfile").name);
-                    app.Get<ToolStripMenuItem>("trayExitItem").Checked = true;
+                    app.Get<ToolStripMenuItem>("autoSwitchMenuItem").Checked = true;
                     app.Call("OnProfileTimerElapsed", null, null);
                     Assert.Equal("Work", app.Get<profile>("currentProfile").name);
-                    Assert.Equal("Work", app.Get<TextBoxExt>("hotkeyTextBox").Text);
+                    Assert.Equal("Work", app.Get<TextBoxExt>("profileNameTextBox").Text);
                     xterm.Kill();
                 }
             }

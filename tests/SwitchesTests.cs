@@ -33,8 +33,8 @@ namespace Nordeza.Tests
             using (var app = new App())
             {
                 app.ClearLog();
-                app.Get<CheckBoxAdv>("startMinimizedCheckBox").Checked = true;
-                app.Get<CheckBoxAdv>("startMinimizedCheckBox").Checked = false;
+                app.Get<CheckBoxAdv>("gameModeCheckBox").Checked = true;
+                app.Get<CheckBoxAdv>("gameModeCheckBox").Checked = false;
                 var packets = new List<string>();
                 foreach (var flag in new[] { 1, 0 })
                     for (int i = 0; i < 3; i++)
@@ -71,13 +71,13 @@ namespace Nordeza.Tests
             using (var app = new App())
             {
                 dir = app.Dir;
-                Assert.True(app.Get<ToolStripMenuItem>("trayExitItem").Checked);
-                app.Get<ToolStripMenuItem>("trayExitItem").PerformClick();
+                Assert.True(app.Get<ToolStripMenuItem>("autoSwitchMenuItem").Checked);
+                app.Get<ToolStripMenuItem>("autoSwitchMenuItem").PerformClick();
                 Assert.False(app.Get<bool>("autoSwitchEnabled"));
             }
             using (var app = new App(dir: dir))
             {
-                Assert.False(app.Get<ToolStripMenuItem>("trayExitItem").Checked);
+                Assert.False(app.Get<ToolStripMenuItem>("autoSwitchMenuItem").Checked);
                 Assert.False(app.Get<bool>("autoSwitchEnabled"));
             }
         }
@@ -190,7 +190,7 @@ namespace Nordeza.Tests
         {
             using (var app = new App(load: false))
             {
-                Assert.Equal("Version " + typeof(frmMain).Assembly.GetName().Version, app.Get<Label>("emptyStateLabel").Text);
+                Assert.Equal("Version " + typeof(frmMain).Assembly.GetName().Version, app.Get<Label>("programVersionLabel").Text);
             }
         }
     }
