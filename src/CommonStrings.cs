@@ -14,19 +14,18 @@ namespace Nordeza
 
         // The keyboard: vendor id, product id (as Windows writes them in "VID_0C45&PID_652F"; TryOpenDevice compares
         // them lower-cased) and the part of the HID device path of its command interface (StringTable 30360, 30369,
-        // 30378). REQ_BYTE is what frmMain hands to Operations.DevicePath: the same path part.
-        internal const string SEND_BUFFER = "0C45";
-        internal const string RECEIVE_BUFFER = "652F";
-        internal const string TRANSFER_BUFFER = "mi_01";
-        internal const string REQ_BYTE = "mi_01";
+        // 30378), which frmMain also hands to Operations.DevicePath.
+        internal const string VendorId = "0C45";
+        internal const string ProductId = "652F";
+        internal const string DeviceInterface = "mi_01";
 
-        internal const string ProgDeviceName = "Nordeza Keyboard";
+        internal const string DeviceName = "Nordeza Keyboard";
         internal const string Error = "Error";
         internal const string FailedToCreateDatabaseMessage = "The Nordeza database could not be created. The program will close now.";
-        internal const string TooltipClose = "Game mode: the Windows key is locked while you play.";
+        internal const string GameModeTooltip = "Game mode: the Windows key is locked while you play.";
 
         // AutoUpdater: the title of its dialogs and the update file it reads.
-        internal const string DownloadNordeZa = "Nordeza";
-        internal const string NordeZaWebLink = "https://www.nordeza.com/update/nordeza.xml";
+        internal const string UpdaterTitle = "Nordeza";
+        internal const string UpdateFileUrl = "https://www.nordeza.com/update/nordeza.xml";
     }
 }

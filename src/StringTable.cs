@@ -4,8 +4,7 @@ using System.Windows.Forms;
 namespace Nordeza
 {
     /// <summary>
-    /// The program's string table. The ids are the offsets the strings had in the original string blob: Get
-    /// and GetString are two names the versions of the program used for the same lookup.
+    /// The program's string table, looked up by id (Get; GetString is the same lookup).
     /// Names of Windows keys (keyCodeTable.winKeyName) are compared with KeyEventArgs.KeyCode.ToString(); where the
     /// Keys enum has two names for one value the runtimes differ in the one ToString gives (.NET: "Return", Mono:
     /// "Enter"), so those entries are taken from the enum itself.
@@ -93,7 +92,7 @@ namespace Nordeza
             { 30308, "\u2193" },
             { 30311, "\u2191" },
 
-            // The keyboard: vendor id, product id, device path part (TryOpenDevice; = CommonStrings.SEND_BUFFER ...)
+            // The keyboard: vendor id, product id, device path part (TryOpenDevice; = CommonStrings.VendorId ...)
             { 30360, "0C45" },
             { 30369, "652F" },
             { 30378, "mi_01" },

@@ -1,7 +1,7 @@
 namespace Nordeza
 {
     /// <summary>
-    /// Column names under which the readers in frmMain.MacroDatabase.cs (LoadMacros, LoadMacroData, LoadMacroDataBlocks) take
+    /// Column names under which the readers in frmMain.MacroDatabase.cs (LoadMacros, LoadMacroData, LoadColourSlotFrames) take
     /// the macro rows and the per-key colour frame rows. sqliteSchemaAgent selects under exactly these names.
     /// </summary>
     internal static class agentConstants

@@ -24,13 +24,13 @@ namespace Nordeza
   {
     private async Task<bool> CheckProfileAsync()
     {
-      await this.retry(1, 0).ConfigureAwait(true);
+      await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
       return true;
     }
 
     private void ShowBlockForm(object state)
     {
-      if (this.blockingEnabled)
+      if (this.isKeyboardFound)
         return;
       if (this.blockForm == null)
         this.blockForm = new frmBlock();
@@ -63,7 +63,7 @@ namespace Nordeza
         Console.WriteLine(StringTable.GetString(44900) + this.currentProfile.name);
       if (this.isLocked)
         return;
-      this.isCloseRequested = true;
+      this.profileChangePending = true;
       this.profileNameTextBox.Text = this.profileListComboBox.Text = this.currentProfile.name;
       this.OnProfileSelected(-1);
     }
@@ -71,32 +71,32 @@ namespace Nordeza
     private async Task WaitForInterruptAsync()
     {
       this.transferType = Shared.TransferTypes.Interrupt;
-      bool flag = await this.retry(1, 0).ConfigureAwait(true);
+      bool flag = await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
     }
 
     private async Task ApplyTransferAsync()
     {
       this.transferType = Shared.TransferTypes.Interrupt;
-      bool flag = await this.retry(1, 0).ConfigureAwait(true);
+      bool flag = await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
     }
 
     private async Task RefreshMacroListAsync()
     {
       this.transferType = Shared.TransferTypes.Interrupt;
-      bool flag = await this.retry(1, 0).ConfigureAwait(true);
+      bool flag = await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
     }
 
     private async Task<bool> ValidateProfileAsync()
     {
       this.transferType = Shared.TransferTypes.Interrupt;
-      bool flag = await this.retry(1, 0).ConfigureAwait(true);
+      bool flag = await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
       return true;
     }
 
     private async Task<bool> ConfirmBlockAsync()
     {
       this.transferType = Shared.TransferTypes.Interrupt;
-      bool flag = await this.retry(1, 0).ConfigureAwait(true);
+      bool flag = await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
       return true;
     }
 
@@ -107,7 +107,7 @@ namespace Nordeza
       for (int count1 = 0; count1 < 12; ++count1)
       {
         for (int count2 = 0; count2 < 6; ++count2)
-          await this.retry(1, 0).ConfigureAwait(true);
+          await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
       }
       while (taskList.Count > 0)
       {

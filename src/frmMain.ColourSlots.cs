@@ -83,7 +83,7 @@ namespace Nordeza
 
         void SendColorToDevice(Color clr)
         {
-            if (CurrentSelection != 0)
+            if (lightingMode != 0)
             {
                 SendCommandSequence(0, 0, clr.R, clr.G, clr.B);
             }
@@ -274,13 +274,13 @@ namespace Nordeza
             }
         }
 
-        private void SelectOperationLabel(Label lblPanel)
+        private void SelectSlotLabel(Label lblPanel)
         {
             applyButton.Enabled = false;
             chosenKeyLabel.Text = StringTable.Get(31727);
             ResetButtonColors();
             sendSlotButton.Visible = true;
-            pendingKeys.Clear();
+            slotKeyColours.Clear();
             //Panel Object
             if (activeSlotLabel == null)
                 activeSlotLabel = lblPanel;
@@ -293,75 +293,75 @@ namespace Nordeza
             activeSlotLabel = lblPanel;
             isMacroDirty = false;
 
-            if (Operations.KeyBlockGroups.Count >= hotKeyCode + 1)
+            if (Operations.KeyBlockGroups.Count >= colourSlot + 1)
             {
-                ApplyKeyColorFrames(Operations.KeyBlockGroups[(int)hotKeyCode]);
-                SendCommand(hotKeyModifier, hotKeyCode, Operations.KeyBlockGroups[(int)hotKeyCode]);
+                ApplyKeyColorFrames(Operations.KeyBlockGroups[(int)colourSlot]);
+                SendColourSlot(colourSlotMode, colourSlot, Operations.KeyBlockGroups[(int)colourSlot]);
             }
         }
 
-        private void SelectFirstOperation(object sender)
+        private void SelectSlot1(object sender)
         {
             resetKeyButton.Enabled = false;
             Label lblPanel = (Label)sender;
             isAcknowledged = false;
-            CurrentSelection = 51;
-            hotKeyModifier = 51;
-            hotKeyCode = 0;
-            SelectOperationLabel(lblPanel);
+            lightingMode = 51;
+            colourSlotMode = 51;
+            colourSlot = 0;
+            SelectSlotLabel(lblPanel);
             isCtrlDown = false;
         }
 
-        private void OnFirstOperationClick(object sender, EventArgs e)
+        private void OnSlot1Click(object sender, EventArgs e)
         {
-            SelectFirstOperation(sender);
+            SelectSlot1(sender);
         }
 
-        private void OnSecondOperationClick(object sender, EventArgs e)
+        private void OnSlot2Click(object sender, EventArgs e)
         {
             resetKeyButton.Enabled = false;
             Label lblPanel = (Label)sender;
             isAcknowledged = false;
-            CurrentSelection = 52;
-            hotKeyModifier = 52;
-            hotKeyCode = 1;
-            SelectOperationLabel(lblPanel);
+            lightingMode = 52;
+            colourSlotMode = 52;
+            colourSlot = 1;
+            SelectSlotLabel(lblPanel);
             isCtrlDown = false;
         }
 
-        private void OnThirdOperationClick(object sender, EventArgs e)
+        private void OnSlot3Click(object sender, EventArgs e)
         {
             resetKeyButton.Enabled = false;
             Label lblPanel = (Label)sender;
             isAcknowledged = false;
-            CurrentSelection = 53;
-            hotKeyModifier = 53;
-            hotKeyCode = 2;
-            SelectOperationLabel(lblPanel);
+            lightingMode = 53;
+            colourSlotMode = 53;
+            colourSlot = 2;
+            SelectSlotLabel(lblPanel);
             isCtrlDown = false;
         }
 
-        private void OnFourthOperationClick(object sender, EventArgs e)
+        private void OnSlot4Click(object sender, EventArgs e)
         {
             resetKeyButton.Enabled = false;
             Label lblPanel = (Label)sender;
             isAcknowledged = false;
-            CurrentSelection = 54;
-            hotKeyModifier = 54;
-            hotKeyCode = 3;
-            SelectOperationLabel(lblPanel);
+            lightingMode = 54;
+            colourSlotMode = 54;
+            colourSlot = 3;
+            SelectSlotLabel(lblPanel);
             isCtrlDown = false;
         }
 
-        private void OnFifthOperationClick(object sender, EventArgs e)
+        private void OnSlot5Click(object sender, EventArgs e)
         {
             resetKeyButton.Enabled = false;
             Label lblPanel = (Label)sender;
             isAcknowledged = false;
-            CurrentSelection = 55;
-            hotKeyModifier = 55;
-            hotKeyCode = 4;
-            SelectOperationLabel(lblPanel);
+            lightingMode = 55;
+            colourSlotMode = 55;
+            colourSlot = 4;
+            SelectSlotLabel(lblPanel);
             isCtrlDown = false;
         }
         #endregion
@@ -370,18 +370,18 @@ namespace Nordeza
         {
         }
 
-        private bool SendCommand(byte modifier, byte keyCode, List<byte[]> pendingFrames)
+        private bool SendColourSlot(byte modifier, byte keyCode, List<byte[]> pendingFrames)
         {
             bool breter = false;
             bool setState = false;
             if (pendingFrames.Count > 0)
                 setState = true;
-            else if (pendingKeys.Count > 0 && Operations.WriteKeyBlock(hotKeyCode, pendingKeys))
+            else if (slotKeyColours.Count > 0 && Operations.WriteKeyBlock(colourSlot, slotKeyColours))
             {
                 int qkeyState = 0;
-                if (MacroExists(currentProfile.serial, hotKeyCode))
+                if (MacroExists(currentProfile.serial, colourSlot))
                     qkeyState = 1;
-                SaveEntryBlocks(qkeyState, currentProfile.serial, keyCode, 0x41, Operations.KeyBlockGroups[(int)keyCode]);
+                SaveColourSlotFrames(qkeyState, currentProfile.serial, keyCode, 0x41, Operations.KeyBlockGroups[(int)keyCode]);
                 setState = true;
             }
             if (setState)
@@ -408,9 +408,9 @@ namespace Nordeza
             return breter;
         }
 
-        private void OnSendCommandClick(object sender, EventArgs e)
+        private void OnSendSlotClick(object sender, EventArgs e)
         {
-            bool breterbool = SendCommand(hotKeyModifier, hotKeyCode, new List<byte[]>());
+            bool breterbool = SendColourSlot(colourSlotMode, colourSlot, new List<byte[]>());
         }
 
         private void OnApplyClick(object sender, EventArgs e)

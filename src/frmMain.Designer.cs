@@ -12,7 +12,7 @@ namespace Nordeza
 {
     public partial class frmMain : Form
     {
-        // Used by the code (only .Enabled) but declared nowhere else: the profile panel's New and Delete buttons.
+        // The profile panel's New and Delete buttons.
         private ButtonAdv newProfileButton;
         private ButtonAdv deleteProfileButton;
 
@@ -94,26 +94,26 @@ namespace Nordeza
             lightingPanel = DesignerPanel("lightingPanel", 10, 278, 350, 352);
             lightingPanel.Controls.Add(DesignerCaption("lightingCaption", "LIGHTING"));
 
-            ButtonAdv modeOffButton = DesignerModeButton("modeOffButton", "Off", 0, new EventHandler(DisableAllButtons));
-            ButtonAdv modeStaticButton = DesignerModeButton("modeStaticButton", "Static", 1, new EventHandler(SelectMode7));
-            ButtonAdv modeSpectrumButton = DesignerModeButton("modeSpectrumButton", "Spectrum", 2, new EventHandler(SelectMode8));
-            ButtonAdv modeBreatheButton = DesignerModeButton("modeBreatheButton", "Breathe", 3, new EventHandler(SelectMode9));
-            ButtonAdv modeRadarButton = DesignerModeButton("modeRadarButton", "Radar", 4, new EventHandler(SelectMode10));
-            ButtonAdv modeRainButton = DesignerModeButton("modeRainButton", "Rain", 5, new EventHandler(SelectMode11));
-            ButtonAdv modeRippleButton = DesignerModeButton("modeRippleButton", "Ripple", 6, new EventHandler(SelectMode12));
-            ButtonAdv modeWaveButton = DesignerModeButton("modeWaveButton", "Wave", 7, new EventHandler(SelectMode13));
+            ButtonAdv modeOffButton = DesignerModeButton("modeOffButton", "Off", 0, new EventHandler(SelectOffMode));
+            ButtonAdv modeStaticButton = DesignerModeButton("modeStaticButton", "Static", 1, new EventHandler(SelectStaticMode));
+            ButtonAdv modeSpectrumButton = DesignerModeButton("modeSpectrumButton", "Spectrum", 2, new EventHandler(SelectSpectrumMode));
+            ButtonAdv modeBreatheButton = DesignerModeButton("modeBreatheButton", "Breathe", 3, new EventHandler(SelectBreatheMode));
+            ButtonAdv modeRadarButton = DesignerModeButton("modeRadarButton", "Radar", 4, new EventHandler(SelectRadarMode));
+            ButtonAdv modeRainButton = DesignerModeButton("modeRainButton", "Rain", 5, new EventHandler(SelectRainMode));
+            ButtonAdv modeRippleButton = DesignerModeButton("modeRippleButton", "Ripple", 6, new EventHandler(SelectRippleMode));
+            ButtonAdv modeWaveButton = DesignerModeButton("modeWaveButton", "Wave", 7, new EventHandler(SelectWaveMode));
             lightingPanel.Controls.AddRange(new Control[] { modeOffButton, modeStaticButton, modeSpectrumButton, modeBreatheButton, modeRadarButton, modeRainButton, modeRippleButton, modeWaveButton });
 
             lightingPanel.Controls.Add(DesignerLabel("coloursLabel", "Colours (right-click a colour to change it)", 8, 90, 330, 16));
             // Swatches in colour-step order 1..8 (CurrentStep): ButtonOne, ButtonEight ... ButtonThree, ButtonTwo (multicolour).
-            ButtonOne = DesignerSwatch("ButtonOne", 0, Color.Red, new EventHandler(SelectSwatch1), new EventHandler(ShowColorPanel));
+            ButtonOne = DesignerSwatch("ButtonOne", 0, Color.Red, new EventHandler(SelectSwatch1), new EventHandler(OpenColorPicker1));
             ButtonEight = DesignerSwatch("ButtonEight", 1, Color.FromArgb(255, 128, 0), new EventHandler(SelectSwatch2), new EventHandler(OpenColorPicker2));
             ButtonSeven = DesignerSwatch("ButtonSeven", 2, Color.Yellow, new EventHandler(SelectSwatch3), new EventHandler(OpenColorPicker3));
             ButtonSix = DesignerSwatch("ButtonSix", 3, Color.Lime, new EventHandler(SelectSwatch4), new EventHandler(OpenColorPicker4));
             ButtonFive = DesignerSwatch("ButtonFive", 4, Color.Aqua, new EventHandler(SelectSwatch5), new EventHandler(OpenColorPicker5));
             ButtonFour = DesignerSwatch("ButtonFour", 5, Color.Blue, new EventHandler(SelectSwatch6), new EventHandler(OpenColorPicker6));
             ButtonThree = DesignerSwatch("ButtonThree", 6, Color.Fuchsia, new EventHandler(SelectSwatch7), new EventHandler(OpenColorPicker7));
-            ButtonTwo = DesignerSwatch("ButtonTwo", 7, Color.FromArgb(64, 64, 64), new EventHandler(SelectSwatch8), new EventHandler(SelectIndex8));
+            ButtonTwo = DesignerSwatch("ButtonTwo", 7, Color.FromArgb(64, 64, 64), new EventHandler(SelectSwatch8), new EventHandler(SelectMulticolourStep));
             ButtonTwo.Text = "RGB";
             ButtonTwo.Font = new Font(FontFamily.GenericSansSerif, 7f, FontStyle.Bold);
             hints.SetToolTip(ButtonTwo, "Multicolour");
@@ -149,7 +149,7 @@ namespace Nordeza
             speedTrackBar.TickFrequency = 10;
             speedTrackBar.LargeChange = 10;
             speedTrackBar.Value = 50;
-            speedTrackBar.ValueChanged += new EventHandler(HandleBrightnessChanged);
+            speedTrackBar.ValueChanged += new EventHandler(OnSpeedChanged);
             lightingPanel.Controls.Add(speedTrackBar);
 
             lightingPanel.Controls.Add(DesignerLabel("intensityTitleLabel", "Intensity", 8, 210, 60, 18));
@@ -164,7 +164,7 @@ namespace Nordeza
             intensityTrackBar.ValueChanged += new EventHandler(OnIntensityChanged);
             lightingPanel.Controls.Add(intensityTrackBar);
 
-            // Direction of the wave (shown by SelectMode13).
+            // Direction of the wave (shown by SelectWaveMode).
             directionLabel = DesignerLabel("directionLabel", "Direction", 8, 242, 66, 18);
             directionLabel.Visible = false;
             directionLeftButton = DesignerDirectionButton("directionLeftButton", "Left", 80);
@@ -175,16 +175,16 @@ namespace Nordeza
 
             // The five per-key colour slots and their send button.
             lightingPanel.Controls.Add(DesignerLabel("slotsLabel", "Per-key colours", 8, 274, 200, 16));
-            slot1Label = DesignerSlotLabel("slot1Label", "1", 0, new EventHandler(OnFirstOperationClick), new EventHandler(HighlightLabelOnEnter), new EventHandler(ResetLabelOnLeave));
-            slot2Label = DesignerSlotLabel("slot2Label", "2", 1, new EventHandler(OnSecondOperationClick), new EventHandler(HighlightLabelOnEnter2), new EventHandler(ResetLabelOnLeave2));
-            slot3Label = DesignerSlotLabel("slot3Label", "3", 2, new EventHandler(OnThirdOperationClick), new EventHandler(HighlightLabelOnEnter3), new EventHandler(ResetLabelOnLeave3));
-            slot4Label = DesignerSlotLabel("slot4Label", "4", 3, new EventHandler(OnFourthOperationClick), new EventHandler(HighlightLabelOnEnter4), new EventHandler(ResetLabelOnLeave4));
-            slot5Label = DesignerSlotLabel("slot5Label", "5", 4, new EventHandler(OnFifthOperationClick), new EventHandler(HighlightLabelOnEnter5), new EventHandler(ResetLabelOnLeave5));
+            slot1Label = DesignerSlotLabel("slot1Label", "1", 0, new EventHandler(OnSlot1Click), new EventHandler(HighlightLabelOnEnter), new EventHandler(ResetLabelOnLeave));
+            slot2Label = DesignerSlotLabel("slot2Label", "2", 1, new EventHandler(OnSlot2Click), new EventHandler(HighlightLabelOnEnter2), new EventHandler(ResetLabelOnLeave2));
+            slot3Label = DesignerSlotLabel("slot3Label", "3", 2, new EventHandler(OnSlot3Click), new EventHandler(HighlightLabelOnEnter3), new EventHandler(ResetLabelOnLeave3));
+            slot4Label = DesignerSlotLabel("slot4Label", "4", 3, new EventHandler(OnSlot4Click), new EventHandler(HighlightLabelOnEnter4), new EventHandler(ResetLabelOnLeave4));
+            slot5Label = DesignerSlotLabel("slot5Label", "5", 4, new EventHandler(OnSlot5Click), new EventHandler(HighlightLabelOnEnter5), new EventHandler(ResetLabelOnLeave5));
             foreach (Label slot in new Label[] { slot1Label, slot2Label, slot3Label, slot4Label, slot5Label })
                 hints.SetToolTip(slot, "Per-key colour slot " + slot.Text + ": click it, then click keys to colour them");
             sendSlotButton = DesignerButton22("sendSlotButton", "Send", 262, 294, 80);
             sendSlotButton.Visible = false;
-            sendSlotButton.Click += new EventHandler(OnSendCommandClick);
+            sendSlotButton.Click += new EventHandler(OnSendSlotClick);
             hints.SetToolTip(sendSlotButton, "Send the key colours of this slot to the keyboard");
             lightingPanel.Controls.AddRange(new Control[] { slot1Label, slot2Label, slot3Label, slot4Label, slot5Label, sendSlotButton });
 
@@ -217,7 +217,7 @@ namespace Nordeza
             macroPage.Controls.Add(DesignerLabel("macroAssignLabel", "Macro the key plays:", 6, 12, 300, 18));
             assignMacroComboBox = DesignerComboBox("assignMacroComboBox", 6, 34, 250);
             assignMacroComboBox.SelectedIndexChanged += new EventHandler(ComboIndexChanged);
-            assignMacroComboBox.DropDown += new EventHandler(ShowStatusMessageClick);
+            assignMacroComboBox.DropDown += new EventHandler(OnAssignMacroDropDown);
             macroPage.Controls.Add(assignMacroComboBox);
 
             // 1: another single key.
@@ -235,28 +235,28 @@ namespace Nordeza
             combinationTextBox = DesignerTextBox("combinationTextBox", 6, 34, 220);
             combinationTextBox.ReadOnly = true;
             ButtonAdv combinationRecordButton = DesignerButton22("combinationRecordButton", "Record", 232, 33, 96);
-            combinationRecordButton.Click += new EventHandler(StartRecordingClick);
+            combinationRecordButton.Click += new EventHandler(StartCombinationRemap);
             combinationPage.Controls.AddRange(new Control[] { combinationTextBox, combinationRecordButton });
 
             // 3: an effect (media key, shortcut ...).
             TabPageAdv effectPage = DesignerTabPage("effectPage", "Effect");
             effectPage.Controls.Add(DesignerLabel("effectAssignLabel", "Effect the key triggers:", 6, 12, 300, 18));
             effectComboBox = DesignerComboBox("effectComboBox", 6, 34, 250);
-            effectComboBox.DropDown += new EventHandler(ShowPauseMessageClick);
+            effectComboBox.DropDown += new EventHandler(OnEffectDropDown);
             effectPage.Controls.Add(effectComboBox);
 
-            // 4: advanced, launch a sound, a program, a file or a folder (the handlers' names are swapped: see each).
+            // 4: advanced, launch a sound, a program, a file or a folder.
             TabPageAdv advancedPage = DesignerTabPage("advancedPage", "Advanced");
-            soundCheckBox = DesignerLaunchCheckBox("soundCheckBox", "Play a sound", 0, new EventHandler(ToggleProgramOption));
+            soundCheckBox = DesignerLaunchCheckBox("soundCheckBox", "Play a sound", 0, new EventHandler(ToggleSoundLaunch));
             soundTextBox = DesignerLaunchTextBox("soundTextBox", 0);
             browseSoundButton = DesignerLaunchButton("browseSoundButton", 0, new EventHandler(BrowseSoundFile));
-            programCheckBox = DesignerLaunchCheckBox("programCheckBox", "Run a program", 1, new EventHandler(ToggleFileOption));
+            programCheckBox = DesignerLaunchCheckBox("programCheckBox", "Run a program", 1, new EventHandler(ToggleProgramLaunch));
             programTextBox = DesignerLaunchTextBox("programTextBox", 1);
             browseProgramButton = DesignerLaunchButton("browseProgramButton", 1, new EventHandler(BrowseProgramFile));
-            fileCheckBox = DesignerLaunchCheckBox("fileCheckBox", "Open a file", 2, new EventHandler(ToggleFolderOption));
+            fileCheckBox = DesignerLaunchCheckBox("fileCheckBox", "Open a file", 2, new EventHandler(ToggleFileLaunch));
             fileTextBox = DesignerLaunchTextBox("fileTextBox", 2);
             browseDataFileButton = DesignerLaunchButton("browseDataFileButton", 2, new EventHandler(BrowseDataFile));
-            folderCheckBox = DesignerLaunchCheckBox("folderCheckBox", "Open a folder", 3, new EventHandler(ToggleSoundOption));
+            folderCheckBox = DesignerLaunchCheckBox("folderCheckBox", "Open a folder", 3, new EventHandler(ToggleFolderLaunch));
             folderTextBox = DesignerLaunchTextBox("folderTextBox", 3);
             browseFolderButton = DesignerLaunchButton("browseFolderButton", 3, new EventHandler(BrowseFolder));
             advancedPage.Controls.AddRange(new Control[] {
@@ -278,13 +278,13 @@ namespace Nordeza
             applyButton.Click += new EventHandler(OnApplyClick);
             hints.SetToolTip(applyButton, "Assign the chosen key what the open tab sets");
             resetKeyButton = DesignerButton22("resetKeyButton", "Reset key", 186, 252, 170);
-            resetKeyButton.Click += new EventHandler(RunSelectedMacro);
+            resetKeyButton.Click += new EventHandler(ResetSelectedKey);
             hints.SetToolTip(resetKeyButton, "Give the chosen key back its own function");
             ButtonAdv resetAllButton = DesignerButton22("resetAllButton", "Reset all keys", 8, 282, 170);
             resetAllButton.Click += new EventHandler(OnResetClicked);
             hints.SetToolTip(resetAllButton, "Give every key back its own function");
             ButtonAdv readKeysButton = DesignerButton22("readKeysButton", "Read keys", 186, 282, 170);
-            readKeysButton.Click += new EventHandler(OnClearButtonClick);
+            readKeysButton.Click += new EventHandler(OnReadKeysClick);
             hints.SetToolTip(readKeysButton, "Read the key assignments back from the keyboard");
             assignmentPanel.Controls.AddRange(new Control[] { applyButton, resetKeyButton, resetAllButton, readKeysButton });
 
@@ -295,7 +295,7 @@ namespace Nordeza
             macroPanel.Controls.Add(DesignerLabel("macroListLabel", "Macro:", 8, 32, 50, 18));
             macroListComboBox = DesignerComboBox("macroListComboBox", 60, 28, 282);
             macroListComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
-            macroListComboBox.SelectedIndexChanged += new EventHandler(OnProfileSelected);
+            macroListComboBox.SelectedIndexChanged += new EventHandler(OnMacroSelected);
             macroPanel.Controls.Add(macroListComboBox);
 
             macroPanel.Controls.Add(DesignerLabel("macroNameTitleLabel", "Name:", 8, 60, 50, 18));
@@ -343,11 +343,11 @@ namespace Nordeza
             clearMacroButton.Click += new EventHandler(ResetMacroEditor);
             sendMacroButton = DesignerButton19("sendMacroButton", "Send to keyboard", 228, 270, 114);
             sendMacroButton.Enabled = false;
-            sendMacroButton.Click += new EventHandler(OnSaveClick);
+            sendMacroButton.Click += new EventHandler(OnSendMacroClick);
             macroPanel.Controls.AddRange(new Control[] { deleteRowsButton, clearMacroButton, sendMacroButton });
 
             macroLoopCheckBox = DesignerCheckBox("macroLoopCheckBox", "Loop", 8, 300, 64);
-            macroLoopCheckBox.CheckedChanged += new EventHandler(OnPreviewToggled);
+            macroLoopCheckBox.CheckedChanged += new EventHandler(OnMacroLoopToggled);
             loopCountLabel = DesignerLabel("loopCountLabel", "Times:", 80, 303, 48, 18);
             loopCountLabel.Visible = false;
             loopCountTextBox = DesignerTextBox("loopCountTextBox", 130, 300, 60);
@@ -358,7 +358,7 @@ namespace Nordeza
             manualDelayCheckBox = DesignerCheckBox("manualDelayCheckBox", "Manual delay", 140, 326, 130);
             manualDelayCheckBox.CheckedChanged += new EventHandler(OnManualModeChecked);
             ButtonAdv readMacrosButton = DesignerButton19("readMacrosButton", "Read from keyboard", 200, 298, 142);
-            readMacrosButton.Click += delegate { SendResetReport(); };
+            readMacrosButton.Click += delegate { ReadMacrosFromKeyboard(); };
             hints.SetToolTip(readMacrosButton, "Read the macros back from the keyboard's 35 slots");
             macroPanel.Controls.AddRange(new Control[] { macroLoopCheckBox, loopCountLabel, loopCountTextBox, autoDelayCheckBox, manualDelayCheckBox, readMacrosButton });
 
@@ -368,8 +368,8 @@ namespace Nordeza
             profilePanel.Controls.Add(DesignerLabel("profileListLabel", "Profile:", 8, 11, 50, 18));
             profileListComboBox = DesignerComboBox("profileListComboBox", 60, 8, 170);
             profileListComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
-            profileListComboBox.SelectionChangeCommitted += new EventHandler(requestClose_Click);
-            profileListComboBox.DropDownClosed += new EventHandler(profileMenu_Closed);
+            profileListComboBox.SelectionChangeCommitted += new EventHandler(profileListComboBox_SelectionChangeCommitted);
+            profileListComboBox.DropDownClosed += new EventHandler(profileListComboBox_DropDownClosed);
             profilePanel.Controls.Add(DesignerLabel("profileNameLabel", "Name:", 238, 11, 42, 18));
             profileNameTextBox = DesignerTextBox("profileNameTextBox", 282, 8, 170);
             profilePanel.Controls.AddRange(new Control[] { profileListComboBox, profileNameTextBox });
@@ -384,24 +384,24 @@ namespace Nordeza
 
             // Keyboard-wide switches: plain buttons, so that the on/off colours of ApplyButtonStyle show.
             ButtonAdv switchGameModeOnButton = DesignerButton("switchGameModeOnButton", "Game ON", 764, 7, 75, 22);
-            switchGameModeOnButton.Click += new EventHandler(HighlightButtonOn);
+            switchGameModeOnButton.Click += new EventHandler(OnGameModeOnClick);
             ButtonAdv switchOnButton = DesignerButton("switchOnButton", "Switch ON", 843, 7, 75, 22);
-            switchOnButton.Click += new EventHandler(ShowHighlight);
+            switchOnButton.Click += new EventHandler(OnSwitchOnClick);
             ButtonAdv switchAllOffButton = DesignerButton("switchAllOffButton", "All OFF", 922, 7, 75, 22);
-            switchAllOffButton.Click += new EventHandler(ResetHighlight);
+            switchAllOffButton.Click += new EventHandler(OnAllOffClick);
             ButtonAdv switchOffButton = DesignerButton("switchOffButton", "Switch OFF", 1001, 7, 75, 22);
-            switchOffButton.Click += new EventHandler(ClearHighlight);
+            switchOffButton.Click += new EventHandler(OnSwitchOffClick);
             profilePanel.Controls.AddRange(new Control[] { switchGameModeOnButton, switchOnButton, switchAllOffButton, switchOffButton });
 
             linkedProgramCheckBox = DesignerCheckBox("linkedProgramCheckBox", "Linked to a program:", 8, 42, 140);
-            linkedProgramCheckBox.CheckedChanged += new EventHandler(cbDisableSysKeys_CheckedChanged);
+            linkedProgramCheckBox.CheckedChanged += new EventHandler(linkedProgramCheckBox_CheckedChanged);
             linkedProgramTextBox = DesignerTextBox("linkedProgramTextBox", 150, 42, 232);
             linkedProgramTextBox.Enabled = false;
             browseLinkedProgramButton = DesignerButton22("browseLinkedProgramButton", "Browse...", 388, 41, 72);
             browseLinkedProgramButton.Enabled = false;
-            browseLinkedProgramButton.Click += new EventHandler(BtnImageClicked);
+            browseLinkedProgramButton.Click += new EventHandler(BrowseLinkedProgram);
             gameModeCheckBox = DesignerCheckBox("gameModeCheckBox", "Game mode", 480, 42, 100);
-            gameModeCheckBox.CheckedChanged += new EventHandler(cbStartup_CheckedChanged);
+            gameModeCheckBox.CheckedChanged += new EventHandler(gameModeCheckBox_CheckedChanged);
             startMenuKeyCheckBox = DesignerCheckBox("startMenuKeyCheckBox", "Start-menu key", 590, 42, 130);
             profilePanel.Controls.AddRange(new Control[] { linkedProgramCheckBox, linkedProgramTextBox, browseLinkedProgramButton, gameModeCheckBox, startMenuKeyCheckBox });
 
@@ -427,12 +427,12 @@ namespace Nordeza
             trayMenu.Name = "trayMenu";
             ToolStripMenuItem trayShowItem = new ToolStripMenuItem("Show Nordeza");
             trayShowItem.Name = "trayShowItem";
-            trayShowItem.Click += new EventHandler(shownProfile_Click);
+            trayShowItem.Click += new EventHandler(ShowWindowClick);
             autoSwitchMenuItem = new ToolStripMenuItem("Switch profiles automatically");
             autoSwitchMenuItem.Name = "autoSwitchMenuItem";
             autoSwitchMenuItem.CheckOnClick = true;
             autoSwitchMenuItem.Checked = true;
-            autoSwitchMenuItem.CheckedChanged += new EventHandler(rbExceptionList_CheckedChanged);
+            autoSwitchMenuItem.CheckedChanged += new EventHandler(autoSwitchMenuItem_CheckedChanged);
             ToolStripMenuItem trayQuitItem = new ToolStripMenuItem("Exit");
             trayQuitItem.Name = "trayQuitItem";
             trayQuitItem.Click += new EventHandler(HandleExitClick);
@@ -443,7 +443,7 @@ namespace Nordeza
             trayIcon.Icon = SystemIcons.Application;
             trayIcon.Text = "Nordeza";
             trayIcon.MouseClick += new MouseEventHandler(notifyIcon_MouseClick);
-            trayIcon.DoubleClick += new EventHandler(shownProfile_Click);
+            trayIcon.DoubleClick += new EventHandler(ShowWindowClick);
             trayIcon.Visible = true;
 
             // ---------------------------------------------------------------- the form

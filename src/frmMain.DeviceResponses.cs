@@ -15,16 +15,16 @@ namespace Nordeza
         {
             Operations.HeaderBytes[1] = 8;
             Operations.HeaderBytes[2] = 2;
-            Operations.HeaderBytes[3] = (byte)this.hotKeyModifier;
+            Operations.HeaderBytes[3] = (byte)this.colourSlotMode;
             Operations.HeaderBytes[4] = 4;
             Operations.HeaderBytes[5] = 50;
             Operations.HeaderBytes[6] = 0;
             Operations.HeaderBytes[7] = 3;
             Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
-            bool flag = this.hotKeyModifier == 0;
+            bool flag = this.colourSlotMode == 0;
             if (flag)
             {
-                this.SelectFirstOperation(this.slot1Label);
+                this.SelectSlot1(this.slot1Label);
             }
             bool flag2 = this.isFilterEnabled;
             if (flag2)
@@ -43,10 +43,10 @@ namespace Nordeza
                 if (flag3)
                 {
                     this.isHidden = false;
-                    bool flag4 = this.isLoggingEnabled;
+                    bool flag4 = this.isNewProfile;
                     if (flag4)
                     {
-                        this.isLoggingEnabled = false;
+                        this.isNewProfile = false;
                         this.LoadProfileByName(this.currentProfile.name);
                     }
                 }
@@ -57,7 +57,7 @@ namespace Nordeza
         {
             Operations.HeaderBytes[1] = 8;
             Operations.HeaderBytes[2] = 2;
-            Operations.HeaderBytes[3] = (byte)this.hotKeyModifier;
+            Operations.HeaderBytes[3] = (byte)this.colourSlotMode;
             Operations.HeaderBytes[4] = 4;
             Operations.HeaderBytes[5] = 50;
             Operations.HeaderBytes[6] = 0;
@@ -70,25 +70,25 @@ namespace Nordeza
                 {
                     if (num == 3)
                     {
-                        this.hotKeyModifier = 54;
-                        this.hotKeyCode = 3;
+                        this.colourSlotMode = 54;
+                        this.colourSlot = 3;
                     }
                     else if (num == 4)
                     {
-                        this.hotKeyModifier = 55;
-                        this.hotKeyCode = 4;
+                        this.colourSlotMode = 55;
+                        this.colourSlot = 4;
                     }
                 }
                 else
                 {
-                    this.hotKeyModifier = 53;
-                    this.hotKeyCode = 2;
+                    this.colourSlotMode = 53;
+                    this.colourSlot = 2;
                 }
             }
             else
             {
-                this.hotKeyModifier = 52;
-                this.hotKeyCode = 1;
+                this.colourSlotMode = 52;
+                this.colourSlot = 1;
             }
         }
 
@@ -205,7 +205,7 @@ namespace Nordeza
         private void HandleStartup(object sender, EventArgs e)
         {
             this.InitializeDeviceState();
-            bool resetSent = this.SendResetReport();
+            bool resetSent = this.ReadMacrosFromKeyboard();
             bool effectsLoaded = this.PopulateEffectList();
         }
 
@@ -223,7 +223,7 @@ namespace Nordeza
             this.ReadDeviceReports(65, 3, 0);
         }
 
-        private void SendPresetCommand(byte index)
+        private void RequestColourSlot(byte index)
         {
             Operations.HeaderBytes[1] = 146;
             Operations.HeaderBytes[2] = 0;
@@ -237,7 +237,7 @@ namespace Nordeza
             this.ReadDeviceReports(65, 3, 2);
         }
 
-        private void SendClearCommand()
+        private void RequestKeyBlocks()
         {
             Operations.HeaderBytes[1] = 141;
             Operations.HeaderBytes[2] = 0;
@@ -251,19 +251,19 @@ namespace Nordeza
             this.ReadDeviceReports(65, 3, 1);
         }
 
-        private void OnClearButtonClick(object sender, EventArgs e)
+        private void OnReadKeysClick(object sender, EventArgs e)
         {
-            this.SendClearCommand();
+            this.RequestKeyBlocks();
         }
 
         private void ApplyKeyColorData(byte[] profileData)
         {
-            this.pendingKeys.Clear();
+            this.slotKeyColours.Clear();
             for (int index = 0; index < 8; index++)
             {
-                this.ParseKeyColors(Operations.InputReports[index], this.pendingKeys, index);
+                this.ParseKeyColors(Operations.InputReports[index], this.slotKeyColours, index);
             }
-            using (List<pressKey>.Enumerator enumerator = this.pendingKeys.GetEnumerator())
+            using (List<pressKey>.Enumerator enumerator = this.slotKeyColours.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
@@ -286,12 +286,12 @@ namespace Nordeza
 
         private void ApplyKeyColorFrames(List<byte[]> profileData)
         {
-            this.pendingKeys.Clear();
+            this.slotKeyColours.Clear();
             for (int index = 0; index < 8; index++)
             {
-                this.ParseKeyColors(profileData[index], this.pendingKeys, index);
+                this.ParseKeyColors(profileData[index], this.slotKeyColours, index);
             }
-            using (List<pressKey>.Enumerator enumerator = this.pendingKeys.GetEnumerator())
+            using (List<pressKey>.Enumerator enumerator = this.slotKeyColours.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
@@ -340,8 +340,8 @@ namespace Nordeza
                 if (Operations.WriteMacroBuffers(this.macroKeys))
                 {
                     this.isAltDown = false;
-                    this.slotCount = 3;
-                    this.selectedIndex = 1;
+                    this.reportCount = 3;
+                    this.reportIndex = 1;
                     Operations.HeaderBytes[1] = 17;
                     Operations.HeaderBytes[2] = 0;
                     Operations.HeaderBytes[3] = macroIndex;
@@ -350,7 +350,7 @@ namespace Nordeza
                     Operations.HeaderBytes[6] = 0;
                     Operations.HeaderBytes[7] = 0;
                     Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
-                    Task<bool> task = this.retry(3, 2);
+                    Task<bool> task = this.SendReportsInTurn(3, 2);
                     return;
                 }
             }
@@ -358,8 +358,8 @@ namespace Nordeza
             {
                 Operations.ClearInputReports();
                 this.isAltDown = false;
-                this.slotCount = 3;
-                this.selectedIndex = 1;
+                this.reportCount = 3;
+                this.reportIndex = 1;
                 Operations.HeaderBytes[1] = 17;
                 Operations.HeaderBytes[2] = 0;
                 Operations.HeaderBytes[3] = macroIndex;
@@ -368,7 +368,7 @@ namespace Nordeza
                 Operations.HeaderBytes[6] = 0;
                 Operations.HeaderBytes[7] = 0;
                 Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
-                Task<bool> task = this.retry(3, 2);
+                Task<bool> task = this.SendReportsInTurn(3, 2);
             }
         }
 
@@ -394,8 +394,8 @@ namespace Nordeza
                 this.macroList.macroData = list;
                 this.SaveMacro(1, this.macroList, 65);
                 this.isAltDown = false;
-                this.slotCount = 3;
-                this.selectedIndex = 1;
+                this.reportCount = 3;
+                this.reportIndex = 1;
                 Operations.HeaderBytes[1] = 17;
                 Operations.HeaderBytes[2] = 0;
                 Operations.HeaderBytes[3] = (byte)rioMacro.macroIndex;

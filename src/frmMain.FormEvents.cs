@@ -35,7 +35,7 @@ namespace Nordeza
 
         private void ApplyRedGradient19IfUnlocked(object sender, EventArgs e)
         {
-            if (!isGradientLocked)
+            if (!isRecordingMacro)
             {
                 ((ButtonAdv)sender).BackgroundImage = ImageResources.buttonRedGradient19;
             }
@@ -43,7 +43,7 @@ namespace Nordeza
 
         private void ApplyBlackGradient19IfUnlocked(object sender, EventArgs e)
         {
-            if (!isGradientLocked)
+            if (!isRecordingMacro)
             {
                 ((ButtonAdv)sender).BackgroundImage = ImageResources.buttonBlackGradient19;
             }

@@ -34,7 +34,7 @@ namespace Nordeza
         /// <param name="macro">Macro/keystroke that is going to be assiged to key</param>
         void performRemap(string KeyType, string macro)
         {
-            Operations.CurrentTable = Operations.FindTableById(selectedIndex2);
+            Operations.CurrentTable = Operations.FindTableById(selectedKeyPosition);
 
             Operations.PressKeys = RecordedKeys;
 
@@ -53,14 +53,14 @@ namespace Nordeza
 
             PK.macroTextValue = macro;
 
-            PressedKeys.Remove(FindKeyById(selectedIndex2));
+            PressedKeys.Remove(FindKeyById(selectedKeyPosition));
             PressedKeys.Add(PK);
 
             SendRioKeys();
 
             PK.saved = false;
 
-            bool V = Changing(3, false, false);
+            bool V = SendKeyBlocks(3, false, false);
         }
 
         #endregion
@@ -71,7 +71,7 @@ namespace Nordeza
         {
             clearPending = false;
 
-            Operations.CurrentTable = Operations.FindTableById(selectedIndex2);
+            Operations.CurrentTable = Operations.FindTableById(selectedKeyPosition);
 
             macroAdvanced existing = GetMacro(currentProfile.serial, Operations.CurrentTable.winKeyName);
 
@@ -106,7 +106,7 @@ namespace Nordeza
 
                 currentAdvancedMacro.profileID = currentProfile.serial;
 
-                Operations.CurrentTable = Operations.FindTableById(selectedIndex2);
+                Operations.CurrentTable = Operations.FindTableById(selectedKeyPosition);
 
                 currentAdvancedMacro.keyEvent = Operations.CurrentTable.winKeyName;
 
@@ -153,7 +153,7 @@ namespace Nordeza
                     clickedKeyButton.BackColor = maroonColor;
                 }
 
-                Operations.CurrentTable = Operations.FindTableByName(selectedMacroName);
+                Operations.CurrentTable = Operations.FindTableByName(selectedKeyName);
             }
             else if (existing != null && existing.keyEvent != null)
             {
@@ -191,7 +191,7 @@ namespace Nordeza
 
         void performBasicRemap(string macroPage)
         {
-            Operations.CurrentTable = Operations.FindTableById(selectedIndex2);
+            Operations.CurrentTable = Operations.FindTableById(selectedKeyPosition);
 
             bool matched = false;
 
@@ -202,7 +202,7 @@ namespace Nordeza
                 Operations.CurrentEffect.byte0 = 0x04;
                 Operations.CurrentEffect.byte1 = 0x01;
 
-                Operations.CurrentEffect.byte2 = mouseButtonState;
+                Operations.CurrentEffect.byte2 = assignMacroIndex;
 
                 Operations.CurrentEffect.byte3 = 0x00;
 
@@ -278,7 +278,7 @@ namespace Nordeza
                 isTransferring = true;
 
 
-                bool V = Changing(3, false, false);
+                bool V = SendKeyBlocks(3, false, false);
             }
         }
 
@@ -328,7 +328,7 @@ namespace Nordeza
 
         #region Configuration Button Events
 
-        private void cbStartup_CheckedChanged(object sender, EventArgs e)
+        private void gameModeCheckBox_CheckedChanged(object sender, EventArgs e)
         {
             SendFlagCommand(gameModeCheckBox.Checked);
         }
@@ -357,20 +357,20 @@ namespace Nordeza
                     key.Green = bA.BackColor.G;
                     key.Blue = bA.BackColor.B;
 
-                    pendingKeys.Add(key);
+                    slotKeyColours.Add(key);
                 }
             }
 
         }
 
-        private void cbDisableSysKeys_CheckedChanged(object sender, EventArgs e)
+        private void linkedProgramCheckBox_CheckedChanged(object sender, EventArgs e)
         {
             linkedProgramTextBox.Enabled = true;
 
             browseLinkedProgramButton.Enabled = true;
         }
 
-        private void BtnImageClicked(object sender, EventArgs e)
+        private void BrowseLinkedProgram(object sender, EventArgs e)
         {
             openFileDialog.Filter = StringTable.Get(32869);
 
@@ -473,7 +473,7 @@ namespace Nordeza
 
         #region Advanced
 
-        private void rbExceptionList_CheckedChanged(object sender, EventArgs e)
+        private void autoSwitchMenuItem_CheckedChanged(object sender, EventArgs e)
         {
             if (autoSwitchMenuItem.Checked)
             {
@@ -494,7 +494,7 @@ namespace Nordeza
 
         #region TrayMenu
 
-        private void shownProfile_Click(object sender, EventArgs e)
+        private void ShowWindowClick(object sender, EventArgs e)
         {
             this.Activate();
             WindowState = System.Windows.Forms.FormWindowState.Normal;
@@ -536,9 +536,9 @@ namespace Nordeza
             previewPanel.Visible = true;
         }
 
-        private void requestClose_Click(object sender, EventArgs e)
+        private void profileListComboBox_SelectionChangeCommitted(object sender, EventArgs e)
         {
-            isCloseRequested = true;
+            profileChangePending = true;
         }
 
         #endregion
@@ -581,9 +581,9 @@ namespace Nordeza
 
         }
 
-        private void profileMenu_Closed(object sender, EventArgs e)
+        private void profileListComboBox_DropDownClosed(object sender, EventArgs e)
         {
-            if (isCloseRequested)
+            if (profileChangePending)
             {
                 OnProfileSelected(-1);
             }
@@ -618,7 +618,7 @@ namespace Nordeza
 
         private void ApplyKeyAssignment()
         {
-            isWaitingForInput = false;
+            isRecordingKeys = false;
             switch (assignmentTabControl.SelectedIndex)
             {
                 case 0:
@@ -635,7 +635,7 @@ namespace Nordeza
                     break;
                 case 4:
                     saveAdvancedMacro();
-                    Changing(3, false, false);
+                    SendKeyBlocks(3, false, false);
                     currentAdvancedMacro = new macroAdvanced();
                     break;
             }
@@ -650,7 +650,7 @@ namespace Nordeza
         // Takes the keys for a single or combined remap from the keyboard (frmMain_KeyDown).
         private void BeginRecording()
         {
-            isWaitingForInput = true;
+            isRecordingKeys = true;
             if (!GlobalKeyHook.IsHooked)
                 GlobalKeyHook.Hook();
         }
@@ -679,13 +679,13 @@ namespace Nordeza
 
         private void frmMain_KeyDown(object sender, KeyEventArgs e)
         {
-            if (isGradientLocked)
+            if (isRecordingMacro)
             {
                 RecordMacroKey(e, CommonStrings.arrDown);
                 return;
             }
             keyCodeTable table = Operations.AllTables.FirstOrDefault(t => t.winKeyName == e.KeyCode.ToString());
-            if (isWaitingForInput)
+            if (isRecordingKeys)
             {
                 int maxKeys = assignmentTabControl.SelectedIndex == 1 ? 1 : 3;
                 if (table != null && !RecordedKeys.Any(k => k.RIOKey == table))
@@ -697,7 +697,7 @@ namespace Nordeza
                     singleKeyTextBox.Text = keys;
                 else
                     combinationTextBox.Text = keys;
-                isWaitingForInput = RecordedKeys.Count < maxKeys;
+                isRecordingKeys = RecordedKeys.Count < maxKeys;
                 e.Handled = true;
                 return;
             }
@@ -710,7 +710,7 @@ namespace Nordeza
 
         private void frmMain_KeyUp(object sender, KeyEventArgs e)
         {
-            if (isGradientLocked)
+            if (isRecordingMacro)
             {
                 RecordMacroKey(e, CommonStrings.arrUp);
             }
@@ -742,10 +742,10 @@ namespace Nordeza
             macroKey.index = macroKeys.Count + 1;
             macroKeys.Add(macroKey);
             macroList.macroList.Add(macroKey);
-            lastTickCount++;
-            eventGrid.RowCount = lastTickCount;
-            eventGrid[lastTickCount, 2].Text = macroKey.keyString;
-            eventGrid[lastTickCount, 3].Text = action;
+            eventRowCount++;
+            eventGrid.RowCount = eventRowCount;
+            eventGrid[eventRowCount, 2].Text = macroKey.keyString;
+            eventGrid[eventRowCount, 3].Text = action;
         }
 
         #endregion

@@ -17,7 +17,7 @@ namespace Nordeza
     public partial class frmMain : Form
     {
 
-        private int SaveEntryBlocks(int mode, int fwId, int outputMode, int profId, List<byte[]> macros)
+        private int SaveColourSlotFrames(int mode, int fwId, int outputMode, int profId, List<byte[]> macros)
         {
             SQLiteCommand sqlite_cmd;
             sqlite_cmd = new SQLiteCommand();

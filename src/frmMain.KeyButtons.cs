@@ -23,7 +23,7 @@ namespace Nordeza
             try
             {
                 applyButton.Enabled = true;
-                selectedIndex2 = int.Parse(button.Tag.ToString());
+                selectedKeyPosition = int.Parse(button.Tag.ToString());
 
                 if (activeSlotLabel != null)
                 {
@@ -35,12 +35,12 @@ namespace Nordeza
 
                         Shared.pressKey tempKey = new Shared.pressKey();
 
-                        tempKey.RIOKey = Operations.FindTableById(selectedIndex2);
+                        tempKey.RIOKey = Operations.FindTableById(selectedKeyPosition);
                         tempKey.Red = button.BackColor.R;
                         tempKey.Green = button.BackColor.G;
                         tempKey.Blue = button.BackColor.B;
 
-                        pendingKeys.Add(tempKey);
+                        slotKeyColours.Add(tempKey);
                     }
                 }
                 else
@@ -52,33 +52,33 @@ namespace Nordeza
                         if (tag == StringTable.GetString(31175))
                         {
                             chosenKeyLabel.Text = StringTable.GetString(31195);
-                            selectedMacroName = StringTable.GetString(31260);
+                            selectedKeyName = StringTable.GetString(31260);
                         }
                         else if (tag == StringTable.GetString(31180))
                         {
                             chosenKeyLabel.Text = StringTable.GetString(31281);
-                            selectedMacroName = StringTable.GetString(31342);
+                            selectedKeyName = StringTable.GetString(31342);
                         }
                         else if (tag == StringTable.GetString(31185))
                         {
                             chosenKeyLabel.Text = StringTable.GetString(31359);
-                            selectedMacroName = StringTable.GetString(31424);
+                            selectedKeyName = StringTable.GetString(31424);
                         }
                         else if (tag == StringTable.GetString(31190))
                         {
                             chosenKeyLabel.Text = StringTable.GetString(31445);
-                            selectedMacroName = StringTable.GetString(31512);
+                            selectedKeyName = StringTable.GetString(31512);
                         }
                         else if (tag == StringTable.GetString(31172))
                         {
                             chosenKeyLabel.Text = StringTable.GetString(31535);
-                            selectedMacroName = StringTable.GetString(31604);
+                            selectedKeyName = StringTable.GetString(31604);
                         }
                     }
                     else
                     {
                         chosenKeyLabel.Text = StringTable.GetString(31627) + button.Text + StringTable.GetString(31668);
-                        selectedMacroName = button.Text;
+                        selectedKeyName = button.Text;
                     }
 
                     if (highlightedKeyButton != button)
@@ -248,7 +248,7 @@ namespace Nordeza
             assignMacroComboBox.Text = "";
             assignMacroComboBox.SelectedText = "";
             assignMacroComboBox.SelectedIndex = -1;
-            isWaitingForInput = false;
+            isRecordingKeys = false;
         }
 
         private void OnKeyButtonClick(object sender, EventArgs e)

@@ -101,7 +101,7 @@ namespace Nordeza
         }
         private void RefreshMacroGrid(int listIndex)
         {
-            lastTickCount = 0;
+            eventRowCount = 0;
             macroKeys.Clear();
             eventGrid.RowCount = 0;
 
@@ -112,20 +112,20 @@ namespace Nordeza
 
                     if (macroKey.ellapsedDelay > 0)
                     {
-                        lastTickCount++;
-                        eventGrid.RowCount = lastTickCount;
-                        eventGrid[lastTickCount, 2].Text = macroKey.keyString;
-                        eventGrid[lastTickCount, 3].Text = StringTable.Get(30255) + ((double)macroKey.ellapsedDelay / 1000).ToString() + StringTable.Get(30279);
+                        eventRowCount++;
+                        eventGrid.RowCount = eventRowCount;
+                        eventGrid[eventRowCount, 2].Text = macroKey.keyString;
+                        eventGrid[eventRowCount, 3].Text = StringTable.Get(30255) + ((double)macroKey.ellapsedDelay / 1000).ToString() + StringTable.Get(30279);
 
                     }
                     else
                     {
-                        lastTickCount++;
-                        eventGrid.RowCount = lastTickCount;
+                        eventRowCount++;
+                        eventGrid.RowCount = eventRowCount;
                         if (macroKey.direction == StringTable.Get(30290)) { totalRecords++; }
-                        eventGrid[lastTickCount, 2].Text = macroKey.keyString;
+                        eventGrid[eventRowCount, 2].Text = macroKey.keyString;
 
-                        eventGrid[lastTickCount, 3].Text = StringTable.Get(30299) + ((macroKey.direction == StringTable.Get(30290)) ? StringTable.Get(30308) : StringTable.Get(30311));
+                        eventGrid[eventRowCount, 3].Text = StringTable.Get(30299) + ((macroKey.direction == StringTable.Get(30290)) ? StringTable.Get(30308) : StringTable.Get(30311));
                     }
 
                     pressMacroKey keyCopy = new pressMacroKey();
@@ -143,7 +143,7 @@ namespace Nordeza
         }
         private void ComboIndexChanged(object sender, EventArgs e)
         {
-            mouseButtonState = (byte)((Syncfusion.Windows.Forms.Tools.ComboBoxBaseDataBound)assignMacroComboBox).SelectedIndex;
+            assignMacroIndex = (byte)((Syncfusion.Windows.Forms.Tools.ComboBoxBaseDataBound)assignMacroComboBox).SelectedIndex;
 
         }
         private void OnComboLoaded(object sender, EventArgs e)
@@ -152,16 +152,16 @@ namespace Nordeza
         private void OnStatusPanelClick(object sender, EventArgs e)
         {
         }
-        private void StartRecordingClick(object sender, EventArgs e)
+        private void StartCombinationRemap(object sender, EventArgs e)
         {
             ResetInputsByMode(StringTable.Get(31684));
             BeginRecording();
         }
-        private void ShowStatusMessageClick(object sender, EventArgs e)
+        private void OnAssignMacroDropDown(object sender, EventArgs e)
         {
             ResetInputsByMode(StringTable.Get(31673));
         }
-        private void ShowPauseMessageClick(object sender, EventArgs e)
+        private void OnEffectDropDown(object sender, EventArgs e)
         {
             ResetInputsByMode(StringTable.Get(31699));
 
@@ -172,11 +172,11 @@ namespace Nordeza
         private void OnAdvancedOptionChanged(bool enabled)
         {
         }
-        private void ToggleProgramOption(object sender, EventArgs e)
+        private void ToggleSoundLaunch(object sender, EventArgs e)
         {
             ResetInputsByMode(StringTable.Get(31710));
 
-            if (selectedMacroName == "")
+            if (selectedKeyName == "")
             {
                 DialogResult result = MessageBox.Show(StringTable.Get(32634), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
@@ -199,12 +199,12 @@ namespace Nordeza
             }
 
         }
-        private void ToggleFileOption(object sender, EventArgs e)
+        private void ToggleProgramLaunch(object sender, EventArgs e)
         {
 
             ResetInputsByMode(StringTable.Get(31710));
 
-            if (selectedMacroName == "")
+            if (selectedKeyName == "")
             {
                 DialogResult result = MessageBox.Show(StringTable.Get(32634), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
@@ -225,10 +225,10 @@ namespace Nordeza
                 clearPending = programCheckBox.Checked;
             }
         }
-        private void ToggleFolderOption(object sender, EventArgs e)
+        private void ToggleFileLaunch(object sender, EventArgs e)
         {
             ResetInputsByMode(StringTable.Get(31710));
-            if (selectedMacroName == "")
+            if (selectedKeyName == "")
             {
                 DialogResult result = MessageBox.Show(StringTable.Get(32634), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
@@ -249,10 +249,10 @@ namespace Nordeza
                 clearPending = fileCheckBox.Checked;
             }
         }
-        private void ToggleSoundOption(object sender, EventArgs e)
+        private void ToggleFolderLaunch(object sender, EventArgs e)
         {
             ResetInputsByMode(StringTable.Get(31710));
-            if (selectedMacroName == "")
+            if (selectedKeyName == "")
             {
                 DialogResult result = MessageBox.Show(StringTable.Get(32634), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
@@ -396,10 +396,10 @@ namespace Nordeza
             }
 
         }
-        private void RunSelectedMacro(object sender, EventArgs e)
+        private void ResetSelectedKey(object sender, EventArgs e)
         {
 
-            if (selectedMacroName == "")
+            if (selectedKeyName == "")
             {
                 MessageBox.Show(StringTable.Get(32941), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
@@ -421,10 +421,10 @@ namespace Nordeza
 
                         byte[] KeyPacket = Operations.GetTableBlock(Operations.CurrentTable);
 
-                        bool sent = Changing(5, true, false);
+                        bool sent = SendKeyBlocks(5, true, false);
                         ClearAllInputs();
                         resetKeyButton.Enabled = false;
-                        selectedMacroName = "";
+                        selectedKeyName = "";
                         clickedKeyButton.BackColor = DefaultButtonColor;
                         clickedKeyButton = null;
 

@@ -12,7 +12,7 @@ namespace Nordeza
                 case 0:
                     Operations.HeaderBytes[1] = 8;
                     Operations.HeaderBytes[2] = 1;
-                    Operations.HeaderBytes[3] = CurrentSelection;
+                    Operations.HeaderBytes[3] = lightingMode;
                     Operations.HeaderBytes[4] = channelIndex;
                     Operations.HeaderBytes[5] = channelMode;
                     Operations.HeaderBytes[6] = position;
@@ -30,7 +30,7 @@ namespace Nordeza
                         Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
                     Operations.HeaderBytes[1] = 8;
                     Operations.HeaderBytes[2] = 2;
-                    Operations.HeaderBytes[3] = CurrentSelection;
+                    Operations.HeaderBytes[3] = lightingMode;
                     Operations.HeaderBytes[4] = 4;
                     Operations.HeaderBytes[5] = 50;
                     Operations.HeaderBytes[6] = position;
@@ -44,13 +44,13 @@ namespace Nordeza
                         break;
                     }
                     this.isHidden = false;
-                    this.isLoggingEnabled = false;
+                    this.isNewProfile = false;
                     this.isBusy = false;
                     return;
                 case 1:
                     Operations.HeaderBytes[1] = 8;
                     Operations.HeaderBytes[2] = 1;
-                    Operations.HeaderBytes[3] = CurrentSelection;
+                    Operations.HeaderBytes[3] = lightingMode;
                     Operations.HeaderBytes[4] = channelIndex;
                     Operations.HeaderBytes[5] = channelMode;
                     Operations.HeaderBytes[6] = position;
@@ -59,7 +59,7 @@ namespace Nordeza
                         Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
                     Operations.HeaderBytes[1] = 8;
                     Operations.HeaderBytes[2] = 2;
-                    Operations.HeaderBytes[3] = CurrentSelection;
+                    Operations.HeaderBytes[3] = lightingMode;
                     Operations.HeaderBytes[4] = channelIndex;
                     Operations.HeaderBytes[5] = channelMode;
                     Operations.HeaderBytes[6] = position;
@@ -71,7 +71,7 @@ namespace Nordeza
                 case 2:
                     Operations.HeaderBytes[1] = 8;
                     Operations.HeaderBytes[2] = 1;
-                    Operations.HeaderBytes[3] = CurrentSelection;
+                    Operations.HeaderBytes[3] = lightingMode;
                     Operations.HeaderBytes[4] = channelIndex;
                     Operations.HeaderBytes[5] = 0;
                     Operations.HeaderBytes[6] = position;
@@ -80,7 +80,7 @@ namespace Nordeza
                         Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
                     Operations.HeaderBytes[1] = 8;
                     Operations.HeaderBytes[2] = 2;
-                    Operations.HeaderBytes[3] = CurrentSelection;
+                    Operations.HeaderBytes[3] = lightingMode;
                     Operations.HeaderBytes[4] = channelIndex;
                     Operations.HeaderBytes[5] = channelMode;
                     Operations.HeaderBytes[6] = position;
@@ -94,7 +94,7 @@ namespace Nordeza
                         break;
                     }
                     this.isHidden = false;
-                    this.isLoggingEnabled = false;
+                    this.isNewProfile = false;
                     return;
                 default:
                     Operations.HeaderBytes[1] = 20;
@@ -108,7 +108,7 @@ namespace Nordeza
                         Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
                     Operations.HeaderBytes[1] = 8;
                     Operations.HeaderBytes[2] = 2;
-                    Operations.HeaderBytes[3] = CurrentSelection;
+                    Operations.HeaderBytes[3] = lightingMode;
                     Operations.HeaderBytes[4] = channelIndex;
                     Operations.HeaderBytes[5] = channelMode;
                     Operations.HeaderBytes[6] = position;

@@ -11,7 +11,7 @@ namespace Nordeza
 
     public partial class frmMain : Form
     {
-        private void SelectMode13(object sender, EventArgs e)
+        private void SelectWaveMode(object sender, EventArgs e)
         {
             ButtonAdv button = (ButtonAdv) sender;
             if (this.activeButton != button)
@@ -25,7 +25,7 @@ namespace Nordeza
                 }
                 this.activeButton = button;
             }
-            this.CurrentSelection = 13;
+            this.lightingMode = 13;
             this.ButtonOne.Enabled = true;
             this.ButtonEight.Enabled = true;
             this.ButtonSeven.Enabled = true;
@@ -46,7 +46,7 @@ namespace Nordeza
                 (byte) this.ValueC);
         }
 
-        private void SelectMode10(object sender, EventArgs e)
+        private void SelectRadarMode(object sender, EventArgs e)
         {
             ButtonAdv button = (ButtonAdv) sender;
             if (this.activeButton != button)
@@ -60,7 +60,7 @@ namespace Nordeza
                 }
                 this.activeButton = button;
             }
-            this.CurrentSelection = 10;
+            this.lightingMode = 10;
             this.CurrentStep = 8;
             this.ButtonOne.Enabled = true;
             this.ButtonEight.Enabled = true;
@@ -82,7 +82,7 @@ namespace Nordeza
                 (byte) this.ValueC);
         }
 
-        private void SelectMode11(object sender, EventArgs e)
+        private void SelectRainMode(object sender, EventArgs e)
         {
             ButtonAdv button = (ButtonAdv) sender;
             if (this.activeButton != button)
@@ -96,7 +96,7 @@ namespace Nordeza
                 }
                 this.activeButton = button;
             }
-            this.CurrentSelection = 11;
+            this.lightingMode = 11;
             this.ButtonOne.Enabled = true;
             this.ButtonEight.Enabled = true;
             this.ButtonSeven.Enabled = true;
@@ -116,7 +116,7 @@ namespace Nordeza
                 (byte) this.ValueB, (byte) this.ValueC);
         }
 
-        private void DisableAllButtons(object sender, EventArgs e)
+        private void SelectOffMode(object sender, EventArgs e)
         {
             ButtonAdv button = (ButtonAdv) sender;
             if (this.activeButton != button)
@@ -130,7 +130,7 @@ namespace Nordeza
                 }
                 this.activeButton = button;
             }
-            this.CurrentSelection = 1;
+            this.lightingMode = 1;
             this.ButtonOne.Enabled = false;
             this.ButtonEight.Enabled = false;
             this.ButtonSeven.Enabled = false;
@@ -143,7 +143,7 @@ namespace Nordeza
             this.SendCommandSequence(0, 0, 0, 0, 0);
         }
 
-        private void SelectMode8(object sender, EventArgs e)
+        private void SelectSpectrumMode(object sender, EventArgs e)
         {
             ButtonAdv button = (ButtonAdv) sender;
             if (this.activeButton != button)
@@ -157,7 +157,7 @@ namespace Nordeza
                 }
                 this.activeButton = button;
             }
-            this.CurrentSelection = 8;
+            this.lightingMode = 8;
             this.ButtonOne.Enabled = false;
             this.ButtonEight.Enabled = false;
             this.ButtonSeven.Enabled = false;
@@ -178,7 +178,7 @@ namespace Nordeza
                 (byte) this.ValueC);
         }
 
-        private void SelectMode12(object sender, EventArgs e)
+        private void SelectRippleMode(object sender, EventArgs e)
         {
             ButtonAdv button = (ButtonAdv) sender;
             if (this.activeButton != button)
@@ -192,7 +192,7 @@ namespace Nordeza
                 }
                 this.activeButton = button;
             }
-            this.CurrentSelection = 12;
+            this.lightingMode = 12;
             this.ButtonOne.Enabled = true;
             this.ButtonEight.Enabled = true;
             this.ButtonSeven.Enabled = true;
@@ -212,7 +212,7 @@ namespace Nordeza
                 (byte) this.ValueC);
         }
 
-        private void SelectMode7(object sender, EventArgs e)
+        private void SelectStaticMode(object sender, EventArgs e)
         {
             ButtonAdv button = (ButtonAdv) sender;
             if (this.activeButton != button)
@@ -226,7 +226,7 @@ namespace Nordeza
                 }
                 this.activeButton = button;
             }
-            this.CurrentSelection = 7;
+            this.lightingMode = 7;
             this.ButtonOne.Enabled = true;
             this.ButtonEight.Enabled = true;
             this.ButtonSeven.Enabled = true;
@@ -241,7 +241,7 @@ namespace Nordeza
                 (byte) this.ValueC);
         }
 
-        private void SelectMode9(object sender, EventArgs e)
+        private void SelectBreatheMode(object sender, EventArgs e)
         {
             ButtonAdv button = (ButtonAdv) sender;
             if (this.activeButton != button)
@@ -255,7 +255,7 @@ namespace Nordeza
                 }
                 this.activeButton = button;
             }
-            this.CurrentSelection = 9;
+            this.lightingMode = 9;
             this.ButtonOne.Enabled = true;
             this.ButtonEight.Enabled = true;
             this.ButtonSeven.Enabled = true;
@@ -280,7 +280,7 @@ namespace Nordeza
         {
         }
 
-        private void HighlightButtonOn(object sender, EventArgs e)
+        private void OnGameModeOnClick(object sender, EventArgs e)
         {
             this.SendFlagCommand(true);
             this.ApplyButtonStyle((ButtonAdv) sender, true);
@@ -301,20 +301,20 @@ namespace Nordeza
             }
         }
 
-        private void ShowHighlight(object sender, EventArgs e)
+        private void OnSwitchOnClick(object sender, EventArgs e)
         {
             this.SendModeCommand(1);
             this.ApplyButtonStyle((ButtonAdv) sender, true);
         }
 
-        private void ResetHighlight(object sender, EventArgs e)
+        private void OnAllOffClick(object sender, EventArgs e)
         {
             this.SendFlagCommand(false);
             this.SendModeCommand(0);
             this.ApplyButtonStyle((ButtonAdv) sender, false);
         }
 
-        private void ClearHighlight(object sender, EventArgs e)
+        private void OnSwitchOffClick(object sender, EventArgs e)
         {
             this.SendModeCommand(0);
             this.ApplyButtonStyle((ButtonAdv) sender, false);
@@ -354,7 +354,7 @@ namespace Nordeza
             this.singleKeyTextBox.Text = "";
             this.CurrentCode = "";
             Operations.RefreshReports();
-            bool result = this.Changing(6, true, true);
+            bool result = this.SendKeyBlocks(6, true, true);
             this.ClearSelectedSwatch();
             this.ResetButtonColors();
             this.ClearAllInputs();

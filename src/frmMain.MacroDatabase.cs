@@ -280,7 +280,7 @@ namespace Nordeza
             }
             return isMacroFound;
         }
-        List<byte[]> LoadMacroDataBlocks(int profileID, int macroIndex)
+        List<byte[]> LoadColourSlotFrames(int profileID, int macroIndex)
         {
             List<byte[]> data = new List<byte[]>();
             try

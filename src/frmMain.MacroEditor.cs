@@ -95,7 +95,7 @@ namespace Nordeza
 
         private void ToggleRecording(object sender, EventArgs e)
         {
-            if (!isGradientLocked)
+            if (!isRecordingMacro)
             {
                 if (macroLoopCheckBox.Checked)
                 {
@@ -110,7 +110,7 @@ namespace Nordeza
                     }
                 }
 
-                autoRefresh = gameModeCheckBox.Checked;
+                gameModeBeforeRecording = gameModeCheckBox.Checked;
                 if (gameModeCheckBox.Checked)
                     gameModeCheckBox.Checked = false;
 
@@ -122,13 +122,13 @@ namespace Nordeza
 
                 deleteRowsButton.Enabled = true;
 
-                lastTickCount = 0;
+                eventRowCount = 0;
                 macroKeys.Clear();
                 eventGrid.RowCount = 0; // clear grid
                 macroList.macroList.Clear(); // empty macro
 
                 recordMacroButton.BackColor = maroonColor;
-                isGradientLocked = true;
+                isRecordingMacro = true;
                 totalRecords = 0;
                 lastMessage = lastProfileText = "";
                 elapsedTimer.Stop();
@@ -143,8 +143,8 @@ namespace Nordeza
             deleteRowsButton.Enabled = true;
 
             recordMacroButton.BackColor = DefaultButtonColor;
-            isGradientLocked = false;
-            gameModeCheckBox.Checked = autoRefresh;
+            isRecordingMacro = false;
+            gameModeCheckBox.Checked = gameModeBeforeRecording;
         }
 
         private void OnManualModeChecked(object sender, EventArgs e)
@@ -167,7 +167,7 @@ namespace Nordeza
         {
         }
 
-        private void OnPreviewToggled(object sender, EventArgs e)
+        private void OnMacroLoopToggled(object sender, EventArgs e)
         {
             loopCountTextBox.Visible = macroLoopCheckBox.Checked;
             loopCountLabel.Visible = macroLoopCheckBox.Checked;
@@ -192,16 +192,16 @@ namespace Nordeza
         private void ResetMacroEditor(object sender, EventArgs e)
         {
             recordMacroButton.BackgroundImage = ImageResources.buttonBlackGradient19;
-            isGradientLocked = false;
-            lastTickCount = 0;
-            eventGrid.RowCount = lastTickCount; //Clear
+            isRecordingMacro = false;
+            eventRowCount = 0;
+            eventGrid.RowCount = eventRowCount; //Clear
 
             lastProfileText = "";
             recordMacroButton.BackColor = DefaultButtonColor;
 
             macroKeys.Clear(); // empty macro
 
-            gameModeCheckBox.Checked = autoRefresh;
+            gameModeCheckBox.Checked = gameModeBeforeRecording;
         }
 
         private void OnDecimalKeyPress(object sender, KeyPressEventArgs e)
@@ -216,7 +216,7 @@ namespace Nordeza
                 database.Close();
         }
 
-        private void OnSaveClick(object sender, EventArgs e)
+        private void OnSendMacroClick(object sender, EventArgs e)
         {
             if (isStartupSilent)
             {
@@ -269,9 +269,9 @@ namespace Nordeza
             macroList.macroList = new List<pressMacroKey>();
 
             macroNameTextBox.Text = StringTable.Get(32271);
-            isGradientLocked = false;
-            lastTickCount = 0;
-            eventGrid.RowCount = lastTickCount; //Clear
+            isRecordingMacro = false;
+            eventRowCount = 0;
+            eventGrid.RowCount = eventRowCount; //Clear
 
             lastProfileText = "";
             recordMacroButton.BackColor = DefaultButtonColor;
@@ -363,8 +363,8 @@ namespace Nordeza
                 Task.WaitAll(new Task[]
                     {Task.Run(() => { return ConfirmBlockAsync(); })});
 
-                gameModeCheckBox.Checked = autoRefresh;
-                isGradientLocked = false;
+                gameModeCheckBox.Checked = gameModeBeforeRecording;
+                isRecordingMacro = false;
                 lastProfileText = "";
                 recordMacroButton.BackColor = DefaultButtonColor;
 
@@ -385,13 +385,13 @@ namespace Nordeza
         {
         }
 
-        private void OnProfileSelected(object sender, EventArgs e)
+        private void OnMacroSelected(object sender, EventArgs e)
         {
             if (macroListComboBox.SelectedIndex >= 0)
             {
-                mouseButtonCode = (byte)macroListComboBox.SelectedIndex;
+                macroListIndex = (byte)macroListComboBox.SelectedIndex;
 
-                RefreshMacroGrid(mouseButtonCode);
+                RefreshMacroGrid(macroListIndex);
 
                 macroList = macroListComboBox.SelectedItem as rioMacroList;
                 macroNameTextBox.Text = macroList.name;
@@ -411,11 +411,11 @@ namespace Nordeza
             }
         }
 
-        private bool SendResetReport()
+        private bool ReadMacrosFromKeyboard()
         {
-            hookHandleId = 0;
+            macrosRead = 0;
             Operations.ReportGroups.Clear();
-            SendKeyboardReport(0);
+            RequestMacro(0);
             return true;
         }
 
@@ -438,7 +438,7 @@ namespace Nordeza
 
         #region Profile Box
 
-        private void SendKeyboardReport(byte blockPosition)
+        private void RequestMacro(byte blockPosition)
         {
             Operations.HeaderBytes[1] = 0x91;
             Operations.HeaderBytes[2] = (byte) 0x00;

@@ -113,13 +113,13 @@ namespace Nordeza
             }
             else if (!this.isResizing)
             {
-                Task.WaitAll(Task.Run<bool>(this.PollForegroundAsync));
+                Task.WaitAll(Task.Run<bool>(this.SendDefaultKeyBlocksAsync));
             }
             else
             {
                 this.isBusy = false;
                 this.isHidden = false;
-                this.isLoggingEnabled = false;
+                this.isNewProfile = false;
             }
         }
 
@@ -129,11 +129,11 @@ namespace Nordeza
             await this.WriteMacroAsync(macro);
         }
 
-        public async Task<bool> PollForegroundAsync()
+        public async Task<bool> SendDefaultKeyBlocksAsync()
         {
             this.isAltDown = false;
-            this.slotCount = 8;
-            this.selectedIndex = 1;
+            this.reportCount = 8;
+            this.reportIndex = 1;
             Operations.InitializeReports();
             for (int i = 0; i < 8; i++)
                 Operations.FillKeyBlock(Operations.Blocks[i], i, true);
@@ -168,7 +168,7 @@ namespace Nordeza
             {
                 this.isBusy = false;
                 this.isHidden = false;
-                this.isLoggingEnabled = false;
+                this.isNewProfile = false;
             }
             else if (Operations.KeyBlockGroups.Count > 0)
             {
@@ -178,7 +178,7 @@ namespace Nordeza
                 byte keyName = 51;
                 this.isFilterEnabled = true;
                 this.isBusy = false;
-                await this.SendCommandAsync(keyName, 0, record);
+                await this.SendColourSlotAsync(keyName, 0, record);
             }
             this.isBusy = false;
             this.isDragging = false;

@@ -33,7 +33,7 @@ namespace Nordeza
 
             internal async Task<bool> VerifyPagesAsync()
             {
-                return await owner.retry(3, pageNumber);
+                return await owner.SendReportsInTurn(3, pageNumber);
             }
         }
 
@@ -95,16 +95,16 @@ namespace Nordeza
                         {
                             flag = true;
                         }
-                        else if (frmMain.pendingKeys.Count > 0 && Operations.WriteKeyBlock(frmMain.hotKeyCode, frmMain.pendingKeys))
+                        else if (frmMain.slotKeyColours.Count > 0 && Operations.WriteKeyBlock(frmMain.colourSlot, frmMain.slotKeyColours))
                         {
                             int num2 = 0;
 
-                            if (frmMain.MacroExists(frmMain.currentProfile.serial, frmMain.hotKeyCode))
+                            if (frmMain.MacroExists(frmMain.currentProfile.serial, frmMain.colourSlot))
                             {
                                 num2 = 1;
                             }
 
-                            frmMain.SaveEntryBlocks(num2, frmMain.currentProfile.serial, this.keyCode, 65, Operations.KeyBlockGroups[this.keyCode]);
+                            frmMain.SaveColourSlotFrames(num2, frmMain.currentProfile.serial, this.keyCode, 65, Operations.KeyBlockGroups[this.keyCode]);
 
                             flag = true;
                         }

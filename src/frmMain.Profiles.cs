@@ -124,9 +124,9 @@ namespace Nordeza
                 thisProfile.serial = currentProfile.serial;
             }
 
-            long thisSerial = SaveProfile(isLoggingEnabled, thisProfile);
+            long thisSerial = SaveProfile(isNewProfile, thisProfile);
 
-            if (isLoggingEnabled == true && thisSerial > 0)
+            if (isNewProfile == true && thisSerial > 0)
             {
                 thisProfile.serial = (int)thisSerial;
                 thisProfile.status = "unread";
@@ -134,7 +134,7 @@ namespace Nordeza
                 profiles.Add(thisProfile);
                 macroPanel.Enabled = true;
                 assignmentPanel.Enabled = true;
-                isCloseRequested = false;
+                profileChangePending = false;
                 RefreshProfileList(currentProfile.name);
                 isBusy = false;
                 Operations.Blocks.Clear();
@@ -192,7 +192,7 @@ namespace Nordeza
             profileNameTextBox.Text = "Enter profile name here!";
             bool isFocus = profileNameTextBox.Focus();
             currentProfile = null;
-            isLoggingEnabled = true;
+            isNewProfile = true;
             saveProfileButton.Enabled = true;
             linkedProgramCheckBox.Checked = false;
             linkedProgramTextBox.Text = "";
@@ -267,7 +267,7 @@ namespace Nordeza
                     }
                     activeSlotLabel = null;
                     ResetAllPanelColors();
-                    isMinimizedToTray = false;
+                    isProfileLoaded = false;
                     PressedKeys.Clear();
                     rioMacroLists.Clear();
                     ResetButtonColors();
@@ -354,7 +354,7 @@ namespace Nordeza
 
             if (Operations.Blocks.Count == 8)
             {
-                bool sent = Changing(5, true, false);
+                bool sent = SendKeyBlocks(5, true, false);
             }
         }
 
@@ -378,10 +378,10 @@ namespace Nordeza
             keyboardColors[keyIndex].green = ValueB;
             keyboardColors[keyIndex].blue = ValueC;
             if (currentProfile != null)
-                IsSerialValid();
+                SaveKeyboardColors();
         }
 
-        private bool IsSerialValid()
+        private bool SaveKeyboardColors()
         {
             bool result = false;
             int hasColors = 0;
@@ -442,7 +442,7 @@ namespace Nordeza
 
         private void LoadProfileByName(string profileName)
         {
-            isMinimizedToTray = false;
+            isProfileLoaded = false;
             LoadProfile(GetProfileByName(profileName).serial);
         }
 

@@ -56,7 +56,7 @@ namespace Nordeza
                                 CopyDefaultOperations();
                                 break;
                             case 2:
-                                if (mouseHookId < 5)
+                                if (colourSlotsRead < 5)
                                 {
                                     List<byte[]> group = new List<byte[]>();
                                     for (int index = 0; index < 8; index++)
@@ -64,8 +64,8 @@ namespace Nordeza
                                         group.Add(Operations.InputReports[index]);
                                     }
                                     Operations.KeyBlockGroups.Add(group);
-                                    mouseHookId = mouseHookId + 1;
-                                    SendPresetCommand((byte)mouseHookId);
+                                    colourSlotsRead = colourSlotsRead + 1;
+                                    RequestColourSlot((byte)colourSlotsRead);
                                 }
                                 else
                                 {
@@ -83,7 +83,7 @@ namespace Nordeza
                         break;
 
                     case 5:
-                        if (hookHandleId < 35)
+                        if (macrosRead < 35)
                         {
                             if (debugLogging)
                             {
@@ -97,8 +97,8 @@ namespace Nordeza
                                 chunks.Add(buffer);
                             }
                             Operations.ReportGroups.Add(chunks);
-                            hookHandleId = hookHandleId + 1;
-                            SendKeyboardReport((byte)hookHandleId);
+                            macrosRead = macrosRead + 1;
+                            RequestMacro((byte)macrosRead);
                         }
                         else
                         {

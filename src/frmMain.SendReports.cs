@@ -97,17 +97,17 @@ namespace Nordeza
 						switch (Step)
 						{
 							case 0:
-								_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.FillKeyBlock(Operations.GetBuffer, selectedIndex - 1, false, false), cancelSource);
+								_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.FillKeyBlock(Operations.GetBuffer, reportIndex - 1, false, false), cancelSource);
 								break;
 							case 1:
-								_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[selectedIndex - 1], cancelSource);
+								_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[reportIndex - 1], cancelSource);
 								break;
 							case 2:
 								for (int i = 0; i < 3 && (i == 0 || _isOk); i++)
 									_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, pendingChunks[i], cancelSource);
 								break;
 							case 3:
-								_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.LoadBlock(Operations.GetBuffer, selectedIndex - 1, false, false), cancelSource);
+								_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.LoadBlock(Operations.GetBuffer, reportIndex - 1, false, false), cancelSource);
 								break;
 							case 4:
 								for (int i = 0; i < 8 && (i == 0 || _isOk); i++)
@@ -140,7 +140,7 @@ namespace Nordeza
 							case 4:
 								if (isTopmostEnabled)
 								{
-									int index = hotKeyCode + 1;
+									int index = colourSlot + 1;
 									SetModeFromIndex(index);
 								}
 								else
@@ -177,11 +177,11 @@ namespace Nordeza
 		#region Device transfers
 
 		// Sends the eight key blocks after the command header that announces them.
-		private bool Changing(int step, bool wait, bool reset)
+		private bool SendKeyBlocks(int step, bool wait, bool reset)
 		{
 			isAltDown = false;
-			slotCount = 8;
-			selectedIndex = 1;
+			reportCount = 8;
+			reportIndex = 1;
 			Operations.HeaderBytes[1] = 0x08;
 			Operations.HeaderBytes[2] = 0x01;
 			Operations.HeaderBytes[3] = 0x03;
@@ -204,12 +204,12 @@ namespace Nordeza
 			}
 			else
 			{
-				Task.WaitAll(Task.Run(() => retry(3, step)));
+				Task.WaitAll(Task.Run(() => SendReportsInTurn(3, step)));
 			}
 			return SaveKeys();
 		}
 
-		private Task<bool> SendCommandAsync(byte modifier, byte keyCode, List<byte[]> pendingFrames)
+		private Task<bool> SendColourSlotAsync(byte modifier, byte keyCode, List<byte[]> pendingFrames)
 		{
 			SendLoopStateMachine stateMachine = new SendLoopStateMachine();
 			stateMachine.owner = this;

@@ -26,9 +26,9 @@ namespace Nordeza
                 else
                 {
                     transferType = Shared.TransferTypes.Control;
-                    Operations.DevicePath = CommonStrings.REQ_BYTE;
-                    Operations.PortSettings = CommonStrings.RECEIVE_BUFFER;
-                    Operations.PortName = CommonStrings.SEND_BUFFER;
+                    Operations.DevicePath = CommonStrings.DeviceInterface;
+                    Operations.PortSettings = CommonStrings.ProductId;
+                    Operations.PortName = CommonStrings.VendorId;
                     Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
                 }
             }
@@ -62,11 +62,11 @@ namespace Nordeza
                 eventGrid.ActivateCurrentCellBehavior = Syncfusion.Windows.Forms.Grid.GridCellActivateAction.None;
                 SetupToolTips();
                 transferType = Shared.TransferTypes.Control;
-                Operations.DevicePath = CommonStrings.REQ_BYTE;
-                Operations.PortSettings = CommonStrings.RECEIVE_BUFFER;
-                Operations.PortName = CommonStrings.SEND_BUFFER;
+                Operations.DevicePath = CommonStrings.DeviceInterface;
+                Operations.PortSettings = CommonStrings.ProductId;
+                Operations.PortName = CommonStrings.VendorId;
                 Operations.PopulateKeyCodeTable();
-                blockingEnabled = Operations.FindDeviceUsingWmi(CommonStrings.SEND_BUFFER, CommonStrings.RECEIVE_BUFFER);
+                isKeyboardFound = Operations.FindDeviceUsingWmi(CommonStrings.VendorId, CommonStrings.ProductId);
                 bool effectsLoaded = PopulateEffectList();
                 if (OpenDatabase())
                 {
@@ -76,16 +76,16 @@ namespace Nordeza
                     }
                     else
                     {
-                        isMinimizedToTray = true;
-                        isCloseRequested = true;
+                        isProfileLoaded = true;
+                        profileChangePending = true;
                         ProfileDataLoaded(profiles.FirstOrDefault().name);
                     }
 
-                    if (blockingEnabled)
+                    if (isKeyboardFound)
                     {
-                        bool deviceOpened = Operations.TryOpenDevice(Operations.Channel, ref Operations.Driver, ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained, CommonStrings.SEND_BUFFER, CommonStrings.RECEIVE_BUFFER, CommonStrings.TRANSFER_BUFFER);
+                        bool deviceOpened = Operations.TryOpenDevice(Operations.Channel, ref Operations.Driver, ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained, CommonStrings.VendorId, CommonStrings.ProductId, CommonStrings.DeviceInterface);
                         deviceList.ListBox.Items.Clear();
-                        int value = deviceList.ListBox.Items.Add(CommonStrings.ProgDeviceName);
+                        int value = deviceList.ListBox.Items.Add(CommonStrings.DeviceName);
                         deviceConnectedButton.BackColor = Color.Red;
                     }
                     else
@@ -126,7 +126,7 @@ namespace Nordeza
                 IsBalloon = false,
                 ShowAlways = true
             };
-            Tooltip.SetToolTip(gameModeCheckBox, CommonStrings.TooltipClose);
+            Tooltip.SetToolTip(gameModeCheckBox, CommonStrings.GameModeTooltip);
         }
         private void HandleExitClick(object sender, EventArgs e)
         {
@@ -143,8 +143,8 @@ namespace Nordeza
             InitializeDeviceState();
             if (!blockDialogOpen)
             {
-                AutoUpdaterDotNET.AutoUpdater.AppTitle = CommonStrings.DownloadNordeZa;
-                AutoUpdaterDotNET.AutoUpdater.Start(CommonStrings.NordeZaWebLink);
+                AutoUpdaterDotNET.AutoUpdater.AppTitle = CommonStrings.UpdaterTitle;
+                AutoUpdaterDotNET.AutoUpdater.Start(CommonStrings.UpdateFileUrl);
             }
             refreshTimer.Elapsed += delegate
             {
@@ -326,12 +326,12 @@ namespace Nordeza
         private void HandleEmptyEvent16(object sender, EventArgs e)
         {
         }
-        private void HandleBrightnessChanged(object sender, EventArgs e)
+        private void OnSpeedChanged(object sender, EventArgs e)
         {
             channelMode = (byte)speedTrackBar.Value;
             SendCommandSequence(2, (byte)CurrentStep, (byte)ValueA, (byte)ValueB, (byte)ValueC);
         }
-        private void ShowColorPanel(object sender, EventArgs e)
+        private void OpenColorPicker1(object sender, EventArgs e)
         {
             colorPicker.Visible = true;
             CurrentStep = 1;
@@ -368,8 +368,8 @@ namespace Nordeza
 
         private void ConfigureAutoUpdater()
         {
-            AutoUpdaterDotNET.AutoUpdater.AppTitle = CommonStrings.DownloadNordeZa;
-            AutoUpdaterDotNET.AutoUpdater.Start(CommonStrings.NordeZaWebLink);
+            AutoUpdaterDotNET.AutoUpdater.AppTitle = CommonStrings.UpdaterTitle;
+            AutoUpdaterDotNET.AutoUpdater.Start(CommonStrings.UpdateFileUrl);
         }
 
         private void WriteLineToDebugConsole(bool newLine, string message)
@@ -383,9 +383,9 @@ namespace Nordeza
         // First activation: read the five per-key colour slots back from the keyboard.
         private void initializeDevice()
         {
-            mouseHookId = 0;
+            colourSlotsRead = 0;
             Operations.KeyBlockGroups.Clear();
-            SendPresetCommand(0);
+            RequestColourSlot(0);
         }
 
         private void FinishKeyBlockRead()

@@ -33,7 +33,7 @@ namespace Nordeza
             ValueB = ButtonOne.BackColor.G;
             ValueC = ButtonOne.BackColor.B;
 
-            if (CurrentSelection == 0)
+            if (lightingMode == 0)
             {
                 SendCommandSequence(0, (byte)(CurrentStep), (byte)ValueA, (byte)ValueB, (byte)ValueC);
             }
@@ -83,7 +83,7 @@ namespace Nordeza
             CurrentStep = 7;
         }
 
-        private void SelectIndex8(object sender, EventArgs e)
+        private void SelectMulticolourStep(object sender, EventArgs e)
         {
             CurrentStep = 8;
         }
@@ -106,7 +106,7 @@ namespace Nordeza
             ValueB = ButtonEight.BackColor.G;
             ValueC = ButtonEight.BackColor.B;
 
-            if (CurrentSelection == 0)
+            if (lightingMode == 0)
             {
                 SendCommandSequence(0, (byte)(CurrentStep), (byte)ValueA, (byte)ValueB, (byte)ValueC);
             }
@@ -136,7 +136,7 @@ namespace Nordeza
             ValueB = ButtonSeven.BackColor.G;
             ValueC = ButtonSeven.BackColor.B;
 
-            if (CurrentSelection == 0)
+            if (lightingMode == 0)
             {
                 SendCommandSequence(0, (byte)(CurrentStep), (byte)ValueA, (byte)ValueB, (byte)ValueC);
             }
@@ -165,7 +165,7 @@ namespace Nordeza
             ValueB = ButtonSix.BackColor.G;
             ValueC = ButtonSix.BackColor.B;
 
-            if (CurrentSelection == 0)
+            if (lightingMode == 0)
             {
                 SendCommandSequence(0, (byte)(CurrentStep), (byte)ValueA, (byte)ValueB, (byte)ValueC);
             }
@@ -193,7 +193,7 @@ namespace Nordeza
             ValueB = ButtonFive.BackColor.G;
             ValueC = ButtonFive.BackColor.B;
 
-            if (CurrentSelection == 0)
+            if (lightingMode == 0)
             {
                 SendCommandSequence(0, (byte)(CurrentStep), (byte)ValueA, (byte)ValueB, (byte)ValueC);
             }
@@ -222,7 +222,7 @@ namespace Nordeza
             ValueB = ButtonFour.BackColor.G;
             ValueC = ButtonFour.BackColor.B;
 
-            if (CurrentSelection == 0)
+            if (lightingMode == 0)
             {
                 SendCommandSequence(0, (byte)(CurrentStep), (byte)ValueA, (byte)ValueB, (byte)ValueC);
             }
@@ -251,7 +251,7 @@ namespace Nordeza
             ValueB = ButtonThree.BackColor.G;
             ValueC = ButtonThree.BackColor.B;
 
-            if (CurrentSelection == 0)
+            if (lightingMode == 0)
             {
                 SendCommandSequence(0, (byte)(CurrentStep), (byte)ValueA, (byte)ValueB, (byte)ValueC);
             }
@@ -294,7 +294,7 @@ namespace Nordeza
         {
             Operations.HeaderBytes[1] = 8;
             Operations.HeaderBytes[2] = 1;
-            Operations.HeaderBytes[3] = CurrentSelection;
+            Operations.HeaderBytes[3] = lightingMode;
             Operations.HeaderBytes[4] = channelIndex;
             Operations.HeaderBytes[5] = channelMode;
             Operations.HeaderBytes[6] = position;
@@ -303,7 +303,7 @@ namespace Nordeza
 
             Operations.HeaderBytes[1] = 8;
             Operations.HeaderBytes[2] = 2;
-            Operations.HeaderBytes[3] = CurrentSelection;
+            Operations.HeaderBytes[3] = lightingMode;
             Operations.HeaderBytes[4] = 4;
             Operations.HeaderBytes[5] = 50;
             Operations.HeaderBytes[6] = position;

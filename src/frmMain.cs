@@ -42,7 +42,7 @@ namespace Nordeza {
         private Color aquaColor = Color.Aqua;
         private Color blueColor = Color.Blue;
         private Color fuchsiaColor = Color.Fuchsia;
-        private bool autoRefresh = true;
+        private bool gameModeBeforeRecording = true;
         private System.Timers.Timer refreshTimer = new System.Timers.Timer();
         private System.Timers.Timer pollTimer = new System.Timers.Timer();
         private byte[] serialBuffer = new byte[65];
@@ -51,8 +51,8 @@ namespace Nordeza {
         private int ValueA = 255;
         private int ValueB = 255;
         private int ValueC = 255;
-        private int slotCount = 8;
-        private int selectedIndex2 = -1;
+        private int reportCount = 8;
+        private int selectedKeyPosition = -1;
         private bool isAcknowledged = true;
         private string CurrentCode = "";
 
@@ -60,7 +60,7 @@ namespace Nordeza {
         private List<macroAdvanced> advancedMacros = new List<macroAdvanced>();
 
         private macroAdvanced currentAdvancedMacro = new macroAdvanced();
-        private string selectedMacroName = "";
+        private string selectedKeyName = "";
         private BindingSource keyBindings = new BindingSource();
         private BindingSource macroBindings = new BindingSource();
         private BindingSource colorBindings = new BindingSource();
@@ -69,7 +69,7 @@ namespace Nordeza {
         private int keyIndex = -1;
         private int macroIndex = -1;
         private List<pressKey> RecordedKeys = new List<pressKey>();
-        private List<pressKey> pendingKeys = new List<pressKey>();
+        private List<pressKey> slotKeyColours = new List<pressKey>();
         private int pressedIndex = -1;
         private int macroSlotIndex = -1;
         private string lastProfileText = "";
@@ -299,7 +299,7 @@ namespace Nordeza {
             }
 
             isConnected = true;
-            IsSerialValid();
+            SaveKeyboardColors();
             SendRioKeys();
 
             return success;
@@ -311,11 +311,11 @@ namespace Nordeza {
                 if (debugLogging) Console.WriteLine(StringTable.Get(17535));
 
                 if (isDragging) {
-                    var syncStart = Changing(5, true, false);
+                    var syncStart = SendKeyBlocks(5, true, false);
                 }
             } else {
                 if (Operations.Blocks.Count == 0) {
-                    Task.WaitAll(Task.Run(() => PollForegroundAsync()));
+                    Task.WaitAll(Task.Run(() => SendDefaultKeyBlocksAsync()));
                     isBusy = false;
                 } else {
                     if (isConnected) {
@@ -325,8 +325,8 @@ namespace Nordeza {
                         if (debugLogging) Console.WriteLine(StringTable.Get(17637));
                         isHidden = false;
 
-                        if (isLoggingEnabled) {
-                            isLoggingEnabled = false;
+                        if (isNewProfile) {
+                            isNewProfile = false;
                             LoadProfileByName(currentProfile.name);
                         }
                     }
@@ -356,16 +356,16 @@ namespace Nordeza {
 
         private bool LoadProfile(int profileID) {
             var success = false;
-            if (!isMinimizedToTray) {
+            if (!isProfileLoaded) {
                 keyboardColors.Clear();
                 keyboardColors = LoadKeyboardColors(profileID);
                 ApplyKeyColors();
+                LoadColourSlots(profileID);
                 LoadKeyBlocks(profileID);
-                LoadKeyMacros(profileID);
                 LoadMacroLists(profileID);
                 clearPending = false;
                 LoadMacroEvents(profileID);
-                isMinimizedToTray = true;
+                isProfileLoaded = true;
                 success = true;
             }
 
@@ -376,36 +376,36 @@ namespace Nordeza {
 
         #region Keys Table Data
 
-        private void LoadKeyBlocks(int profileID) {
+        private void LoadColourSlots(int profileID) {
             Operations.KeyBlockGroups.Clear();
 
-            var blocks = LoadMacroDataBlocks(profileID, 0);
+            var blocks = LoadColourSlotFrames(profileID, 0);
             if (blocks.Count > 0) {
                 Operations.KeyBlockGroups.Add(blocks);
             }
 
-            blocks = LoadMacroDataBlocks(profileID, 1);
+            blocks = LoadColourSlotFrames(profileID, 1);
             if (blocks.Count > 0) {
                 Operations.KeyBlockGroups.Add(blocks);
             }
 
-            blocks = LoadMacroDataBlocks(profileID, 2);
+            blocks = LoadColourSlotFrames(profileID, 2);
             if (blocks.Count > 0) {
                 Operations.KeyBlockGroups.Add(blocks);
             }
 
-            blocks = LoadMacroDataBlocks(profileID, 3);
+            blocks = LoadColourSlotFrames(profileID, 3);
             if (blocks.Count > 0) {
                 Operations.KeyBlockGroups.Add(blocks);
             }
 
-            blocks = LoadMacroDataBlocks(profileID, 4);
+            blocks = LoadColourSlotFrames(profileID, 4);
             if (blocks.Count > 0) {
                 Operations.KeyBlockGroups.Add(blocks);
             }
         }
 
-        private void LoadKeyMacros(int profileID) {
+        private void LoadKeyBlocks(int profileID) {
             Operations.Blocks.Clear();
 
             var blocks = LoadEntryBlocks(profileID);

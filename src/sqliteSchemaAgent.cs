@@ -78,7 +78,7 @@ namespace Nordeza
 
         #region Per-key colour frames (slot 0 ... 4, eight frames each)
 
-        // Read by MacroExists and LoadMacroDataBlocks (@macroIndex is the slot).
+        // Read by MacroExists and LoadColourSlotFrames (@macroIndex is the slot).
         internal const string sqlGetMacroByMacroIndexAndProfileID =
             "SELECT [PROFILE_ID] AS " + agentConstants.storageProfileID +
             ", [SLOT] AS " + agentConstants.storageMacroIndex +
@@ -92,7 +92,7 @@ namespace Nordeza
             ", [FRAME7] AS " + agentConstants.storageData8 +
             " FROM [KEY] WHERE [PROFILE_ID] = @profileID AND [SLOT] = @macroIndex";
 
-        // For SaveEntryBlocks (frmMain.KeyBlockDatabase.cs), mode 0 and mode 1: @fwId = profile serial, @outputMode = slot.
+        // For SaveColourSlotFrames (frmMain.KeyBlockDatabase.cs), mode 0 and mode 1: @fwId = profile serial, @outputMode = slot.
         internal const string sqlInsertKeyFrames =
             "REPLACE INTO [KEY] ([PROFILE_ID], [SLOT], [FRAME0], [FRAME1], [FRAME2], [FRAME3], [FRAME4], [FRAME5], [FRAME6], [FRAME7]) " +
             "VALUES (@fwId, @outputMode, @macro0, @macro1, @macro2, @macro3, @macro4, @macro5, @macro6, @macro7)";

@@ -57,18 +57,18 @@ namespace Nordeza.Tests
                 Assign(app, A, 1, () => { app.Call("StartSingleRemap", null, null); Press(app, Keys.B); });
                 Assert.Equal("B", app.Get<TextBox>("singleKeyTextBox").Text);
                 Assert.Equal("00 00 05 00", SentSlot(app, A));
-                Assign(app, CapsLock, 2, () => { app.Call("StartRecordingClick", null, null); Press(app, Keys.ControlKey, Keys.ShiftKey, Keys.T); });
+                Assign(app, CapsLock, 2, () => { app.Call("StartCombinationRemap", null, null); Press(app, Keys.ControlKey, Keys.ShiftKey, Keys.T); });
                 Assert.Equal("ControlKey + ShiftKey + T", app.Get<TextBox>("combinationTextBox").Text);
                 Assert.Equal("00 E0 E1 17", SentSlot(app, CapsLock));
                 // R Shift's own bytes are 00 00 E1 1E: a combination that keeps two of them is still a remap.
-                Assign(app, RShift, 2, () => { app.Call("StartRecordingClick", null, null); Press(app, Keys.ControlKey, Keys.ShiftKey, Keys.D1); });
+                Assign(app, RShift, 2, () => { app.Call("StartCombinationRemap", null, null); Press(app, Keys.ControlKey, Keys.ShiftKey, Keys.D1); });
                 Assert.Equal("00 E0 E1 1E", SentSlot(app, RShift));
-                Assign(app, F1, 3, () => { app.Call("ShowPauseMessageClick", null, null); app.Get<ComboBoxAdv>("effectComboBox").Text = "Volume up"; });
+                Assign(app, F1, 3, () => { app.Call("OnEffectDropDown", null, null); app.Get<ComboBoxAdv>("effectComboBox").Text = "Volume up"; });
                 Assert.Equal("03 00 E9 00", SentSlot(app, F1));
                 var macros = app.Get<List<rioMacroList>>("rioMacroLists");
                 macros.Add(new rioMacroList { name = "greet", macroIndex = 0 });
                 app.Call("LoadMacroComboBox");
-                Assign(app, G, 0, () => { app.Call("ShowStatusMessageClick", null, null); app.Get<ComboBoxAdv>("assignMacroComboBox").SelectedIndex = 0; });
+                Assign(app, G, 0, () => { app.Call("OnAssignMacroDropDown", null, null); app.Get<ComboBoxAdv>("assignMacroComboBox").SelectedIndex = 0; });
                 Assert.Equal("04 01 00 00", SentSlot(app, G));
                 Assert.Equal(app.Get<System.Drawing.Color>("maroonColor"), app.Key(CapsLock).BackColor);
 
@@ -104,10 +104,10 @@ namespace Nordeza.Tests
             using (var app = new App())
             {
                 var typed = new KeyEventArgs(Keys.O);
-                Assign(app, CapsLock, 2, () => { app.Call("StartRecordingClick", null, null); Press(app, Keys.ControlKey, Keys.B); });
+                Assign(app, CapsLock, 2, () => { app.Call("StartCombinationRemap", null, null); Press(app, Keys.ControlKey, Keys.B); });
                 app.Call("frmMain_KeyDown", null, typed);
                 Assert.False(typed.Handled);
-                app.Call("StartRecordingClick", null, null);
+                app.Call("StartCombinationRemap", null, null);
                 app.Key(A).PerformClick();
                 app.Call("frmMain_KeyDown", null, typed);
                 Assert.False(typed.Handled);
@@ -120,7 +120,7 @@ namespace Nordeza.Tests
         {
             using (var app = new App())
             {
-                Assign(app, Z, 2, () => { app.Call("StartRecordingClick", null, null); Press(app, Keys.ControlKey, Keys.B); });
+                Assign(app, Z, 2, () => { app.Call("StartCombinationRemap", null, null); Press(app, Keys.ControlKey, Keys.B); });
                 Assign(app, Z, 1, () => { app.Call("StartSingleRemap", null, null); Press(app, Keys.N); });
                 Assert.Single(app.Get<List<pressKey>>("PressedKeys"), k => k.RIOKey.keyBlockPos == Z);
                 app.Key(Z).PerformClick();
@@ -135,7 +135,7 @@ namespace Nordeza.Tests
             using (var app = new App())
             {
                 Assert.Contains(Dialogs.Answer(DialogResult.OK, () => app.Get<ButtonAdv>("resetKeyButton").PerformClick()).Concat(
-                    Dialogs.Answer(DialogResult.OK, () => app.Call("RunSelectedMacro", null, null))), s => s.Contains("Please select the key you want to reset"));
+                    Dialogs.Answer(DialogResult.OK, () => app.Call("ResetSelectedKey", null, null))), s => s.Contains("Please select the key you want to reset"));
                 app.Key(S).PerformClick();
                 app.Get<ButtonAdv>("resetKeyButton").PerformClick();
                 Assign(app, A, 1, () => { app.Call("StartSingleRemap", null, null); Press(app, Keys.B); });
@@ -171,7 +171,7 @@ namespace Nordeza.Tests
             {
                 Assign(app, A, 1, () => { app.Call("StartSingleRemap", null, null); Press(app, Keys.B); });
                 Operations.Blocks[0][33] = 9;
-                app.Call("OnClearButtonClick", null, null);
+                app.Call("OnReadKeysClick", null, null);
                 for (int i = 0; i < 20 && Operations.Blocks[0][33] != 0; i++)
                     App.Pump();
                 Assert.Contains("cmd 0x8D", app.Log);

@@ -28,10 +28,10 @@ namespace Nordeza.Tests
         {
             using (var app = new App())
             {
-                Assert.Contains(Dialogs.Answer(DialogResult.OK, () => app.Call("ToggleFileOption", null, null)), s => s.Contains("Please choose a key"));
+                Assert.Contains(Dialogs.Answer(DialogResult.OK, () => app.Call("ToggleProgramLaunch", null, null)), s => s.Contains("Please choose a key"));
                 Assert.False(app.Get<CheckBoxAdv>("programCheckBox").Checked);
                 app.Key(F9).PerformClick();
-                app.Call("ToggleFileOption", null, null);
+                app.Call("ToggleProgramLaunch", null, null);
                 Assert.True(app.Get<CheckBoxAdv>("programCheckBox").Checked);
                 Assert.True(app.Get<TextBoxExt>("programTextBox").Enabled);
             }
@@ -46,8 +46,8 @@ namespace Nordeza.Tests
                 File.WriteAllText(script, "#!/bin/sh\ntouch launched\n");
                 Process("chmod", "+x " + script);
                 Directory.CreateDirectory(folder);
-                Launch(app, F9, "ToggleFileOption", "programTextBox", script);
-                Launch(app, F10, "ToggleSoundOption", "folderTextBox", folder);
+                Launch(app, F9, "ToggleProgramLaunch", "programTextBox", script);
+                Launch(app, F10, "ToggleFolderLaunch", "folderTextBox", folder);
                 Assert.Equal(new object[] { "F9", (long)macroType.advancedProgram, true, script, "F10", (long)macroType.advancedfolder, true, folder },
                     app.Query("SELECT KEY_EVENT, MACRO_TYPE, SELECTED, EXE_FILE_NAME FROM MACRO_ADVANCED ORDER BY ID").SelectMany(r => r));
                 Assert.Equal(app.Get<System.Drawing.Color>("maroonColor"), app.Key(F9).BackColor);
@@ -74,12 +74,12 @@ namespace Nordeza.Tests
             {
                 dir = app.Dir;
                 script = Path.Combine(app.Dir, "hello.sh");
-                Launch(app, F9, "ToggleFileOption", "programTextBox", script);
+                Launch(app, F9, "ToggleProgramLaunch", "programTextBox", script);
             }
             using (var app = new App(dir: dir))
             {
                 app.Key(F9).PerformClick();
-                app.Call("ToggleFileOption", null, null);
+                app.Call("ToggleProgramLaunch", null, null);
                 app.Get<ButtonAdv>("applyButton").PerformClick();
                 Assert.Equal(new object[] { false, script }, app.Query("SELECT SELECTED, EXE_FILE_NAME FROM MACRO_ADVANCED").Single());
                 Assert.False(app.Get<List<pressKey>>("PressedKeys").Single(k => k.RIOKey.winKeyName == "F9").advancedMacro.selected);
@@ -92,8 +92,8 @@ namespace Nordeza.Tests
         {
             using (var app = new App())
             {
-                Launch(app, F9, "ToggleFileOption", "programTextBox", "/bin/true");
-                Launch(app, F10, "ToggleSoundOption", "folderTextBox", app.Dir);
+                Launch(app, F9, "ToggleProgramLaunch", "programTextBox", "/bin/true");
+                Launch(app, F10, "ToggleFolderLaunch", "folderTextBox", app.Dir);
                 app.Key(F10).PerformClick();
                 app.Get<ButtonAdv>("resetKeyButton").PerformClick();
                 Assert.Equal("F9", app.Query("SELECT KEY_EVENT FROM MACRO_ADVANCED").Single()[0]);

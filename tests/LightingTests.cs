@@ -80,7 +80,7 @@ namespace Nordeza.Tests
             using (var app = new App())
             {
                 ProfileTests.NewProfile(app, "Work");
-                app.Call("OnSecondOperationClick", app.Get<Label>("slot2Label"), null);
+                app.Call("OnSlot2Click", app.Get<Label>("slot2Label"), null);
                 app.Get<ColorDialog>("colorDialog").Color = Color.FromArgb(0, 0, 255);
                 Dialogs.Answer(DialogResult.OK, () => app.Key(8).PerformClick());
                 Assert.Equal(Color.FromArgb(0, 0, 255).ToArgb(), app.Key(8).BackColor.ToArgb());
@@ -90,7 +90,7 @@ namespace Nordeza.Tests
                 Assert.Contains("OUT 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 FF", app.Log);
                 ProfileTests.Choose(app, "Default");
                 ProfileTests.Choose(app, "Work");
-                app.Call("OnSecondOperationClick", app.Get<Label>("slot2Label"), null);
+                app.Call("OnSlot2Click", app.Get<Label>("slot2Label"), null);
                 Assert.Equal(Color.FromArgb(0, 0, 255).ToArgb(), app.Key(8).BackColor.ToArgb());
             }
         }

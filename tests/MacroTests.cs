@@ -122,7 +122,7 @@ namespace Nordeza.Tests
                 Assert.Equal(2, app.Query("SELECT * FROM rioMacroList").Count);
 
                 app.ClearLog();
-                app.Click("OnSaveClick");
+                app.Click("OnSendMacroClick");
                 Assert.Contains("cmd 17 announce macro 0", app.Log);
                 Assert.Contains("| macro 0 report 3/3", app.Log);
             }
@@ -172,7 +172,7 @@ namespace Nordeza.Tests
             using (var app = new App())
             {
                 rioMacroList saved = Record(app, "greet", Keys.A, Keys.B);
-                app.Call("SendResetReport");
+                app.Call("ReadMacrosFromKeyboard");
                 rioMacroList read = app.Get<ComboBoxAdv>("macroListComboBox").Items.Cast<rioMacroList>().Single(m => m.macroIndex == saved.macroIndex);
                 Assert.Equal(Text(saved.macroList), Text(read.macroList));
                 Assert.Contains("cmd 0x91 read macro 34", app.Log);

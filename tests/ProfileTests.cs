@@ -26,8 +26,8 @@ namespace Nordeza.Tests
         {
             var list = app.Get<ComboBoxAdv>("profileListComboBox");
             list.SelectedItem = list.Items.Cast<profile>().First(p => p.name == name);
-            app.Click("requestClose_Click");
-            app.Click("profileMenu_Closed");
+            app.Click("profileListComboBox_SelectionChangeCommitted");
+            app.Click("profileListComboBox_DropDownClosed");
         }
 
         [Fact]

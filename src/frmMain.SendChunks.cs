@@ -16,7 +16,7 @@ namespace Nordeza
         /// <summary>
         /// sends the buffered data blocks to the device
         /// </summary>
-        private async Task<bool> DetectDevice2Async(List<byte[]> Chunks, int Position, int Length)
+        private async Task<bool> SendChunksAsync(List<byte[]> Chunks, int Position, int Length)
         {
             // declare local fields
             bool blnSuccess = false;
@@ -107,10 +107,10 @@ namespace Nordeza
                         switch (Length)
                         {
                             case 0:
-                                blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.FillKeyBlock(Operations.GetBuffer, selectedIndex - 1, false, false), cts);
+                                blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.FillKeyBlock(Operations.GetBuffer, reportIndex - 1, false, false), cts);
                                 break;
                             case 1:
-                                blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[selectedIndex - 1], cts);
+                                blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[reportIndex - 1], cts);
                                 break;
                             case 2:
                                 for (int intIndex = 0; intIndex < 3 && (intIndex == 0 || blnResponse); intIndex++)
@@ -119,7 +119,7 @@ namespace Nordeza
                                 }
                                 break;
                             case 3:
-                                blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.LoadBlock(Operations.GetBuffer, selectedIndex - 1, false, false), cts);
+                                blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.LoadBlock(Operations.GetBuffer, reportIndex - 1, false, false), cts);
                                 break;
                             case 4:
                                 for (int intIndex = 0; intIndex < 8 && (intIndex == 0 || blnResponse); intIndex++)
@@ -154,7 +154,7 @@ namespace Nordeza
                                 if (isTopmostEnabled)
                                 {
                                     // get next mode index
-                                    int intModeIndex = hotKeyCode + 1;
+                                    int intModeIndex = colourSlot + 1;
                                     // apply mode
                                     SetModeFromIndex(intModeIndex);
                                 }

@@ -27,8 +27,8 @@ namespace Nordeza
     {
         //**************************** PROCEDURAL SUB ROUTINES *********************************//
 
-        // async retry communications
-        private async Task<bool> retry(int DelayMs, int RetryCount)
+        // async communications: sends the reports of a step one at a time, each after the last succeeded
+        private async Task<bool> SendReportsInTurn(int Phase, int Step)
         {
             if (!Operations.DeviceHandleObtained)
             {
@@ -49,12 +49,12 @@ namespace Nordeza
 
             Operations.IsCommunicating = true;
 
-            switch (DelayMs)
+            switch (Phase)
             {
                 case 1:
                     success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.GetBuffer, source);
 
-                    if (RetryCount == 0)
+                    if (Step == 0)
                     {
                         Operations.HeaderBytes[1] = 8;
                         Operations.HeaderBytes[2] = 2;
@@ -69,48 +69,48 @@ namespace Nordeza
 
                 case 3:
                     #region case 1
-                    switch (RetryCount)
+                    switch (Step)
                     {
                         case 0:
-                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.FillKeyBlock(Operations.GetBuffer, selectedIndex - 1, false, true), source);
+                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.FillKeyBlock(Operations.GetBuffer, reportIndex - 1, false, true), source);
                             break;
 
                         case 1:
-                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[selectedIndex - 1], source);
+                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[reportIndex - 1], source);
                             break;
 
                         case 2:
-                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[selectedIndex - 1], source);
+                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[reportIndex - 1], source);
                             break;
 
                         case 3:
-                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.LoadBlock(Operations.GetBuffer, selectedIndex - 1, false, false), source);
+                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.LoadBlock(Operations.GetBuffer, reportIndex - 1, false, false), source);
                             break;
 
                         case 4:
-                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.KeyBlockGroups[(int)hotKeyCode][selectedIndex - 1], source);
+                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.KeyBlockGroups[(int)colourSlot][reportIndex - 1], source);
                             break;
 
                         case 5:
-                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.Blocks[selectedIndex - 1], source);
+                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.Blocks[reportIndex - 1], source);
                             break;
                     }
                     #endregion
                     if (success)
                     {
-                        selectedIndex = selectedIndex + 1;
+                        reportIndex = reportIndex + 1;
                     }
 
-                    if (success && selectedIndex > 0 && selectedIndex <= slotCount)
+                    if (success && reportIndex > 0 && reportIndex <= reportCount)
                     {
-                        success = await retry(DelayMs, RetryCount);
+                        success = await SendReportsInTurn(Phase, Step);
                     }
                     else
                     {
-                        selectedIndex = 0;
+                        reportIndex = 0;
 
                         #region select
-                        switch (RetryCount)
+                        switch (Step)
                         {
                             case 0:
                                 SendStateChange(success);
@@ -127,7 +127,7 @@ namespace Nordeza
                             case 4:
                                 if (isTopmostEnabled)
                                 {
-                                    int timvar = hotKeyCode + 1;
+                                    int timvar = colourSlot + 1;
                                     SetModeFromIndex(timvar);
                                 }
                                 else
