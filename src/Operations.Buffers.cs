@@ -352,7 +352,7 @@ namespace Nordeza
 
         internal static macroEffect FindMacroEffect(byte byte0, byte byte1, byte byte2, byte byte3)
         {
-            return MacroEffects.Where(a => a.effectByte1 == byte0 && a.effectByte2 == byte1 && a.effectByte3 == byte2 && a.effectByte4 == byte3).FirstOrDefault();
+            return MacroEffects.Where(a => a.byte0 == byte0 && a.byte1 == byte1 && a.byte2 == byte2 && a.byte3 == byte3).FirstOrDefault();
         }
 
         internal static List<pressKey> ParseKeyBlock(byte[] block, int blockIndex)

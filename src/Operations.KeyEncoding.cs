@@ -123,17 +123,17 @@ namespace Nordeza
         #endregion
 
         #region keyCode searcher
-        internal static Shared.keyCodeTable FindTableById(int RID)
+        internal static Shared.keyCodeTable FindTableById(int keyBlockPos)
         {
             Shared.keyCodeTable result = null;
-            if (RID >= 0) result = AllTables.Where(a => a.RIDec == RID).FirstOrDefault();
+            if (keyBlockPos >= 0) result = AllTables.Where(a => a.keyBlockPos == keyBlockPos).FirstOrDefault();
             return result;
         }
 
-        internal static Shared.keyCodeTable FindTableByName(string RIOLetter)
+        internal static Shared.keyCodeTable FindTableByName(string winKeyName)
         {
             Shared.keyCodeTable result = null;
-            if (RIOLetter != "") result = AllTables.Where(a => a.RIOLetter == RIOLetter).FirstOrDefault();
+            if (winKeyName != "") result = AllTables.Where(a => a.winKeyName == winKeyName).FirstOrDefault();
             return result;
         }
 
@@ -144,15 +144,15 @@ namespace Nordeza
             return result;
         }
 
-        internal static Shared.keyCodeTable FindTableByValue(byte name, bool fixExtended)
+        internal static Shared.keyCodeTable FindTableByValue(byte keyCode, bool fixExtended)
         {
-            Shared.keyCodeTable result = AllTables.Where(a => a.name == name).FirstOrDefault();
+            Shared.keyCodeTable result = AllTables.Where(a => a.keyCode == keyCode).FirstOrDefault();
             return result;
         }
 
-        internal static Shared.keyCodeTable FindTableByPosition(int position, int half)
+        internal static Shared.keyCodeTable FindTableByPosition(int keyBlock, int keyBlockPos)
         {
-            Shared.keyCodeTable result = AllTables.Where(a => a.position == position && a.half == half).FirstOrDefault();
+            Shared.keyCodeTable result = AllTables.Where(a => a.keyBlock == keyBlock && a.keyBlockPos == keyBlockPos).FirstOrDefault();
             return result;
         }
         #endregion

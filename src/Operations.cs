@@ -125,7 +125,7 @@ namespace Nordeza
 
             for (int i = 0; i < 8; i++)
             {
-                var result = FillKeyBlock(Blocks[i], i, false, false);
+                FillKeyBlock(Blocks[i], i, false, false);
             }
 
             return refreshed;
@@ -220,7 +220,7 @@ namespace Nordeza
         {
             try
             {
-                bool result = CloseCommunications(ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained);
+                CloseCommunications(ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained);
                 isCommunicating = false;
                 sendOrGet = SendOrGet.Send;
                 return null;

@@ -71,32 +71,32 @@ namespace Nordeza
     private async Task WaitForInterruptAsync()
     {
       this.transferType = Shared.TransferTypes.Interrupt;
-      bool flag = await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
+      await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
     }
 
     private async Task ApplyTransferAsync()
     {
       this.transferType = Shared.TransferTypes.Interrupt;
-      bool flag = await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
+      await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
     }
 
     private async Task RefreshMacroListAsync()
     {
       this.transferType = Shared.TransferTypes.Interrupt;
-      bool flag = await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
+      await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
     }
 
     private async Task<bool> ValidateProfileAsync()
     {
       this.transferType = Shared.TransferTypes.Interrupt;
-      bool flag = await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
+      await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
       return true;
     }
 
     private async Task<bool> ConfirmBlockAsync()
     {
       this.transferType = Shared.TransferTypes.Interrupt;
-      bool flag = await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
+      await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
       return true;
     }
 

@@ -295,8 +295,8 @@ namespace Nordeza
 
             if (Operations.KeyBlockGroups.Count >= colourSlot + 1)
             {
-                ApplyKeyColorFrames(Operations.KeyBlockGroups[(int)colourSlot]);
-                SendColourSlot(colourSlotMode, colourSlot, Operations.KeyBlockGroups[(int)colourSlot]);
+                ApplyKeyColorFrames(Operations.KeyBlockGroups[colourSlot]);
+                SendColourSlot(colourSlotMode, colourSlot, Operations.KeyBlockGroups[colourSlot]);
             }
         }
 
@@ -381,7 +381,7 @@ namespace Nordeza
                 int qkeyState = 0;
                 if (MacroExists(currentProfile.serial, colourSlot))
                     qkeyState = 1;
-                SaveColourSlotFrames(qkeyState, currentProfile.serial, keyCode, 0x41, Operations.KeyBlockGroups[(int)keyCode]);
+                SaveColourSlotFrames(qkeyState, currentProfile.serial, keyCode, 0x41, Operations.KeyBlockGroups[keyCode]);
                 setState = true;
             }
             if (setState)
@@ -410,7 +410,7 @@ namespace Nordeza
 
         private void OnSendSlotClick(object sender, EventArgs e)
         {
-            bool breterbool = SendColourSlot(colourSlotMode, colourSlot, new List<byte[]>());
+            SendColourSlot(colourSlotMode, colourSlot, new List<byte[]>());
         }
 
         private void OnApplyClick(object sender, EventArgs e)

@@ -15,7 +15,7 @@ namespace Nordeza
         {
             Operations.HeaderBytes[1] = 8;
             Operations.HeaderBytes[2] = 2;
-            Operations.HeaderBytes[3] = (byte)this.colourSlotMode;
+            Operations.HeaderBytes[3] = this.colourSlotMode;
             Operations.HeaderBytes[4] = 4;
             Operations.HeaderBytes[5] = 50;
             Operations.HeaderBytes[6] = 0;
@@ -57,7 +57,7 @@ namespace Nordeza
         {
             Operations.HeaderBytes[1] = 8;
             Operations.HeaderBytes[2] = 2;
-            Operations.HeaderBytes[3] = (byte)this.colourSlotMode;
+            Operations.HeaderBytes[3] = this.colourSlotMode;
             Operations.HeaderBytes[4] = 4;
             Operations.HeaderBytes[5] = 50;
             Operations.HeaderBytes[6] = 0;

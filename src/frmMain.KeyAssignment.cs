@@ -60,7 +60,7 @@ namespace Nordeza
 
             PK.saved = false;
 
-            bool V = SendKeyBlocks(3, false, false);
+            SendKeyBlocks(3, false, false);
         }
 
         #endregion
@@ -218,7 +218,7 @@ namespace Nordeza
             {
                 macroEffect child = Operations.MacroEffects.Find(delegate(macroEffect test)
                 {
-                    if (effectComboBox.Text.Equals(test.description))
+                    if (effectComboBox.Text.Equals(test.name))
                     {
                         return true;
                     }
@@ -252,7 +252,7 @@ namespace Nordeza
 
                 K.saved = false;
 
-                pressKey PK = PressedKeys.FirstOrDefault(c => Math.Abs(c.RIOKey.value) == Math.Abs(K.RIOKey.value));
+                pressKey PK = PressedKeys.FirstOrDefault(c => Math.Abs(c.RIOKey.keyBlockPos) == Math.Abs(K.RIOKey.keyBlockPos));
 
                 if (PK != null)
                 {
@@ -278,7 +278,7 @@ namespace Nordeza
                 isTransferring = true;
 
 
-                bool V = SendKeyBlocks(3, false, false);
+                SendKeyBlocks(3, false, false);
             }
         }
 

@@ -143,7 +143,7 @@ namespace Nordeza
         }
         private void ComboIndexChanged(object sender, EventArgs e)
         {
-            assignMacroIndex = (byte)((Syncfusion.Windows.Forms.Tools.ComboBoxBaseDataBound)assignMacroComboBox).SelectedIndex;
+            assignMacroIndex = (byte)assignMacroComboBox.SelectedIndex;
 
         }
         private void OnComboLoaded(object sender, EventArgs e)
@@ -421,7 +421,7 @@ namespace Nordeza
 
                         byte[] KeyPacket = Operations.GetTableBlock(Operations.CurrentTable);
 
-                        bool sent = SendKeyBlocks(5, true, false);
+                        SendKeyBlocks(5, true, false);
                         ClearAllInputs();
                         resetKeyButton.Enabled = false;
                         selectedKeyName = "";

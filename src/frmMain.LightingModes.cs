@@ -354,7 +354,7 @@ namespace Nordeza
             this.singleKeyTextBox.Text = "";
             this.CurrentCode = "";
             Operations.RefreshReports();
-            bool result = this.SendKeyBlocks(6, true, true);
+            this.SendKeyBlocks(6, true, true);
             this.ClearSelectedSwatch();
             this.ResetButtonColors();
             this.ClearAllInputs();

@@ -61,7 +61,7 @@ namespace Nordeza
             profileListComboBox.Items.Clear();
             foreach (var profile in profiles)
             {
-                int index = this.profileListComboBox.Items.Add(profile);
+                this.profileListComboBox.Items.Add(profile);
                 if (profile.name == profileName)
                 {
                     this.profileListComboBox.SelectedItem = profile;

@@ -354,7 +354,7 @@ namespace Nordeza
 
             if (Operations.Blocks.Count == 8)
             {
-                bool sent = SendKeyBlocks(5, true, false);
+                SendKeyBlocks(5, true, false);
             }
         }
 

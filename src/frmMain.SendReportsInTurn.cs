@@ -88,7 +88,7 @@ namespace Nordeza
                             break;
 
                         case 4:
-                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.KeyBlockGroups[(int)colourSlot][reportIndex - 1], source);
+                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.KeyBlockGroups[colourSlot][reportIndex - 1], source);
                             break;
 
                         case 5:

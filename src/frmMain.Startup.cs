@@ -85,7 +85,7 @@ namespace Nordeza
                     {
                         bool deviceOpened = Operations.TryOpenDevice(Operations.Channel, ref Operations.Driver, ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained, CommonStrings.VendorId, CommonStrings.ProductId, CommonStrings.DeviceInterface);
                         deviceList.ListBox.Items.Clear();
-                        int value = deviceList.ListBox.Items.Add(CommonStrings.DeviceName);
+                        deviceList.ListBox.Items.Add(CommonStrings.DeviceName);
                         deviceConnectedButton.BackColor = Color.Red;
                     }
                     else
@@ -104,7 +104,7 @@ namespace Nordeza
                 }
                 else
                 {
-                    var result = MessageBox.Show(CommonStrings.FailedToCreateDatabaseMessage, CommonStrings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show(CommonStrings.FailedToCreateDatabaseMessage, CommonStrings.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     SaveUserPreferences();
                     Application.Exit();
                 }

@@ -101,7 +101,7 @@ namespace Nordeza {
             otherInstance += Process.GetProcessesByName("mono-sgen").Count(p => File.ReadAllText("/proc/" + p.Id + "/maps").Contains(Assembly.GetExecutingAssembly().Location));
 
             if (otherInstance > 1) {
-                var result = MessageBox.Show(StringTable.Get(44955), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(StringTable.Get(44955), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Process.GetCurrentProcess().Kill();
             }
 
@@ -267,7 +267,7 @@ namespace Nordeza {
                     if (result) result = TableExists(StringTable.Get(17172), database);
                 }
             } catch (Exception) {
-                var result2 = MessageBox.Show(StringTable.Get(17197), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(StringTable.Get(17197), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
             return result;

@@ -51,13 +51,6 @@ namespace Nordeza.Shared
             this.winKeyName = winKeyName;
             this.multiCode = multiCode;
         }
-
-        public byte name { get { return keyCode; } }
-        public int position { get { return keyBlock; } }
-        public int half { get { return keyBlockPos; } }
-        public int RIDec { get { return keyBlockPos; } }
-        public int value { get { return keyBlockPos; } }
-        public string RIOLetter { get { return winKeyName; } }
     }
 
     public class macroEffect
@@ -80,12 +73,6 @@ namespace Nordeza.Shared
             this.byte3 = byte3;
             this.trigger = trigger;
         }
-
-        public string description { get { return name; } }
-        public byte effectByte1 { get { return byte0; } }
-        public byte effectByte2 { get { return byte1; } }
-        public byte effectByte3 { get { return byte2; } }
-        public byte effectByte4 { get { return byte3; } }
     }
 
     public class macroAdvanced
