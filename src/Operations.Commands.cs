@@ -73,7 +73,7 @@ namespace Nordeza
                     }
                     if (!result)
                     {         // Did Packet Information Send to Device Fail?
-                        bool closed = CloseCommunications(ref HidHandle, ref DeviceStream, ref DeviceHandleObtained);         // Attempt Close Communications
+                        CloseCommunications(ref HidHandle, ref DeviceStream, ref DeviceHandleObtained);         // Attempt Close Communications
                     }
                 }
             }

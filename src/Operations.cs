@@ -75,7 +75,7 @@ namespace Nordeza
             byte[] dummy;
 
             dummy = new byte[65];
-           byte[] x40 = FillKeyBlock(dummy, 0, true, false);
+            FillKeyBlock(dummy, 0, true, false);
             ConfigReports.Add(dummy);
 
             dummy = new byte[65];
@@ -83,7 +83,7 @@ namespace Nordeza
             ConfigReports.Add(dummy);
 
             dummy = new byte[65];
-            byte[] x41 = FillKeyBlock(dummy, 2, true, false);
+            FillKeyBlock(dummy, 2, true, false);
             ConfigReports.Add(dummy);
 
             dummy = new byte[65];
@@ -91,7 +91,7 @@ namespace Nordeza
             ConfigReports.Add(dummy);
 
             dummy = new byte[65];
-            byte[] x42 = FillKeyBlock(dummy, 4, true, false);
+            FillKeyBlock(dummy, 4, true, false);
             ConfigReports.Add(dummy);
 
             dummy = new byte[65];
@@ -99,11 +99,11 @@ namespace Nordeza
             ConfigReports.Add(dummy);
 
             dummy = new byte[65];
-            byte[] x43 = FillKeyBlock(dummy, 6, true, false);
+            FillKeyBlock(dummy, 6, true, false);
             ConfigReports.Add(dummy);
 
             dummy = new byte[65];
-            byte[] x44 = FillKeyBlock(dummy, 7, true, false);
+            FillKeyBlock(dummy, 7, true, false);
             ConfigReports.Add(dummy);
 
             ReportGroups = new List<List<byte[]>>();
@@ -369,8 +369,8 @@ namespace Nordeza
                 if (deviceHandleObtained)
                 {
                     driver.Capabilities = driver.GetDeviceCapabilities(hidHandle);
-                    string serialnBytes = driver.GetHidUsage(driver.Capabilities);
-                    string serialData = ReadDeviceId(driver, hidHandle);
+                    driver.GetHidUsage(driver.Capabilities);
+                    ReadDeviceId(driver, hidHandle);
 
                     hidHandle.Close();
                     //open file handle as async

@@ -205,8 +205,8 @@ namespace Nordeza
         private void HandleStartup(object sender, EventArgs e)
         {
             this.InitializeDeviceState();
-            bool resetSent = this.ReadMacrosFromKeyboard();
-            bool effectsLoaded = this.PopulateEffectList();
+            this.ReadMacrosFromKeyboard();
+            this.PopulateEffectList();
         }
 
         private void SendModeCommand(byte index)
@@ -219,7 +219,7 @@ namespace Nordeza
             Operations.HeaderBytes[6] = 0;
             Operations.HeaderBytes[7] = 0;
             Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
-            byte[] response = Operations.ReceiveData(Operations.Channel, Operations.DeviceHandleObtained, Operations.Driver, Operations.HidHandle, Operations.DeviceStream, Operations.IsCommunicating, 9);
+            Operations.ReceiveData(Operations.Channel, Operations.DeviceHandleObtained, Operations.Driver, Operations.HidHandle, Operations.DeviceStream, Operations.IsCommunicating, 9);
             this.ReadDeviceReports(65, 3, 0);
         }
 
@@ -233,7 +233,7 @@ namespace Nordeza
             Operations.HeaderBytes[6] = 0;
             Operations.HeaderBytes[7] = 0;
             Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
-            byte[] response = Operations.ReceiveData(Operations.Channel, Operations.DeviceHandleObtained, Operations.Driver, Operations.HidHandle, Operations.DeviceStream, Operations.IsCommunicating, 9);
+            Operations.ReceiveData(Operations.Channel, Operations.DeviceHandleObtained, Operations.Driver, Operations.HidHandle, Operations.DeviceStream, Operations.IsCommunicating, 9);
             this.ReadDeviceReports(65, 3, 2);
         }
 
@@ -247,7 +247,7 @@ namespace Nordeza
             Operations.HeaderBytes[6] = 0;
             Operations.HeaderBytes[7] = 0;
             Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
-            byte[] response = Operations.ReceiveData(Operations.Channel, Operations.DeviceHandleObtained, Operations.Driver, Operations.HidHandle, Operations.DeviceStream, Operations.IsCommunicating, 9);
+            Operations.ReceiveData(Operations.Channel, Operations.DeviceHandleObtained, Operations.Driver, Operations.HidHandle, Operations.DeviceStream, Operations.IsCommunicating, 9);
             this.ReadDeviceReports(65, 3, 1);
         }
 

@@ -183,7 +183,7 @@ namespace Nordeza
                     currentAdvancedMacro.exeFileName = folderTextBox.Text;
                 }
 
-                int saveResult = SaveMacro(false, currentAdvancedMacro);
+                SaveMacro(false, currentAdvancedMacro);
             }
 
             SyncPressKeyFlag(PressedKeys.Where(HasAdvancedMacroKey).ToList());
@@ -337,7 +337,6 @@ namespace Nordeza
         {
             ButtonAdv bA = (ButtonAdv)sender;
 
-            Shared.pressKey temp = FindKeyById(int.Parse(bA.Tag.ToString()));
 
             int value = int.Parse(bA.Tag.ToString());
 

@@ -178,7 +178,7 @@ namespace Nordeza
 
             if (selectedKeyName == "")
             {
-                DialogResult result = MessageBox.Show(StringTable.Get(32634), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(StringTable.Get(32634), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             else
             {
@@ -206,7 +206,7 @@ namespace Nordeza
 
             if (selectedKeyName == "")
             {
-                DialogResult result = MessageBox.Show(StringTable.Get(32634), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(StringTable.Get(32634), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             else
             {
@@ -230,7 +230,7 @@ namespace Nordeza
             ResetInputsByMode(StringTable.Get(31710));
             if (selectedKeyName == "")
             {
-                DialogResult result = MessageBox.Show(StringTable.Get(32634), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(StringTable.Get(32634), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             else
             {
@@ -254,7 +254,7 @@ namespace Nordeza
             ResetInputsByMode(StringTable.Get(31710));
             if (selectedKeyName == "")
             {
-                DialogResult result = MessageBox.Show(StringTable.Get(32634), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show(StringTable.Get(32634), StringTable.Get(545), MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             else
             {
@@ -373,7 +373,7 @@ namespace Nordeza
         {
             if (File.Exists(path))
             {
-                Process process1 = Process.Start(path);
+                Process.Start(path);
             }
 
         }
@@ -383,7 +383,7 @@ namespace Nordeza
             {
                 if (Directory.Exists(macro.exeFileName))
                 {
-                    Process process1 = Process.Start(macro.exeFileName);
+                    Process.Start(macro.exeFileName);
                 }
 
             }
@@ -391,7 +391,7 @@ namespace Nordeza
             {
                 if (File.Exists(macro.exeFileName))
                 {
-                    Process process1 = Process.Start(macro.exeFileName);
+                    Process.Start(macro.exeFileName);
                 }
             }
 
@@ -419,7 +419,7 @@ namespace Nordeza
                         Operations.IsSuspended = true;
                         PressedKeys.Remove(keyFound);
 
-                        byte[] KeyPacket = Operations.GetTableBlock(Operations.CurrentTable);
+                        Operations.GetTableBlock(Operations.CurrentTable);
 
                         SendKeyBlocks(5, true, false);
                         ClearAllInputs();

@@ -115,7 +115,7 @@ namespace Nordeza
             cmd.Parameters.Add(new SQLiteParameter("@profileModifiedDate", true));
             cmd.Parameters.Add(new SQLiteParameter("@profileDescription", profileBuffer.description));
             cmd.Parameters.Add(new SQLiteParameter("@profileID", profileBuffer.serial));
-            int rowInserted = cmd.ExecuteNonQuery();
+            cmd.ExecuteNonQuery();
 
             return database.LastInsertRowId;
         }

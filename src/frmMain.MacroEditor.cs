@@ -441,12 +441,12 @@ namespace Nordeza
         private void RequestMacro(byte blockPosition)
         {
             Operations.HeaderBytes[1] = 0x91;
-            Operations.HeaderBytes[2] = (byte) 0x00;
+            Operations.HeaderBytes[2] = 0x00;
             Operations.HeaderBytes[3] = blockPosition;
-            Operations.HeaderBytes[4] = (byte) 0x00;
-            Operations.HeaderBytes[5] = (byte) 0x00;
-            Operations.HeaderBytes[6] = (byte) 0x00;
-            Operations.HeaderBytes[7] = (byte) 0x00;
+            Operations.HeaderBytes[4] = 0x00;
+            Operations.HeaderBytes[5] = 0x00;
+            Operations.HeaderBytes[6] = 0x00;
+            Operations.HeaderBytes[7] = 0x00;
             Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained,
                                     Operations.HidHandle, Operations.Driver, 1);
             byte[] oPacket =

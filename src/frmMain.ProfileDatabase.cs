@@ -170,7 +170,7 @@ namespace Nordeza
                 sqlCommand.CommandText = @"SELECT * FROM PROFILE WHERE UPPER(PROFILE_NAME) = @profileName";
                 sqlCommand.Parameters.Add(new SQLiteParameter("@profileName", profileName.ToUpper()));
 
-                SQLiteDataReader resultReader = (SQLiteDataReader)sqlCommand.ExecuteReader();
+                SQLiteDataReader resultReader = sqlCommand.ExecuteReader();
                 result = resultReader.HasRows;
 
                 resultReader.Close();
@@ -350,7 +350,7 @@ namespace Nordeza
 
                 if (resultReader.HasRows)
                 {
-                    bool read = resultReader.Read();
+                    resultReader.Read();
                     _profile.isNew = false;
                     _profile.status = "Inactive";
                     _profile.serial = int.Parse(resultReader["SERIAL"].ToString());
@@ -435,7 +435,7 @@ namespace Nordeza
                 sqlCommand.ExecuteNonQuery();
 
                 sqlCommand.CommandText = @"DELETE FROM KEY WHERE PROFILE_ID = @profileID";
-                int rowsAffectedkeys = sqlCommand.ExecuteNonQuery();
+                sqlCommand.ExecuteNonQuery();
             }
             catch (Exception ex)
             {

@@ -108,7 +108,7 @@ namespace Nordeza
             Boolean isNew = false;
             if (profileNameTextBox.Text == "")
             {
-                DialogResult rz = System.Windows.Forms.MessageBox.Show("Please enter a name for your profile!", "Nordeza", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show("Please enter a name for your profile!", "Nordeza", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 
@@ -159,10 +159,10 @@ namespace Nordeza
                 thisLocalProfileInSet.linkedProgram = thisProfile.linkedProgram;
             }
 
-            DialogResult tempRes = System.Windows.Forms.MessageBox.Show("Your profile data has been saved!", "Nordeza", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            System.Windows.Forms.MessageBox.Show("Your profile data has been saved!", "Nordeza", MessageBoxButtons.OK, MessageBoxIcon.Information);
 
             isDragging = true;
-            bool disp = InitializeKeys();
+            InitializeKeys();
             if (isNew == true)
             {
                 isTransferring = true;
@@ -187,10 +187,10 @@ namespace Nordeza
         #region New Profile
         private void OnNewProfileClicked(object sender, EventArgs e)
         {
-            DialogResult res = System.Windows.Forms.MessageBox.Show("Please create a new profile using the above editor.", "Nordeza", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            System.Windows.Forms.MessageBox.Show("Please create a new profile using the above editor.", "Nordeza", MessageBoxButtons.OK, MessageBoxIcon.Information);
             profileNameTextBox.Enabled = true;
             profileNameTextBox.Text = "Enter profile name here!";
-            bool isFocus = profileNameTextBox.Focus();
+            profileNameTextBox.Focus();
             currentProfile = null;
             isNewProfile = true;
             saveProfileButton.Enabled = true;
@@ -393,10 +393,10 @@ namespace Nordeza
 
             if (keyboardColors.Count == 0)
             {
-                bool initialized = initializeKeyboardColors();
+                initializeKeyboardColors();
             }
 
-            int written = writeKeyboardColors(hasColors, currentProfile.serial, keyboardColors);
+            writeKeyboardColors(hasColors, currentProfile.serial, keyboardColors);
             return result;
         }
 

@@ -67,7 +67,7 @@ namespace Nordeza
                 Operations.PortName = CommonStrings.VendorId;
                 Operations.PopulateKeyCodeTable();
                 isKeyboardFound = Operations.FindDeviceUsingWmi(CommonStrings.VendorId, CommonStrings.ProductId);
-                bool effectsLoaded = PopulateEffectList();
+                PopulateEffectList();
                 if (OpenDatabase())
                 {
                     if (!LoadProfiles())
@@ -83,7 +83,7 @@ namespace Nordeza
 
                     if (isKeyboardFound)
                     {
-                        bool deviceOpened = Operations.TryOpenDevice(Operations.Channel, ref Operations.Driver, ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained, CommonStrings.VendorId, CommonStrings.ProductId, CommonStrings.DeviceInterface);
+                        Operations.TryOpenDevice(Operations.Channel, ref Operations.Driver, ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained, CommonStrings.VendorId, CommonStrings.ProductId, CommonStrings.DeviceInterface);
                         deviceList.ListBox.Items.Clear();
                         deviceList.ListBox.Items.Add(CommonStrings.DeviceName);
                         deviceConnectedButton.BackColor = Color.Red;

@@ -279,7 +279,7 @@ namespace Nordeza {
                 sqlCmd.Connection = sqlCon;
                 sqlCmd.CommandText = StringTable.Get(17345);
 
-                var param0101 = sqlCmd.Parameters.AddWithValue(StringTable.Get(17477), sTableName);
+                sqlCmd.Parameters.AddWithValue(StringTable.Get(17477), sTableName);
 
                 using (var sqlReader = sqlCmd.ExecuteReader()) {
                     if (sqlReader.Read()) return true;
@@ -311,7 +311,7 @@ namespace Nordeza {
                 if (debugLogging) Console.WriteLine(StringTable.Get(17535));
 
                 if (isDragging) {
-                    var syncStart = SendKeyBlocks(5, true, false);
+                    SendKeyBlocks(5, true, false);
                 }
             } else {
                 if (Operations.Blocks.Count == 0) {
