@@ -57,7 +57,7 @@ namespace Nordeza
             {
                 if (!deviceHandleObtained)
                 {                       // If Not Communicating with Device
-                    deviceHandleObtained = TryOpenDevice(channel, ref driver, ref hidHandle, ref deviceStream, ref deviceHandleObtained, PortName, PortSettings, DevicePath);
+                    deviceHandleObtained = TryOpenDevice(channel, ref driver, ref hidHandle, ref deviceStream, ref deviceHandleObtained, DeviceVendorId, DeviceProductId, DevicePath);
                 }
                 if (deviceHandleObtained)
                 {                       // If Communicating with Device
@@ -91,7 +91,7 @@ namespace Nordeza
             {
                 if (!deviceHandleObtained)
                 {                       // If Not Communicating with Device
-                    deviceHandleObtained = TryOpenDevice(channel, ref driver, ref hidHandle, ref deviceStream, ref deviceHandleObtained, PortName, PortSettings, DevicePath);
+                    deviceHandleObtained = TryOpenDevice(channel, ref driver, ref hidHandle, ref deviceStream, ref deviceHandleObtained, DeviceVendorId, DeviceProductId, DevicePath);
                 }
                 if (deviceHandleObtained)
                 {

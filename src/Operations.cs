@@ -24,8 +24,8 @@ namespace Nordeza
     public static partial class Operations
     {
         internal static string DevicePath;
-        internal static string PortSettings;
-        internal static string PortName;
+        internal static string DeviceProductId;
+        internal static string DeviceVendorId;
         internal static List<pressKey> PressKeys;
         internal static keyCodeTable CurrentTable;
         internal static macroEffect CurrentEffect;

@@ -27,8 +27,8 @@ namespace Nordeza
                 {
                     transferType = Shared.TransferTypes.Control;
                     Operations.DevicePath = CommonStrings.DeviceInterface;
-                    Operations.PortSettings = CommonStrings.ProductId;
-                    Operations.PortName = CommonStrings.VendorId;
+                    Operations.DeviceProductId = CommonStrings.ProductId;
+                    Operations.DeviceVendorId = CommonStrings.VendorId;
                     Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
                 }
             }
@@ -63,8 +63,8 @@ namespace Nordeza
                 SetupToolTips();
                 transferType = Shared.TransferTypes.Control;
                 Operations.DevicePath = CommonStrings.DeviceInterface;
-                Operations.PortSettings = CommonStrings.ProductId;
-                Operations.PortName = CommonStrings.VendorId;
+                Operations.DeviceProductId = CommonStrings.ProductId;
+                Operations.DeviceVendorId = CommonStrings.VendorId;
                 Operations.PopulateKeyCodeTable();
                 isKeyboardFound = Operations.FindDeviceUsingWmi(CommonStrings.VendorId, CommonStrings.ProductId);
                 PopulateEffectList();
