@@ -9,7 +9,7 @@ namespace Nordeza
 {
     public static partial class Operations
     {
-        internal static byte[] ReceiveData(SetupApiMethods channel, bool deviceHandleObtained, HidDevice driver, SafeFileHandle hidHandle, FileStream deviceStream, bool isCommunicating, int readSize)
+        internal static byte[] ReceiveData(SetupApiMethods channel, bool deviceHandleObtained, HidDevice driver, SafeFileHandle hidHandle, FileStream deviceStream, ref bool isCommunicating, int readSize)
         {
             byte[] recvBuf = new byte[readSize];
             try
@@ -84,7 +84,7 @@ namespace Nordeza
         }
         #endregion
 
-        internal static byte[] ExecuteExchange(SetupApiMethods channel, HidDevice driver, SafeFileHandle hidHandle, FileStream deviceStream, bool deviceHandleObtained, SendOrGet properGetSend, bool isCommunicating)
+        internal static byte[] ExecuteExchange(SetupApiMethods channel, HidDevice driver, SafeFileHandle hidHandle, FileStream deviceStream, bool deviceHandleObtained, ref SendOrGet properGetSend, ref bool isCommunicating)
         {
             byte[] response = null;
             try
@@ -102,7 +102,7 @@ namespace Nordeza
                             properGetSend = SendOrGet.Get;          // Now a Get
                             break;
                         case SendOrGet.Get:
-                            response = ReceiveData(channel, deviceHandleObtained, driver, hidHandle, deviceStream, isCommunicating, 8);          // Receive Response
+                            response = ReceiveData(channel, deviceHandleObtained, driver, hidHandle, deviceStream, ref isCommunicating, 8);          // Receive Response
                             properGetSend = SendOrGet.Send;            // Now a Send
                             break;
                     }

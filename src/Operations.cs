@@ -216,7 +216,7 @@ namespace Nordeza
             for (int i = 0; i < buffer.Length; i++)
                 buffer[i] = 0;
         }
-        internal static Action CloseForSend(SafeFileHandle hidHandle, FileStream deviceStream, bool isCommunicating, SendOrGet sendOrGet, bool deviceHandleObtained)
+        internal static Action CloseForSend(SafeFileHandle hidHandle, FileStream deviceStream, ref bool isCommunicating, ref SendOrGet sendOrGet, bool deviceHandleObtained)
         {
             try
             {
@@ -231,7 +231,7 @@ namespace Nordeza
                 throw;
             }
         }
-        internal static Action CloseForGet(SafeFileHandle hidHandle, FileStream deviceStream, bool isCommunicating, SendOrGet sendOrGet, bool deviceHandleObtained)
+        internal static Action CloseForGet(SafeFileHandle hidHandle, FileStream deviceStream, ref bool isCommunicating, ref SendOrGet sendOrGet, bool deviceHandleObtained)
         {
             try
             {
@@ -287,13 +287,15 @@ namespace Nordeza
             {
                 string collectionString = @"VID_" + vendorId + @"&PID_" + productId;
                 bool deviceConnected = false;
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher("root/cimv2", @"select * from Win32_USBControllerDevice");
-
-                foreach (ManagementObject obj in searcher.Get())
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("root/cimv2", @"select * from Win32_USBControllerDevice"))
+                using (ManagementObjectCollection devices = searcher.Get())
                 {
-                    if (obj["Dependent"].ToString().Contains(collectionString))
+                    foreach (ManagementObject obj in devices)
                     {
-                        deviceConnected = true;
+                        if (obj["Dependent"].ToString().Contains(collectionString))
+                        {
+                            deviceConnected = true;
+                        }
                     }
                 }
                 return deviceConnected;
@@ -384,6 +386,10 @@ namespace Nordeza
                         }
 
                         driver.FlushQueue(hidHandle);
+                    }
+                    else
+                    {
+                        deviceHandleObtained = false;
                     }
                 }
 

@@ -219,7 +219,7 @@ namespace Nordeza
             Operations.HeaderBytes[6] = 0;
             Operations.HeaderBytes[7] = 0;
             Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
-            Operations.ReceiveData(Operations.Channel, Operations.DeviceHandleObtained, Operations.Driver, Operations.HidHandle, Operations.DeviceStream, Operations.IsCommunicating, 9);
+            Operations.ReceiveData(Operations.Channel, Operations.DeviceHandleObtained, Operations.Driver, Operations.HidHandle, Operations.DeviceStream, ref Operations.IsCommunicating, 9);
             this.ReadDeviceReports(65, 3, 0);
         }
 
@@ -233,7 +233,7 @@ namespace Nordeza
             Operations.HeaderBytes[6] = 0;
             Operations.HeaderBytes[7] = 0;
             Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
-            Operations.ReceiveData(Operations.Channel, Operations.DeviceHandleObtained, Operations.Driver, Operations.HidHandle, Operations.DeviceStream, Operations.IsCommunicating, 9);
+            Operations.ReceiveData(Operations.Channel, Operations.DeviceHandleObtained, Operations.Driver, Operations.HidHandle, Operations.DeviceStream, ref Operations.IsCommunicating, 9);
             this.ReadDeviceReports(65, 3, 2);
         }
 
@@ -247,7 +247,7 @@ namespace Nordeza
             Operations.HeaderBytes[6] = 0;
             Operations.HeaderBytes[7] = 0;
             Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
-            Operations.ReceiveData(Operations.Channel, Operations.DeviceHandleObtained, Operations.Driver, Operations.HidHandle, Operations.DeviceStream, Operations.IsCommunicating, 9);
+            Operations.ReceiveData(Operations.Channel, Operations.DeviceHandleObtained, Operations.Driver, Operations.HidHandle, Operations.DeviceStream, ref Operations.IsCommunicating, 9);
             this.ReadDeviceReports(65, 3, 1);
         }
 

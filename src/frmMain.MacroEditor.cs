@@ -451,7 +451,7 @@ namespace Nordeza
                                     Operations.HidHandle, Operations.Driver, 1);
             byte[] oPacket =
                 Operations.ReceiveData(Operations.Channel, Operations.DeviceHandleObtained, Operations.Driver,
-                                       Operations.HidHandle, Operations.DeviceStream, Operations.IsCommunicating, 9);
+                                       Operations.HidHandle, Operations.DeviceStream, ref Operations.IsCommunicating, 9);
             ReadDeviceReports(65, 5, blockPosition); // send 65 key same time
         }
 

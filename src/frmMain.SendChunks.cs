@@ -70,118 +70,122 @@ namespace Nordeza
                 Operations.IsCommunicating = true;
 
                 var cts = new CancellationTokenSource();
-                // instantiate new cancellation delegate
-                var cancellationDelegate = new Action(CloseForSend);
-
-                // declare time-out threshold (milliseconds)
-                cts.CancelAfter(10000);
-                // instantiate new cancellation token
-                var cancellationToken = cts.Token;
-                // instantiate new cancellation token registration
-                var cancellationTokenRegistration = cancellationToken.Register(cancellationDelegate);
-                // device response
-                var blnResponse = false;
-
-                // set operation in progress
-                Operations.IsCommunicating = true;
-
-                switch (Position)
+                using (cts)
                 {
-                    case 1:
-                        blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.GetBuffer, cts);
-                        if (Length == 0)
-                        {
-                            // prepare command header
-                            Operations.HeaderBytes[1] = 8;
-                            Operations.HeaderBytes[2] = 2;
-                            Operations.HeaderBytes[3] = 51;
-                            Operations.HeaderBytes[4] = 4;
-                            Operations.HeaderBytes[5] = 50;
-                            Operations.HeaderBytes[6] = 0;
-                            Operations.HeaderBytes[7] = 3;
-                            Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
-                        }
-                        break;
-                    case 3:
-                        // send data for the selected operation
-                        switch (Length)
-                        {
-                            case 0:
-                                blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.FillKeyBlock(Operations.GetBuffer, reportIndex - 1, false, false), cts);
-                                break;
-                            case 1:
-                                blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[reportIndex - 1], cts);
-                                break;
-                            case 2:
-                                for (int intIndex = 0; intIndex < 3 && (intIndex == 0 || blnResponse); intIndex++)
-                                {
-                                    blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, lstBuffer[intIndex], cts);
-                                }
-                                break;
-                            case 3:
-                                blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.LoadBlock(Operations.GetBuffer, reportIndex - 1, false, false), cts);
-                                break;
-                            case 4:
-                                for (int intIndex = 0; intIndex < 8 && (intIndex == 0 || blnResponse); intIndex++)
-                                {
-                                    blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, lstBuffer[intIndex], cts);
-                                }
-                                break;
-                            case 5:
-                                for (int intIndex = 0; intIndex < 8 && (intIndex == 0 || blnResponse); intIndex++)
-                                {
-                                    blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.Blocks[intIndex], cts);
-                                }
-                                break;
-                        }
+                    // instantiate new cancellation delegate
+                    var cancellationDelegate = new Action(CloseForSend);
 
-                        // finish the selected operation
-                        switch (Length)
-                        {
-                            case 0:
-                                SendStateChange(blnResponse);
-                                break;
-                            case 1:
-                                ApplyStartupSequence();
-                                break;
-                            case 2:
-                                ShowSetupPrompt(blnResponse);
-                                break;
-                            case 3:
-                                SendStateChange(blnResponse);
-                                break;
-                            case 4:
-                                if (isTopmostEnabled)
-                                {
-                                    // get next mode index
-                                    int intModeIndex = colourSlot + 1;
-                                    // apply mode
-                                    SetModeFromIndex(intModeIndex);
-                                }
-                                else
-                                {
-                                    // finalize
+                    // declare time-out threshold (milliseconds)
+                    cts.CancelAfter(10000);
+                    // instantiate new cancellation token
+                    var cancellationToken = cts.Token;
+                    // instantiate new cancellation token registration
+                    var cancellationTokenRegistration = cancellationToken.Register(cancellationDelegate);
+                    // device response
+                    var blnResponse = false;
+
+                    // set operation in progress
+                    Operations.IsCommunicating = true;
+
+                    switch (Position)
+                    {
+                        case 1:
+                            blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.GetBuffer, cts);
+                            if (Length == 0)
+                            {
+                                // prepare command header
+                                Operations.HeaderBytes[1] = 8;
+                                Operations.HeaderBytes[2] = 2;
+                                Operations.HeaderBytes[3] = 51;
+                                Operations.HeaderBytes[4] = 4;
+                                Operations.HeaderBytes[5] = 50;
+                                Operations.HeaderBytes[6] = 0;
+                                Operations.HeaderBytes[7] = 3;
+                                Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
+                            }
+                            break;
+                        case 3:
+                            // send data for the selected operation
+                            switch (Length)
+                            {
+                                case 0:
+                                    blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.FillKeyBlock(Operations.GetBuffer, reportIndex - 1, false, false), cts);
+                                    break;
+                                case 1:
+                                    blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[reportIndex - 1], cts);
+                                    break;
+                                case 2:
+                                    for (int intIndex = 0; intIndex < 3 && (intIndex == 0 || blnResponse); intIndex++)
+                                    {
+                                        blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, lstBuffer[intIndex], cts);
+                                    }
+                                    break;
+                                case 3:
+                                    blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.LoadBlock(Operations.GetBuffer, reportIndex - 1, false, false), cts);
+                                    break;
+                                case 4:
+                                    for (int intIndex = 0; intIndex < 8 && (intIndex == 0 || blnResponse); intIndex++)
+                                    {
+                                        blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, lstBuffer[intIndex], cts);
+                                    }
+                                    break;
+                                case 5:
+                                    for (int intIndex = 0; intIndex < 8 && (intIndex == 0 || blnResponse); intIndex++)
+                                    {
+                                        blnResponse = await Operations.Driver.SendData(Operations.DeviceStream, Operations.HidHandle, Operations.Blocks[intIndex], cts);
+                                    }
+                                    break;
+                            }
+
+                            // finish the selected operation
+                            switch (Length)
+                            {
+                                case 0:
+                                    SendStateChange(blnResponse);
+                                    break;
+                                case 1:
                                     ApplyStartupSequence();
-                                }
-                                break;
-                            case 5:
-                                SendStateChange(blnResponse);
-                                break;
-                        }
-                        break;
-                }
+                                    break;
+                                case 2:
+                                    ShowSetupPrompt(blnResponse);
+                                    break;
+                                case 3:
+                                    SendStateChange(blnResponse);
+                                    break;
+                                case 4:
+                                    if (isTopmostEnabled)
+                                    {
+                                        // get next mode index
+                                        int intModeIndex = colourSlot + 1;
+                                        // apply mode
+                                        SetModeFromIndex(intModeIndex);
+                                    }
+                                    else
+                                    {
+                                        // finalize
+                                        ApplyStartupSequence();
+                                    }
+                                    break;
+                                case 5:
+                                    SendStateChange(blnResponse);
+                                    break;
+                            }
+                            break;
+                    }
 
-                // set operation in progress
-                Operations.IsCommunicating = false;
+                    // set operation in progress
+                    Operations.IsCommunicating = false;
+                    blnSuccess = blnResponse;
 
-                // dispose token
-                cts.Dispose();
+                    // dispose token
+                    cts.Dispose();
 
-                // check
-                if (blnResponse == false)
-                {
-                    // close communications
-                    Operations.CloseCommunications(ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained);
+                    // check
+                    if (blnResponse == false)
+                    {
+                        // close communications
+                        Operations.CloseCommunications(ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained);
+                    }
                 }
 
                 // clear

@@ -63,105 +63,109 @@ namespace Nordeza
 
 				Operations.IsCommunicating = true;
 				var cancelSource = new CancellationTokenSource();
-				cancelSource.CancelAfter(10000);
-				var timeoutToken = cancelSource.Token;
-				var timeoutRegistration = timeoutToken.Register(() =>
+				using (cancelSource)
 				{
-					CloseForSend();
-				});
+					cancelSource.CancelAfter(10000);
+					var timeoutToken = cancelSource.Token;
+					var timeoutRegistration = timeoutToken.Register(() =>
+					{
+						CloseForSend();
+					});
 
-				bool _isOk = false;
-				Operations.IsCommunicating = true;
+					bool _isOk = false;
+					Operations.IsCommunicating = true;
 
 
-				switch (Phase)
-				{
-					case 1:
+					switch (Phase)
+					{
+						case 1:
 
-						_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.GetBuffer, cancelSource);
-						if (Step == 0)
-						{
-							Operations.HeaderBytes[1] = 8;
-							Operations.HeaderBytes[2] = 2;
-							Operations.HeaderBytes[3] = 51;
-							Operations.HeaderBytes[4] = 4;
-							Operations.HeaderBytes[5] = 50;
-							Operations.HeaderBytes[6] = 0;
-							Operations.HeaderBytes[7] = 3;
-							Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
-						}
-						break;
+							_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.GetBuffer, cancelSource);
+							if (Step == 0)
+							{
+								Operations.HeaderBytes[1] = 8;
+								Operations.HeaderBytes[2] = 2;
+								Operations.HeaderBytes[3] = 51;
+								Operations.HeaderBytes[4] = 4;
+								Operations.HeaderBytes[5] = 50;
+								Operations.HeaderBytes[6] = 0;
+								Operations.HeaderBytes[7] = 3;
+								Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
+							}
+							break;
 
-					case 3:
+						case 3:
 
-						switch (Step)
-						{
-							case 0:
-								_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.FillKeyBlock(Operations.GetBuffer, reportIndex - 1, false, false), cancelSource);
-								break;
-							case 1:
-								_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[reportIndex - 1], cancelSource);
-								break;
-							case 2:
-								for (int i = 0; i < 3 && (i == 0 || _isOk); i++)
-									_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, pendingChunks[i], cancelSource);
-								break;
-							case 3:
-								_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.LoadBlock(Operations.GetBuffer, reportIndex - 1, false, false), cancelSource);
-								break;
-							case 4:
-								for (int i = 0; i < 8 && (i == 0 || _isOk); i++)
-									_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, pendingChunks[i], cancelSource);
-								break;
-							case 5:
-								for (int i = 0; i < 8 && (i == 0 || _isOk); i++)
-									_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.Blocks[i], cancelSource);
-								break;
-							case 6:
-								for (int i = 0; i < 8 && (i == 0 || _isOk); i++)
-									_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.ConfigReports[i], cancelSource);
-								break;
-						}
+							switch (Step)
+							{
+								case 0:
+									_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.FillKeyBlock(Operations.GetBuffer, reportIndex - 1, false, false), cancelSource);
+									break;
+								case 1:
+									_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[reportIndex - 1], cancelSource);
+									break;
+								case 2:
+									for (int i = 0; i < 3 && (i == 0 || _isOk); i++)
+										_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, pendingChunks[i], cancelSource);
+									break;
+								case 3:
+									_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.LoadBlock(Operations.GetBuffer, reportIndex - 1, false, false), cancelSource);
+									break;
+								case 4:
+									for (int i = 0; i < 8 && (i == 0 || _isOk); i++)
+										_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, pendingChunks[i], cancelSource);
+									break;
+								case 5:
+									for (int i = 0; i < 8 && (i == 0 || _isOk); i++)
+										_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.Blocks[i], cancelSource);
+									break;
+								case 6:
+									for (int i = 0; i < 8 && (i == 0 || _isOk); i++)
+										_isOk = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.ConfigReports[i], cancelSource);
+									break;
+							}
 
-						switch (Step)
-						{
-							case 0:
-								SendStateChange(_isOk);
-								break;
-							case 1:
-								ApplyStartupSequence();
-								break;
-							case 2:
-								ShowSetupPrompt(_isOk);
-								break;
-							case 3:
-								SendStateChange(_isOk);
-								break;
-							case 4:
-								if (isTopmostEnabled)
-								{
-									int index = colourSlot + 1;
-									SetModeFromIndex(index);
-								}
-								else
-								{
+							switch (Step)
+							{
+								case 0:
+									SendStateChange(_isOk);
+									break;
+								case 1:
 									ApplyStartupSequence();
-								}
-								break;
-							case 5:
-								SendStateChange(_isOk);
-								break;
-							case 6:
-								SendStateChange(_isOk);
-								break;
-						}
-						break;
-				}
+									break;
+								case 2:
+									ShowSetupPrompt(_isOk);
+									break;
+								case 3:
+									SendStateChange(_isOk);
+									break;
+								case 4:
+									if (isTopmostEnabled)
+									{
+										int index = colourSlot + 1;
+										SetModeFromIndex(index);
+									}
+									else
+									{
+										ApplyStartupSequence();
+									}
+									break;
+								case 5:
+									SendStateChange(_isOk);
+									break;
+								case 6:
+									SendStateChange(_isOk);
+									break;
+							}
+							break;
+					}
 
-				Operations.IsCommunicating = false;
-				cancelSource.Dispose();
-				if (!_isOk)
-					Operations.CloseCommunications(ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained);
+					Operations.IsCommunicating = false;
+					finished = _isOk;
+					cancelSource.Dispose();
+					if (!_isOk)
+						Operations.CloseCommunications(ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained);
+				}
 				cancelSource = null;
 			}
 			catch (Exception)
@@ -229,7 +233,7 @@ namespace Nordeza
 
 		private void CloseForSend()
 		{
-			Operations.CloseForSend(Operations.HidHandle, Operations.DeviceStream, Operations.IsCommunicating, transferDirection, Operations.DeviceHandleObtained);
+			Operations.CloseForSend(Operations.HidHandle, Operations.DeviceStream, ref Operations.IsCommunicating, ref transferDirection, Operations.DeviceHandleObtained);
 		}
 
 		private void RefreshConnection()

@@ -47,112 +47,121 @@ namespace Nordeza
 
             bool success = false;
 
-            Operations.IsCommunicating = true;
-
-            switch (Phase)
+            try
             {
-                case 1:
-                    success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.GetBuffer, source);
+                Operations.IsCommunicating = true;
 
-                    if (Step == 0)
-                    {
-                        Operations.HeaderBytes[1] = 8;
-                        Operations.HeaderBytes[2] = 2;
-                        Operations.HeaderBytes[3] = 51;
-                        Operations.HeaderBytes[4] = 4;
-                        Operations.HeaderBytes[5] = 50;
-                        Operations.HeaderBytes[6] = 1;
-                        Operations.HeaderBytes[7] = 3;
-                        Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
-                    }
-                    break;
+                switch (Phase)
+                {
+                    case 1:
+                        success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.GetBuffer, source);
 
-                case 3:
-                    #region case 1
-                    switch (Step)
-                    {
-                        case 0:
-                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.FillKeyBlock(Operations.GetBuffer, reportIndex - 1, false, true), source);
-                            break;
+                        if (Step == 0)
+                        {
+                            Operations.HeaderBytes[1] = 8;
+                            Operations.HeaderBytes[2] = 2;
+                            Operations.HeaderBytes[3] = 51;
+                            Operations.HeaderBytes[4] = 4;
+                            Operations.HeaderBytes[5] = 50;
+                            Operations.HeaderBytes[6] = 1;
+                            Operations.HeaderBytes[7] = 3;
+                            Operations.WriteCommand(Operations.Channel, Operations.DeviceStream, Operations.DeviceHandleObtained, Operations.HidHandle, Operations.Driver, 1);
+                        }
+                        break;
 
-                        case 1:
-                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[reportIndex - 1], source);
-                            break;
-
-                        case 2:
-                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[reportIndex - 1], source);
-                            break;
-
-                        case 3:
-                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.LoadBlock(Operations.GetBuffer, reportIndex - 1, false, false), source);
-                            break;
-
-                        case 4:
-                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.KeyBlockGroups[colourSlot][reportIndex - 1], source);
-                            break;
-
-                        case 5:
-                            success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.Blocks[reportIndex - 1], source);
-                            break;
-                    }
-                    #endregion
-                    if (success)
-                    {
-                        reportIndex = reportIndex + 1;
-                    }
-
-                    if (success && reportIndex > 0 && reportIndex <= reportCount)
-                    {
-                        success = await SendReportsInTurn(Phase, Step);
-                    }
-                    else
-                    {
-                        reportIndex = 0;
-
-                        #region select
+                    case 3:
+                        #region case 1
                         switch (Step)
                         {
                             case 0:
-                                SendStateChange(success);
+                                success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.FillKeyBlock(Operations.GetBuffer, reportIndex - 1, false, true), source);
                                 break;
+
                             case 1:
-                                ApplyStartupSequence();
+                                success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[reportIndex - 1], source);
                                 break;
+
                             case 2:
-                                ShowSetupPrompt(success);
+                                success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.InputReports[reportIndex - 1], source);
                                 break;
+
                             case 3:
-                                SendStateChange(success);
+                                success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.LoadBlock(Operations.GetBuffer, reportIndex - 1, false, false), source);
                                 break;
+
                             case 4:
-                                if (isTopmostEnabled)
-                                {
-                                    int timvar = colourSlot + 1;
-                                    SetModeFromIndex(timvar);
-                                }
-                                else
-                                {
-                                    ApplyStartupSequence();
-                                }
+                                success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.KeyBlockGroups[colourSlot][reportIndex - 1], source);
                                 break;
+
                             case 5:
-                                SendStateChange(success);
+                                success = await Operations.Driver.SendReportAsync(Operations.DeviceStream, Operations.HidHandle, Operations.Blocks[reportIndex - 1], source);
                                 break;
                         }
                         #endregion
-                    }
-                    break;
+                        if (success)
+                        {
+                            reportIndex = reportIndex + 1;
+                        }
+
+                        if (success && reportIndex > 0 && reportIndex <= reportCount)
+                        {
+                            success = await SendReportsInTurn(Phase, Step);
+                        }
+                        else
+                        {
+                            reportIndex = 0;
+
+                            #region select
+                            switch (Step)
+                            {
+                                case 0:
+                                    SendStateChange(success);
+                                    break;
+                                case 1:
+                                    ApplyStartupSequence();
+                                    break;
+                                case 2:
+                                    ShowSetupPrompt(success);
+                                    break;
+                                case 3:
+                                    SendStateChange(success);
+                                    break;
+                                case 4:
+                                    if (isTopmostEnabled)
+                                    {
+                                        int timvar = colourSlot + 1;
+                                        SetModeFromIndex(timvar);
+                                    }
+                                    else
+                                    {
+                                        ApplyStartupSequence();
+                                    }
+                                    break;
+                                case 5:
+                                    SendStateChange(success);
+                                    break;
+                            }
+                            #endregion
+                        }
+                        break;
+                }
+
+                //end procedure
+
+                Operations.IsCommunicating = false;
+
+                source.Dispose();
+
+                if (!success)
+                {
+                    Operations.CloseCommunications(ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained);
+                }
             }
-
-            //end procedure
-
-            Operations.IsCommunicating = false;
-
-            source.Dispose();
-
-            if (!success)
+            catch (Exception)
             {
-                Operations.CloseCommunications(ref Operations.HidHandle, ref Operations.DeviceStream, ref Operations.DeviceHandleObtained);
+                source.Dispose();
+                Operations.IsCommunicating = false;
+                throw;
             }
 
             return success;

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Nordeza.Shared;
 using Xunit;
@@ -20,6 +21,29 @@ namespace Nordeza.Tests
                 Assert.True(Operations.DeviceHandleObtained);
                 Assert.Contains("-- opened", app.Log);
                 Assert.Contains("cmd 20 set colour slot 0 r=255 g=0 b=0", app.Log);
+            }
+        }
+
+        [Fact]
+        public void EachSendTellsItsOutcomeAndEachExchangeOrTimeOutLeavesTheKeyboardFree()
+        {
+            using (var app = new App())
+            {
+                var reports = Enumerable.Range(0, 8).Select(i => new byte[65]).ToList();
+                Assert.True(((Task<bool>)app.Call("SendReports", reports, 1, 1)).Result);
+                Assert.True(((Task<bool>)app.Call("SendChunksAsync", reports, 1, 1)).Result);
+
+                var direction = SendOrGet.Send;
+                bool communicating = true;
+                Operations.ExecuteExchange(Operations.Channel, Operations.Driver, Operations.HidHandle, Operations.DeviceStream, Operations.DeviceHandleObtained, ref direction, ref communicating);
+                Assert.Equal(SendOrGet.Get, direction);
+                Operations.ExecuteExchange(Operations.Channel, Operations.Driver, Operations.HidHandle, Operations.DeviceStream, Operations.DeviceHandleObtained, ref direction, ref communicating);
+                Assert.Equal(SendOrGet.Send, direction);
+                Assert.False(communicating);
+
+                Operations.IsCommunicating = true;
+                app.Call("CloseForSend");
+                Assert.False(Operations.IsCommunicating);
             }
         }
 
