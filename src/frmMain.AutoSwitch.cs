@@ -89,15 +89,13 @@ namespace Nordeza
     private async Task<bool> ValidateProfileAsync()
     {
       this.transferType = Shared.TransferTypes.Interrupt;
-      await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
-      return true;
+      return await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
     }
 
     private async Task<bool> ConfirmBlockAsync()
     {
       this.transferType = Shared.TransferTypes.Interrupt;
-      await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
-      return true;
+      return await this.SendReportsInTurn(1, 0).ConfigureAwait(true);
     }
 
     private async Task<bool> SaveMacrosAsync()
@@ -135,19 +133,22 @@ namespace Nordeza
       {
         this.OwnerDraw = true;
         this.Draw += new DrawToolTipEventHandler(this.OnDrawTip);
+        this.Popup += new PopupEventHandler(this.OnPopupMeasure);
       }
 
       public solToolTip(IContainer Cont)
       {
+        Cont.Add(this);
         this.OwnerDraw = true;
         this.Draw += new DrawToolTipEventHandler(this.OnDrawTip);
+        this.Popup += new PopupEventHandler(this.OnPopupMeasure);
       }
 
       private void OnDrawTip(
         object sender,
         DrawToolTipEventArgs e)
       {
-        DrawToolTipEventArgs toolTipEventArgs = new DrawToolTipEventArgs(e.Graphics, e.AssociatedWindow, e.AssociatedControl, e.Bounds, e.ToolTipText, this.BackColor, this.ForeColor, new Font(e.Font, FontStyle.Bold));
+        DrawToolTipEventArgs toolTipEventArgs = new DrawToolTipEventArgs(e.Graphics, e.AssociatedWindow, e.AssociatedControl, e.Bounds, e.ToolTipText, this.BackColor, this.ForeColor, this.tipFont);
         toolTipEventArgs.DrawBackground();
         toolTipEventArgs.DrawBorder();
         toolTipEventArgs.DrawText(TextFormatFlags.TextBoxControl);

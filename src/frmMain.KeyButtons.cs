@@ -117,7 +117,7 @@ namespace Nordeza
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
 

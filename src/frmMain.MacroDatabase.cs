@@ -48,7 +48,7 @@ namespace Nordeza
                 rowResult = cmd.ExecuteNonQuery();
                 cmd.CommandText = sqliteSchemaAgent.sqlDeleteMacroByProfileID;
                 cmd.Parameters.Add(new SQLiteParameter("@profileID", profileIDBuffer));
-                rowResult = cmd.ExecuteNonQuery();
+                cmd.ExecuteNonQuery();
             }
             catch (System.Exception)
             {
@@ -79,20 +79,23 @@ namespace Nordeza
                 cmd.CommandText = sqliteSchemaAgent.sqlCheckProfileName;
                 cmd.Parameters.Add(new SQLiteParameter("@profileName", profileName.ToUpper()));
                 SQLiteDataReader reader = cmd.ExecuteReader();
-                if (reader.HasRows)
+                using (reader)
                 {
-                    reader.Read();
-                    profileNew.isNew = false;
-                    profileNew.status = "loaded";
-                    profileNew.serial = Int32.Parse(reader["profileID"].ToString());
-                    profileNew.name = reader["profileName"].ToString();
-                    profileNew.description = reader["profileDescription"].ToString();
+                    if (reader.HasRows)
+                    {
+                        reader.Read();
+                        profileNew.isNew = false;
+                        profileNew.status = "loaded";
+                        profileNew.serial = Int32.Parse(reader["profileID"].ToString());
+                        profileNew.name = reader["profileName"].ToString();
+                        profileNew.description = reader["profileDescription"].ToString();
+                    }
+                    reader.Close();
                 }
-                reader.Close();
             }
             catch (System.Exception e)
             {
-
+                throw;
             }
             return profileNew;
         }
@@ -117,6 +120,7 @@ namespace Nordeza
             cmd.Parameters.Add(new SQLiteParameter("@profileID", profileBuffer.serial));
             cmd.ExecuteNonQuery();
 
+            if (!profileBuffer.isNew) return profileBuffer.serial;
             return database.LastInsertRowId;
         }
         bool DeleteProfileByName(string profileName)
@@ -230,34 +234,38 @@ namespace Nordeza
                 cmd.CommandText = sqliteSchemaAgent.sqlGetMacroByProfileID;
                 cmd.Parameters.Add(new SQLiteParameter("@profileID", profileID));
                 SQLiteDataReader reader = cmd.ExecuteReader();
-                if (reader.HasRows)
+                using (reader)
                 {
-                    while (reader.Read())
+                    if (reader.HasRows)
                     {
-                        rioMacroList rioMacroListBuffer = new rioMacroList();
-                        rioMacroListBuffer.isNew = false;
-                        rioMacroListBuffer.name = reader["profileName"].ToString();
-                        rioMacroListBuffer.profileID = Int32.Parse(reader[agentConstants.storageProfileID].ToString());
-                        rioMacroListBuffer.macroIndex = Int32.Parse(reader[agentConstants.storageMacroIndex].ToString());
-                        rioMacroListBuffer.macroData = new List<byte[]>();
-                        rioMacroListBuffer.serial = Int32.Parse(reader["profileID"].ToString());
-                        byte[] data = new byte[64];
-                        data = (byte[])reader[agentConstants.storageData];
-                        rioMacroListBuffer.macroData.Add(data);
-                        data = new byte[64];
-                        data = (byte[])reader[agentConstants.storageData2];
-                        rioMacroListBuffer.macroData.Add(data);
-                        data = new byte[64];
-                        data = (byte[])reader[agentConstants.storageData3];
-                        rioMacroListBuffer.macroData.Add(data);
-                        foundProfileByID.Add(rioMacroListBuffer);
-                        rioMacroListBuffer.macroList = JsonConvert.DeserializeObject<List<pressMacroKey>>(reader[agentConstants.storageMacroData].ToString());
+                        while (reader.Read())
+                        {
+                            rioMacroList rioMacroListBuffer = new rioMacroList();
+                            rioMacroListBuffer.isNew = false;
+                            rioMacroListBuffer.name = reader["profileName"].ToString();
+                            rioMacroListBuffer.profileID = Int32.Parse(reader[agentConstants.storageProfileID].ToString());
+                            rioMacroListBuffer.macroIndex = Int32.Parse(reader[agentConstants.storageMacroIndex].ToString());
+                            rioMacroListBuffer.macroData = new List<byte[]>();
+                            rioMacroListBuffer.serial = Int32.Parse(reader["profileID"].ToString());
+                            byte[] data = new byte[64];
+                            data = (byte[])reader[agentConstants.storageData];
+                            rioMacroListBuffer.macroData.Add(data);
+                            data = new byte[64];
+                            data = (byte[])reader[agentConstants.storageData2];
+                            rioMacroListBuffer.macroData.Add(data);
+                            data = new byte[64];
+                            data = (byte[])reader[agentConstants.storageData3];
+                            rioMacroListBuffer.macroData.Add(data);
+                            foundProfileByID.Add(rioMacroListBuffer);
+                            rioMacroListBuffer.macroList = JsonConvert.DeserializeObject<List<pressMacroKey>>(reader[agentConstants.storageMacroData].ToString());
+                        }
                     }
+                    reader.Close();
                 }
-                reader.Close();
             }
             catch (System.Exception)
             {
+                throw;
             }
             return foundProfileByID;
         }

@@ -80,7 +80,7 @@ namespace Nordeza
                     string ondalik = textbox.Text.Substring(PKtu + 1);
                     if (textbox.SelectionStart > PKtu)
                     {
-                        if (ondalik.Length > 2)
+                        if (ondalik.Length >= 2)
                             e.Handled = true;
                     }
                 }
@@ -238,6 +238,7 @@ namespace Nordeza
 
         private void DeleteSelectedRows(object sender, EventArgs e)
         {
+            if (pressedIndex < 1) return;
             if (eventGrid.RowCount > 0)
             {
                 if (eventGrid.Selections.Count > 0)

@@ -29,22 +29,25 @@ namespace Nordeza
                 sqlCommand.Parameters.Add(new SQLiteParameter("@keyEvent", keyEvent));
 
                 SQLiteDataReader resultReader = sqlCommand.ExecuteReader();
-                if (resultReader.HasRows)
+                using (resultReader)
                 {
-                    resultReader.Read();
-                    macro = new macroAdvanced();
-                    macro.profileID = int.Parse(resultReader["PROFILE_ID"].ToString());
-                    macro.macroType = (macroType)int.Parse(resultReader["MACRO_TYPE"].ToString());
-                    macro.keyEvent = resultReader["KEY_EVENT"].ToString();
-                    macro.selected = (bool)resultReader["SELECTED"];
-                    macro.exeFileName = resultReader["EXE_FILE_NAME"].ToString();
-                }
+                    if (resultReader.HasRows)
+                    {
+                        resultReader.Read();
+                        macro = new macroAdvanced();
+                        macro.profileID = int.Parse(resultReader["PROFILE_ID"].ToString());
+                        macro.macroType = (macroType)int.Parse(resultReader["MACRO_TYPE"].ToString());
+                        macro.keyEvent = resultReader["KEY_EVENT"].ToString();
+                        macro.selected = (bool)resultReader["SELECTED"];
+                        macro.exeFileName = resultReader["EXE_FILE_NAME"].ToString();
+                    }
 
-                resultReader.Close();
+                    resultReader.Close();
+                }
             }
             catch (Exception ex)
             {
-
+                throw;
             }
 
             return macro;
@@ -67,26 +70,29 @@ namespace Nordeza
                 sqlCommand.Parameters.Add(new SQLiteParameter("@profileID", profileID));
 
                 SQLiteDataReader resultReader = sqlCommand.ExecuteReader();
-                if (resultReader.HasRows)
+                using (resultReader)
                 {
-                    while (resultReader.Read())
+                    if (resultReader.HasRows)
                     {
-                        macroAdvanced macro = new macroAdvanced();
-                        macro.profileID = int.Parse(resultReader["PROFILE_ID"].ToString());
-                        macro.macroType = (macroType)int.Parse(resultReader["MACRO_TYPE"].ToString());
-                        macro.keyEvent = resultReader["KEY_EVENT"].ToString();
-                        macro.selected = (bool)resultReader["SELECTED"];
-                        macro.exeFileName = resultReader["EXE_FILE_NAME"].ToString();
+                        while (resultReader.Read())
+                        {
+                            macroAdvanced macro = new macroAdvanced();
+                            macro.profileID = int.Parse(resultReader["PROFILE_ID"].ToString());
+                            macro.macroType = (macroType)int.Parse(resultReader["MACRO_TYPE"].ToString());
+                            macro.keyEvent = resultReader["KEY_EVENT"].ToString();
+                            macro.selected = (bool)resultReader["SELECTED"];
+                            macro.exeFileName = resultReader["EXE_FILE_NAME"].ToString();
 
-                        _macros.Add(macro);
+                            _macros.Add(macro);
+                        }
                     }
-                }
 
-                resultReader.Close();
+                    resultReader.Close();
+                }
             }
             catch (Exception ex)
             {
-
+                throw;
             }
             return _macros;
         }
@@ -177,7 +183,7 @@ namespace Nordeza
             }
             catch (Exception ex)
             {
-                return false;
+                throw;
             }
 
             return result;
@@ -201,36 +207,39 @@ namespace Nordeza
 
                 sqlCommand.Parameters.Add(new SQLiteParameter("@profileID", activeKeyboardID));
                 SQLiteDataReader resultReader = sqlCommand.ExecuteReader();
-                if (resultReader.HasRows)
+                using (resultReader)
                 {
-                    while (resultReader.Read())
+                    if (resultReader.HasRows)
                     {
-                        currentSerial = int.Parse(resultReader["SERIAL"].ToString());
+                        while (resultReader.Read())
+                        {
+                            currentSerial = int.Parse(resultReader["SERIAL"].ToString());
 
-                        if (lastSerial != -1 && (currentSerial - lastSerial > 1))
-                        {
-                            return (lastSerial + 1);
-                        }
-                        else
-                        {
-                            if (currentSerial != lastSerial)
+                            if (currentSerial - lastSerial > 1)
                             {
-                                lastSerial = currentSerial;
+                                return (lastSerial + 1);
+                            }
+                            else
+                            {
+                                if (currentSerial != lastSerial)
+                                {
+                                    lastSerial = currentSerial;
+                                }
                             }
                         }
-                    }
 
-                    if (currentSerial < 34)
+                        if (currentSerial < 34)
+                        {
+                            result = currentSerial + 1; //No available serial found in the middle, doing normal increment
+                        }
+                    }
+                    else
                     {
-                        result = currentSerial + 1; //No available serial found in the middle, doing normal increment
+                        result = 0;
                     }
-                }
-                else
-                {
-                    result = 0;
-                }
 
-                resultReader.Close();
+                    resultReader.Close();
+                }
             }
             catch (Exception ex)
             {

@@ -163,83 +163,85 @@ namespace Nordeza {
                 var strCommand = StringTable.Get(598);
 
                 DbCommand dbCommand = new SQLiteCommand(strCommand, con);
-                var intResult = dbCommand.ExecuteNonQuery();
+                using (dbCommand) {
+                    var intResult = dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(659);
-                dbCommand.CommandText = strCommand;
-                intResult = dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(659);
+                    dbCommand.CommandText = strCommand;
+                    intResult = dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(1237);
-                dbCommand.CommandText = strCommand;
-                intResult = dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(1237);
+                    dbCommand.CommandText = strCommand;
+                    intResult = dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(1395);
-                dbCommand.CommandText = strCommand;
-                intResult = dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(1395);
+                    dbCommand.CommandText = strCommand;
+                    intResult = dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(1482);
-                dbCommand.CommandText = strCommand;
-                intResult = dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(1482);
+                    dbCommand.CommandText = strCommand;
+                    intResult = dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(1914);
-                dbCommand.CommandText = strCommand;
-                dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(1914);
+                    dbCommand.CommandText = strCommand;
+                    dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(1985);
-                dbCommand.CommandText = strCommand;
-                intResult = dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(1985);
+                    dbCommand.CommandText = strCommand;
+                    intResult = dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(3119);
-                dbCommand.CommandText = strCommand;
-                dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(3119);
+                    dbCommand.CommandText = strCommand;
+                    dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(3192);
-                dbCommand.CommandText = strCommand;
-                dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(3192);
+                    dbCommand.CommandText = strCommand;
+                    dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(3554);
-                dbCommand.CommandText = strCommand;
-                intResult = dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(3554);
+                    dbCommand.CommandText = strCommand;
+                    intResult = dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(3627);
-                dbCommand.CommandText = strCommand;
-                intResult = dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(3627);
+                    dbCommand.CommandText = strCommand;
+                    intResult = dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(4175);
-                dbCommand.CommandText = strCommand;
-                dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(4175);
+                    dbCommand.CommandText = strCommand;
+                    dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(4252);
-                dbCommand.CommandText = strCommand;
-                intResult = dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(4252);
+                    dbCommand.CommandText = strCommand;
+                    intResult = dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(4850);
-                dbCommand.CommandText = strCommand;
-                intResult = dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(4850);
+                    dbCommand.CommandText = strCommand;
+                    intResult = dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(7114);
-                dbCommand.CommandText = strCommand;
-                dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(7114);
+                    dbCommand.CommandText = strCommand;
+                    dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(9380);
-                dbCommand.CommandText = strCommand;
-                intResult = dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(9380);
+                    dbCommand.CommandText = strCommand;
+                    intResult = dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(11646);
-                dbCommand.CommandText = strCommand;
-                dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(11646);
+                    dbCommand.CommandText = strCommand;
+                    dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(13912);
-                dbCommand.CommandText = strCommand;
-                intResult = dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(13912);
+                    dbCommand.CommandText = strCommand;
+                    intResult = dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(16178);
-                dbCommand.CommandText = strCommand;
-                intResult = dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(16178);
+                    dbCommand.CommandText = strCommand;
+                    intResult = dbCommand.ExecuteNonQuery();
 
-                strCommand = StringTable.Get(16249);
-                dbCommand.CommandText = strCommand;
-                dbCommand.ExecuteNonQuery();
+                    strCommand = StringTable.Get(16249);
+                    dbCommand.CommandText = strCommand;
+                    dbCommand.ExecuteNonQuery();
+                }
                 result = true;
             } catch (SQLiteException) {
                 result = false;
@@ -301,6 +303,7 @@ namespace Nordeza {
             isConnected = true;
             SaveKeyboardColors();
             SendRioKeys();
+            success = true;
 
             return success;
         }

@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Nordeza.Shared;
 using Syncfusion.Windows.Forms;
@@ -75,6 +77,16 @@ namespace Nordeza.Tests
                 Assert.False(GlobalKeyHook.IsHooked);
                 Assert.Equal(new[] { "A Key \u2193", "A Delay", "A Key \u2191", "B Delay", "B Key \u2193", "B Delay", "B Key \u2191" }, Rows(app));
                 Assert.Equal(7, app.Get<List<pressMacroKey>>("macroKeys").Count);
+
+                Environment.SetEnvironmentVariable("NORDEZA_KEYBOARD", "unplugged");
+                try
+                {
+                    Assert.False(((Task<bool>)app.Call("ConfirmBlockAsync")).Result);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("NORDEZA_KEYBOARD", null);
+                }
             }
         }
 
@@ -85,6 +97,9 @@ namespace Nordeza.Tests
             {
                 Record(app, null, Keys.A, Keys.B);
                 ((DataGridView)app.Get<GridControl>("eventGrid").Controls[0]).Rows[3].Selected = true;
+                app.Call("OnGridCellClick", null, new GridCellClickEventArgs(0, 2));
+                app.Click("DeleteSelectedRows");
+                Assert.Equal(7, Rows(app).Count);
                 app.Call("OnGridCellClick", null, new GridCellClickEventArgs(4, 2));
                 app.Click("DeleteSelectedRows");
                 Assert.Equal(new[] { "A Key \u2193", "A Delay", "A Key \u2191", "B Key \u2193", "B Delay", "B Key \u2191" }, Rows(app));
@@ -220,6 +235,22 @@ namespace Nordeza.Tests
                 Assert.Contains(Dialogs.Answer(DialogResult.OK, () => app.Click("SaveCurrentMacro")), d => d.Contains(StringTable.Get(32290)));
                 app.Query("DELETE FROM rioMacroList WHERE macroIndex = 5");
                 Assert.Equal(5, app.Call("FindFreeSlot", serial));
+                app.Query("DELETE FROM rioMacroList WHERE macroIndex = 0");
+                Assert.Equal(0, app.Call("FindFreeSlot", serial));
+            }
+        }
+
+        [Fact]
+        public void AStoredRowThatDoesNotReadBackFailsTheReadInsteadOfComingBackEmpty()
+        {
+            using (var app = new App())
+            {
+                int serial = app.Get<profile>("currentProfile").serial;
+                app.Query("INSERT INTO rioMacroList (profileID, macroIndex) VALUES (" + serial + ", 0)");
+                Assert.Throws<InvalidCastException>(() => app.Call("LoadMacros", serial));
+                app.Query("INSERT INTO MACRO_ADVANCED (PROFILE_ID, KEY_EVENT, SELECTED) VALUES (" + serial + ", 'F10', 'x')");
+                Assert.Throws<ArgumentException>(() => app.Call("GetMacro", serial, "F10"));
+                Assert.Throws<ArgumentException>(() => app.Call("GetMacrosByProfile", serial));
             }
         }
 
@@ -230,6 +261,11 @@ namespace Nordeza.Tests
             {
                 app.Click("CreateNewMacro");
                 app.Get<CheckBoxAdv>("macroLoopCheckBox").Checked = true;
+                var thirdDecimal = new KeyPressEventArgs('6');
+                app.Get<TextBoxExt>("loopCountTextBox").Text = "3.45";
+                app.Get<TextBoxExt>("loopCountTextBox").SelectionStart = 4;
+                app.Call("OnDecimalKeyPress", app.Get<TextBoxExt>("loopCountTextBox"), thirdDecimal);
+                Assert.True(thirdDecimal.Handled);
                 app.Get<TextBoxExt>("loopCountTextBox").Text = "3.5";
                 app.Click("ToggleRecording");
                 app.Call("frmMain_KeyDown", null, new KeyEventArgs(Keys.A));

@@ -55,6 +55,8 @@ namespace Nordeza.Tests
                 Assert.Equal(new object[] { 3L, "Play", 0L, "", 1L }, rows[2]);
                 Assert.Equal(new[] { "Default", "Work", "Play" }, app.Get<ComboBoxAdv>("profileListComboBox").Items.Cast<profile>().Select(p => p.name));
                 Assert.Equal(3, app.Get<profile>("currentProfile").serial);
+                Assert.True((bool)app.Call("InitializeKeys"));
+                Assert.Equal(2L, app.Call("SaveProfile", new profile { isNew = false, serial = 2, name = "Work" }));
             }
         }
 
@@ -95,6 +97,9 @@ namespace Nordeza.Tests
                 Assert.Empty(app.Query("SELECT * FROM PROFILE WHERE SERIAL = 2"));
                 Assert.Empty(app.Query("SELECT * FROM keyboard WHERE fwId = 2"));
                 Assert.DoesNotContain(list.Items.Cast<profile>(), p => p.name == "Play");
+                NewProfile(app, "Work");
+                Assert.True((bool)app.Call("DeleteProfileById", 3));
+                Assert.Empty(app.Query("SELECT * FROM PROFILE WHERE SERIAL = 3"));
             }
         }
 
