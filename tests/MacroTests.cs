@@ -261,12 +261,13 @@ namespace Nordeza.Tests
             {
                 app.Click("CreateNewMacro");
                 app.Get<CheckBoxAdv>("macroLoopCheckBox").Checked = true;
+                var loopCount = app.Get<TextBoxExt>("loopCountTextBox");
                 var thirdDecimal = new KeyPressEventArgs('6');
-                app.Get<TextBoxExt>("loopCountTextBox").Text = "3.45";
-                app.Get<TextBoxExt>("loopCountTextBox").SelectionStart = 4;
-                app.Call("OnDecimalKeyPress", app.Get<TextBoxExt>("loopCountTextBox"), thirdDecimal);
+                loopCount.Text = "3.45";
+                loopCount.SelectionStart = 4;
+                app.Call("OnDecimalKeyPress", loopCount, thirdDecimal);
                 Assert.True(thirdDecimal.Handled);
-                app.Get<TextBoxExt>("loopCountTextBox").Text = "3.5";
+                loopCount.Text = "3.5";
                 app.Click("ToggleRecording");
                 app.Call("frmMain_KeyDown", null, new KeyEventArgs(Keys.A));
                 Thread.Sleep(150);
